@@ -1,0 +1,42 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+public class CivilianAnimator : UnitAnimator 
+{
+	public void ResetAnimation()
+	{
+		animationClips = new List<AnimationClip>[(int)AnimationType.max];
+		
+		for (int i = 0; i < (int)AnimationType.max; ++i)
+		{
+			animationClips[i] = new List<AnimationClip>();
+			AnimationType type = (AnimationType)i;
+			
+			for (int j = 0; j < 9; ++j)
+			{
+				string motion = type.ToString();
+				
+				if (j > 0) motion += string.Format("{0:00}", j);
+				
+				if (animation[motion] != null)
+				{	
+					animationClips[i].Add(animation[motion].clip);
+				}
+				
+			}
+		}
+	}
+	
+	public override void Init()
+	{
+		ResetAnimation();
+		
+		thisAni = animation;
+		
+		isReserveNextAnimation = false;
+		
+		controller = gameObject.GetComponent<UnitController>();
+	}
+
+	
+}

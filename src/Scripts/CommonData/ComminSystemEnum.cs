@@ -1,0 +1,9 @@
+public enum StoreType
+{
+	PlayStore = 0,
+	TStore,
+	Olleh,
+	SamsungApps,	
+	LGUPlus,
+	AppStore,
+};
