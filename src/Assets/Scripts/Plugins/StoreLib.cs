@@ -3,22 +3,9 @@ using System;
 using System.Collections;
 using System.Text;
 
-public enum AdPosition
-{
-	CENTER,
-	LEFT,
-	LEFT_TOP,
-	LEFT_BOTTOM,
-	RIGHT,
-	RIGHT_TOP,
-	RIGHT_BOTTOM,
-	TOP,
-	BOTTOM,
-}
-
 public class CurrentPlugin
 {
-	public const StoreType storeType = StoreType.Google;
+	public const StoreType storeType = StoreType.PlayStore;
 	public const bool debugMode = false;
 }
 

@@ -1,5 +1,5 @@
 using UnityEngine;
-using AlphaGame;
+using static AlphaGame;
 
 public class UIMultiSelectTeam : AuiWindow
 {

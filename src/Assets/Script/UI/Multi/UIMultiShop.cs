@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections;
-using AlphaGame;
+using static AlphaGame;
 
 public class UIMultiShop : AuiWindow
 {

@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using AlphaGame;
+using static AlphaGame;
 
 public class UIMultiBuddyAdd : AuiWindow
 {

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using AlphaGame;
+using static AlphaGame;
 
 public class UIMultiBuddyDetail : AuiWindow
 {

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using AlphaGame;
+using static AlphaGame;
 
 public class UIMultiRankingWeek : AuiWindow
 {

@@ -1,0 +1,142 @@
+// The scene table: for each scene name, its root objects (the start class and the objects the code finds by
+// name). Loading a scene fills every public or [SerializeField] field that is null and whose type is GameObject,
+// Transform, a Unity component or a project UI class with a blank child placeholder named after the field, each
+// at its own position, recursively. Prefabs the code loads are blank placeholders too.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+
+static class Scenes
+{
+	static readonly Dictionary<string, Action> table = new Dictionary<string, Action>
+	{
+		{ "Scene Start", () => { Window<ProcStart>("ProcStart"); } },
+	};
+
+	// Prefabs: the components each placeholder carries (the named children the code looks up come from their fields).
+	static readonly Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]>
+	{
+		{ "UI/MessageBox", new[] { typeof(MessageView) } },
+		{ "UI/UILoading", new[] { typeof(UILoading) } },
+	};
+
+	static GameObject uiCamera;
+	static readonly Dictionary<Type, Component> windows = new Dictionary<Type, Component>();
+	static int placed, placedWindows;
+
+	public static bool Load(string name)
+	{
+		Action build;
+		if (!table.TryGetValue(name, out build)) return false;
+		uiCamera = null;
+		windows.Clear();
+		placed = placedWindows = 0;
+		build();
+		return true;
+	}
+
+	public static GameObject Prefab(string path)
+	{
+		GameObject go = Runtime.CreateAsset(path.Substring(path.LastIndexOf('/') + 1));
+		Type[] types;
+		if (prefabs.TryGetValue(path, out types))
+			foreach (Type t in types) Fill(go.AddComponent(t), 0);
+		return go;
+	}
+
+	// ---- building blocks of the table ----
+
+	/// <summary>The orthographic UI camera, one pixel a unit, that the UI hangs under.</summary>
+	static GameObject UICamera(string name = "UICamera")
+	{
+		if (uiCamera != null) return uiCamera;
+		uiCamera = new GameObject(name);
+		Camera cam = uiCamera.AddComponent<Camera>();
+		cam.orthographic = true;
+		cam.orthographicSize = Screen.height / 2f;
+		return uiCamera;
+	}
+
+	/// <summary>A root with a component; a window hangs under the UI camera.</summary>
+	static T Root<T>(string name) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		T c = go.AddComponent<T>();
+		Fill(c, 0);
+		return c;
+	}
+
+	static T Window<T>(string name) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = UICamera().transform;
+		go.transform.position = new Vector3(1000f * ++placedWindows, 0, 0);
+		T c = go.AddComponent<T>();
+		windows[typeof(T)] = c;
+		Fill(c, 0);
+		return c;
+	}
+
+	// ---- the placeholders ----
+
+	static bool IsWindow(Type t) { return typeof(AuiWindow).IsAssignableFrom(t); }
+
+	static bool Fillable(Type t)
+	{
+		if (t == typeof(GameObject) || t == typeof(Transform)) return true;
+		if (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract) return false;
+		if (t.Assembly == typeof(Component).Assembly) return true;
+		// Scene roots, AlphaGame and the managers that the code finds or creates itself stay null.
+		return !(t.Name.StartsWith("Proc") || t.Name == "AlphaGame" || t.Name.EndsWith("Manager") || t.Name.StartsWith("Stage"));
+	}
+
+	static IEnumerable<FieldInfo> Serialized(Type type)
+	{
+		for (Type t = type; t != null && t.Assembly != typeof(Component).Assembly; t = t.BaseType)
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				if ((f.IsPublic || f.GetCustomAttribute<SerializeField>() != null) && !f.IsNotSerialized && !f.IsInitOnly
+					&& f.GetCustomAttribute<HideInInspector>() == null)
+					yield return f;
+	}
+
+	static void Fill(Component owner, int depth)
+	{
+		foreach (FieldInfo f in Serialized(owner.GetType()))
+		{
+			if (f.GetValue(owner) != null) continue;
+			Type t = f.FieldType;
+			if (t == typeof(string)) f.SetValue(owner, "");
+			else if (t.IsArray) f.SetValue(owner, Array.CreateInstance(t.GetElementType(), 0));
+			else if (typeof(IList).IsAssignableFrom(t) && t.IsGenericType) f.SetValue(owner, Activator.CreateInstance(t));
+			else if (Fillable(t) && depth < 4) f.SetValue(owner, Placeholder(owner, f.Name, t, depth + 1));
+		}
+	}
+
+	static object Placeholder(Component owner, string name, Type t, int depth)
+	{
+		Component existing;
+		if (IsWindow(t) && windows.TryGetValue(t, out existing)) return existing;
+
+		GameObject go = new GameObject(name);
+		Transform parent = IsWindow(t) && uiCamera != null ? uiCamera.transform : owner.transform;
+		go.transform.parent = parent;
+		float x = 0;
+		for (Transform p = parent; p != null; p = p.parent)
+			if (p.GetComponent<AuiWindow>() != null) { x = p.position.x; break; }
+		go.transform.position = IsWindow(t) ? new Vector3(1000f * ++placedWindows, 0, 0) : new Vector3(x, -100f * ++placed, 0);
+
+		if (t == typeof(GameObject)) return go;
+		if (t == typeof(Transform)) return go.transform;
+
+		Component c = go.AddComponent(t);
+		if (IsWindow(t))
+		{
+			windows[t] = c;
+			go.SetActive(false);
+		}
+		if (c is MonoBehaviour) Fill(c, depth);
+		return c;
+	}
+}
