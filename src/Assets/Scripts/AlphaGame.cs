@@ -13,9 +13,9 @@ public class AlphaGame : MonoBehaviour
 	public const char splitArr = '\n';                //배열내 데이터 구분자
 	public const char splitPersonalData = ':';                //personalData 안에 필드 구분자
 
-	public const string cryptoKey = "YOUR_DATA_SERVER_KEY";    // for data server
+	public const string cryptoKey = "YOUR_DATA_SERVER_KEY_32BYTES____";    // for data server
 
-	public const string cryptoKeyForPrefs = "YOUR_LOCAL_PREFS_KEY";          //로컬 암호화에 사용할 키
+	public const string cryptoKeyForPrefs = "YOUR_LOCAL_PREFS_KEY_32BYTES____";          //로컬 암호화에 사용할 키
 	public const int emptyTeam = 100;         //팀 미할당 상태
 
 	const string strData = "data";
@@ -2199,7 +2199,7 @@ public class AlphaGame : MonoBehaviour
 	} // end of IEnumerator ProcCheckSignupStep1( )
 	#endregion
 	#region 버전확인
-	public const string cryptoKeyForVersion = "YOUR_VERSION_SERVER_KEY";
+	public const string cryptoKeyForVersion = "YOUR_VERSION_SERVER_KEY_32BYTES_";
 	public const string versionUrl = "http://ver.gameservice.example/";
 	public static string currentVersion = "1.0.0.2";
 
