@@ -13,6 +13,8 @@ static class Scenes
 	static readonly Dictionary<string, Action> table = new Dictionary<string, Action>
 	{
 		{ "Scene Start", () => { Window<ProcStart>("ProcStart"); } },
+		{ "Scene Title", () => { Window<ProcTitle>("ProcTitle"); } },
+		{ "Scene Intro", () => { Under<UIIntro>("UIIntro"); } },
 	};
 
 	// Prefabs: the components each placeholder carries (the named children the code looks up come from their fields).
@@ -63,6 +65,16 @@ static class Scenes
 	static T Root<T>(string name) where T : Component
 	{
 		GameObject go = new GameObject(name);
+		T c = go.AddComponent<T>();
+		Fill(c, 0);
+		return c;
+	}
+
+	/// <summary>A root's component that hangs under the UI camera without being a window.</summary>
+	static T Under<T>(string name) where T : Component
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = UICamera().transform;
 		T c = go.AddComponent<T>();
 		Fill(c, 0);
 		return c;

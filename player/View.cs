@@ -1,7 +1,6 @@
 // What the player shows and where it touches: the screen print (the scene, each active window's texts,
 // the open message box) and the screen point of a named object.
 using System;
-using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
@@ -62,21 +61,18 @@ static class View
 	public static void Print()
 	{
 		Console.WriteLine("scene: " + Application.loadedLevelName);
-		List<AuiWindow> windows = Runtime.AllObjects().Where(g => g.activeInHierarchy)
-			.SelectMany(g => g.GetComponents<AuiWindow>()).Where(w => w.enabled).ToList();
-		foreach (AuiWindow w in windows)
+		// Each text under the window (or, outside any window, the root) that holds it.
+		foreach (GameObject go in Runtime.AllObjects())
 		{
-			if (w is MessageView) continue;
-			foreach (TextMesh tm in w.GetComponentsInChildren<TextMesh>())
-			{
-				if (string.IsNullOrEmpty(tm.text)) continue;
-				Transform owner = tm.transform;
-				while (owner.GetComponent<AuiWindow>() == null) owner = owner.parent;
-				if (owner != w.transform) continue;
-				Console.WriteLine("  " + w.gameObject.name + "/" + PathUnder(tm.transform, w.transform) + ": " + tm.text.Replace("\n", "\\n"));
-			}
+			TextMesh tm = go.GetComponent<TextMesh>();
+			if (tm == null || !go.activeInHierarchy || string.IsNullOrEmpty(tm.text)) continue;
+			Transform owner = tm.transform.parent;
+			while (owner != null && owner.GetComponent<AuiWindow>() == null && owner.parent != null && owner.parent.GetComponent<Camera>() == null)
+				owner = owner.parent;
+			if (owner == null || owner.GetComponent<MessageView>() != null) continue;
+			Console.WriteLine("  " + owner.gameObject.name + "/" + PathUnder(tm.transform, owner) + ": " + tm.text.Replace("\n", "\\n"));
 		}
-		foreach (MessageView m in windows.OfType<MessageView>())
+		foreach (MessageView m in Runtime.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<MessageView>()))
 		{
 			string buttons = string.Join(", ", new[] { m.buttonOk, m.buttonYes, m.buttonNo, m.buttonClose }
 				.Where(b => b.gameObject.activeInHierarchy).Select(b => b.gameObject.name));

@@ -107,21 +107,21 @@ public class ExtSoundManager : MonoBehaviour
 		return source;
 	}
 
-	public static void PlayDirectUI(string clipName)
+	public static AudioSource PlayDirectUI(string clipName)
 	{
-		PlayDirectUI(clipName, 0f, false);
+		return PlayDirectUI(clipName, 0f, false);
 	}
 
-	public static void PlayDirectUI(string clipName, float delay)
+	public static AudioSource PlayDirectUI(string clipName, float delay)
 	{
-		PlayDirectUI(clipName, delay, false);
+		return PlayDirectUI(clipName, delay, false);
 	}
 
 	// A UI sound that no stage owns: it plays on an object of its own, which goes when the clip ends.
-	public static void PlayDirectUI(string clipName, float delay, bool loop)
+	public static AudioSource PlayDirectUI(string clipName, float delay, bool loop)
 	{
 		if (UserSetting.volumeEffect <= 0)
-			return;
+			return null;
 
 		GameObject obj = new GameObject(clipName);
 		AudioSource source = obj.AddComponent<AudioSource>();
@@ -132,5 +132,7 @@ public class ExtSoundManager : MonoBehaviour
 
 		if (!loop)
 			Destroy(obj, delay + (source.clip != null ? source.clip.length : 0f));
+
+		return source;
 	}
 }

@@ -29,17 +29,17 @@ public class AuiSpriteAnimation : MonoBehaviour
 
 	void Update()
 	{
-		if (!isPlaying || sprite == null || sprite.cells == null || sprite.cells.Length == 0)
+		if (!isPlaying || sprite == null || sprite.cells == null || sprite.cells.Count == 0)
 			return;
 
 		int frame = (int)((Time.timeSinceLevelLoad - startTime) / frameTime);
 
-		if (frame >= sprite.cells.Length && !isLoop)
+		if (frame >= sprite.cells.Count && !isLoop)
 		{
 			StopAnimation(isHideAtEnd);
 			return;
 		}
 
-		sprite.SetFrame(frame % sprite.cells.Length);
+		sprite.SetFrame(frame % sprite.cells.Count);
 	}
 }
