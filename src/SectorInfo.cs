@@ -178,7 +178,7 @@ public class SectorInfo {
 					if (zombieGauge == (maxZombieGauge - 20) ||
 						zombieGauge == (maxZombieGauge - 10) ||
 						zombieGauge == maxZombieGauge) {
-						procLobby.uiChatMsg.Show(StringContent.msgChatMsgZombieGaugeWarning.Replace(StringContent.strValue, (index + 1).ToString()).Replace(StringContent.strValue2, zombieGauge.ToString()), zombieGauge == maxZombieGauge ? UIChatMsg.MessageType.error : UIChatMsg.MessageType.alert);
+						procLobby.uiChatMsg.Show(StringContent.msgChatMsgZombieGaugeWarning.Replace(StringContent.strValue, (index + 1).ToString()).Replace(StringContent.strValue2, zombieGauge.ToString()), zombieGauge == maxZombieGauge ? UIChatMsg.MessageType.error : UIChatMsg.MessageType.warning);
 					}
 					
 					if (zombieGauge >= maxZombieGauge) {

@@ -13,6 +13,13 @@ public class SingleTutorial : MonoBehaviour {
 	/// </summary>
 	public static int curStep	= 1;
 
+	// The steps that the game scene compares curStep with: its in-game tutorials run only before them
+	// (the defense tutorial until the first conquest at 28, the field tutorial until the defense mission at 54).
+	public enum Step {
+		gotoEgypt	= 28,
+		gotoSkyMode	= 54,
+	}
+
 	public static void ResetTutorial() {
 		curStep		= 1;
 	}

@@ -74,7 +74,7 @@ public class UIBuildingHud : AuiWindow {
 
 	public void OnBuildClick(AuiButton button){
 		BuildingInfo info = BuildingList.buildings[(int)buildItems[button.buttonTag]];
-		if(sector.constructionInfo[buildArea].status != SectorInfo.ConstructionStatus.none) return;
+		if(sector.constructionInfo[buildArea].status != SectorInfo.ConstructionStatus.empty) return;
 		if(sector.constructionInfo[buildArea].naturalResType != SectorInfo.NaturalResource.none) return;
 		
 		if(sector.zombieGauge >= SectorInfo.maxZombieGauge){

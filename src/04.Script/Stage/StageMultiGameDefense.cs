@@ -382,7 +382,7 @@ public class StageMultiGameDefense : StageManager
 		bool isStartBoss = false;
 		bool isMiddleBoss = false;
 
-		while (GetRestEnemyCount() > 0 || unitManager.ctrlActivated[(int)UnitManager.MonsterActivation.Zombie].Count > 0 || !bossCtrl.isDie)
+		while (GetRestEnemyCount() > 0 || unitManager.ctrlActivated[(int)UnitController.UnitType.enemy].Count > 0 || !bossCtrl.isDie)
 		{
 			int realRestEnemy = totalBattleEnemies - GameData.stageInfo.deadEnemy;
 			uiMultiGameHud.RefreshMissionTargetCount(totalSoldierCount() - totalDieSoldier(), 
@@ -719,7 +719,7 @@ public class StageMultiGameDefense : StageManager
 				}
 			}
 			
-			if (unitManager.ctrlDeactivated[(int)UnitManager.MonsterActivation.Zombie].Count <= 0)
+			if (unitManager.ctrlDeactivated[(int)UnitController.UnitType.enemy].Count <= 0)
 			{
 				yield return new WaitForSeconds(0.2f);
 				continue;
@@ -737,10 +737,10 @@ public class StageMultiGameDefense : StageManager
 			
 			foreach (Vector3 pos in regenList)
 			{
-				if (unitManager.ctrlDeactivated[(int)UnitManager.MonsterActivation.Zombie].Count > 0)
+				if (unitManager.ctrlDeactivated[(int)UnitController.UnitType.enemy].Count > 0)
 				{
-					int count = Random.Range(0, unitManager.ctrlDeactivated[(int)UnitManager.MonsterActivation.Zombie].Count);
-					UnitController ctrl = unitManager.ctrlDeactivated[(int)UnitManager.MonsterActivation.Zombie][count];
+					int count = Random.Range(0, unitManager.ctrlDeactivated[(int)UnitController.UnitType.enemy].Count);
+					UnitController ctrl = unitManager.ctrlDeactivated[(int)UnitController.UnitType.enemy][count];
 					
 					if (!ctrl.isBoss && enemyCount[ctrl.dummyTag] > 0)		// ctrl.dummyTag = Enemy kind (0 = 좀비, 1 = 광견병, 2 = 광폭좀비)
 					{

@@ -70,7 +70,7 @@ public class BonusItem : MonoBehaviour
 	{
 		UnitController target = other.GetComponent<UnitController>();
 		
-		if (target != null && target.unitType == UnitController.UnitType.player)
+		if (target != null && target.unitType == UnitController.UnitType.hero)
 		{
 			switch(type)
 			{

@@ -41,28 +41,28 @@ public class EnemyAnimator : UnitAnimator
 		{
 			idleIndex = 0;
 			
-			if (animationClips[(int)AnimationType.HubIdle2].Count > 1)
+			if (animationClips[(int)AnimationType.half_walk].Count > 1)
 			{
-				walkIndex = Random.Range(0, animationClips[(int)AnimationType.HubIdle2].Count);
+				walkIndex = Random.Range(0, animationClips[(int)AnimationType.half_walk].Count);
 			}
 			
 			runIndex = 0;
 		}
 		else
 		{
-			if (animationClips[(int)AnimationType.Idle].Count > 1)
+			if (animationClips[(int)AnimationType.idle].Count > 1)
 			{
-				idleIndex = Random.Range(0, animationClips[(int)AnimationType.Idle].Count);
+				idleIndex = Random.Range(0, animationClips[(int)AnimationType.idle].Count);
 			}
 						
-			if (animationClips[(int)AnimationType.Walk_Zombie].Count > 1)
+			if (animationClips[(int)AnimationType.walk].Count > 1)
 			{
-				walkIndex = Random.Range(0, animationClips[(int)AnimationType.Walk_Zombie].Count);
+				walkIndex = Random.Range(0, animationClips[(int)AnimationType.walk].Count);
 			}
 			
-			if (animationClips[(int)AnimationType.Run_Zombie].Count > 1)
+			if (animationClips[(int)AnimationType.run].Count > 1)
 			{
-				runIndex = Random.Range(0, animationClips[(int)AnimationType.Run_Zombie].Count);
+				runIndex = Random.Range(0, animationClips[(int)AnimationType.run].Count);
 			}
 		}
 	}

@@ -264,7 +264,7 @@ public class ProcLobby : ProcBase
 	{
 		for (int i = 0; i < GameData.sectorData.sectors.Count; ++i)
 		{
-			uiSectorInfo.SetGauge(i, GameData.sectorData.sectors[i].side == SectorInfo.SectorSide.friend ? GameData.sectorData.sectors[i].zombieGauge : 0);
+			uiSectorInfo.SetGauge(i, GameData.sectorData.sectors[i].side == SectorInfo.SectorSide.ally ? GameData.sectorData.sectors[i].zombieGauge : 0);
 			uiSectorInfo.SetBuilding(i);
 		}
 	}

@@ -181,7 +181,7 @@ public class UIShopGold : AuiWindow
 	private void OnResultSaveStarMoney(AlphaGame.ResultCode result)
 	{
 		uiLogin.uiLoading.Hide();
-		if(result==AlphaGame.ResultCode.OK)
+		if(result==AlphaGame.ResultCode.success)
 		{
 			GameData.playerData.gold += CashToRes.convertMoney[CashToRes.toGold[2]].goldres;
 			GameData.Save();

@@ -25,7 +25,7 @@ public class UITopBorder : AuiWindow
 	
 	ProcLobby procLobby;
 	
-	public void Show(ProcLobby procLobby, bool isTop)
+	public void Show(ProcLobby procLobby, bool isTop = false)
 	{
 		Vector3 pos = transform.position;
 		pos.y = ScreenAdjust.height * 0.5f;
@@ -78,7 +78,7 @@ public class UITopBorder : AuiWindow
 		int allyCount = 0;
 		foreach(SectorInfo sector in GameData.sectorData.sectors)
 		{
-			if(sector.side==SectorInfo.Side.Ally)
+			if(sector.side==SectorInfo.SectorSide.ally)
 				allyCount++;
 		}
 		int enemyCount = GameData.sectorData.sectors.Count - allyCount;

@@ -51,7 +51,7 @@ public class UITutorialSector3 : AuiWindow
 		
 		yield return new WaitForSeconds(0.5f);
 				
-		panelStep[curStep].Show(new AuiButton.OnButtonClick( OnNextStepClick) );
+		panelStep[curStep].Show(new AuiButton.OnButtonClickDelegate( OnNextStepClick) );
 		SetTouchArea3D(panelStep[curStep].transTouch, procLobby.worldMapArea.worldMapSector[2].transform);
 	}
 	
@@ -97,7 +97,7 @@ public class UITutorialSector3 : AuiWindow
 			yield return new WaitForSeconds(1);
 			
 			SetTouchArea(panelStep[curStep].transTouch, procLobby.uiEnemySector.buttonStart.transform);
-			panelStep[curStep].Show(new AuiButton.OnButtonClick( OnNextStepClick) );
+			panelStep[curStep].Show(new AuiButton.OnButtonClickDelegate( OnNextStepClick) );
 		}
 		break;
 

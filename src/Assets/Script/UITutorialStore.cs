@@ -55,7 +55,7 @@ public class UITutorialStore : AuiWindow
 	IEnumerator StartTutorial()
 	{
 		yield return new WaitForSeconds(0.5f);
-		panelStep[curStep].Show(new AuiButton.OnButtonClick( OnNextStepClick) );
+		panelStep[curStep].Show(new AuiButton.OnButtonClickDelegate( OnNextStepClick) );
 		SetTouchArea(panelStep[curStep].transTouch, procLobby.uiTopBorder.buttonShop.transform);
 	}
 	
@@ -99,7 +99,7 @@ public class UITutorialStore : AuiWindow
 			yield return new WaitForSeconds(1);
 							
 			SetTouchArea(panelStep[curStep].transTouch, procLobby.uiShop.uiItemDetail.buttonBuy.transform);
-			panelStep[curStep].Show(new AuiButton.OnButtonClick( OnNextStepClick) );
+			panelStep[curStep].Show(new AuiButton.OnButtonClickDelegate( OnNextStepClick) );
 		}
 		break;
 
@@ -110,7 +110,7 @@ public class UITutorialStore : AuiWindow
 			yield return new WaitForSeconds(0.5f);
 							
 			SetTouchArea(panelStep[curStep].transTouch, procLobby.uiShop.buttonTab[1].transform);
-			panelStep[curStep].Show(new AuiButton.OnButtonClick( OnNextStepClick) );
+			panelStep[curStep].Show(new AuiButton.OnButtonClickDelegate( OnNextStepClick) );
 		}
 		break;
 
@@ -121,7 +121,7 @@ public class UITutorialStore : AuiWindow
 			yield return new WaitForSeconds(0.5f);
 							
 			SetTouchArea(panelStep[curStep].transTouch, procLobby.uiShop.uiItemDetail.buttonBuy.transform);
-			panelStep[curStep].Show(new AuiButton.OnButtonClick( OnNextStepClick) );
+			panelStep[curStep].Show(new AuiButton.OnButtonClickDelegate( OnNextStepClick) );
 		}
 		break;
 		
@@ -132,7 +132,7 @@ public class UITutorialStore : AuiWindow
 			yield return new WaitForSeconds(0.5f);
 							
 			SetTouchArea(panelStep[curStep].transTouch, procLobby.uiShop.buttonTab[2].transform);
-			panelStep[curStep].Show(new AuiButton.OnButtonClick( OnNextStepClick) );
+			panelStep[curStep].Show(new AuiButton.OnButtonClickDelegate( OnNextStepClick) );
 		}
 		break;
 
@@ -143,7 +143,7 @@ public class UITutorialStore : AuiWindow
 			yield return new WaitForSeconds(0.5f);
 							
 			SetTouchArea(panelStep[curStep].transTouch, procLobby.uiShop.uiItemDetail.buttonBuy.transform);
-			panelStep[curStep].Show(new AuiButton.OnButtonClick( OnNextStepClick) );
+			panelStep[curStep].Show(new AuiButton.OnButtonClickDelegate( OnNextStepClick) );
 		}
 		break;
 		
@@ -154,7 +154,7 @@ public class UITutorialStore : AuiWindow
 			yield return new WaitForSeconds(0.5f);
 							
 			SetTouchArea(panelStep[curStep].transTouch, procLobby.uiShop.buttonTab[3].transform);
-			panelStep[curStep].Show(new AuiButton.OnButtonClick( OnNextStepClick) );
+			panelStep[curStep].Show(new AuiButton.OnButtonClickDelegate( OnNextStepClick) );
 		}
 		break;
 
@@ -165,7 +165,7 @@ public class UITutorialStore : AuiWindow
 			yield return new WaitForSeconds(0.5f);
 							
 			SetTouchArea(panelStep[curStep].transTouch, procLobby.uiShop.uiItemDetail.buttonBuy.transform);
-			panelStep[curStep].Show(new AuiButton.OnButtonClick( OnNextStepClick) );
+			panelStep[curStep].Show(new AuiButton.OnButtonClickDelegate( OnNextStepClick) );
 		}
 		break;
 		
@@ -176,7 +176,7 @@ public class UITutorialStore : AuiWindow
 			yield return new WaitForSeconds(0.5f);
 							
 			SetTouchArea(panelStep[curStep].transTouch, procLobby.uiShop.buttonClose.transform);
-			panelStep[curStep].Show(new AuiButton.OnButtonClick( OnNextStepClick) );
+			panelStep[curStep].Show(new AuiButton.OnButtonClickDelegate( OnNextStepClick) );
 		}
 		break;		
 		

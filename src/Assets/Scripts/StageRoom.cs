@@ -274,7 +274,7 @@ public class StageRoom : StageManager
 				{
 					bool	check = true;
 
-					foreach (var ctrl in unitManager.ctrlActivated[(int)UnitManager.UnitType.Enemy])
+					foreach (var ctrl in unitManager.ctrlActivated[(int)UnitController.UnitType.enemy])
 					{
 						if(ctrl.isDie == false)
 						{
@@ -466,7 +466,7 @@ public class StageRoom : StageManager
 	void FinishMission(bool success)
 	{
 		StopAllCoroutines();
-		foreach (var ctrl in unitManager.ctrlActivated[(int)UnitManager.UnitType.Enemy])
+		foreach (var ctrl in unitManager.ctrlActivated[(int)UnitController.UnitType.enemy])
 		{
 			if (ctrl.isDie == false)
 				ctrl.ReleaseTarget();
@@ -524,7 +524,7 @@ public class StageRoom : StageManager
 					StopCoroutine("EnemyAutoAttack");
 					StopCoroutine("StartBossForSurviveMode");
 
-					foreach (var u in unitManager.ctrlActivated[(int)UnitManager.UnitType.Enemy])
+					foreach (var u in unitManager.ctrlActivated[(int)UnitController.UnitType.enemy])
 					{
 						if (u.isDie == false)
 						{
@@ -656,7 +656,7 @@ public class StageRoom : StageManager
 
 			int		i = 0;
 
-			foreach (var mon in unitManager.ctrlActivated[(int)UnitManager.UnitType.Enemy])
+			foreach (var mon in unitManager.ctrlActivated[(int)UnitController.UnitType.enemy])
 			{
 				if (mon.isBoss == false)
 				{
@@ -698,7 +698,7 @@ public class StageRoom : StageManager
 		UnitController	ret		= null;
 
 		// 솔저
-		foreach (UnitController c in unitManager.ctrlActivated[(int)UnitManager.UnitType.Soldier])
+		foreach (UnitController c in unitManager.ctrlActivated[(int)UnitController.UnitType.soldier])
 		{
 			if (c.isDie)	continue;
 			float	dist = Vector3.Distance(c.thisTran.position, pos);
@@ -710,7 +710,7 @@ public class StageRoom : StageManager
 		}
 
 		// 생존자
-		foreach (UnitController c in unitManager.ctrlActivated[(int)UnitManager.UnitType.Survivor])
+		foreach (UnitController c in unitManager.ctrlActivated[(int)UnitController.UnitType.civilian])
 		{
 			if (c.isDie)	continue;
 			float	dist = Vector3.Distance(c.thisTran.position, pos);

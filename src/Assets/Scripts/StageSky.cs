@@ -49,7 +49,7 @@ public class StageSky : StageManager {
         if(mission.ground == MissionInfo.GroundCombination.sniper) {
             this.countSkyfield = this.mission.skyCount;
             this.grdManager.GenerateSkySniper(0, groundId, this.countSkyfield, 1, groundId, 1, false);
-        } else if(mission.ground != MissionInfo.GroundCombination.none) {
+        } else if(mission.ground != MissionInfo.GroundCombination.skyonly) {
             this.countSkyfield = this.mission.skyCount;
             this.grdManager.GenerateSkyStreet(0, groundId, this.countSkyfield, 0, groundId, this.mission.streetCount, false);
         } else {
@@ -84,7 +84,7 @@ public class StageSky : StageManager {
         }
 
         //  transport
-        GameObject heliObj = Instantiate(ResourceManager.Load(this.objectPath, "fab_helicopter3001", typeof(GameObject)) as GameObject) as GameObject;
+        GameObject heliObj = Instantiate(ResourceManager.Load(StageManager.objectPath, "fab_helicopter3001", typeof(GameObject)) as GameObject) as GameObject;
         GameObject tiltObj = new GameObject("Tilt");
         this.transportControl = new GameObject("fab_helicopter").AddComponent<TransportControl>();
 
@@ -169,7 +169,7 @@ public class StageSky : StageManager {
         }
 
         //  turret
-        GameObject objTurret = ResourceManager.Load(this.objectPath, "fab_turret00", typeof(GameObject)) as GameObject;
+        GameObject objTurret = ResourceManager.Load(StageManager.objectPath, "fab_turret00", typeof(GameObject)) as GameObject;
         int maxTurret = this.posTurretList.Count;
         this.objectTurrets = new TurretControl[maxTurret];
         for(int i = 0; i < maxTurret; ++ i) {
@@ -184,12 +184,12 @@ public class StageSky : StageManager {
         }
 
         //  gate
-        this.baseGate = Instantiate(ResourceManager.Load(this.objectPath, this.gateFile, typeof(GameObject)) as GameObject) as GameObject;
+        this.baseGate = Instantiate(ResourceManager.Load(StageManager.objectPath, StageManager.gateFile, typeof(GameObject)) as GameObject) as GameObject;
         this.baseGate.transform.position = StageManager.gatePos;
         this.baseGate.animation.Play("close");
 
         Vector3 posEnd = StageManager.gatePos;
-        GameObject goEnd = Instantiate(ResourceManager.Load(this.objectPath, this.gateFile, typeof(GameObject)) as GameObject) as GameObject;
+        GameObject goEnd = Instantiate(ResourceManager.Load(StageManager.objectPath, StageManager.gateFile, typeof(GameObject)) as GameObject) as GameObject;
         posEnd.x = -StageManager.gatePos.x;
         goEnd.transform.position = posEnd;
         Vector3 rotEnd = goEnd.transform.rotation.eulerAngles;
@@ -198,7 +198,7 @@ public class StageSky : StageManager {
         goEnd.animation.Play("close");
 
         //  end gate in landing ground
-        if(this.mission.ground != MissionInfo.GroundCombination.none) {
+        if(this.mission.ground != MissionInfo.GroundCombination.skyonly) {
             GameObject newGateObject = Instantiate(this.baseGate) as GameObject;
             newGateObject.transform.position = StageManager.landingGatePos + this.grdManager.groundList[this.grdManager.groundList.Count -2].groundObject.transform.position;
             newGateObject.animation.Play("close");
@@ -283,7 +283,7 @@ public class StageSky : StageManager {
         } else {
             this.transportControl.MoveTo(new Vector3(this.grdManager.groundList[countSkyfield].groundObject.transform.position.x, 0f, -20f), 30f);
         }
-        if(this.mission.ground == MissionInfo.GroundCombination.none) {
+        if(this.mission.ground == MissionInfo.GroundCombination.skyonly) {
             this.uiGameHud.ShowMissionDesc(StringContent.msgGMDescSurviveSkyUntilTimeLimit);
         } else {
             this.uiGameHud.ShowMissionDesc(StringContent.msgGMDescMoveToOperationArea);
@@ -534,7 +534,7 @@ public class StageSky : StageManager {
     IEnumerator MoveIdleZombie() {
         while(true) {
             foreach(UnitController mon in this.enemies) {
-                if(mon.isActive && !mon.isDie && mon.animator.currentAnimationType == UnitAnimator.AnimationType.idle_normal) {
+                if(mon.isActive && !mon.isDie && mon.animator.currentAnimationType == UnitAnimator.AnimationType.idle) {
                     if(Random.Range(0,2) == 0) {
                         mon.WalkTo(mon.transform.position + new Vector3(Random.Range(-10f,10f),0f,Random.Range(-10f,10f)), true);
                     } else {
@@ -695,7 +695,7 @@ public class StageSky : StageManager {
             }
 
             if(!ctrl.isScare) {
-                if(ctrl.animator.currentAnimationType == UnitAnimator.AnimationType.idle_normal || ctrl.animator.currentAnimationType == UnitAnimator.AnimationType.idle_event) {
+                if(ctrl.animator.currentAnimationType == UnitAnimator.AnimationType.idle || ctrl.animator.currentAnimationType == UnitAnimator.AnimationType.idle_event) {
                     ctrl.RunTo(pos, true);
                 }
             }

@@ -96,7 +96,7 @@ public class UIMultiShopStar : AuiWindow
 		procLobby.uiLoading.Hide();
 		Hide();
 		
-		if( result != AlphaGame.ResultCode.Success )
+		if( result != AlphaGame.ResultCode.success )
 		{
 			procLobby.ShowServerError();
 		}

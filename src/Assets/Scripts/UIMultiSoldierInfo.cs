@@ -61,7 +61,7 @@ public class UIMultiSoldierInfo : AuiWindow
 	
 	void OnResultSaveGameData(AlphaGame.ResultCode result)
 	{
-		if( result == AlphaGame.ResultCode.Success )
+		if( result == AlphaGame.ResultCode.success )
 		{
 			uiHeroInfo.procLobby.alphaGame.SavePersonalData( OnResultSavePersonalData );
 		}
@@ -76,7 +76,7 @@ public class UIMultiSoldierInfo : AuiWindow
 	{
 		uiHeroInfo.procLobby.uiLoading.Hide();
 		
-		if(result != AlphaGame.ResultCode.Success)
+		if(result != AlphaGame.ResultCode.success)
 		{
 			uiHeroInfo.procLobby.ShowServerError();
 		}

@@ -142,7 +142,7 @@ public class UIShopCash : AuiWindow {
 	
 	void OnResultSaveStarMoney(AlphaGame.ResultCode result) {
 		uiLogin.uiLoading.Hide();
-		if ( result == AlphaGame.ResultCode.SUCCEEDED ) {
+		if ( result == AlphaGame.ResultCode.success ) {
 			GameData.playerData.cash += CashToRes.convertMoney[0].cash;
 			GameData.Save();
 		}

@@ -109,7 +109,7 @@ public class UIResourceHud : AuiWindow
 	
 	public void OnBuildClick(AuiButton button)
 	{
-		if(sector.constructionInfo[buildArea].status != SectorInfo.ConstructionStatus.nothing)
+		if(sector.constructionInfo[buildArea].status != SectorInfo.ConstructionStatus.empty)
 			return;
 		if(sector.constructionInfo[buildArea].naturalResType != resType)
 			return;

@@ -136,11 +136,11 @@ public class UIGameHud : AuiWindow {
         SpecialWeapon.SpecialWeaponType sniperType = SpecialWeapon.SpecialWeaponType.sniper;
         sniperWeapon = SpecialWeapon.weapons[(int)sniperType].levelData[GameData.playerData.specialWeaponLevel[(int)sniperType]];
 
-        SpecialWeapon.SpecialWeaponType transType = SpecialWeapon.SpecialWeaponType.vulcan;
+        SpecialWeapon.SpecialWeaponType transType = SpecialWeapon.SpecialWeaponType.helicopter;
         if (GameData.stageInfo.stageMode == StageInfo.StageMode.humveeOnly ||
             GameData.stageInfo.stageMode == StageInfo.StageMode.streetHumvee ||
             GameData.stageInfo.stageMode == StageInfo.StageMode.defense) {
-            transType = SpecialWeapon.SpecialWeaponType.machingGun;
+            transType = SpecialWeapon.SpecialWeaponType.humvee;
         }
         transportWeaponType = transType;
         transportWeapon = SpecialWeapon.weapons[(int)transportWeaponType].levelData[GameData.playerData.specialWeaponLevel[(int)transportWeaponType]];
@@ -153,7 +153,7 @@ public class UIGameHud : AuiWindow {
         int sniperClip = sniperWeapon.clip;
 
         // 총알 셋팅
-        currentInCart = new int[(int)WeaponList.WeaponType.count];
+        currentInCart = new int[(int)WeaponList.WeaponType.max];
         maxInCart = new int[] {
 			heroWeapon[(int)WeaponList.WeaponType.pistol].clip,
 			heroWeapon[(int)WeaponList.WeaponType.shotgun].clip,
@@ -367,7 +367,7 @@ public class UIGameHud : AuiWindow {
             }
         }
 
-        if (GameData.stageInfo.missionInfo.type == MissionInfo.MissionType.destroy) {
+        if (GameData.stageInfo.missionInfo.type == MissionInfo.MissionType.defense) {
             isHeroMoveLock = true;
             isMoveLockMin = true;
             heroMoveLockX = StageManager.gatePos.x;
@@ -451,7 +451,7 @@ public class UIGameHud : AuiWindow {
         panelDefenseItem.SetActiveRecursively(isShow);
 
         if (isShow) {
-            for (int i = 0; i < (int)PlayerData.BattleItem.count; i++) {
+            for (int i = 0; i < (int)PlayerData.BattleItem.max; i++) {
                 buttonDefenseItem[i].gameObject.SetActiveRecursively(GameData.playerData.itemCount[i] > 0);
 
                 if (GameData.playerData.itemCount[i] > 0) {
@@ -1034,7 +1034,7 @@ public class UIGameHud : AuiWindow {
                         iconMoveBack.SetFrame(1);
                         iconMoveCenter.SetFrame(1);
                     } else {
-                        if (heroController.animator.currentAnimationType == UnitAnimator.AnimationType.none ||
+                        if (heroController.animator.currentAnimationType == UnitAnimator.AnimationType.idle ||
                             heroController.animator.currentAnimationType == UnitAnimator.AnimationType.idle_event ||
                             heroController.animator.currentAnimationType == UnitAnimator.AnimationType.idle_shoot)
                         {
@@ -1619,7 +1619,7 @@ public class UIGameHud : AuiWindow {
         int item = buttonItem.buttonTag;
         int total = 0;
 
-        for (int i = 1; i < (int)PlayerData.BattleItem.count; i++) {
+        for (int i = 1; i < (int)PlayerData.BattleItem.max; i++) {
             total += GameData.playerData.itemCount[i];
         }
 
@@ -1631,9 +1631,9 @@ public class UIGameHud : AuiWindow {
 
         item += dir;
         if (item <= 0) {
-            item = (int)PlayerData.BattleItem.count - 1;
+            item = (int)PlayerData.BattleItem.max - 1;
         }
-        if (item > (int)PlayerData.BattleItem.count - 1) {
+        if (item > (int)PlayerData.BattleItem.max - 1) {
             item = 1;
         }
 
@@ -1643,10 +1643,10 @@ public class UIGameHud : AuiWindow {
             item += dir;
 
             if (item <= 0) {
-                item = (int)PlayerData.BattleItem.count - 1;
+                item = (int)PlayerData.BattleItem.max - 1;
             }
 
-            if (item > (int)PlayerData.BattleItem.count - 1) {
+            if (item > (int)PlayerData.BattleItem.max - 1) {
                 item = 1;
             }
 
@@ -1669,7 +1669,7 @@ public class UIGameHud : AuiWindow {
         }
 
         int total = 0;
-        for (int i = 1; i < (int)PlayerData.BattleItem.count; i++) {
+        for (int i = 1; i < (int)PlayerData.BattleItem.max; i++) {
             total += GameData.playerData.itemCount[i];
         }
 
@@ -1698,10 +1698,10 @@ public class UIGameHud : AuiWindow {
             return;
         }
 
-        if (GameData.playerData.itemCount[(int)PlayerData.BattleItem.medic] <= 0) {
+        if (GameData.playerData.itemCount[(int)PlayerData.BattleItem.hpCapsule] <= 0) {
             return;
         }
-        GameData.playerData.itemCount[(int)PlayerData.BattleItem.medic]--;
+        GameData.playerData.itemCount[(int)PlayerData.BattleItem.hpCapsule]--;
         RefreshMedicItem();
         heroController.health = heroController.maxHealth;
         heroController.effectManager.Play(EffectManager.EffectType.healthUp, heroController.thisTran);
@@ -1709,12 +1709,12 @@ public class UIGameHud : AuiWindow {
     }
 
     private void RefreshMedicItem() {
-        if (GameData.playerData.itemCount[(int)PlayerData.BattleItem.medic] <= 0) {
+        if (GameData.playerData.itemCount[(int)PlayerData.BattleItem.hpCapsule] <= 0) {
             buttonMedic.gameObject.SetActiveRecursively(false);
             return;
         }
 
-        textMedicQty.text = GameData.playerData.itemCount[(int)PlayerData.BattleItem.medic].ToString();
+        textMedicQty.text = GameData.playerData.itemCount[(int)PlayerData.BattleItem.hpCapsule].ToString();
     }
 
     public void VisibleItemSlot(bool visible) {
@@ -2301,7 +2301,7 @@ public class UIGameHud : AuiWindow {
     }
 
     public void BonusMedic(Vector3 pos) {
-        GameData.playerData.itemCount[(int)PlayerData.BattleItem.medic]++;
+        GameData.playerData.itemCount[(int)PlayerData.BattleItem.hpCapsule]++;
         buttonMedic.gameObject.SetActiveRecursively(true);
         RefreshMedicItem();
 
@@ -2340,7 +2340,7 @@ public class UIGameHud : AuiWindow {
             if (worldCamera != null) {
                 Vector3 posScreen = worldCamera.WorldToScreenPoint(pos);
                 Vector3 posUI = uiCamera.ScreenToWorldPoint(posScreen);
-                uiPostEffect.ShowItemDrop(weaponType == WeaponList.WeaponType.rifle ? UIGamePostEffect.ItemDropType.rifleAmmo : UIGamePostEffect.ItemDropType.shotgunAmmo, weaponInfo.clip, posUI);
+                uiPostEffect.ShowItemDrop(weaponType == WeaponList.WeaponType.rifle ? UIGamePostEffect.ItemDropType.bullet_rifle : UIGamePostEffect.ItemDropType.bullet_shotgun, weaponInfo.clip, posUI);
             }
         }
 

@@ -252,7 +252,7 @@ public class UIMultiCreateGame : AuiWindow {
 	
 	void OnResultLoadBuddyList(AlphaGame.ResultCode result)
 	{
-		if (result == AlphaGame.ResultCode.none) {
+		if (result == AlphaGame.ResultCode.success) {
 			procLobby.alphaGame.SearchBattlePlayer(fromLevel, toLevel, isRevenge ? 2 : 3, targetTeam, OnResultSearchBattlePlayer);
 		}
 		else {
@@ -374,7 +374,7 @@ public class UIMultiCreateGame : AuiWindow {
 	{
 		procLobby.uiLoading.Hide();
 		
-		if(result == AlphaGame.ResultCode.none)
+		if(result == AlphaGame.ResultCode.success)
 		{
 			if(procLobby.alphaGame.targets.Count < maxRow)
 			{
@@ -504,7 +504,7 @@ public class UIMultiCreateGame : AuiWindow {
 	void OnResultBuddySaveCooltime(AlphaGame.ResultCode result)
 	{
 		procLobby.uiLoading.Hide();
-		if(result == AlphaGame.ResultCode.none)
+		if(result == AlphaGame.ResultCode.success)
 		{
 			SaveCooltime();
 		}

@@ -285,7 +285,7 @@ public class UIMultiGameResult : AuiWindow{
 	}
 	
 	void OnResultSaveBattle ( AlphaGame.ResultCode result ){
-		if( result == AlphaGame.ResultCode.SUCCESS ){
+		if( result == AlphaGame.ResultCode.success ){
 			procGame.alphaGame.SavePersonalData( new AlphaGame.OnResultServerMessage(OnResultPersonalData) );
 		}
 		else{
@@ -294,7 +294,7 @@ public class UIMultiGameResult : AuiWindow{
 	}
 	
 	void OnResultPersonalData ( AlphaGame.ResultCode result ){
-		if( result == AlphaGame.ResultCode.SUCCESS ){
+		if( result == AlphaGame.ResultCode.success ){
 			procGame.alphaGame.SaveRegistryGameFinish( new AlphaGame.OnResultServerMessage(OnResultRegistryGameFinish) );
 		}
 		else{
@@ -303,7 +303,7 @@ public class UIMultiGameResult : AuiWindow{
 	}
 	
 	void OnResultRegistryGameFinish ( AlphaGame.ResultCode result ){
-		if( result == AlphaGame.ResultCode.SUCCESS ){
+		if( result == AlphaGame.ResultCode.success ){
 			buttonClose.gameObject.SetActiveRecursively(true);
 		}
 		else{

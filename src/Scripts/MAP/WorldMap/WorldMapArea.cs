@@ -168,7 +168,7 @@ public class WorldMapArea : MonoBehaviour
 				WorldMapSector sector = sectorTran.gameObject.AddComponent<WorldMapSector>();
 				sector.index = idx - 1;
 				worldMapSector.Add(sector);				
-				sectorTran.renderer.material = GameData.sectorData.sectors[idx - 1].side == SectorInfo.SectorSide.human ? mtrHumanZone : mtrZombieZone;
+				sectorTran.renderer.material = GameData.sectorData.sectors[idx - 1].side == SectorInfo.SectorSide.ally ? mtrHumanZone : mtrZombieZone;
 			}
 		}
 		while(sectorTran != null);
@@ -283,7 +283,7 @@ public class WorldMapArea : MonoBehaviour
 		return -1;
 	}
 
-	public void SelectBuilding(int index, bool playSound)
+	public void SelectBuilding(int index, bool playSound = false)
 	{
 		if(selectedSector != null)
 		{
@@ -308,7 +308,7 @@ public class WorldMapArea : MonoBehaviour
 					};							
 					ExtSoundManager.PlayDirectUI(bldName[ (int)constructInfo.buildingInfo.type]);
 				}
-				else if (constructInfo.status == SectorInfo.ConstructionStatus.noActivate)
+				else if (constructInfo.status == SectorInfo.ConstructionStatus.empty)
 				{
 					if (constructInfo.naturalResType == SectorInfo.NaturalResource.mineral)
 						ExtSoundManager.PlayDirectUI("efs_button_mineral");
@@ -343,9 +343,9 @@ public class WorldMapArea : MonoBehaviour
 		
 		selectedSector = worldMapSector[index];
 		SectorInfo info = GameData.sectorData.sectors[selectedSector.index];
-		selectedSector.ShowDetail(info.side == SectorInfo.SectorSide.human ? GetEmptyMapBuilding().gameObject : GetEmptyMapZombie().gameObject);
+		selectedSector.ShowDetail(info.side == SectorInfo.SectorSide.ally ? GetEmptyMapBuilding().gameObject : GetEmptyMapZombie().gameObject);
 
-		if(info.side == SectorInfo.SectorSide.human)
+		if(info.side == SectorInfo.SectorSide.ally)
 		{
 			selectedSector.worldMapBuilding.Show(info);
 			SelectBuilding(0, false);

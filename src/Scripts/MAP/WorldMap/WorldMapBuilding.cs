@@ -68,7 +68,7 @@ public class WorldMapBuilding : MonoBehaviour
 			{
 				objBuilding[i] = buildingObjects.GetUnderConstObject();
 			}
-			else if(constructInfo.status == SectorInfo.ConstructionStatus.noActivate)
+			else if(constructInfo.status == SectorInfo.ConstructionStatus.empty)
 			{
 				if(constructInfo.naturalResType == SectorInfo.NaturalResource.none)
 				{
@@ -259,7 +259,7 @@ public class WorldMapBuilding : MonoBehaviour
 					}
 				}
 				
-				if(isActivated[i] && constInfo.status == SectorInfo.ConstructionStatus.noActivate)
+				if(isActivated[i] && constInfo.status == SectorInfo.ConstructionStatus.empty)
 				{
 					isActivated[i] = false;
 				}

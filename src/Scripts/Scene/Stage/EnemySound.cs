@@ -20,7 +20,7 @@ public class EnemySound {
 			if (audioSource.isPlaying && audioSource.clip == clip) return;
 
 			audioSource.minDistance = 3f;
-			audioSource.maxDistance = 40f * (UserSetting.quality == AsyncLoadLevel.idle ? 0.5f : 1f);
+			audioSource.maxDistance = 40f * (UserSetting.quality == UserSetting.GraphicsQuality.low ? 0.5f : 1f);
 			audioSource.clip = clip;
 			audioSource.volume = UserSetting.volumeEffect / 100f;
 			audioSource.loop = loop;

@@ -175,7 +175,7 @@ public class MultiHeroAI : MonoBehaviour
 							break;
 						}
 						
-						unitCtrl.animator.SetAnimationForced(UnitAnimator.AnimationType.reload);
+						unitCtrl.animator.SetAnimationForced(UnitAnimator.AnimationType.reload, -1);
 						yield return new WaitForSeconds(unitCtrl.animator.currentAnimationLength);
 					}
 					else
@@ -257,7 +257,7 @@ public class MultiHeroAI : MonoBehaviour
 								break;
 							}
 							
-							unitCtrl.animator.SetAnimationForced(UnitAnimator.AnimationType.reload);
+							unitCtrl.animator.SetAnimationForced(UnitAnimator.AnimationType.reload, -1);
 							yield return new WaitForSeconds(unitCtrl.animator.currentAnimationLength);
 						}
 						else
@@ -316,7 +316,7 @@ public class MultiHeroAI : MonoBehaviour
 		
 		if(unitCtrl.animator.currentAnimationType != UnitAnimator.AnimationType.run_shoot)
 		{
-			unitCtrl.animator.SetAnimation(UnitAnimator.AnimationType.run_shoot);
+			unitCtrl.animator.SetAnimation(UnitAnimator.AnimationType.run_shoot, -1);
 		}
 		
 		isMoving = true;
@@ -329,7 +329,7 @@ public class MultiHeroAI : MonoBehaviour
 		navAgent.speed = 0f;
 		navAgent.Stop(true);
 		
-		unitCtrl.animator.SetAnimationForced(UnitAnimator.AnimationType.idle_shoot);
+		unitCtrl.animator.SetAnimationForced(UnitAnimator.AnimationType.idle_shoot, -1);
 		
 		isMoving = false;
 	}

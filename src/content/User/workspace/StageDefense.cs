@@ -395,7 +395,7 @@ public class StageDefense : StageManager
                 uiGameHud.ShowMissionDesc(StringContent.msgGMDescDeadAllSoldier);
                 yield return new WaitForSeconds(1.0f);
 
-                foreach (UnitController enemy in unitManager.ctrlActivated[(int)(UnitController.UnitKind.Monster)])
+                foreach (UnitController enemy in unitManager.ctrlActivated[(int)(UnitController.UnitType.enemy)])
                 {
                     if (enemy.isActive && !enemy.isDie && Vector3.Distance(enemy.thisTran.position, posHeroAttack) < 7)
                     {
@@ -433,7 +433,7 @@ public class StageDefense : StageManager
                 yield break;
             }
 
-            isClearEnemy = unitManager.ctrlActivated[(int)(UnitController.UnitKind.Monster)].Count <= 0;
+            isClearEnemy = unitManager.ctrlActivated[(int)(UnitController.UnitType.enemy)].Count <= 0;
 
             int restEnemy = GetRestEnemy();
             if (restEnemy > 0)
@@ -441,7 +441,7 @@ public class StageDefense : StageManager
                 isClearEnemy = false;
             }
             #region DEBUG
-            if (unitManager.ctrlActivated[(int)(UnitController.UnitKind.Monster)].Count > 0)
+            if (unitManager.ctrlActivated[(int)(UnitController.UnitType.enemy)].Count > 0)
             {
                 isClearEnemy = false;
             }
@@ -456,11 +456,11 @@ public class StageDefense : StageManager
 
         base.StopAllCoroutines();
 
-        foreach (UnitController ctrl in unitManager.ctrlActivated[(int)(UnitController.UnitKind.Monster)])
+        foreach (UnitController ctrl in unitManager.ctrlActivated[(int)(UnitController.UnitType.enemy)])
         {
             if (!ctrl.isDie && ctrl.isActive) ctrl.ReleaseTarget();
         }
-        foreach (UnitController ctrl in unitManager.ctrlActivated[(int)(UnitController.UnitKind.Soldier)])
+        foreach (UnitController ctrl in unitManager.ctrlActivated[(int)(UnitController.UnitType.soldier)])
         {
             if (!ctrl.isDie && ctrl.isActive) ((SoldierController)ctrl).StopAttackAI();
         }
@@ -873,7 +873,7 @@ public class StageDefense : StageManager
         while (true)
         {
             int i = 0;
-            foreach (UnitController mon in unitManager.ctrlActivated[(int)(UnitController.UnitKind.Monster)])
+            foreach (UnitController mon in unitManager.ctrlActivated[(int)(UnitController.UnitType.enemy)])
             {
                 if (mon.isBoss) continue;
 

@@ -45,7 +45,7 @@ public class StageHumvee : StageManager
         
         int iMatSet = Random.Range(0, 3); //건물 매터리얼 타입 선택  
         
-        if(mission.ground == MissionInfo.GroundCombination.onlySky)
+        if(mission.ground == MissionInfo.GroundCombination.skyonly)
         {
             countSkyfield = (int)(mission.timeLimit * 7f / 100f) + 2;
             
@@ -168,7 +168,7 @@ public class StageHumvee : StageManager
 		baseGate.animation.Play("close");
 		baseGate.collider.enabled = false;
 
-		if(mission.ground != MissionInfo.GroundCombination.onlySky)
+		if(mission.ground != MissionInfo.GroundCombination.skyonly)
 		{
 			destGate = Object.Instantiate(baseGate) as GameObject;
 			destGate.transform.position = landingGatePos + grdManager.groundList[grdManager.groundList.Count-2].groundObject.transform.position;
@@ -451,7 +451,7 @@ public class StageHumvee : StageManager
             bool isRegen = false;
             
             
-            if(mission.ground == MissionInfo.GroundCombination.onlySky)
+            if(mission.ground == MissionInfo.GroundCombination.skyonly)
             {
                 if(missionPassTime+6f < mission.timeLimit)
                 {

@@ -153,7 +153,7 @@ public class UIMultiInventory :AuiWindow
 	{
 		procLobby.uiLoading.Hide();
 		
-		if(result != AlphaGame.ResultCode.OK)
+		if(result != AlphaGame.ResultCode.success)
 			procLobby.ShowServerError();
 	}
 	

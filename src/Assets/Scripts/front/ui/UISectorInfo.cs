@@ -78,7 +78,7 @@ public class UISectorInfo : MonoBehaviour
                 mapEffect.ShowSectorOccupy( effectPos );
               }
             }
-            else if ( missionInfo.type == MissionInfo.MissionType.defend )
+            else if ( missionInfo.type == MissionInfo.MissionType.defense )
             {
               if ( !GameData.stageInfo.resultSuccess )
               {

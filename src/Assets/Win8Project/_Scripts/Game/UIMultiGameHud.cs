@@ -716,17 +716,17 @@ public class UIMultiGameHud : AuiWindow
 					if(isMove == false)
 					{
 						isMove = true;
-						heroController.animator.SetAnimationForced(UnitAnimator.AnimationType.run_shoot);
+						heroController.animator.SetAnimationForced(UnitAnimator.AnimationType.run_shoot, -1);
 						iconMoveBack.SetFrame(1);
 						iconMoveCenter.SetFrame(1);
 					}
 					else
 					{
-						if(heroController.animator.currentAnimationType == UnitAnimator.AnimationType.NONE ||
+						if(heroController.animator.currentAnimationType == UnitAnimator.AnimationType.idle ||
 							heroController.animator.currentAnimationType == UnitAnimator.AnimationType.idle_event ||
 							heroController.animator.currentAnimationType == UnitAnimator.AnimationType.idle_shoot)
 						{
-							heroController.animator.SetAnimationForced(UnitAnimator.AnimationType.run_shoot);
+							heroController.animator.SetAnimationForced(UnitAnimator.AnimationType.run_shoot, -1);
 						}
 					}
 					
@@ -748,7 +748,7 @@ public class UIMultiGameHud : AuiWindow
 				if(isMove)
 				{
 					isMove = false;
-					heroController.animator.SetAnimationForced(UnitAnimator.AnimationType.idle_shoot);
+					heroController.animator.SetAnimationForced(UnitAnimator.AnimationType.idle_shoot, -1);
 
 					Vector3 iconPos = Vector3.zero;
 					iconPos.z = iconMoveCenter.transform.localPosition.z;
@@ -793,11 +793,11 @@ public class UIMultiGameHud : AuiWindow
 					{
 						if(isMove == false)
 						{
-							if(heroController.animator.currentAnimationType == UnitAnimator.AnimationType.NONE ||
+							if(heroController.animator.currentAnimationType == UnitAnimator.AnimationType.idle ||
 								heroController.animator.currentAnimationType == UnitAnimator.AnimationType.idle_event ||
 								heroController.animator.currentAnimationType == UnitAnimator.AnimationType.idle_shoot)
 							{
-								heroController.animator.SetAnimationForced(UnitAnimator.AnimationType.run_shoot);
+								heroController.animator.SetAnimationForced(UnitAnimator.AnimationType.run_shoot, -1);
 							}
 						}
 						
@@ -813,7 +813,7 @@ public class UIMultiGameHud : AuiWindow
 				{
 					if(isMove == false)
 					{
-						heroController.animator.SetAnimationForced(UnitAnimator.AnimationType.idle_shoot);
+						heroController.animator.SetAnimationForced(UnitAnimator.AnimationType.idle_shoot, -1);
 					}
 					isRotate = false;
 				}
@@ -1608,7 +1608,7 @@ public class UIMultiGameHud : AuiWindow
 		if(StageMultiGame.attackRate == 100)
 		{
 			textAttackRise.text = string.Empty;
-			aniAttackRise.StopAnimation();
+			aniAttackRise.StopAnimation(false);
 			panelAttackRise.SetActiveRecursively(false);
 			StopCoroutine("RefreshAttackRiseGauge");
 		}
@@ -1616,7 +1616,7 @@ public class UIMultiGameHud : AuiWindow
 		{
 			textAttackRise.text = StageMultiGame.attackRate + "%";
 			panelAttackRise.SetActiveRecursively(true);
-			aniAttackRise.StartAnimation(true);
+			aniAttackRise.StartAnimation(true, false);
 			
 			barAttackRise.isCrop = true;
 			
@@ -1792,7 +1792,7 @@ public class UIMultiGameHud : AuiWindow
 			{
 				Vector3 scrPos = mainCamera.WorldToScreenPoint(pos);
 				Vector3 posUI = uiCamera.ScreenToWorldPoint(scrPos);
-				uiPostEffect.ShowItemDrop((weaponType == WeaponList.WeaponType.rifle) ? UIGamePostEffect.ItemDropType.ammoRifle : UIGamePostEffect.ItemDropType.ammoShotgun, info.clip, posUI);
+				uiPostEffect.ShowItemDrop((weaponType == WeaponList.WeaponType.rifle) ? UIGamePostEffect.ItemDropType.bullet_rifle : UIGamePostEffect.ItemDropType.bullet_shotgun, info.clip, posUI);
 			}
 		}
 	}
@@ -1881,7 +1881,7 @@ public class UIMultiGameHud : AuiWindow
 			if(visible && !objUi.active)
 			{
 				objUi.SetActiveRecursively(true);
-				aniBossTarget.StartAnimation(true);
+				aniBossTarget.StartAnimation(true, false);
 			}
 			else if(!visible && objUi.active)
 			{

@@ -471,7 +471,7 @@ public class UIMultiItemDetail : MonoBehaviour
 	
 	void OnResultSaveData(AlphaGame.ResultCode result)
 	{
-		if (result == AlphaGame.ResultCode.done)
+		if (result == AlphaGame.ResultCode.success)
 		{
 			uiShop.procLobby.alphaGame.SavePersonalData(OnResultSavePersonalData);
 		}
@@ -485,7 +485,7 @@ public class UIMultiItemDetail : MonoBehaviour
 	void OnResultSavePersonalData(AlphaGame.ResultCode result)
 	{
 		uiShop.procLobby.uiLoading.Hide();
-		if (result != AlphaGame.ResultCode.done)
+		if (result != AlphaGame.ResultCode.success)
 		{
 			uiShop.procLobby.ShowServerError();
 		}

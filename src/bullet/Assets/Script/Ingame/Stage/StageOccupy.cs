@@ -238,7 +238,7 @@ public class StageOccupy : StageManager {
 		
 		bool isStartBoss = false;
 		bool isMiddleBoss = false;
-		while (this.GetRestEnemyCount() > 0 || this.unitManager.ctrlActivated[(int)PublicConstant.UNIT_KIND.MONSTER].Count > 0 || !this.bossCtrl.isDie) {
+		while (this.GetRestEnemyCount() > 0 || this.unitManager.ctrlActivated[(int)UnitController.UnitType.enemy].Count > 0 || !this.bossCtrl.isDie) {
 			int realRestEnemy = this.totalBattleEnemies - GameData.stageInfo.deadEnemy;
 			this.uiGameHud.RefreshMissionTargetCount(this.totalSoldierCount() - this.totalDieSoldier(), realRestEnemy);
 			
@@ -294,12 +294,12 @@ public class StageOccupy : StageManager {
 	private void ProcMissionFail()
 	{
 		base.StopAllCoroutines();
-		foreach (UnitController unitController in this.unitManager.ctrlActivated[(int)PublicConstant.UNIT_KIND.MONSTER]) {
+		foreach (UnitController unitController in this.unitManager.ctrlActivated[(int)UnitController.UnitType.enemy]) {
 			if (!unitController.isDie) {
 				unitController.ReleaseTarget();
 			}
 		}
-		foreach (UnitController unitController2 in this.unitManager.ctrlActivated[(int)PublicConstant.UNIT_KIND.SOLDIER]) {
+		foreach (UnitController unitController2 in this.unitManager.ctrlActivated[(int)UnitController.UnitType.soldier]) {
 			if (!unitController2.isDie) {
 				(unitController2 as SoldierController).StopAttackAI();
 			}
@@ -477,15 +477,15 @@ public class StageOccupy : StageManager {
 						this.deactivePos.Remove(item);
 					}
 				}
-				if (this.unitManager.ctrlDeactivated[(int)PublicConstant.UNIT_KIND.MONSTER].Count > 0) {
+				if (this.unitManager.ctrlDeactivated[(int)UnitController.UnitType.enemy].Count > 0) {
 					foreach (UnityEngine.Vector3 pos in this.deactivePos) {
 						int overlapCount = UnityEngine.Physics.OverlapSphere(pos, 25f, 30408704).Length;
 						if (overlapCount > 0) regenList.Insert(UnityEngine.Random.Range(0, regenList.Count), pos);
 					}
 					foreach (UnityEngine.Vector3 vector2 in regenList) {
-						if (this.unitManager.ctrlDeactivated[(int)PublicConstant.UNIT_KIND.MONSTER].Count > 0) {
-							int index = UnityEngine.Random.Range(0, this.unitManager.ctrlDeactivated[(int)PublicConstant.UNIT_KIND.MONSTER].Count);
-							UnitController monsterController = this.unitManager.ctrlDeactivated[(int)PublicConstant.UNIT_KIND.MONSTER][index];
+						if (this.unitManager.ctrlDeactivated[(int)UnitController.UnitType.enemy].Count > 0) {
+							int index = UnityEngine.Random.Range(0, this.unitManager.ctrlDeactivated[(int)UnitController.UnitType.enemy].Count);
+							UnitController monsterController = this.unitManager.ctrlDeactivated[(int)UnitController.UnitType.enemy][index];
 							if (!monsterController.isBoss && this.enemyCount[monsterController.dummyTag] > 0) {
 								this.enemyCount[monsterController.dummyTag]--;
 								base.StartCoroutine(this.RegenEnemy(monsterController, vector2));
