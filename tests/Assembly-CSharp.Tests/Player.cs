@@ -32,6 +32,14 @@ static class Player
 		}
 	}
 
+	/// <summary>The game's server stand-in, in this process on a free port; the player reaches it as its http_proxy.</summary>
+	public static GameServer.Server StartServer(out string proxy)
+	{
+		GameServer.Server server = new GameServer.Server();
+		proxy = "http://127.0.0.1:" + server.Start(0);
+		return server;
+	}
+
 	public static string NewDataDir()
 	{
 		string dir = Path.Combine(Path.GetTempPath(), "player-test-" + Guid.NewGuid().ToString("N"));
