@@ -15,6 +15,7 @@ static class Scenes
 		{ "Scene Start", () => { Window<ProcStart>("ProcStart"); } },
 		{ "Scene Title", () => { Window<ProcTitle>("ProcTitle"); } },
 		{ "Scene Intro", () => { Under<UIIntro>("UIIntro"); } },
+		{ "Scene Lobby", Lobby },
 	};
 
 	// Prefabs: the components each placeholder carries (the named children the code looks up come from their fields).
@@ -23,6 +24,104 @@ static class Scenes
 		{ "UI/MessageBox", new[] { typeof(MessageView) } },
 		{ "UI/UILoading", new[] { typeof(UILoading) } },
 	};
+
+	// The campaign's world map: the main camera looking down on the sectors (sector_01.., each a box WorldMapArea
+	// hit-tests), the buildings a selected sector raises (a box each), the sector panels; the UI camera over it.
+	static void Lobby()
+	{
+		UICamera();
+		GameObject main = new GameObject("Main Camera");
+		main.tag = "MainCamera";
+		Camera camera = main.AddComponent<Camera>();
+		camera.orthographic = true;
+		camera.orthographicSize = 25f;
+		main.transform.position = new Vector3(0, 30f, 0);
+		main.transform.rotation = Quaternion.Euler(90f, 0, 0);
+		new GameObject("CameraController");
+		new GameObject("adManager").AddComponent<AlphaAdManager>();
+
+		ProcLobby lobby = Root<ProcLobby>("ProcLobby");
+		WorldMapArea map = lobby.worldMapArea;
+		// No sector is selected at the start; the cameras are the scene's own.
+		UnityEngine.Object.Destroy(map.selectedSector.gameObject);
+		map.selectedSector = null;
+		UnityEngine.Object.Destroy(map.mainCamera.gameObject);
+		map.mainCamera = null;
+		UnityEngine.Object.Destroy(lobby.mainCamera.gameObject);
+		lobby.mainCamera = null;
+		map.mtrHumanZone = new Material((Shader)null);
+		map.mtrZombieZone = new Material((Shader)null);
+		for (int i = 0; i < sectors; i++)
+		{
+			GameObject sector = new GameObject(string.Format("sector_{0:00}", i + 1));
+			sector.transform.parent = map.transform;
+			sector.transform.position = new Vector3(-20f + 20f * (i % 3), 0, 15f - 20f * (i / 3));
+			sector.transform.rotation = Quaternion.Euler(90f, 0, 0);
+			sector.AddComponent<MeshRenderer>();
+		}
+
+		WorldMapBuilding building = Root<WorldMapBuilding>("WorldMapBuilding");
+		building.uiSectorHud = lobby.uiSectorHud;
+		building.mtrNormal = new Material((Shader)null);
+		building.mtrSelected = new Material((Shader)null);
+		building.transArea = new Transform[SectorInfo.maxConstructionArea];
+		for (int i = 0; i < building.transArea.Length; i++)
+		{
+			building.transArea[i] = new GameObject("area_" + i).transform;
+			building.transArea[i].parent = building.transform;
+			building.transArea[i].localPosition = new Vector3(-6f + 3f * i, 0, i % 2 == 0 ? -1.5f : 1.5f);
+		}
+		BuildingObjects objects = building.buildingObjects;
+		objects.prefabBuilding = new GameObject[(int)SectorInfo.BuildingType.max];
+		for (int i = 0; i < objects.prefabBuilding.Length; i++) objects.prefabBuilding[i] = MapObject("building_" + (SectorInfo.BuildingType)i);
+		objects.prefabResource = new GameObject[(int)SectorInfo.NaturalResource.max];
+		for (int i = 0; i < objects.prefabResource.Length; i++) objects.prefabResource[i] = MapObject("resource_" + (SectorInfo.NaturalResource)i);
+		objects.prefabUnderConst = MapObject("underconst");
+		objects.prefabEmpty = MapObject("empty");
+		map.worldMapBuildings = new[] { building };
+		map.worldMapZombie = new[] { Root<WorldMapZombie>("WorldMapZombie") };
+
+		lobby.uiTopBorder.textNaturalRes = Many<TextMesh>(lobby.uiTopBorder, "textNaturalRes", 3);
+
+		UISectorInfo info = lobby.uiSectorInfo;
+		info.mapArea = map;
+		GameObject panel = new GameObject("panelSector");
+		panel.transform.parent = info.transform;
+		new GameObject("Text SectorNumber").AddComponent<TextMesh>().transform.parent = panel.transform;
+		new GameObject("Bar Gauge").AddComponent<MeshFilter>().transform.parent = panel.transform;
+		for (int i = 1; i < SectorInfo.maxConstructionArea; i++)
+		{
+			new GameObject("Icon Building" + i).AddComponent<MeshFilter>().transform.parent = panel.transform;
+			new GameObject("Icon Working" + i).transform.parent = panel.transform;
+		}
+		info.panelSector = new[] { panel };
+		info.meshGauge = new Mesh[11];
+		for (int i = 0; i < info.meshGauge.Length; i++) info.meshGauge[i] = new Mesh();
+		info.meshBuilding = new Mesh[(int)SectorInfo.BuildingType.max];
+		for (int i = 0; i < info.meshBuilding.Length; i++) info.meshBuilding[i] = new Mesh();
+	}
+
+	const int sectors = 3;
+
+	/// <summary>An array field of N placeholders, each a child named after the field and its index.</summary>
+	static T[] Many<T>(Component owner, string field, int n) where T : Component
+	{
+		T[] list = new T[n];
+		for (int i = 0; i < n; i++) list[i] = (T)Placeholder(owner, field + i, typeof(T), 1);
+		return list;
+	}
+
+	/// <summary>A map object's prefab: a box to hit, a mesh to outline, the clips the map plays.</summary>
+	static GameObject MapObject(string name)
+	{
+		GameObject go = Runtime.CreateAsset(name);
+		go.AddComponent<BoxCollider>().size = new Vector3(2.5f, 2.5f, 2.5f);
+		go.AddComponent<MeshRenderer>();
+		Animation animation = go.AddComponent<Animation>();
+		animation.clip = new AnimationClip();
+		foreach (string clip in new[] { "idle", "build", "destroy" }) animation.AddClip(animation.clip, clip);
+		return go;
+	}
 
 	static GameObject uiCamera;
 	static readonly Dictionary<Type, Component> windows = new Dictionary<Type, Component>();
@@ -148,7 +247,8 @@ static class Scenes
 			windows[t] = c;
 			go.SetActive(false);
 		}
-		if (c is MonoBehaviour) Fill(c, depth);
+		// A window is filled as a root's field is, however deep the field that first names it.
+		if (c is MonoBehaviour) Fill(c, IsWindow(t) ? 1 : depth);
 		return c;
 	}
 }
