@@ -32,7 +32,7 @@ namespace UnityEngine
 		class Invocation { public MonoBehaviour owner; public string method; public float at, repeat; }
 		class PendingLoad { public string name; public bool additive; public AsyncOperation op; }
 
-		static readonly Dictionary<Component, Life> lives = new Dictionary<Component, Life>();
+		static readonly Dictionary<Component, Life> lives = new Dictionary<Component, Life>(ReferenceEqualityComparer.Instance);
 		static readonly List<Routine> routines = new List<Routine>();
 		static readonly List<Invocation> invokes = new List<Invocation>();
 		static readonly List<KeyValuePair<Object, float>> destroyQueue = new List<KeyValuePair<Object, float>>();
