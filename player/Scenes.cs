@@ -36,7 +36,7 @@ static class Scenes
 		camera.orthographic = true;
 		camera.orthographicSize = 25f;
 		main.transform.position = new Vector3(0, 30f, 0);
-		main.transform.rotation = Quaternion.Euler(90f, 0, 0);
+		main.transform.rotation = Quaternion.Euler(90f, 180f, 0);
 		new GameObject("CameraController");
 		new GameObject("adManager").AddComponent<AlphaAdManager>();
 
@@ -71,7 +71,9 @@ static class Scenes
 			building.transArea[i].parent = building.transform;
 			building.transArea[i].localPosition = new Vector3(-6f + 3f * i, 0, i % 2 == 0 ? -1.5f : 1.5f);
 		}
-		BuildingObjects objects = building.buildingObjects;
+		// The pool of map objects is a root of its own, away from the map (a selected sector's buildings activate their subtree).
+		UnityEngine.Object.Destroy(building.buildingObjects.gameObject);
+		BuildingObjects objects = building.buildingObjects = Root<BuildingObjects>("BuildingObjects");
 		objects.prefabBuilding = new GameObject[(int)SectorInfo.BuildingType.max];
 		for (int i = 0; i < objects.prefabBuilding.Length; i++) objects.prefabBuilding[i] = MapObject("building_" + (SectorInfo.BuildingType)i);
 		objects.prefabResource = new GameObject[(int)SectorInfo.NaturalResource.max];
@@ -81,7 +83,15 @@ static class Scenes
 		map.worldMapBuildings = new[] { building };
 		map.worldMapZombie = new[] { Root<WorldMapZombie>("WorldMapZombie") };
 
-		lobby.uiTopBorder.textNaturalRes = Many<TextMesh>(lobby.uiTopBorder, "textNaturalRes", 3);
+		// The windows' lists: the resources of the top border, the cost lines, the panels each window copies from its first.
+		Parts(lobby.uiTopBorder, "textNaturalRes", 3);
+		Parts(lobby.uiResourceHud, "panelCost", 4);
+		Parts(lobby.uiBuildingHud, "panelBuilding", 1);
+		Parts(lobby.uiSupplyDepot, "panelSoldier", 1);
+		Parts(lobby.uiBarrack, "panelSoldier", 1);
+		Parts(lobby.uiArmory, "panelSoldier", 1);
+		Parts(lobby.uiScienceLab, "panelWeapon", 1);
+		Parts(lobby.uiEnemySector, "panelSoldier", 1);
 
 		UISectorInfo info = lobby.uiSectorInfo;
 		info.mapArea = map;
@@ -101,14 +111,27 @@ static class Scenes
 		for (int i = 0; i < info.meshBuilding.Length; i++) info.meshBuilding[i] = new Mesh();
 	}
 
-	const int sectors = 3;
+	const int sectors = 6;
 
-	/// <summary>An array field of N placeholders, each a child named after the field and its index.</summary>
-	static T[] Many<T>(Component owner, string field, int n) where T : Component
+	/// <summary>An array field of N placeholders, each a child named after the field (and its index, if more than one);
+	/// a panel that is a window type is a plain part of its owner, not a window of its own.</summary>
+	static void Parts(Component owner, string field, int n)
 	{
-		T[] list = new T[n];
-		for (int i = 0; i < n; i++) list[i] = (T)Placeholder(owner, field + i, typeof(T), 1);
-		return list;
+		FieldInfo f = owner.GetType().GetField(field);
+		Type t = f.FieldType.GetElementType();
+		Array list = Array.CreateInstance(t, n);
+		for (int i = 0; i < n; i++)
+		{
+			string name = n > 1 ? field + i : field;
+			if (!IsWindow(t)) { list.SetValue(Placeholder(owner, name, t, 1), i); continue; }
+			GameObject go = new GameObject(name);
+			go.transform.parent = owner.transform;
+			go.transform.localPosition = Vector3.zero;
+			Component c = go.AddComponent(t);
+			Fill(c, 1);
+			list.SetValue(c, i);
+		}
+		f.SetValue(owner, list);
 	}
 
 	/// <summary>A map object's prefab: a box to hit, a mesh to outline, the clips the map plays.</summary>
