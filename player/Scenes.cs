@@ -93,6 +93,8 @@ static class Scenes
 		Parts(lobby.uiScienceLab, "panelWeapon", 1);
 		Parts(lobby.uiEnemySector, "panelSoldier", 1);
 
+		lobby.uiOperationMsg.backOperMsg.AddComponent<MeshRenderer>();
+
 		UISectorInfo info = lobby.uiSectorInfo;
 		info.mapArea = map;
 		GameObject panel = new GameObject("panelSector");

@@ -6,6 +6,7 @@ public class UICommandCenter : AuiWindow {
 	public TextMesh textTarget, textTimeLimit, textZombieGauge, textResourceGauge;
 	public Transform transZombieGauge, transResourceGauge;
 	public AuiButton buttonStart;
+	public AuiButton buttonNextMission;
 	public TextMesh textTargetCount;
 	public AuiSprite iconTarget, iconZombie, iconMiscMission, iconTransport;
 
@@ -18,6 +19,7 @@ public class UICommandCenter : AuiWindow {
 
 	void Start(){
 		buttonStart.onButtonClick = OnStartClick;
+		buttonNextMission.onButtonClick = OnNextMissionClick;
 	}
 
 	public void Show(int sectorIndex) {

@@ -147,7 +147,8 @@ namespace UnityEngine
 		public bool enabled = true;
 		public bool castShadows, receiveShadows;
 		public int lightmapIndex = -1;
-		Material m_Shared;
+		// A renderer in a scene has its material, as Unity's default one.
+		Material m_Shared = new Material((Shader)null);
 		Material m_Instance;
 
 		public Material sharedMaterial
