@@ -92,6 +92,8 @@ static class Scenes
 		Parts(lobby.uiArmory, "panelSoldier", 1);
 		Parts(lobby.uiScienceLab, "panelWeapon", 1);
 		Parts(lobby.uiEnemySector, "panelSoldier", 1);
+		Parts(lobby.uiChatMsg, "panelLine", 1);
+		Parts(lobby.uiChatMsg, "textMsgColor", (int)UIChatMsg.MessageType.max);
 
 		lobby.uiOperationMsg.backOperMsg.AddComponent<MeshRenderer>();
 
