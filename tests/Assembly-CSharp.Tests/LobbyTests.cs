@@ -38,20 +38,23 @@ public class LobbyTests
 	}
 
 	[Fact]
-	public void MapDragsAndTappingASectorShowsItsHud()
+	public void MapDragsWithinItsBoundsAndTappingASectorShowsItsHud()
 	{
-		string output = Run("drag 480 320 300 200\nwait 1\n" + Sector1 + "screen\n", Saved());
+		// The camera starts over sector 1; a drag of 200 pixels moves it 20 units, to sector 2 (a zombie sector).
+		string output = Run("drag 480 320 680 320\nwait 1\ntap 480 320\nwait 2\nscreen\n", Saved());
+		// Dragged far past the map's edge it stops at the edge (32.5), so 13 units back it is over sector 3.
+		string bounded = Run("drag 480 320 1480 320\nwait 1\ndrag 610 320 480 320\nwait 1\ntap 480 320\nwait 2\nscreen\n", Saved());
 
-		Assert.Contains("uiSectorHud/textSector: Sector 1", output);
-		Assert.Contains("uiCommandCenter/textTarget: Kill Zombies", output);
-		Assert.DoesNotContain("Exception", output);
+		Assert.Contains("uiSectorHud/textSector: Sector 2", output);
+		Assert.Contains("uiEnemySector/labelAttack: Attack", output);
+		Assert.Contains("uiSectorHud/textSector: Sector 3", bounded);
 	}
 
 	[Fact]
 	public void BuildFinishInstantlyAndDestroy()
 	{
 		string output = Run(Sector1 + "tap empty(Clone)\nwait 1\nscreen\ntap uiBuildingHud/panelBuilding/buttonBuild\nwait 1\nscreen\n"
-			+ "tap uiUnderConstHud/buttonInstant\nwait 1\nscreen\ntap uiSupplyDepot/buttonDestroy\nframes 2\ntap buttonYes\nwait 2\nscreen\n", Saved());
+			+ "tap uiUnderConstHud/buttonInstant\nwait 1\nscreen\ntap uiSupplyDepot/buttonDestroy\nframes 2\nscreen\ntap buttonYes\nwait 2\nscreen\n", Saved());
 
 		Assert.Contains("panelBuilding/labelBuildingName: Supply Depot", output);
 		string building = After(output, "tap uiBuildingHud/panelBuilding/buttonBuild");
@@ -61,6 +64,7 @@ public class LobbyTests
 		string built = After(output, "tap uiUnderConstHud/buttonInstant");
 		Assert.Contains("uiTopBorder/textCash: 0", built);
 		Assert.Contains("uiSectorHud/labelBuildingName: Supply Depot", built);
+		Assert.Contains("message box: Demolish Supply Depot? [buttonYes, buttonNo]", After(output, "tap uiSupplyDepot/buttonDestroy"));
 		string destroyed = After(output, "tap buttonYes");
 		Assert.Contains("uiSectorHud/labelBuildingName: Build Site", destroyed);
 		Assert.Contains("uiTopBorder/textSoldiers: 5/0", destroyed);

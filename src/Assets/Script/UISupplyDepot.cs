@@ -92,7 +92,7 @@ public class UISupplyDepot : AuiWindow
 	private void OnDestroyClick(AuiButton button)
 	{
 		ExtSoundManager.PlayDirectUI("efs_button_click");
-		ProcBase.ShowMsg(StringContent.msgQuestDestroy.Replace(StringContent.strValue, StringContent.wordArmory), false, new MessageView.MsgButton[]{MessageView.MsgButton.yes, MessageView.MsgButton.no}, OnDestroyMessageClick);
+		ProcBase.ShowMsg(StringContent.msgQuestDestroy.Replace(StringContent.strValue, StringContent.wordSupplyDepot), false, new MessageView.MsgButton[]{MessageView.MsgButton.yes, MessageView.MsgButton.no}, OnDestroyMessageClick);
 	}
 	
 	private void OnDestroyMessageClick(MessageView.MsgButton button)

@@ -261,7 +261,7 @@ public class UIScienceLab : AuiWindow
 	void OnDestroyClick(AuiButton button)
 	{
 		ExtSoundManager.PlayDirectUI("efs_button_click");
-		ProcBase.ShowMsg(StringContent.msgQuestDestroy.Replace(StringContent.strValue, StringContent.wordArmory), 
+		ProcBase.ShowMsg(StringContent.msgQuestDestroy.Replace(StringContent.strValue, StringContent.wordScienceLab), 
 			false, new MessageView.MsgButton[]{MessageView.MsgButton.yes, MessageView.MsgButton.no}, 
 			OnDestroyMessageClick);	
 	}

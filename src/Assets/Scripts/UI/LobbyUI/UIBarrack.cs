@@ -290,7 +290,7 @@ public class UIBarrack : AuiWindow {
 	
 	void OnDestroyClick(AuiButton button) {
 		ExtSoundManager.PlayDirectUI("efs_button_click");
-		ProcBase.ShowMsg(StringContent.msgQuestDestroy.Replace(StringContent.strValue, StringContent.wordArmory),
+		ProcBase.ShowMsg(StringContent.msgQuestDestroy.Replace(StringContent.strValue, StringContent.wordBarrack),
 						 false,
 						 new MessageView.MsgButton[] {MessageView.MsgButton.yes, MessageView.MsgButton.no},
 						 OnDestroyMessageClick);		
