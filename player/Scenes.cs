@@ -115,6 +115,7 @@ static class Scenes
 		for (int i = 0; i < info.meshBuilding.Length; i++) info.meshBuilding[i] = new Mesh();
 	}
 
+	// The sectors of GameData/sector_list.
 	const int sectors = 6;
 
 	/// <summary>An array field of N placeholders, each a child named after the field (and its index, if more than one);
