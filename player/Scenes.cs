@@ -15,6 +15,11 @@ static class Scenes
 		{ "Scene Start", () => { Window<ProcStart>("ProcStart"); } },
 		{ "Scene Title", () => { Window<ProcTitle>("ProcTitle"); } },
 		{ "Scene Intro", () => { Under<UIIntro>("UIIntro"); } },
+		{ "Scene Download", () => {
+			ProcGooglePlayDownload w = Window<ProcGooglePlayDownload>("ProcGooglePlayDownload");
+			Label(w.textYes, w.buttonYes);
+			Label(w.textNo, w.buttonNo);
+		} },
 	};
 
 	// Prefabs: the components each placeholder carries (the named children the code looks up come from their fields).
@@ -89,6 +94,13 @@ static class Scenes
 		windows[typeof(T)] = c;
 		Fill(c, 0);
 		return c;
+	}
+
+	/// <summary>A button's label: a child at the button's own place.</summary>
+	static void Label(Component text, Component button)
+	{
+		text.transform.parent = button.transform;
+		text.transform.localPosition = Vector3.zero;
 	}
 
 	// ---- the placeholders ----

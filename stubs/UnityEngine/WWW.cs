@@ -16,12 +16,14 @@ namespace UnityEngine
 		public void AddField(string fieldName, int i) { AddField(fieldName, i.ToString()); }
 	}
 
+	// An asset bundle opened over a file: the file's content is not read, so it holds no assets and the game's
+	// loaders fall back to Resources.
 	public sealed class AssetBundle : Object
 	{
 		internal string path;
 
 		public Object Load(string name) { return Load(name, typeof(Object)); }
-		public Object Load(string name, Type type) { return Resources.Load(name, type); }
+		public Object Load(string name, Type type) { return null; }
 		public void Unload(bool unloadAllLoadedObjects) { }
 	}
 

@@ -6,7 +6,7 @@ using System.IO;
 
 static class Player
 {
-	public static string Run(string script, string scene = "Scene Start", string dataDir = null, string proxy = null)
+	public static string Run(string script, string scene = "Scene Start", string dataDir = null, string proxy = null, string obbPath = null)
 	{
 		string dll = Path.Combine(AppContext.BaseDirectory, "player.dll");
 		ProcessStartInfo psi = new ProcessStartInfo("dotnet")
@@ -21,6 +21,8 @@ static class Player
 		psi.Environment["PLAYER_DATA_DIR"] = dataDir ?? NewDataDir();
 		if (proxy != null) psi.Environment["http_proxy"] = proxy;
 		else psi.Environment.Remove("http_proxy");
+		if (obbPath != null) psi.Environment["OBB_PATH"] = obbPath;
+		else psi.Environment.Remove("OBB_PATH");
 		using (Process p = Process.Start(psi))
 		{
 			p.StandardInput.Write(script);
