@@ -20,6 +20,7 @@ static class Scenes
 			Label(w.textYes, w.buttonYes);
 			Label(w.textNo, w.buttonNo);
 		} },
+		{ "Scene Web", () => { Under<WebStarter>("WebStarter"); } },
 	};
 
 	// Prefabs: the components each placeholder carries (the named children the code looks up come from their fields).

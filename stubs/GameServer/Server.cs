@@ -20,6 +20,7 @@ namespace GameServer
 	{
 		public const string cryptoKey = "YOUR_DATA_SERVER_KEY_32BYTES____";            // AlphaGame.cryptoKey
 		public const string cryptoKeyForVersion = "YOUR_VERSION_SERVER_KEY_32BYTES_";  // AlphaGame.cryptoKeyForVersion
+		public const string commandCryptoKey = "YOUR_CRYPTO_KEY_32BYTES_________";     // WebComm.cryptoKey
 		public const string versionUrl = "http://ver.gameservice.example/";            // AlphaGame.versionUrl
 		public const int emptyTeam = 100;                                              // AlphaGame.emptyTeam
 
@@ -31,10 +32,9 @@ namespace GameServer
 		#endregion
 
 		#region command.aspx
-		/* WebComm ciphers its messages with AlphaCrypto.Crypto.Encode/Decode( WebComm's key, text ), a class the game
-		   does not hold yet: until a caller sets these two to it, command.aspx reads and answers plain text. */
-		public Func<string, string> commandDecode = delegate( string text ) { return text; };
-		public Func<string, string> commandEncode = delegate( string text ) { return text; };
+		/* WebComm ciphers its messages with AlphaCrypto.Crypto (the project's Rijndael-hex coding) and WebComm's key */
+		public Func<string, string> commandDecode = delegate( string text ) { return CryptoRijndaelHex.Decode( commandCryptoKey, text ); };
+		public Func<string, string> commandEncode = delegate( string text ) { return CryptoRijndaelHex.Encode( commandCryptoKey, text ); };
 
 		public Dictionary<string, Dictionary<string, string>> playData = new Dictionary<string, Dictionary<string, string>>();   // useridx -> name -> value
 		public Dictionary<string, string> passkeys = new Dictionary<string, string>();   // useridx -> the passkey its first message carried

@@ -28,9 +28,12 @@ namespace UnityEngine
 		public static AsyncOperation LoadLevelAsync(string name) { return Runtime.RequestLoad(name, false); }
 		public static AsyncOperation LoadLevelAdditiveAsync(string name) { return Runtime.RequestLoad(name, true); }
 
+		// The hosting web page's script functions: static methods of the page stand-in (stubs/WebPage), by name.
 		public static void ExternalCall(string functionName, params object[] args)
 		{
 			Runtime.Log("[app] ExternalCall " + functionName);
+			System.Reflection.MethodInfo m = AndroidJavaObject.Resolve("WebPage").GetMethod(functionName);
+			if (m != null) m.Invoke(null, args);
 		}
 
 		public static void OpenURL(string url) { Runtime.Log("[app] OpenURL " + url); }

@@ -2,7 +2,8 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 
-// The campaign's saved-data store: a tree of named values (key name -> data value) kept in PlayerPrefs.
+// The campaign's saved-data store: a tree of named values (key name -> data value) kept in PlayerPrefs, or, when the
+// web start got an account, on WebComm's server (one play data item a key path).
 public class DataRegistry {
 	public class KeyData {
 		public string name;
@@ -129,6 +130,14 @@ public class DataRegistry {
 		foreach (KeyData child in root.children) {
 			Write(sb, string.Empty, child);
 		}
+		if (WebComm.isAccount) {
+			foreach (string line in sb.ToString().Split('\n')) {
+				int sep = line.IndexOf(splitValue);
+				if (sep > 0) WebComm.SetData(line.Substring(0, sep), line.Substring(sep + 1));
+			}
+			WebComm.Save();
+			return;
+		}
 		PlayerPrefs.SetString(prefsKey, sb.ToString());
 		PlayerPrefs.Save();
 	}
@@ -144,6 +153,13 @@ public class DataRegistry {
 	public static void Load() {
 		root = new KeyData(string.Empty);
 		string text = PlayerPrefs.GetString(prefsKey, string.Empty);
+		if (WebComm.isAccount) {
+			StringBuilder sb = new StringBuilder();
+			foreach (WebComm.CommData data in WebComm.dataList) {
+				sb.Append(data.strName).Append(splitValue).Append(data.strValue).Append('\n');
+			}
+			text = sb.ToString();
+		}
 		foreach (string line in text.Split('\n')) {
 			int sep = line.IndexOf(splitValue);
 			if (sep <= 0) continue;

@@ -260,7 +260,7 @@ public class WebComm : MonoBehaviour
 		iSPaySuccess = result.Equals("Success");
 	}
 	
-	private const string cryptoKey = "YOUR_CRYPTO_KEY";
+	private const string cryptoKey = "YOUR_CRYPTO_KEY_32BYTES_________";
 	public enum GoodsType
 	{
 		gemA,
