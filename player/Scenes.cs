@@ -16,6 +16,12 @@ static class Scenes
 		{ "Scene Title", () => { Window<ProcTitle>("ProcTitle"); } },
 		{ "Scene Intro", () => { Under<UIIntro>("UIIntro"); } },
 		{ "Scene Lobby", Lobby },
+		{ "Scene Download", () => {
+			ProcGooglePlayDownload w = Window<ProcGooglePlayDownload>("ProcGooglePlayDownload");
+			Label(w.textYes, w.buttonYes);
+			Label(w.textNo, w.buttonNo);
+		} },
+		{ "Scene Web", () => { Under<WebStarter>("WebStarter"); } },
 	};
 
 	// Prefabs: the components each placeholder carries (the named children the code looks up come from their fields).
@@ -216,6 +222,13 @@ static class Scenes
 		windows[typeof(T)] = c;
 		Fill(c, 0);
 		return c;
+	}
+
+	/// <summary>A button's label: a child at the button's own place.</summary>
+	static void Label(Component text, Component button)
+	{
+		text.transform.parent = button.transform;
+		text.transform.localPosition = Vector3.zero;
 	}
 
 	// ---- the placeholders ----
