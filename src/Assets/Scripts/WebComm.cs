@@ -214,6 +214,7 @@ public class WebComm : MonoBehaviour
 	public static void Init()
 	{
 		GameObject content = new GameObject("WebContent");
+		DontDestroyOnLoad(content);
 		webComm = content.AddComponent<WebComm>();
 	}
 	
