@@ -15,6 +15,7 @@ static class Scenes
 		{ "Scene Start", () => { Window<ProcStart>("ProcStart"); } },
 		{ "Scene Title", () => { Window<ProcTitle>("ProcTitle"); } },
 		{ "Scene Intro", () => { Under<UIIntro>("UIIntro"); } },
+		{ "Scene MultiLobby", MultiLobby },
 	};
 
 	// Prefabs: the components each placeholder carries (the named children the code looks up come from their fields).
@@ -24,7 +25,17 @@ static class Scenes
 		{ "UI/UILoading", new[] { typeof(UILoading) } },
 	};
 
+	// World War's lobby: its windows hang under the UI camera; team selection and the map have a part for each of the 3 teams.
+	static void MultiLobby()
+	{
+		UICamera();
+		ProcMultiLobby lobby = Root<ProcMultiLobby>("ProcMultiLobby");
+		foreach (string field in new[] { "buttonSelect", "labelTeam" }) Items(lobby.uiSelectTeam, field, 3);
+		foreach (string field in new[] { "transTream", "barWinGauge", "textTeamWin", "buttonTeam", "buttonStart", "labelStart" }) Items(lobby.uiMap, field, 3);
+	}
+
 	static GameObject uiCamera;
+	static readonly Dictionary<Type, Component> roots = new Dictionary<Type, Component>();
 	static readonly Dictionary<Type, Component> windows = new Dictionary<Type, Component>();
 	static int placed, placedWindows;
 
@@ -33,6 +44,7 @@ static class Scenes
 		Action build;
 		if (!table.TryGetValue(name, out build)) return false;
 		uiCamera = null;
+		roots.Clear();
 		windows.Clear();
 		placed = placedWindows = 0;
 		build();
@@ -66,6 +78,7 @@ static class Scenes
 	{
 		GameObject go = new GameObject(name);
 		T c = go.AddComponent<T>();
+		roots[typeof(T)] = c;
 		Fill(c, 0);
 		return c;
 	}
@@ -76,6 +89,7 @@ static class Scenes
 		GameObject go = new GameObject(name);
 		go.transform.parent = UICamera().transform;
 		T c = go.AddComponent<T>();
+		roots[typeof(T)] = c;
 		Fill(c, 0);
 		return c;
 	}
@@ -86,9 +100,20 @@ static class Scenes
 		go.transform.parent = UICamera().transform;
 		go.transform.position = new Vector3(1000f * ++placedWindows, 0, 0);
 		T c = go.AddComponent<T>();
+		roots[typeof(T)] = c;
 		windows[typeof(T)] = c;
 		Fill(c, 0);
 		return c;
+	}
+
+	/// <summary>An array field of N placeholders, named after the field and their index.</summary>
+	static void Items(Component owner, string field, int n)
+	{
+		FieldInfo f = owner.GetType().GetField(field);
+		Type t = f.FieldType.GetElementType();
+		Array items = Array.CreateInstance(t, n);
+		for (int i = 0; i < n; i++) items.SetValue(Placeholder(owner, field + i, t, 1), i);
+		f.SetValue(owner, items);
 	}
 
 	// ---- the placeholders ----
@@ -119,7 +144,9 @@ static class Scenes
 		{
 			if (f.GetValue(owner) != null) continue;
 			Type t = f.FieldType;
-			if (t == typeof(string)) f.SetValue(owner, "");
+			Component root;
+			if (roots.TryGetValue(t, out root)) f.SetValue(owner, root);
+			else if (t == typeof(string)) f.SetValue(owner, "");
 			else if (t.IsArray) f.SetValue(owner, Array.CreateInstance(t.GetElementType(), 0));
 			else if (typeof(IList).IsAssignableFrom(t) && t.IsGenericType) f.SetValue(owner, Activator.CreateInstance(t));
 			else if (Fillable(t) && depth < 4) f.SetValue(owner, Placeholder(owner, f.Name, t, depth + 1));

@@ -61,9 +61,10 @@ namespace UnityEngine
 
 		public Vector3 ScreenToWorldPoint(Vector3 p)
 		{
-			float hh = HalfHeightAt(p.z);
-			float u = (p.x / Screen.width - 0.5f) * 2f * hh * aspect;
-			float v = (p.y / Screen.height - 0.5f) * 2f * hh;
+			// units a pixel: exact when the camera shows one unit a pixel, so a point maps back to itself
+			float scale = 2f * HalfHeightAt(p.z) / Screen.height;
+			float u = (p.x - Screen.width * 0.5f) * scale;
+			float v = (p.y - Screen.height * 0.5f) * scale;
 			Transform t = transform;
 			return t.position + t.right * u + t.up * v + t.forward * p.z;
 		}
@@ -73,7 +74,8 @@ namespace UnityEngine
 			Vector3 l = Quaternion.Inverse(transform.rotation) * (w - transform.position);
 			float hh = HalfHeightAt(l.z);
 			if (Math.Abs(hh) < 1e-6f) hh = 1e-6f;
-			return new Vector3((l.x / (2f * hh * aspect) + 0.5f) * Screen.width, (l.y / (2f * hh) + 0.5f) * Screen.height, l.z);
+			float scale = 2f * hh / Screen.height;
+			return new Vector3(l.x / scale + Screen.width * 0.5f, l.y / scale + Screen.height * 0.5f, l.z);
 		}
 
 		public Vector3 WorldToViewportPoint(Vector3 w)
