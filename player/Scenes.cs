@@ -25,13 +25,15 @@ static class Scenes
 		{ "UI/UILoading", new[] { typeof(UILoading) } },
 	};
 
-	// World War's lobby: its windows hang under the UI camera; team selection and the map have a part for each of the 3 teams.
+	// World War's lobby: its windows hang under the UI camera; team selection and the map have a part for each of the 3 teams,
+	// the hero's info one for each of the 4 soldiers.
 	static void MultiLobby()
 	{
 		UICamera();
 		ProcMultiLobby lobby = Root<ProcMultiLobby>("ProcMultiLobby");
 		foreach (string field in new[] { "buttonSelect", "labelTeam" }) Items(lobby.uiSelectTeam, field, 3);
 		foreach (string field in new[] { "transTream", "barWinGauge", "textTeamWin", "buttonTeam", "buttonStart", "labelStart" }) Items(lobby.uiMap, field, 3);
+		Items(lobby.uiHeroInfo, "soldiers", 4);
 	}
 
 	static GameObject uiCamera;
