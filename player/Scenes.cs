@@ -16,6 +16,13 @@ static class Scenes
 		{ "Scene Title", () => { Window<ProcTitle>("ProcTitle"); } },
 		{ "Scene Intro", () => { Under<UIIntro>("UIIntro"); } },
 		{ "Scene MultiLobby", MultiLobby },
+		{ "Scene Lobby", Lobby },
+		{ "Scene Download", () => {
+			ProcGooglePlayDownload w = Window<ProcGooglePlayDownload>("ProcGooglePlayDownload");
+			Label(w.textYes, w.buttonYes);
+			Label(w.textNo, w.buttonNo);
+		} },
+		{ "Scene Web", () => { Under<WebStarter>("WebStarter"); } },
 	};
 
 	// Prefabs: the components each placeholder carries (the named children the code looks up come from their fields).
@@ -31,9 +38,135 @@ static class Scenes
 	{
 		UICamera();
 		ProcMultiLobby lobby = Root<ProcMultiLobby>("ProcMultiLobby");
-		foreach (string field in new[] { "buttonSelect", "labelTeam" }) Items(lobby.uiSelectTeam, field, 3);
-		foreach (string field in new[] { "transTream", "barWinGauge", "textTeamWin", "buttonTeam", "buttonStart", "labelStart" }) Items(lobby.uiMap, field, 3);
-		Items(lobby.uiHeroInfo, "soldiers", 4);
+		foreach (string field in new[] { "buttonSelect", "labelTeam" }) Parts(lobby.uiSelectTeam, field, 3);
+		foreach (string field in new[] { "transTream", "barWinGauge", "textTeamWin", "buttonTeam", "buttonStart", "labelStart" }) Parts(lobby.uiMap, field, 3);
+		Parts(lobby.uiHeroInfo, "soldiers", 4);
+	}
+
+	// The campaign's world map: the main camera looking down on the sectors (sector_01.., each a box WorldMapArea
+	// hit-tests), the buildings a selected sector raises (a box each), the sector panels; the UI camera over it.
+	static void Lobby()
+	{
+		UICamera();
+		GameObject main = new GameObject("Main Camera");
+		main.tag = "MainCamera";
+		Camera camera = main.AddComponent<Camera>();
+		camera.orthographic = true;
+		camera.orthographicSize = 25f;
+		main.transform.position = new Vector3(0, 30f, 0);
+		main.transform.rotation = Quaternion.Euler(90f, 180f, 0);
+		new GameObject("CameraController");
+		new GameObject("adManager").AddComponent<AlphaAdManager>();
+
+		ProcLobby lobby = Root<ProcLobby>("ProcLobby");
+		WorldMapArea map = lobby.worldMapArea;
+		// No sector is selected at the start; the cameras are the scene's own.
+		UnityEngine.Object.Destroy(map.selectedSector.gameObject);
+		map.selectedSector = null;
+		UnityEngine.Object.Destroy(map.mainCamera.gameObject);
+		map.mainCamera = null;
+		UnityEngine.Object.Destroy(lobby.mainCamera.gameObject);
+		lobby.mainCamera = null;
+		map.mtrHumanZone = new Material((Shader)null);
+		map.mtrZombieZone = new Material((Shader)null);
+		for (int i = 0; i < sectors; i++)
+		{
+			GameObject sector = new GameObject(string.Format("sector_{0:00}", i + 1));
+			sector.transform.parent = map.transform;
+			sector.transform.position = new Vector3(-20f + 20f * (i % 3), 0, 15f - 20f * (i / 3));
+			sector.transform.rotation = Quaternion.Euler(90f, 0, 0);
+			sector.AddComponent<MeshRenderer>();
+		}
+
+		WorldMapBuilding building = Root<WorldMapBuilding>("WorldMapBuilding");
+		building.uiSectorHud = lobby.uiSectorHud;
+		building.mtrNormal = new Material((Shader)null);
+		building.mtrSelected = new Material((Shader)null);
+		building.transArea = new Transform[SectorInfo.maxConstructionArea];
+		for (int i = 0; i < building.transArea.Length; i++)
+		{
+			building.transArea[i] = new GameObject("area_" + i).transform;
+			building.transArea[i].parent = building.transform;
+			building.transArea[i].localPosition = new Vector3(-6f + 3f * i, 0, i % 2 == 0 ? -1.5f : 1.5f);
+		}
+		// The pool of map objects is a root of its own, away from the map (a selected sector's buildings activate their subtree).
+		UnityEngine.Object.Destroy(building.buildingObjects.gameObject);
+		BuildingObjects objects = building.buildingObjects = Root<BuildingObjects>("BuildingObjects");
+		objects.prefabBuilding = new GameObject[(int)SectorInfo.BuildingType.max];
+		for (int i = 0; i < objects.prefabBuilding.Length; i++) objects.prefabBuilding[i] = MapObject("building_" + (SectorInfo.BuildingType)i);
+		objects.prefabResource = new GameObject[(int)SectorInfo.NaturalResource.max];
+		for (int i = 0; i < objects.prefabResource.Length; i++) objects.prefabResource[i] = MapObject("resource_" + (SectorInfo.NaturalResource)i);
+		objects.prefabUnderConst = MapObject("underconst");
+		objects.prefabEmpty = MapObject("empty");
+		map.worldMapBuildings = new[] { building };
+		map.worldMapZombie = new[] { Root<WorldMapZombie>("WorldMapZombie") };
+
+		// The windows' lists: the resources of the top border, the cost lines, the panels each window copies from its first.
+		Parts(lobby.uiTopBorder, "textNaturalRes", 3);
+		Parts(lobby.uiResourceHud, "panelCost", 4);
+		Parts(lobby.uiBuildingHud, "panelBuilding", 1);
+		Parts(lobby.uiSupplyDepot, "panelSoldier", 1);
+		Parts(lobby.uiBarrack, "panelSoldier", 1);
+		Parts(lobby.uiArmory, "panelSoldier", 1);
+		Parts(lobby.uiScienceLab, "panelWeapon", 1);
+		Parts(lobby.uiEnemySector, "panelSoldier", 1);
+		Parts(lobby.uiChatMsg, "panelLine", 1);
+		Parts(lobby.uiChatMsg, "textMsgColor", (int)UIChatMsg.MessageType.max);
+
+		lobby.uiOperationMsg.backOperMsg.AddComponent<MeshRenderer>();
+
+		UISectorInfo info = lobby.uiSectorInfo;
+		info.mapArea = map;
+		GameObject panel = new GameObject("panelSector");
+		panel.transform.parent = info.transform;
+		new GameObject("Text SectorNumber").AddComponent<TextMesh>().transform.parent = panel.transform;
+		new GameObject("Bar Gauge").AddComponent<MeshFilter>().transform.parent = panel.transform;
+		for (int i = 1; i < SectorInfo.maxConstructionArea; i++)
+		{
+			new GameObject("Icon Building" + i).AddComponent<MeshFilter>().transform.parent = panel.transform;
+			new GameObject("Icon Working" + i).transform.parent = panel.transform;
+		}
+		info.panelSector = new[] { panel };
+		info.meshGauge = new Mesh[11];
+		for (int i = 0; i < info.meshGauge.Length; i++) info.meshGauge[i] = new Mesh();
+		info.meshBuilding = new Mesh[(int)SectorInfo.BuildingType.max];
+		for (int i = 0; i < info.meshBuilding.Length; i++) info.meshBuilding[i] = new Mesh();
+	}
+
+	// The sectors of GameData/sector_list.
+	const int sectors = 6;
+
+	/// <summary>An array field of N placeholders, each a child named after the field (and its index, if more than one);
+	/// a panel that is a window type is a plain part of its owner, not a window of its own.</summary>
+	static void Parts(Component owner, string field, int n)
+	{
+		FieldInfo f = owner.GetType().GetField(field);
+		Type t = f.FieldType.GetElementType();
+		Array list = Array.CreateInstance(t, n);
+		for (int i = 0; i < n; i++)
+		{
+			string name = n > 1 ? field + i : field;
+			if (!IsWindow(t)) { list.SetValue(Placeholder(owner, name, t, 1), i); continue; }
+			GameObject go = new GameObject(name);
+			go.transform.parent = owner.transform;
+			go.transform.localPosition = Vector3.zero;
+			Component c = go.AddComponent(t);
+			Fill(c, 1);
+			list.SetValue(c, i);
+		}
+		f.SetValue(owner, list);
+	}
+
+	/// <summary>A map object's prefab: a box to hit, a mesh to outline, the clips the map plays.</summary>
+	static GameObject MapObject(string name)
+	{
+		GameObject go = Runtime.CreateAsset(name);
+		go.AddComponent<BoxCollider>().size = new Vector3(2.5f, 2.5f, 2.5f);
+		go.AddComponent<MeshRenderer>();
+		Animation animation = go.AddComponent<Animation>();
+		animation.clip = new AnimationClip();
+		foreach (string clip in new[] { "idle", "build", "destroy" }) animation.AddClip(animation.clip, clip);
+		return go;
 	}
 
 	static GameObject uiCamera;
@@ -108,14 +241,11 @@ static class Scenes
 		return c;
 	}
 
-	/// <summary>An array field of N placeholders, named after the field and their index.</summary>
-	static void Items(Component owner, string field, int n)
+	/// <summary>A button's label: a child at the button's own place.</summary>
+	static void Label(Component text, Component button)
 	{
-		FieldInfo f = owner.GetType().GetField(field);
-		Type t = f.FieldType.GetElementType();
-		Array items = Array.CreateInstance(t, n);
-		for (int i = 0; i < n; i++) items.SetValue(Placeholder(owner, field + i, t, 1), i);
-		f.SetValue(owner, items);
+		text.transform.parent = button.transform;
+		text.transform.localPosition = Vector3.zero;
 	}
 
 	// ---- the placeholders ----
@@ -177,7 +307,8 @@ static class Scenes
 			windows[t] = c;
 			go.SetActive(false);
 		}
-		if (c is MonoBehaviour) Fill(c, depth);
+		// A window is filled as a root's field is, however deep the field that first names it.
+		if (c is MonoBehaviour) Fill(c, IsWindow(t) ? 1 : depth);
 		return c;
 	}
 }
