@@ -1,7 +1,8 @@
 // The scene table: for each scene name, its root objects (the start class and the objects the code finds by
 // name). Loading a scene fills every public or [SerializeField] field that is null and whose type is GameObject,
 // Transform, a Unity component or a project UI class with a blank child placeholder named after the field, each
-// at its own position, recursively. Prefabs the code loads are blank placeholders too.
+// at its own position, recursively; a field of a root's type gets that root (a window's procLobby). Prefabs the
+// code loads are blank placeholders too.
 using System;
 using System.Collections;
 using System.Collections.Generic;
