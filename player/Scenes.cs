@@ -1,7 +1,8 @@
 // The scene table: for each scene name, its root objects (the start class and the objects the code finds by
 // name). Loading a scene fills every public or [SerializeField] field that is null and whose type is GameObject,
 // Transform, a Unity component or a project UI class with a blank child placeholder named after the field, each
-// at its own position, recursively. Prefabs the code loads are blank placeholders too.
+// at its own position, recursively; a field of a root's type gets that root (a window's procLobby). Prefabs the
+// code loads are blank placeholders too.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,6 +16,7 @@ static class Scenes
 		{ "Scene Start", () => { Window<ProcStart>("ProcStart"); } },
 		{ "Scene Title", () => { Window<ProcTitle>("ProcTitle"); } },
 		{ "Scene Intro", () => { Under<UIIntro>("UIIntro"); } },
+		{ "Scene MultiLobby", MultiLobby },
 		{ "Scene Lobby", Lobby },
 		{ "Scene Download", () => {
 			ProcGooglePlayDownload w = Window<ProcGooglePlayDownload>("ProcGooglePlayDownload");
@@ -30,6 +32,17 @@ static class Scenes
 		{ "UI/MessageBox", new[] { typeof(MessageView) } },
 		{ "UI/UILoading", new[] { typeof(UILoading) } },
 	};
+
+	// World War's lobby: its windows hang under the UI camera; team selection and the map have a part for each of the 3 teams,
+	// the hero's info one for each of the 4 soldiers.
+	static void MultiLobby()
+	{
+		UICamera();
+		ProcMultiLobby lobby = Root<ProcMultiLobby>("ProcMultiLobby");
+		foreach (string field in new[] { "buttonSelect", "labelTeam" }) Parts(lobby.uiSelectTeam, field, 3);
+		foreach (string field in new[] { "transTream", "barWinGauge", "textTeamWin", "buttonTeam", "buttonStart", "labelStart" }) Parts(lobby.uiMap, field, 3);
+		Parts(lobby.uiHeroInfo, "soldiers", 4);
+	}
 
 	// The campaign's world map: the main camera looking down on the sectors (sector_01.., each a box WorldMapArea
 	// hit-tests), the buildings a selected sector raises (a box each), the sector panels; the UI camera over it.
@@ -158,6 +171,7 @@ static class Scenes
 	}
 
 	static GameObject uiCamera;
+	static readonly Dictionary<Type, Component> roots = new Dictionary<Type, Component>();
 	static readonly Dictionary<Type, Component> windows = new Dictionary<Type, Component>();
 	static int placed, placedWindows;
 
@@ -166,6 +180,7 @@ static class Scenes
 		Action build;
 		if (!table.TryGetValue(name, out build)) return false;
 		uiCamera = null;
+		roots.Clear();
 		windows.Clear();
 		placed = placedWindows = 0;
 		build();
@@ -199,6 +214,7 @@ static class Scenes
 	{
 		GameObject go = new GameObject(name);
 		T c = go.AddComponent<T>();
+		roots[typeof(T)] = c;
 		Fill(c, 0);
 		return c;
 	}
@@ -209,6 +225,7 @@ static class Scenes
 		GameObject go = new GameObject(name);
 		go.transform.parent = UICamera().transform;
 		T c = go.AddComponent<T>();
+		roots[typeof(T)] = c;
 		Fill(c, 0);
 		return c;
 	}
@@ -219,6 +236,7 @@ static class Scenes
 		go.transform.parent = UICamera().transform;
 		go.transform.position = new Vector3(1000f * ++placedWindows, 0, 0);
 		T c = go.AddComponent<T>();
+		roots[typeof(T)] = c;
 		windows[typeof(T)] = c;
 		Fill(c, 0);
 		return c;
@@ -259,7 +277,9 @@ static class Scenes
 		{
 			if (f.GetValue(owner) != null) continue;
 			Type t = f.FieldType;
-			if (t == typeof(string)) f.SetValue(owner, "");
+			Component root;
+			if (roots.TryGetValue(t, out root)) f.SetValue(owner, root);
+			else if (t == typeof(string)) f.SetValue(owner, "");
 			else if (t.IsArray) f.SetValue(owner, Array.CreateInstance(t.GetElementType(), 0));
 			else if (typeof(IList).IsAssignableFrom(t) && t.IsGenericType) f.SetValue(owner, Activator.CreateInstance(t));
 			else if (Fillable(t) && depth < 4) f.SetValue(owner, Placeholder(owner, f.Name, t, depth + 1));
