@@ -42,6 +42,26 @@ static class Scenes
 		foreach (string field in new[] { "buttonSelect", "labelTeam" }) Parts(lobby.uiSelectTeam, field, 3);
 		foreach (string field in new[] { "transTream", "barWinGauge", "textTeamWin", "buttonTeam", "buttonStart", "labelStart" }) Parts(lobby.uiMap, field, 3);
 		Parts(lobby.uiHeroInfo, "soldiers", 4);
+		// The bag: a tab for each of the 3 weapon kinds and the armor, the first row of the list, the 5 kinds of item, the 5 rows of the detail.
+		foreach (string field in new[] { "buttonTab", "iconList", "iconTabEmpty" }) Parts(lobby.uiInventory, field, 4);
+		Parts(lobby.uiInventory, "items", 1);
+		foreach (string field in new[] { "panelMiscItem", "iconMiscItem", "textMiscQty", "panelRow", "textLabel", "textValue", "textAdjValue" }) Parts(lobby.uiInventory, field, 5);
+		ScrollList(lobby.uiInventory, lobby.uiInventory.listBack, lobby.uiInventory.listTop, lobby.uiInventory.items[0]);
+		// The store: tabs for the weapon kinds, the armor and the items, each with its sheet of icons; the detail of the chosen row.
+		UIMultiStore store = lobby.uiStore;
+		foreach (string field in new[] { "buttonTab", "iconList", "imageList" }) Parts(store, field, 5);
+		Parts(store, "items", 1);
+		ScrollList(store, store.listBack, store.listTop, store.items[0]);
+		foreach (string field in new[] { "panelRow", "textLabel", "textValue", "textAdjValue", "listWeaponIcon" }) Parts(store.uiItemDetail, field, 5);
+		foreach (AuiSprite sheet in store.iconList) Icons(sheet);
+		foreach (AuiSprite sheet in store.uiItemDetail.listWeaponIcon) Icons(sheet);
+		Icons(store.uiItemDetail.listArmorIcon);
+		Icons(store.uiItemDetail.listItemIcon);
+		Parts(lobby.uiShopStar, "buttonBuy", 3);
+		// The buddy list: the row it copies for each buddy, in the list's panel; rows are hit where the screen is, so the list stands at its middle.
+		UIMultiBuddyList buddies = lobby.uiBuddyList;
+		Part(buddies, "rowObject", buddies.panelList.transform);
+		buddies.transform.position = Vector3.zero;
 	}
 
 	// The campaign's world map: the main camera looking down on the sectors (sector_01.., each a box WorldMapArea
@@ -147,15 +167,43 @@ static class Scenes
 		for (int i = 0; i < n; i++)
 		{
 			string name = n > 1 ? field + i : field;
-			if (!IsWindow(t)) { list.SetValue(Placeholder(owner, name, t, 1), i); continue; }
-			GameObject go = new GameObject(name);
-			go.transform.parent = owner.transform;
-			go.transform.localPosition = Vector3.zero;
-			Component c = go.AddComponent(t);
-			Fill(c, 1);
-			list.SetValue(c, i);
+			list.SetValue(IsWindow(t) ? WindowPart(owner.transform, name, t) : Placeholder(owner, name, t, 1), i);
 		}
 		f.SetValue(owner, list);
+	}
+
+	/// <summary>A field whose type is a window type (a row the window copies) as a plain part under PARENT.</summary>
+	static void Part(Component owner, string field, Transform parent)
+	{
+		FieldInfo f = owner.GetType().GetField(field);
+		f.SetValue(owner, WindowPart(parent, field, f.FieldType));
+	}
+
+	static Component WindowPart(Transform parent, string name, Type t)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent;
+		go.transform.localPosition = Vector3.zero;
+		Component c = go.AddComponent(t);
+		Fill(c, 1);
+		return c;
+	}
+
+	/// <summary>A list that scrolls over its back (the area that takes the drags) and picks the row that stops at the top:
+	/// the back and the top at the window's place, the first row at the top.</summary>
+	static void ScrollList(Component window, GameObject back, Transform top, Component firstRow)
+	{
+		back.AddComponent<MeshRenderer>();
+		back.transform.position = top.position = window.transform.position;
+		back.transform.localScale = new Vector3(200f, 600f, 1f);
+		firstRow.transform.parent = top;
+		firstRow.transform.localPosition = Vector3.zero;
+	}
+
+	/// <summary>A sheet of icons: a cell for each of the 5 items of a kind.</summary>
+	static void Icons(AuiSprite sheet)
+	{
+		sheet.cells = new List<AuiCell>(new AuiCell[5]);
 	}
 
 	/// <summary>A map object's prefab: a box to hit, a mesh to outline, the clips the map plays.</summary>
@@ -193,7 +241,17 @@ static class Scenes
 		Type[] types;
 		if (prefabs.TryGetValue(path, out types))
 			foreach (Type t in types) Fill(go.AddComponent(t), 0);
+		if (path == "Character/Hero/Prefab/fab_hero1001") HeroPreview(go);
 		return go;
+	}
+
+	/// <summary>The hero that World War's bag shows: the shop clips it plays and the bone its weapon hangs on.</summary>
+	static void HeroPreview(GameObject go)
+	{
+		Animation animation = go.AddComponent<Animation>();
+		foreach (string clip in new[] { "shop_idle", "shop_event01", "shop_event02" })
+			foreach (string weapon in new[] { "_P", "_S", "_R" }) animation.AddClip(new AnimationClip(), clip + weapon);
+		new GameObject("dummy_weapon").transform.parent = go.transform;
 	}
 
 	// ---- building blocks of the table ----
