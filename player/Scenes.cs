@@ -31,6 +31,7 @@ static class Scenes
 	{
 		{ "UI/MessageBox", new[] { typeof(MessageView) } },
 		{ "UI/UILoading", new[] { typeof(UILoading) } },
+		{ "Interface/Prefabs/uiSettings", new[] { typeof(UISettings) } },
 	};
 
 	// World War's lobby: its windows hang under the UI camera; team selection and the map have a part for each of the 3 teams,
@@ -62,6 +63,14 @@ static class Scenes
 		UIMultiBuddyList buddies = lobby.uiBuddyList;
 		Part(buddies, "rowObject", buddies.panelList.transform);
 		buddies.transform.position = Vector3.zero;
+		// The rankings: the row each copies for a line, and the player's own line at the bottom.
+		Part(lobby.uiRanking, "rowObject", lobby.uiRanking.panelList.transform);
+		Part(lobby.uiRanking, "myRank", lobby.uiRanking.panelBottom);
+		Part(lobby.uiRankingWeek, "rowObject", lobby.uiRankingWeek.panelList.transform);
+		// A battle's revenge button carries its label.
+		Label(lobby.uiBattleList.rowObject.labelRevenge, lobby.uiBattleList.rowObject.buttonRevenge);
+		// The tutorial's small message points at the map's 3 start buttons.
+		Parts(lobby.multiTutorial.uiHelpMessageSmall, "transPointer", 3);
 	}
 
 	// The campaign's world map: the main camera looking down on the sectors (sector_01.., each a box WorldMapArea
@@ -241,8 +250,26 @@ static class Scenes
 		Type[] types;
 		if (prefabs.TryGetValue(path, out types))
 			foreach (Type t in types) Fill(go.AddComponent(t), 0);
-		if (path == "Character/Hero/Prefab/fab_hero1001") HeroPreview(go);
+		Action<GameObject> parts;
+		if (prefabParts.TryGetValue(path, out parts)) parts(go);
 		return go;
+	}
+
+	// Prefabs with more parts than their fields: lists, frames, the clips and bones the code plays and looks up.
+	static readonly Dictionary<string, Action<GameObject>> prefabParts = new Dictionary<string, Action<GameObject>>
+	{
+		{ "Character/Hero/Prefab/fab_hero1001", HeroPreview },
+		{ "Interface/Prefabs/uiSettings", Settings },
+	};
+
+	/// <summary>The settings: the music and sound volume knobs, a button for each language, two frames (off, on) for the check buttons.</summary>
+	static void Settings(GameObject go)
+	{
+		UISettings settings = go.GetComponent<UISettings>();
+		Parts(settings, "buttonVolume", 2);
+		Parts(settings, "buttonLanguage", (int)Language.max);
+		settings.buttonLow.cells = new List<AuiCell>(new AuiCell[2]);
+		settings.buttonResetAgree.cells = new List<AuiCell>(new AuiCell[2]);
 	}
 
 	/// <summary>The hero that World War's bag shows: the shop clips it plays and the bone its weapon hangs on.</summary>
