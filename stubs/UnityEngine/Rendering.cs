@@ -261,6 +261,7 @@ namespace UnityEngine
 		public AnimationBlendMode blendMode;
 		public float length { get { return clip != null ? clip.length : 0f; } }
 		public float normalizedTime { get { return length > 0 ? time / length : 0; } set { time = value * length; } }
+		internal AnimationState Copy() { return (AnimationState)MemberwiseClone(); }   // a copy's own clip state
 		public void AddMixingTransform(Transform mix) { }
 		public void AddMixingTransform(Transform mix, bool recursive) { }
 	}

@@ -506,6 +506,8 @@ namespace UnityEngine
 			if (v == null) return null;
 			object m;
 			if (map.TryGetValue(v, out m)) return m;
+			AnimationState state = v as AnimationState;
+			if (state != null) return state.Copy();
 			Array a = v as Array;
 			if (a != null)
 			{

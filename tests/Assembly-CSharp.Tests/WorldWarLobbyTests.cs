@@ -100,6 +100,23 @@ public class WorldWarLobbyTests
 	}
 
 	[Fact]
+	public void SoldierCannotOutgrowTheHero()
+	{
+		string proxy;
+		Server server = Player.StartServer(out proxy);
+		Account a = Ann(server);
+
+		string output = Player.Run(login + "wait 4\ntap uiWinnerTeam/buttonClose\ntap buttonInfo\ntap uiHeroInfo/soldiers0/buttonUpgrade\nframes 5\nscreen\n",
+			"Scene MultiLobby", Seen(), proxy);
+		server.Stop();
+
+		Assert.Contains("soldiers0/textLevel: 1", output);
+		Assert.Contains("message box: Cannot upgrade beyond\\nyour player level. [buttonOk]", output);
+		Assert.Equal("1500", a.gameData["star"]);
+		Assert.Equal("1:1:1:1", a.gameData["soldier"]);
+	}
+
+	[Fact]
 	public void BagEquipsAWeaponAndArmorAndShowsTheItems()
 	{
 		string proxy;
