@@ -47,6 +47,8 @@ static class Scenes
 		foreach (string field in new[] { "buttonTab", "iconList", "iconTabEmpty" }) Parts(lobby.uiInventory, field, 4);
 		Parts(lobby.uiInventory, "items", 1);
 		foreach (string field in new[] { "panelMiscItem", "iconMiscItem", "textMiscQty", "panelRow", "textLabel", "textValue", "textAdjValue" }) Parts(lobby.uiInventory, field, 5);
+		DetailRows(lobby.uiInventory);
+		Label(lobby.uiInventory.labelEquip, lobby.uiInventory.buttonEquip);
 		ScrollList(lobby.uiInventory, lobby.uiInventory.listBack, lobby.uiInventory.listTop, lobby.uiInventory.items[0]);
 		// The store: tabs for the weapon kinds, the armor and the items, each with its sheet of icons; the detail of the chosen row.
 		UIMultiStore store = lobby.uiStore;
@@ -54,6 +56,7 @@ static class Scenes
 		Parts(store, "items", 1);
 		ScrollList(store, store.listBack, store.listTop, store.items[0]);
 		foreach (string field in new[] { "panelRow", "textLabel", "textValue", "textAdjValue", "listWeaponIcon" }) Parts(store.uiItemDetail, field, 5);
+		DetailRows(store.uiItemDetail);
 		foreach (AuiSprite sheet in store.iconList) Icons(sheet);
 		foreach (AuiSprite sheet in store.uiItemDetail.listWeaponIcon) Icons(sheet);
 		Icons(store.uiItemDetail.listArmorIcon);
@@ -207,6 +210,17 @@ static class Scenes
 		back.transform.localScale = new Vector3(200f, 600f, 1f);
 		firstRow.transform.parent = top;
 		firstRow.transform.localPosition = Vector3.zero;
+	}
+
+	/// <summary>The rows of an item's detail: each row's label, value and change inside its panel, which shows or hides them.</summary>
+	static void DetailRows(Component owner)
+	{
+		GameObject[] rows = (GameObject[])owner.GetType().GetField("panelRow").GetValue(owner);
+		foreach (string field in new[] { "textLabel", "textValue", "textAdjValue" })
+		{
+			TextMesh[] texts = (TextMesh[])owner.GetType().GetField(field).GetValue(owner);
+			for (int i = 0; i < rows.Length; i++) texts[i].transform.parent = rows[i].transform;
+		}
 	}
 
 	/// <summary>A sheet of icons: a cell for each of the 5 items of a kind.</summary>

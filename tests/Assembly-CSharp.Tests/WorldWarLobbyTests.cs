@@ -133,10 +133,10 @@ public class WorldWarLobbyTests
 		server.Stop();
 
 		string pistol = Between(output, "tap items(Clone)", "tap uiInventory/buttonEquip");
-		Assert.Contains("uiInventory/textAdjValue0: +2", pistol);
+		Assert.Contains("uiInventory/panelRow0/textAdjValue0: +2", pistol);
 		Assert.Contains("uiInventory/textMiscQty0: 2", pistol);
 		Assert.Contains("uiInventory/textMiscQty1: 1", pistol);
-		Assert.Contains("uiInventory/textLabel0: Defense", After(output, "tap buttonTab3"));
+		Assert.Contains("uiInventory/panelRow0/textLabel0: Defense", After(output, "tap buttonTab3"));
 		Assert.Equal("1:1002:2002:2101:2201:1:1:1:1", a.personalData);
 	}
 
@@ -148,9 +148,10 @@ public class WorldWarLobbyTests
 		Account a = Ann(server, 15);
 		a.personalData = "5:1001:2001:2101:2201:1:1:1:1";
 
-		// The pistols' second row is the Magnum (10 stars); the shotguns' first the Auto Shotgun (20 stars).
+		// The pistols' second row is the Magnum (10 stars); the shotguns' first the Auto Shotgun (20 stars); the items' first 3 Stimpacks (1 star).
 		string output = Player.Run(login + "wait 4\ntap uiWinnerTeam/buttonClose\ntap buttonShop\ntap items(Clone)\nwait 1\nscreen\n"
-			+ "tap uiItemDetail/buttonBuy\ntap buttonYes\nframes 5\ntap uiStore/buttonTab1\nframes 2\ntap uiItemDetail/buttonBuy\nscreen\n",
+			+ "tap uiItemDetail/buttonBuy\ntap buttonYes\nframes 5\ntap uiStore/buttonTab1\nframes 2\ntap uiItemDetail/buttonBuy\nscreen\n"
+			+ "tap buttonNo\ntap uiStore/buttonTab4\nframes 2\ntap uiItemDetail/buttonBuy\ntap buttonYes\nframes 5\nscreen\n",
 			"Scene MultiLobby", Seen(), proxy);
 		server.Stop();
 
@@ -158,8 +159,10 @@ public class WorldWarLobbyTests
 		Assert.Contains("uiStore/uiItemDetail/textCost: 10", output);
 		Assert.Contains("uiStore/uiItemDetail/textName: Auto Shotgun", After(output, "tap uiStore/buttonTab1"));
 		Assert.Contains("message box: Not enough stars. Charge stars now? [buttonYes, buttonNo]", After(output, "tap uiStore/buttonTab1"));
-		Assert.Equal("5", a.gameData["star"]);
+		Assert.Contains("uiStore/uiItemDetail/textOwned: 3", After(output, "tap uiStore/buttonTab4"));
+		Assert.Equal("4", a.gameData["star"]);
 		Assert.Equal("2001:2101:2201:2004", a.gameData["weapon"]);
+		Assert.Equal("0:3:0:0:0", a.gameData["item"]);
 		Assert.Equal("5:1001:2004:2101:2201:1:1:1:1", a.personalData);
 	}
 
