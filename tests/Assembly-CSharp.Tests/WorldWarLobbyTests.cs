@@ -70,6 +70,8 @@ public class WorldWarLobbyTests
 
 		Assert.Contains("uiMap/textTeamWin0: 25.00%", output);
 		Assert.Contains("uiMap/textTeamWin1: 50.00%", output);
+		Assert.Contains("uiMultiMainMenu/labelRestWar: War Ends", output);
+		Assert.Matches(@"uiMultiMainMenu/textRestWar: \d", output);
 		Assert.Contains("uiMultiMainMenu/textStar: 1500", output);
 		Assert.Contains("uiWinnerTeam/textTeamName: Team Scorpion", Between(output, "tap uiMap/buttonLastWeekWinner", "tap uiMap/buttonRevenge"));
 		Assert.Contains("uiBattleList/labelDesc: No recent battle records.", Between(output, "tap uiMap/buttonRevenge", "tap uiMap/buttonStart1"));
