@@ -1,5 +1,5 @@
 // The player: Unity's part for the game's scripts. Loads a scene, then reads commands from standard input,
-// one a line (# starts a comment): frames N, wait SECONDS, tap NAME|X Y, drag X1 Y1 X2 Y2, type TEXT,
+// one a line (# starts a comment): frames N, wait SECONDS, tap NAME|X Y, drag X1 Y1 X2 Y2|NAME DX DY, type TEXT,
 // key NAME, screen. It prints Debug.Log lines, scene loads and server calls as they happen.
 using System;
 using System.Globalization;
@@ -54,7 +54,16 @@ static class Program
 					p = View.PointOf(rest);
 				Touch(p, p);
 				break;
-			case "drag": Touch(new Vector3(Number(w[1]), Number(w[2]), 0), new Vector3(Number(w[3]), Number(w[4]), 0)); break;
+			case "drag":
+				if (w.Length == 4)
+				{
+					// drag NAME DX DY: from the object's screen point, by DX DY pixels.
+					Vector3 from = View.PointOf(w[1]);
+					Touch(from, from + new Vector3(Number(w[2]), Number(w[3]), 0));
+				}
+				else
+					Touch(new Vector3(Number(w[1]), Number(w[2]), 0), new Vector3(Number(w[3]), Number(w[4]), 0));
+				break;
 			case "type": View.Type(rest); Frames(1); break;
 			case "key": Runtime.Key((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); Frames(1); break;
 			case "screen": View.Print(); break;

@@ -103,6 +103,40 @@ static class Scenes
 
 		lobby.uiOperationMsg.backOperMsg.AddComponent<MeshRenderer>();
 
+		// The shop: its tabs (weapon kinds, armor, items), the list it copies from its first line, the icons of each tab.
+		UIShop shop = lobby.uiShop;
+		Parts(shop, "buttonTab", 5);
+		Parts(shop, "iconList", 5);
+		Parts(shop, "items", 1);
+		shop.listBack.AddComponent<MeshRenderer>();
+		shop.listBack.transform.localPosition = Vector3.zero;
+		shop.listBack.transform.localScale = new Vector3(300f, 600f, 1f);
+		foreach (AuiSprite icon in shop.iconList) Cells(icon, 5);
+		UIItemDetail detail = shop.uiItemDetail;
+		detail.uiShop = shop;
+		Parts(detail, "panelRow", 3);
+		Parts(detail, "textLabel", 3);
+		Parts(detail, "textValue", 3);
+		Parts(detail, "textAdjValue", 3);
+		Parts(detail, "listWeaponIcon", 5);
+		foreach (AuiSprite icon in detail.listWeaponIcon) Cells(icon, 5);
+		Cells(detail.listArmorIcon, 5);
+		// The detail's texts sit in the panels it shows and hides.
+		detail.textRequired.transform.parent = detail.panelRequired.transform;
+		detail.textEquipOwned.transform.parent = detail.panelEquipped.transform;
+		detail.labelOwned.transform.parent = detail.panelOwned.transform;
+		detail.textOwned.transform.parent = detail.panelOwned.transform;
+		for (int i = 0; i < 3; i++)
+		{
+			detail.textLabel[i].transform.parent = detail.panelRow[i].transform;
+			detail.textValue[i].transform.parent = detail.panelRow[i].transform;
+			detail.textAdjValue[i].transform.parent = detail.panelRow[i].transform;
+		}
+		Cells(detail.listItemIcon, 5);
+		Parts(lobby.uiTopBorder.uiShopCash, "buttonBuy", 3);
+		Parts(lobby.uiTopBorder.uiShopGold, "buttonBuy", 3);
+		Parts(shop.uiShopResource, "buttonBuy", 3);
+
 		UISectorInfo info = lobby.uiSectorInfo;
 		info.mapArea = map;
 		GameObject panel = new GameObject("panelSector");
@@ -143,6 +177,12 @@ static class Scenes
 			list.SetValue(c, i);
 		}
 		f.SetValue(owner, list);
+	}
+
+	/// <summary>A sprite with N cells, as many as the icons its list picks from.</summary>
+	static void Cells(AuiSprite sprite, int n)
+	{
+		while (sprite.cells.Count < n) sprite.cells.Add(null);
 	}
 
 	/// <summary>A map object's prefab: a box to hit, a mesh to outline, the clips the map plays.</summary>

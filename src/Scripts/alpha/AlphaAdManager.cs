@@ -19,6 +19,7 @@ public class AlphaAdManager : MonoBehaviour {
 	}
 
 	void Close(OnBannerClose onClose) {
+		Debug.Log("AlphaAdManager: no ad to show");
 		if(onClose != null)
 			onClose();
 	}

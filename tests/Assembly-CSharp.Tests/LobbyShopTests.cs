@@ -1,0 +1,45 @@
+using System;
+using Xunit;
+
+// The campaign's shop, inventory, settings, tutorials and pause menu (issue 8), from the lobby's top border.
+public class LobbyShopTests
+{
+	static string Run(string script, string dataDir) { return Player.Run(LobbyTests.ToLobby + script, "Scene Title", dataDir); }
+
+	static string After(string output, string command) { return LobbyTests.After(output, command); }
+
+	[Fact]
+	public void ShopSellsWeaponsArmorItemsForGoldOrCashAndResourcesForCash()
+	{
+		string output = Run("tap buttonShop\nwait 1\ntap uiItemDetail/buttonBuy\nframes 2\ntap buttonYes\nframes 2\nscreen\ntap buttonYes\nframes 2\n"
+			+ "tap buttonTab3\nframes 2\ndrag listBack 0 60\nwait 1\ntap uiItemDetail/buttonBuy\nframes 2\ntap buttonYes\nframes 2\nscreen\ntap buttonNo\nframes 2\n"
+			+ "tap buttonTab4\nframes 2\ntap uiItemDetail/buttonBuy\nframes 2\ntap buttonYes\nframes 2\n"
+			+ "tap buttonBuyRes\nframes 2\ntap uiShopResource/buttonBuy0\nframes 2\ntap buttonYes\nframes 2\nscreen\n",
+			LobbyTests.Saved("PlayerData/level=4", "PlayerData/cash=20"));
+
+		Assert.Contains("message box: Pistol+ purchased.\\nEquip it now? [buttonYes, buttonNo]", output);
+		Assert.Contains("uiTopBorder/textGold: 700", output);
+		Assert.Contains("message box: Riot Armor purchased.\\nEquip it now? [buttonYes, buttonNo]", output);
+		string last = After(output, "tap uiShopResource/buttonBuy0");
+		Assert.Contains("uiShop/uiItemDetail/textName: HP Capsule", last);
+		Assert.Contains("uiTopBorder/textGold: 600", last);
+		Assert.Contains("uiTopBorder/textNaturalRes0: 700", last);
+		Assert.Contains("uiTopBorder/textCash: 5", last);
+	}
+
+	[Fact]
+	public void TooLittleCashOffersTheChargeWhoseUnpaidPurchaseAndFreeOfferGrantNothing()
+	{
+		string output = Run("tap buttonShop\nwait 1\ntap buttonBuyRes\nframes 2\ntap uiShopResource/buttonBuy0\nframes 2\nscreen\ntap buttonYes\nframes 2\n"
+			+ "tap uiShopCash/buttonBuy0\nframes 3\ntap uiShopCash/buttonFree\nframes 2\ntap uiShopCash/buttonClose\nframes 2\ntap uiShop/buttonFree\nframes 2\nscreen\n",
+			LobbyTests.Saved("PlayerData/cash=5"));
+
+		Assert.Contains("message box: Not enough cash. Charge cash now? [buttonYes, buttonNo]", output);
+		string charge = After(output, "tap uiShopCash/buttonBuy0");
+		Assert.Contains("[android] purchase store 0 item 01: unpaid", charge);
+		Assert.Contains("log: AlphaAdManager: no ad to show", After(output, "tap uiShopCash/buttonFree"));
+		Assert.Contains("log: AlphaAdManager: no ad to show", After(output, "tap uiShop/buttonFree"));
+		Assert.Contains("uiTopBorder/textCash: 5", After(output, "screen"));
+		Assert.Contains("uiTopBorder/textGold: 1000", After(output, "screen"));
+	}
+}
