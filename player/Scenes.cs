@@ -31,6 +31,13 @@ static class Scenes
 		{ "UI/UILoading", new[] { typeof(UILoading) } },
 	};
 
+	// Prefabs whose path starts so: what their placeholder carries besides.
+	static readonly Dictionary<string, Action<GameObject>> prefabKinds = new Dictionary<string, Action<GameObject>>
+	{
+		{ "Character/Hero/Prefab/fab_hero", PreviewHero },
+		{ "Weapon/Prefab/", go => Child(go, "bn_weapon") },
+	};
+
 	// The campaign's world map: the main camera looking down on the sectors (sector_01.., each a box WorldMapArea
 	// hit-tests), the buildings a selected sector raises (a box each), the sector panels; the UI camera over it.
 	static void Lobby()
@@ -133,6 +140,36 @@ static class Scenes
 			detail.textAdjValue[i].transform.parent = detail.panelRow[i].transform;
 		}
 		Cells(detail.listItemIcon, 5);
+		// The inventory: the tabs (three weapons, armor) and their icons, the list, the items carried, the detail rows.
+		UIInventory inventory = lobby.uiInventory;
+		Parts(inventory, "buttonTab", 4);
+		Parts(inventory, "iconList", 4);
+		Parts(inventory, "iconTabEmpty", 4);
+		Parts(inventory, "items", 1);
+		Parts(inventory, "panelMiscItem", 5);
+		Parts(inventory, "iconMiscItem", 5);
+		Parts(inventory, "textMiscQty", 5);
+		Parts(inventory, "panelRow", 4);
+		Parts(inventory, "textLabel", 4);
+		Parts(inventory, "textValue", 4);
+		Parts(inventory, "textAdjValue", 4);
+		foreach (AuiSprite icon in inventory.iconList) Cells(icon, 5);
+		Label(inventory.labelEquip, inventory.buttonEquip);
+		inventory.listBack.AddComponent<MeshRenderer>();
+		inventory.listBack.transform.localPosition = Vector3.zero;
+		inventory.listBack.transform.localScale = new Vector3(300f, 600f, 1f);
+		for (int i = 0; i < 5; i++)
+		{
+			inventory.iconMiscItem[i].transform.parent = inventory.panelMiscItem[i].transform;
+			inventory.textMiscQty[i].transform.parent = inventory.panelMiscItem[i].transform;
+		}
+		for (int i = 0; i < 4; i++)
+		{
+			inventory.textLabel[i].transform.parent = inventory.panelRow[i].transform;
+			inventory.textValue[i].transform.parent = inventory.panelRow[i].transform;
+			inventory.textAdjValue[i].transform.parent = inventory.panelRow[i].transform;
+		}
+
 		Parts(lobby.uiTopBorder.uiShopCash, "buttonBuy", 3);
 		Parts(lobby.uiTopBorder.uiShopGold, "buttonBuy", 3);
 		Parts(shop.uiShopResource, "buttonBuy", 3);
@@ -179,6 +216,24 @@ static class Scenes
 		f.SetValue(owner, list);
 	}
 
+	/// <summary>The hero the inventory shows: the shop's idle and event clips for each weapon, the point that holds the weapon.</summary>
+	static void PreviewHero(GameObject go)
+	{
+		Animation ani = go.AddComponent<Animation>();
+		foreach (string clip in new[] { "shop_idle", "shop_event01", "shop_event02" })
+			foreach (string suffix in new[] { "_P", "_S", "_R" })
+				ani.AddClip(new AnimationClip { name = clip + suffix, length = 1f }, clip + suffix);
+		Child(go, "dummy_weapon");
+	}
+
+	static GameObject Child(GameObject parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		go.transform.localPosition = Vector3.zero;
+		return go;
+	}
+
 	/// <summary>A sprite with N cells, as many as the icons its list picks from.</summary>
 	static void Cells(AuiSprite sprite, int n)
 	{
@@ -218,6 +273,8 @@ static class Scenes
 		Type[] types;
 		if (prefabs.TryGetValue(path, out types))
 			foreach (Type t in types) Fill(go.AddComponent(t), 0);
+		foreach (KeyValuePair<string, Action<GameObject>> kind in prefabKinds)
+			if (path.StartsWith(kind.Key)) { kind.Value(go); break; }
 		return go;
 	}
 

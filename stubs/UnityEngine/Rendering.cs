@@ -268,7 +268,7 @@ namespace UnityEngine
 		public AnimationClip clip;
 		public bool playAutomatically = true;
 		public WrapMode wrapMode;
-		readonly List<AnimationState> states = new List<AnimationState>();
+		List<AnimationState> states = new List<AnimationState>();	// a copy (Instantiate) keeps the clips
 		string playing;
 
 		public AnimationState this[string name]
