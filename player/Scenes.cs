@@ -29,6 +29,8 @@ static class Scenes
 	{
 		{ "UI/MessageBox", new[] { typeof(MessageView) } },
 		{ "UI/UILoading", new[] { typeof(UILoading) } },
+		{ "Interface/Prefabs/uiSettings", new[] { typeof(UISettings) } },
+		{ "Interface/Prefabs/uiTutorial", new[] { typeof(UITutorial) } },
 	};
 
 	// Prefabs whose path starts so: what their placeholder carries besides.
@@ -36,6 +38,8 @@ static class Scenes
 	{
 		{ "Character/Hero/Prefab/fab_hero", PreviewHero },
 		{ "Weapon/Prefab/", go => Child(go, "bn_weapon") },
+		{ "Interface/Prefabs/uiSettings", Settings },
+		{ "Interface/Prefabs/uiTutorial", go => Parts(go.GetComponent<UITutorial>(), "buttonPage", 4) },
 	};
 
 	// The campaign's world map: the main camera looking down on the sectors (sector_01.., each a box WorldMapArea
@@ -140,6 +144,12 @@ static class Scenes
 			detail.textAdjValue[i].transform.parent = detail.panelRow[i].transform;
 		}
 		Cells(detail.listItemIcon, 5);
+		// The campaign's pause menu has no log out (the campaign has no login; the World War lobby's menu has).
+		UnityEngine.Object.Destroy(lobby.uiPauseMenu.buttonLogout.gameObject);
+		UnityEngine.Object.Destroy(lobby.uiPauseMenu.textLogout.gameObject);
+		lobby.uiPauseMenu.buttonLogout = null;
+		lobby.uiPauseMenu.textLogout = null;
+
 		// The inventory: the tabs (three weapons, armor) and their icons, the list, the items carried, the detail rows.
 		UIInventory inventory = lobby.uiInventory;
 		Parts(inventory, "buttonTab", 4);
@@ -214,6 +224,17 @@ static class Scenes
 			list.SetValue(c, i);
 		}
 		f.SetValue(owner, list);
+	}
+
+	/// <summary>The settings: a button for each language of the string tables (English, Korean), the two volume knobs,
+	/// the two frames of the quality buttons that the reset's agreement box borrows.</summary>
+	static void Settings(GameObject go)
+	{
+		UISettings settings = go.GetComponent<UISettings>();
+		Parts(settings, "buttonLanguage", 2);
+		Parts(settings, "buttonVolume", 2);
+		Cells(settings.buttonLow, 2);
+		Cells(settings.buttonResetAgree, 2);
 	}
 
 	/// <summary>The hero the inventory shows: the shop's idle and event clips for each weapon, the point that holds the weapon.</summary>

@@ -22,14 +22,18 @@ static class View
 		throw new Exception("no active object \"" + path + "\"");
 	}
 
-	/// <summary>The camera that shows an object: the nearest camera above it, else the main camera.</summary>
+	/// <summary>The camera that shows an object: the nearest camera above it, else the UI camera for a window's part
+	/// (a window made from a prefab hangs at the root), else the main camera.</summary>
 	public static Camera CameraOf(GameObject go)
 	{
+		bool window = false;
 		for (Transform t = go.transform; t != null; t = t.parent)
 		{
 			Camera c = t.GetComponent<Camera>();
 			if (c != null) return c;
+			window |= t.GetComponent<AuiWindow>() != null;
 		}
+		if (window && AuiBase.uiCamera != null) return AuiBase.uiCamera;
 		Camera cam = Camera.main;
 		if (cam == null && Camera.allCameras.Length > 0) cam = Camera.allCameras[0];
 		if (cam == null) throw new Exception("no camera shows \"" + go.name + "\"");

@@ -59,7 +59,10 @@ namespace UnityEngine
 				foreach (Component c in go.components)
 					if (type.IsInstanceOfType(c)) list.Add(c);
 			}
-			return list.ToArray();
+			// The array is of the type asked for, so callers may cast it (as Transform[]).
+			Object[] found = (Object[])Array.CreateInstance(type, list.Count);
+			list.CopyTo(found);
+			return found;
 		}
 	}
 

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using Xunit;
 
 // The campaign's shop, inventory, settings, tutorials and pause menu (issue 8), from the lobby's top border.
@@ -57,5 +58,37 @@ public class LobbyShopTests
 		Assert.Contains("uiInventory/textAttack: 41", again);
 		Assert.Contains("uiInventory/textHp: 410", again);
 		Assert.Contains("uiInventory/textDefense: 20", again);
+	}
+
+	[Fact]
+	public void PauseMenuSettingsChangeLanguageQualityVolumesAimAndResetTheGame()
+	{
+		string dir = LobbyTests.Saved("PlayerData/cash=77");
+		string output = Run("tap buttonConfig\nframes 2\nscreen\ntap buttonResume\nframes 2\nscreen\n"
+			+ "tap buttonConfig\nframes 2\ntap buttonHelp\nframes 2\ntap uiTutorial(Clone)/buttonPage1\nframes 2\ntap uiTutorial(Clone)/buttonClose\nframes 2\n"
+			+ "tap buttonRanking\nframes 2\ntap buttonSettings\nframes 2\ntap buttonLanguage1\nframes 2\nscreen\ntap buttonLanguage0\nframes 2\n"
+			+ "tap buttonLow\nframes 2\ndrag backBgm 50 0\nframes 2\ndrag backFxs -50 0\nframes 2\ndrag backAim 100 0\nframes 2\n"
+			+ "tap buttonReset\nframes 2\nscreen\ntap buttonOk\nframes 2\ntap buttonResetAgree\nframes 2\ntap buttonReset\nframes 2\nscreen\n"
+			+ "tap buttonYes\nframes 2\nscreen\ntap buttonYes\nframes 2\ntap uiSettings(Clone)/buttonClose\nframes 2\n"
+			+ "tap buttonExit\nframes 2\nscreen\ntap buttonYes\nframes 3\n", dir);
+		string prefs = File.ReadAllText(Path.Combine(dir, "playerprefs.txt"));
+		string again = Run("wait 2\nscreen\n", dir);
+
+		Assert.Contains("uiPauseMenu/textResume: Resume", output);
+		string resumed = After(output, "tap buttonResume");
+		Assert.DoesNotContain("uiPauseMenu", resumed.Substring(0, resumed.IndexOf("> tap buttonConfig")));
+		Assert.DoesNotContain("[player] no active object", output);
+		string korean = After(output, "tap buttonLanguage1");
+		Assert.Contains("uiSettings(Clone)/labelConfig: 환경설정", korean);
+		Assert.Contains("uiSettings(Clone)/labelButtonClose: 닫기", korean);
+		Assert.Contains("uiSettings(Clone)/labelConfig: Settings", After(output, "tap buttonReset"));
+		Assert.Contains("message box: Please agree to the game record reset. [buttonOk]", output);
+		Assert.Contains("message box: A reset can never be undone.\\nDo you really want to reset? [buttonYes, buttonNo]", output);
+		Assert.Contains("message box: Exit the game? [buttonYes, buttonNo]", output);
+		Assert.Contains("[scene] loading \"Scene Title\"", After(output, "tap buttonExit"));
+		foreach (string setting in new[] { "language\t0", "quality\t0", "volumeBgm\t74", "volumeEffect\t24", "aimSensitivity\t75" })
+			Assert.Contains("UserSetting." + setting, prefs);
+		Assert.Contains("uiTopBorder/textCash: 10", again);
+		Assert.Contains("uiHelpMessage/textMessage: Master, zombies are approaching", again);
 	}
 }

@@ -94,7 +94,7 @@ public class UIPauseMenu : AuiWindow
 			GameObject resource = Instantiate(ResourceManager.Load("Interface/Prefabs", "uiSettings", typeof(GameObject)) as GameObject) as GameObject;
 			uiSettings = resource.GetComponent<UISettings>();
 		}
-		uiSettings.Show(true);
+		uiSettings.Show(isIngame);
 	}
 	
 	void OnHelpClick(AuiButton button)
