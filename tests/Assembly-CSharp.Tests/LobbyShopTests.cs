@@ -91,4 +91,23 @@ public class LobbyShopTests
 		Assert.Contains("uiTopBorder/textCash: 10", again);
 		Assert.Contains("uiHelpMessage/textMessage: Master, zombies are approaching", again);
 	}
+
+	[Fact]
+	public void StarsOfAWorldWarAccountAreExchangedForCashThroughItsLogin()
+	{
+		string proxy;
+		GameServer.Server server = Player.StartServer(out proxy);
+		GameServer.Account a = new GameServer.Account { useridx = "900", id = "ann@example.com", password = "pass1", userName = "Annie", countryCode = "kr", team = 1 };
+		a.gameData["star"] = "30";
+		lock (server.sync) server.accounts.Add(a);
+
+		string output = Player.Run(LobbyTests.ToLobby + "tap buttonChargeCash\nframes 2\ntap uiShopCash/buttonBuy2\nwait 2\n"
+			+ "tap uiLogin/textUserID\ntype ann@example.com\ntype pass1\nwait 2\nscreen\ntap buttonYes\nwait 2\ntap uiShopCash/buttonClose\nwait 1\nscreen\n",
+			"Scene Title", LobbyTests.Saved(), proxy);
+		server.Stop();
+
+		Assert.Contains("message box: Annie has 30 stars.\\n\\nExchange 10 stars for 10 cash? [buttonYes, buttonNo]", After(output, "type pass1"));
+		Assert.Contains("uiTopBorder/textCash: 20", After(output, "tap buttonYes"));
+		lock (server.sync) Assert.Equal("20", a.gameData["star"]);
+	}
 }
