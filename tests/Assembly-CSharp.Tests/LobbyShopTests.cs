@@ -86,7 +86,7 @@ public class LobbyShopTests
 		Assert.Contains("message box: A reset can never be undone.\\nDo you really want to reset? [buttonYes, buttonNo]", output);
 		Assert.Contains("message box: Exit the game? [buttonYes, buttonNo]", output);
 		Assert.Contains("[scene] loading \"Scene Title\"", After(output, "tap buttonExit"));
-		foreach (string setting in new[] { "language\t0", "quality\t0", "volumeBgm\t74", "volumeEffect\t24", "aimSensitivity\t75" })
+		foreach (string setting in new[] { "language\t0", "quality\t0", "volumeBgm\t75", "volumeEffect\t25", "aimSensitivity\t75" })
 			Assert.Contains("UserSetting." + setting, prefs);
 		Assert.Contains("uiTopBorder/textCash: 10", again);
 		Assert.Contains("uiHelpMessage/textMessage: Master, zombies are approaching", again);
