@@ -33,6 +33,13 @@ static class Scenes
 		{ "UI/UILoading", new[] { typeof(UILoading) } },
 		{ "Interface/Prefabs/uiSettings", new[] { typeof(UISettings) } },
 		{ "Interface/Prefabs/uiTutorial", new[] { typeof(UITutorial) } },
+		{ "Interface/Prefabs/uiTutorialSector1", new[] { typeof(UITutorialSector1) } },
+		{ "Interface/Prefabs/uiTutorialSector1_Mission", new[] { typeof(UITutorialSector1_Mission) } },
+		{ "Interface/Prefabs/uiTutorialSector1_Recruit", new[] { typeof(UITutorialSector1_Recruit) } },
+		{ "Interface/Prefabs/uiTutorialSector2", new[] { typeof(UITutorialSector2) } },
+		{ "Interface/Prefabs/uiTutorialSector2_Mission", new[] { typeof(UITutorialSector2_Mission) } },
+		{ "Interface/Prefabs/uiTutorialSector3", new[] { typeof(UITutorialSector3) } },
+		{ "Interface/Prefabs/uiTutorialStore", new[] { typeof(UITutorialStore) } },
 	};
 
 	// Prefabs whose path starts so: what their placeholder carries besides.
@@ -41,6 +48,13 @@ static class Scenes
 		{ "Character/Hero/Prefab/fab_hero", PreviewHero },
 		{ "Weapon/Prefab/", go => Child(go, "bn_weapon") },
 		{ "Interface/Prefabs/uiSettings", Settings },
+		{ "Interface/Prefabs/uiTutorialSector1_Mission", go => Steps(go, 2) },
+		{ "Interface/Prefabs/uiTutorialSector1_Recruit", go => Steps(go, 7) },
+		{ "Interface/Prefabs/uiTutorialSector1", go => Steps(go, 19) },
+		{ "Interface/Prefabs/uiTutorialSector2_Mission", go => Steps(go, 2) },
+		{ "Interface/Prefabs/uiTutorialSector2", go => Steps(go, 16) },
+		{ "Interface/Prefabs/uiTutorialSector3", go => Steps(go, 2) },
+		{ "Interface/Prefabs/uiTutorialStore", go => Steps(go, 9) },
 		{ "Interface/Prefabs/uiTutorial", go => Parts(go.GetComponent<UITutorial>(), "buttonPage", 4) },
 	};
 
@@ -112,6 +126,8 @@ static class Scenes
 		objects.prefabEmpty = MapObject("empty");
 		map.worldMapBuildings = new[] { building };
 		map.worldMapZombie = new[] { Root<WorldMapZombie>("WorldMapZombie") };
+		// The tips a campaign past its tutorial is shown at the lobby's start, in the lobby's help message.
+		Root<SingleGameTip>("SingleGameTip").uiHelpMessage = lobby.uiHelpMessage;
 
 		// The windows' lists: the resources of the top border, the cost lines, the panels each window copies from its first.
 		Parts(lobby.uiTopBorder, "textNaturalRes", 3);
@@ -248,6 +264,13 @@ static class Scenes
 		Parts(settings, "buttonVolume", 2);
 		Cells(settings.buttonLow, 2);
 		Cells(settings.buttonResetAgree, 2);
+	}
+
+	/// <summary>A lobby tutorial: its steps "Step 1".."Step N", each a text, a touch hint and the button laid over the thing to touch.</summary>
+	static void Steps(GameObject go, int n)
+	{
+		for (int i = 1; i <= n; i++)
+			Fill(Child(go, "Step " + i).AddComponent<UIBasicTutorialStep>(), 1);
 	}
 
 	/// <summary>The hero the inventory shows: the shop's idle and event clips for each weapon, the point that holds the weapon.</summary>

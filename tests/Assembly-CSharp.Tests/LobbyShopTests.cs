@@ -16,7 +16,7 @@ public class LobbyShopTests
 			+ "tap buttonTab3\nframes 2\ndrag listBack 0 60\nwait 1\ntap uiItemDetail/buttonBuy\nframes 2\ntap buttonYes\nframes 2\nscreen\ntap buttonNo\nframes 2\n"
 			+ "tap buttonTab4\nframes 2\ntap uiItemDetail/buttonBuy\nframes 2\ntap buttonYes\nframes 2\n"
 			+ "tap buttonBuyRes\nframes 2\ntap uiShopResource/buttonBuy0\nframes 2\ntap buttonYes\nframes 2\nscreen\n",
-			LobbyTests.Saved("PlayerData/level=4", "PlayerData/cash=20"));
+			LobbyTests.Saved("PlayerData/level=4", "PlayerData/lastLevelGold=5", "PlayerData/cash=20"));
 
 		Assert.Contains("message box: Pistol+ purchased.\\nEquip it now? [buttonYes, buttonNo]", output);
 		Assert.Contains("uiTopBorder/textGold: 700", output);
@@ -24,7 +24,7 @@ public class LobbyShopTests
 		string last = After(output, "tap uiShopResource/buttonBuy0");
 		Assert.Contains("uiShop/uiItemDetail/textName: HP Capsule", last);
 		Assert.Contains("uiTopBorder/textGold: 600", last);
-		Assert.Contains("uiTopBorder/textNaturalRes0: 700", last);
+		Assert.Contains("uiTopBorder/textNaturalRes0: 900", last);
 		Assert.Contains("uiTopBorder/textCash: 5", last);
 	}
 
@@ -47,7 +47,7 @@ public class LobbyShopTests
 	[Fact]
 	public void InventoryTabsEquipAWeaponAndArmorAndKeepThemAfterARestart()
 	{
-		string dir = LobbyTests.Saved("PlayerData/level=4", "PlayerData/equipmentCount=6", "PlayerData/equipment=2001,2101,2201,1001,2004,1004");
+		string dir = LobbyTests.Saved("PlayerData/level=4", "PlayerData/lastLevelGold=5", "PlayerData/equipmentCount=6", "PlayerData/equipment=2001,2101,2201,1001,2004,1004");
 		string output = Run("tap buttonInventory\nwait 1\nscreen\ndrag listBack 0 40\nwait 1\ntap buttonEquip\nwait 1\nscreen\n"
 			+ "tap buttonTab3\nwait 1\ndrag listBack 0 60\nwait 1\ntap buttonEquip\nwait 1\nscreen\n", dir);
 		string again = Run("tap buttonInventory\nwait 1\nscreen\n", dir);
@@ -88,7 +88,7 @@ public class LobbyShopTests
 		Assert.Contains("[scene] loading \"Scene Title\"", After(output, "tap buttonExit"));
 		foreach (string setting in new[] { "language\t0", "quality\t0", "volumeBgm\t75", "volumeEffect\t25", "aimSensitivity\t75" })
 			Assert.Contains("UserSetting." + setting, prefs);
-		Assert.Contains("uiTopBorder/textCash: 10", again);
+		Assert.Contains("uiTopBorder/textCash: 50", again);
 		Assert.Contains("uiHelpMessage/textMessage: Master, zombies are approaching", again);
 	}
 
@@ -107,7 +107,33 @@ public class LobbyShopTests
 		server.Stop();
 
 		Assert.Contains("message box: Annie has 30 stars.\\n\\nExchange 10 stars for 10 cash? [buttonYes, buttonNo]", After(output, "type pass1"));
-		Assert.Contains("uiTopBorder/textCash: 20", After(output, "tap buttonYes"));
+		Assert.Contains("uiTopBorder/textCash: 60", After(output, "tap buttonYes"));
 		lock (server.sync) Assert.Equal("20", a.gameData["star"]);
+	}
+
+	[Fact]
+	public void NewCampaignTutorialShowsEachStepAndTheNextFollowsItsButton()
+	{
+		string output = Run("wait 10\nscreen\ntap uiHelpMessage/buttonClose\nwait 10\nscreen\ntap uiHelpMessage/buttonClose\nwait 1\n", Player.NewDataDir());
+
+		Assert.Contains("uiHelpMessage/textMessage: Master, zombies are approaching \\n to attack the base. \\n\\nIf we lose our last base, there is no hope for mankind.", output);
+		string second = After(output, "wait 10");
+		Assert.Contains("uiHelpMessage/textMessage: Every soldier is ready to risk his life \\n to hold this base. \\n\\n Give the order to deploy!", second);
+		// The third step sends the new campaign to its first defense battle.
+		Assert.Contains("[scene] loading \"Scene Game\"", second);
+	}
+
+	[Fact]
+	public void GameTipsShowTheirPagesOneAButtonAndTheNextTipAfterARestart()
+	{
+		string dir = LobbyTests.Saved("PlayerData/curGameTip=0");
+		string output = Run("wait 10\nscreen\ntap uiHelpMessage/buttonClose\nwait 10\nscreen\ntap uiHelpMessage/buttonClose\nwait 1\nscreen\n", dir);
+		string again = Run("wait 10\nscreen\n", dir);
+
+		Assert.Contains("uiHelpMessage/textMessage: Master, don't forget to reinforce your troops.", output);
+		Assert.Contains("uiHelpMessage/textMessage: Also, to reinforce many troops at once,", After(output, "wait 10"));
+		Assert.DoesNotContain("uiHelpMessage", After(output, "wait 1"));
+		Assert.Contains("uiHelpMessage/textMessage: ", again);
+		Assert.DoesNotContain("don't forget to reinforce", again);
 	}
 }

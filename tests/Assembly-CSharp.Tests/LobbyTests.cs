@@ -13,7 +13,8 @@ public class LobbyTests
 	internal static string Saved(params string[] entries)
 	{
 		string dir = Player.NewDataDir();
-		string value = "PlayerData\t\nPlayerData/tutorialMode\t0\nSectorData/sector0/side\t0\n";
+		// Past its tutorial and the game tips, which would otherwise greet the lobby.
+		string value = "PlayerData\t\nPlayerData/tutorialMode\t0\nPlayerData/curGameTip\t12\nSectorData/sector0/side\t0\n";
 		foreach (string e in entries) value += e.Replace('=', '\t') + "\n";
 		File.WriteAllText(Path.Combine(dir, "playerprefs.txt"),
 			"DataRegistry\t" + value.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n") + "\n");
@@ -60,9 +61,9 @@ public class LobbyTests
 		string building = After(output, "tap uiBuildingHud/panelBuilding/buttonBuild");
 		Assert.Contains("uiUnderConstHud/textPeriod: 2m", building);
 		Assert.Contains("uiTopBorder/textGold: 800", building);
-		Assert.Contains("uiTopBorder/textNaturalRes0: 100", building);
+		Assert.Contains("uiTopBorder/textNaturalRes0: 300", building);
 		string built = After(output, "tap uiUnderConstHud/buttonInstant");
-		Assert.Contains("uiTopBorder/textCash: 0", built);
+		Assert.Contains("uiTopBorder/textCash: 40", built);
 		Assert.Contains("uiSectorHud/labelBuildingName: Supply Depot", built);
 		Assert.Contains("message box: Demolish Supply Depot? [buttonYes, buttonNo]", After(output, "tap uiSupplyDepot/buttonDestroy"));
 		string destroyed = After(output, "tap buttonYes");
@@ -93,7 +94,7 @@ public class LobbyTests
 		Assert.Contains("uiTopBorder/textSoldiers: 5/10", output);
 		string later = After(output, "wait 6");
 		Assert.Contains("ProcLobby/uiChatMsg/panelLine/textChatMsg: Mineral 19 produced (Sector 1)", later);
-		Assert.Contains("uiTopBorder/textNaturalRes0: 219", later);
+		Assert.Contains("uiTopBorder/textNaturalRes0: 419", later);
 	}
 
 	[Fact]
@@ -170,6 +171,6 @@ public class LobbyTests
 		string output = Run("screen\n", dir);
 
 		Assert.Contains("uiTopBorder/textGold: 900", output);
-		Assert.Contains("uiTopBorder/textNaturalRes0: 150", output);
+		Assert.Contains("uiTopBorder/textNaturalRes0: 350", output);
 	}
 }
