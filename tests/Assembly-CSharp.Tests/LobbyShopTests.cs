@@ -112,6 +112,20 @@ public class LobbyShopTests
 	}
 
 	[Fact]
+	public void TopBordersWorldWarButtonAsksAndOpensWorldWarsLogin()
+	{
+		string proxy;
+		GameServer.Server server = Player.StartServer(out proxy);
+		string output = Player.Run(LobbyTests.ToLobby + "tap buttonWorldWar\nframes 2\nscreen\ntap buttonYes\nwait 3\nscreen\n", "Scene Title", LobbyTests.Saved(), proxy);
+		server.Stop();
+
+		Assert.Contains("message box: Go to World War? [buttonYes, buttonNo]", output);
+		string world = After(output, "tap buttonYes");
+		Assert.Contains("[scene] loading \"Scene MultiLobby\"", world);
+		Assert.Contains("uiLogin/labelLogin: Log In", world);
+	}
+
+	[Fact]
 	public void NewCampaignTutorialShowsEachStepAndTheNextFollowsItsButton()
 	{
 		string output = Run("wait 10\nscreen\ntap uiHelpMessage/buttonClose\nwait 10\nscreen\ntap uiHelpMessage/buttonClose\nwait 1\n", Player.NewDataDir());
