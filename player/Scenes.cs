@@ -161,6 +161,7 @@ static class Scenes
 		Parts(detail, "listWeaponIcon", 5);
 		foreach (AuiSprite icon in detail.listWeaponIcon) Cells(icon, 5);
 		Cells(detail.listArmorIcon, 5);
+		Cells(detail.listItemIcon, 5);
 		// The detail's texts sit in the panels it shows and hides.
 		detail.textRequired.transform.parent = detail.panelRequired.transform;
 		detail.textEquipOwned.transform.parent = detail.panelEquipped.transform;
@@ -172,13 +173,6 @@ static class Scenes
 			detail.textValue[i].transform.parent = detail.panelRow[i].transform;
 			detail.textAdjValue[i].transform.parent = detail.panelRow[i].transform;
 		}
-		Cells(detail.listItemIcon, 5);
-		// The campaign's pause menu has no log out (the campaign has no login; the World War lobby's menu has).
-		UnityEngine.Object.Destroy(lobby.uiPauseMenu.buttonLogout.gameObject);
-		UnityEngine.Object.Destroy(lobby.uiPauseMenu.textLogout.gameObject);
-		lobby.uiPauseMenu.buttonLogout = null;
-		lobby.uiPauseMenu.textLogout = null;
-
 		// The inventory: the tabs (three weapons, armor) and their icons, the list, the items carried, the detail rows.
 		UIInventory inventory = lobby.uiInventory;
 		Parts(inventory, "buttonTab", 4);
@@ -209,9 +203,16 @@ static class Scenes
 			inventory.textAdjValue[i].transform.parent = inventory.panelRow[i].transform;
 		}
 
+		// The charge shops' three offers each.
 		Parts(lobby.uiTopBorder.uiShopCash, "buttonBuy", 3);
 		Parts(lobby.uiTopBorder.uiShopGold, "buttonBuy", 3);
 		Parts(shop.uiShopResource, "buttonBuy", 3);
+
+		// The campaign's pause menu has no log out: the campaign has no login (the menu's log out is World War's).
+		UnityEngine.Object.Destroy(lobby.uiPauseMenu.buttonLogout.gameObject);
+		UnityEngine.Object.Destroy(lobby.uiPauseMenu.textLogout.gameObject);
+		lobby.uiPauseMenu.buttonLogout = null;
+		lobby.uiPauseMenu.textLogout = null;
 
 		UISectorInfo info = lobby.uiSectorInfo;
 		info.mapArea = map;

@@ -60,7 +60,7 @@ namespace UnityEngine
 					if (type.IsInstanceOfType(c)) list.Add(c);
 			}
 			// The array is of the type asked for, so callers may cast it (as Transform[]).
-			Object[] found = (Object[])Array.CreateInstance(type, list.Count);
+			Object[] found = (Object[])Array.CreateInstance(typeof(Object).IsAssignableFrom(type) ? type : typeof(Object), list.Count);
 			list.CopyTo(found);
 			return found;
 		}
