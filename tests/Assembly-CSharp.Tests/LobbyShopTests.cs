@@ -112,6 +112,25 @@ public class LobbyShopTests
 	}
 
 	[Fact]
+	public void TooFewStarsOfferWorldWarInsteadOfTheExchange()
+	{
+		string proxy;
+		GameServer.Server server = Player.StartServer(out proxy);
+		GameServer.Account a = new GameServer.Account { useridx = "900", id = "ann@example.com", password = "pass1", userName = "Annie", countryCode = "kr", team = 1 };
+		a.gameData["star"] = "5";
+		lock (server.sync) server.accounts.Add(a);
+
+		string output = Player.Run(LobbyTests.ToLobby + "tap buttonChargeGold\nframes 2\ntap uiShopGold/buttonBuy2\nwait 2\n"
+			+ "tap uiLogin/textUserID\ntype ann@example.com\ntype pass1\nwait 2\nscreen\ntap buttonYes\nwait 2\n",
+			"Scene Title", LobbyTests.Saved(), proxy);
+		server.Stop();
+
+		Assert.Contains("message box: Annie has 5 stars.\\n\\n", output);
+		Assert.Contains("[scene] loading \"Scene MultiLobby\"", After(output, "tap buttonYes"));
+		lock (server.sync) Assert.Equal("5", a.gameData["star"]);
+	}
+
+	[Fact]
 	public void TopBordersWorldWarButtonAsksAndOpensWorldWarsLogin()
 	{
 		string proxy;
