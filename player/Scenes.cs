@@ -32,6 +32,30 @@ static class Scenes
 		{ "UI/MessageBox", new[] { typeof(MessageView) } },
 		{ "UI/UILoading", new[] { typeof(UILoading) } },
 		{ "Interface/Prefabs/uiSettings", new[] { typeof(UISettings) } },
+		{ "Interface/Prefabs/uiTutorial", new[] { typeof(UITutorial) } },
+		{ "Interface/Prefabs/uiTutorialSector1", new[] { typeof(UITutorialSector1) } },
+		{ "Interface/Prefabs/uiTutorialSector1_Mission", new[] { typeof(UITutorialSector1_Mission) } },
+		{ "Interface/Prefabs/uiTutorialSector1_Recruit", new[] { typeof(UITutorialSector1_Recruit) } },
+		{ "Interface/Prefabs/uiTutorialSector2", new[] { typeof(UITutorialSector2) } },
+		{ "Interface/Prefabs/uiTutorialSector2_Mission", new[] { typeof(UITutorialSector2_Mission) } },
+		{ "Interface/Prefabs/uiTutorialSector3", new[] { typeof(UITutorialSector3) } },
+		{ "Interface/Prefabs/uiTutorialStore", new[] { typeof(UITutorialStore) } },
+	};
+
+	// Prefabs whose path starts so: what their placeholder carries besides.
+	static readonly Dictionary<string, Action<GameObject>> prefabKinds = new Dictionary<string, Action<GameObject>>
+	{
+		{ "Character/Hero/Prefab/fab_hero", HeroPreview },
+		{ "Weapon/Prefab/", go => Child(go, "bn_weapon") },
+		{ "Interface/Prefabs/uiSettings", Settings },
+		{ "Interface/Prefabs/uiTutorialSector1_Mission", go => Steps(go, 2) },
+		{ "Interface/Prefabs/uiTutorialSector1_Recruit", go => Steps(go, 7) },
+		{ "Interface/Prefabs/uiTutorialSector1", go => Steps(go, 19) },
+		{ "Interface/Prefabs/uiTutorialSector2_Mission", go => Steps(go, 2) },
+		{ "Interface/Prefabs/uiTutorialSector2", go => Steps(go, 16) },
+		{ "Interface/Prefabs/uiTutorialSector3", go => Steps(go, 2) },
+		{ "Interface/Prefabs/uiTutorialStore", go => Steps(go, 9) },
+		{ "Interface/Prefabs/uiTutorial", go => Parts(go.GetComponent<UITutorial>(), "buttonPage", 4) },
 	};
 
 	// World War's lobby: its windows hang under the UI camera; team selection and the map have a part for each of the 3 teams,
@@ -133,6 +157,8 @@ static class Scenes
 		objects.prefabEmpty = MapObject("empty");
 		map.worldMapBuildings = new[] { building };
 		map.worldMapZombie = new[] { Root<WorldMapZombie>("WorldMapZombie") };
+		// The tips a campaign past its tutorial is shown at the lobby's start, in the lobby's help message.
+		Root<SingleGameTip>("SingleGameTip").uiHelpMessage = lobby.uiHelpMessage;
 
 		// The windows' lists: the resources of the top border, the cost lines, the panels each window copies from its first.
 		Parts(lobby.uiTopBorder, "textNaturalRes", 3);
@@ -147,6 +173,77 @@ static class Scenes
 		Parts(lobby.uiChatMsg, "textMsgColor", (int)UIChatMsg.MessageType.max);
 
 		lobby.uiOperationMsg.backOperMsg.AddComponent<MeshRenderer>();
+
+		// The shop: its tabs (weapon kinds, armor, items), the list it copies from its first line, the icons of each tab.
+		UIShop shop = lobby.uiShop;
+		Parts(shop, "buttonTab", 5);
+		Parts(shop, "iconList", 5);
+		Parts(shop, "items", 1);
+		shop.listBack.AddComponent<MeshRenderer>();
+		shop.listBack.transform.localPosition = Vector3.zero;
+		shop.listBack.transform.localScale = new Vector3(300f, 600f, 1f);
+		foreach (AuiSprite icon in shop.iconList) Icons(icon);
+		UIItemDetail detail = shop.uiItemDetail;
+		detail.uiShop = shop;
+		Parts(detail, "panelRow", 3);
+		Parts(detail, "textLabel", 3);
+		Parts(detail, "textValue", 3);
+		Parts(detail, "textAdjValue", 3);
+		Parts(detail, "listWeaponIcon", 5);
+		foreach (AuiSprite icon in detail.listWeaponIcon) Icons(icon);
+		Icons(detail.listArmorIcon);
+		Icons(detail.listItemIcon);
+		// The detail's texts sit in the panels it shows and hides.
+		detail.textRequired.transform.parent = detail.panelRequired.transform;
+		detail.textEquipOwned.transform.parent = detail.panelEquipped.transform;
+		detail.labelOwned.transform.parent = detail.panelOwned.transform;
+		detail.textOwned.transform.parent = detail.panelOwned.transform;
+		for (int i = 0; i < 3; i++)
+		{
+			detail.textLabel[i].transform.parent = detail.panelRow[i].transform;
+			detail.textValue[i].transform.parent = detail.panelRow[i].transform;
+			detail.textAdjValue[i].transform.parent = detail.panelRow[i].transform;
+		}
+		// The inventory: the tabs (three weapons, armor) and their icons, the list, the items carried, the detail rows.
+		UIInventory inventory = lobby.uiInventory;
+		Parts(inventory, "buttonTab", 4);
+		Parts(inventory, "iconList", 4);
+		Parts(inventory, "iconTabEmpty", 4);
+		Parts(inventory, "items", 1);
+		Parts(inventory, "panelMiscItem", 5);
+		Parts(inventory, "iconMiscItem", 5);
+		Parts(inventory, "textMiscQty", 5);
+		Parts(inventory, "panelRow", 4);
+		Parts(inventory, "textLabel", 4);
+		Parts(inventory, "textValue", 4);
+		Parts(inventory, "textAdjValue", 4);
+		foreach (AuiSprite icon in inventory.iconList) Icons(icon);
+		Label(inventory.labelEquip, inventory.buttonEquip);
+		inventory.listBack.AddComponent<MeshRenderer>();
+		inventory.listBack.transform.localPosition = Vector3.zero;
+		inventory.listBack.transform.localScale = new Vector3(300f, 600f, 1f);
+		for (int i = 0; i < 5; i++)
+		{
+			inventory.iconMiscItem[i].transform.parent = inventory.panelMiscItem[i].transform;
+			inventory.textMiscQty[i].transform.parent = inventory.panelMiscItem[i].transform;
+		}
+		for (int i = 0; i < 4; i++)
+		{
+			inventory.textLabel[i].transform.parent = inventory.panelRow[i].transform;
+			inventory.textValue[i].transform.parent = inventory.panelRow[i].transform;
+			inventory.textAdjValue[i].transform.parent = inventory.panelRow[i].transform;
+		}
+
+		// The charge shops' three offers each.
+		Parts(lobby.uiTopBorder.uiShopCash, "buttonBuy", 3);
+		Parts(lobby.uiTopBorder.uiShopGold, "buttonBuy", 3);
+		Parts(shop.uiShopResource, "buttonBuy", 3);
+
+		// The campaign's pause menu has no log out: the campaign has no login (the menu's log out is World War's).
+		UnityEngine.Object.Destroy(lobby.uiPauseMenu.buttonLogout.gameObject);
+		UnityEngine.Object.Destroy(lobby.uiPauseMenu.textLogout.gameObject);
+		lobby.uiPauseMenu.buttonLogout = null;
+		lobby.uiPauseMenu.textLogout = null;
 
 		UISectorInfo info = lobby.uiSectorInfo;
 		info.mapArea = map;
@@ -223,6 +320,21 @@ static class Scenes
 		}
 	}
 
+	/// <summary>A lobby tutorial: its steps "Step 1".."Step N", each a text, a touch hint and the button laid over the thing to touch.</summary>
+	static void Steps(GameObject go, int n)
+	{
+		for (int i = 1; i <= n; i++)
+			Fill(Child(go, "Step " + i).AddComponent<UIBasicTutorialStep>(), 1);
+	}
+
+	static GameObject Child(GameObject parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		go.transform.localPosition = Vector3.zero;
+		return go;
+	}
+
 	/// <summary>A sheet of icons: a cell for each of the 5 items of a kind.</summary>
 	static void Icons(AuiSprite sheet)
 	{
@@ -264,17 +376,10 @@ static class Scenes
 		Type[] types;
 		if (prefabs.TryGetValue(path, out types))
 			foreach (Type t in types) Fill(go.AddComponent(t), 0);
-		Action<GameObject> parts;
-		if (prefabParts.TryGetValue(path, out parts)) parts(go);
+		foreach (KeyValuePair<string, Action<GameObject>> kind in prefabKinds)
+			if (path.StartsWith(kind.Key)) { kind.Value(go); break; }
 		return go;
 	}
-
-	// Prefabs with more parts than their fields: lists, frames, the clips and bones the code plays and looks up.
-	static readonly Dictionary<string, Action<GameObject>> prefabParts = new Dictionary<string, Action<GameObject>>
-	{
-		{ "Character/Hero/Prefab/fab_hero1001", HeroPreview },
-		{ "Interface/Prefabs/uiSettings", Settings },
-	};
 
 	/// <summary>The settings: the music and sound volume knobs, a button for each language, two frames (off, on) for the check buttons.</summary>
 	static void Settings(GameObject go)

@@ -10,9 +10,9 @@ public class WebStartTests
 		GameServer.Server server = Player.StartServer(out proxy);
 		List<string> log = new List<string>();
 		server.log = delegate(string line) { lock (log) log.Add(line); };
-		// The page's account has a campaign saved past its tutorial (a campaign in its tutorial is not saved).
+		// The page's account has a campaign saved past its tutorial (a campaign in its tutorial is not saved) and its tips.
 		lock (server.sync) server.playData["100000"] = new Dictionary<string, string> {
-			{ "PlayerData", "" }, { "PlayerData/tutorialMode", "0" }, { "SectorData/sector0/side", "0" } };
+			{ "PlayerData", "" }, { "PlayerData/tutorialMode", "0" }, { "PlayerData/curGameTip", "12" }, { "SectorData/sector0/side", "0" } };
 		const string toLobby = "frames 10\ntap buttonStandalone\nframes 3\ntap 10 10\nwait 3\n";
 		try
 		{
@@ -25,7 +25,7 @@ public class WebStartTests
 			lock (log) Assert.Equal(new[] { "command.aspx 201 0", "command.aspx 200 0", "command.aspx 201 0" }, log);
 			lock (server.sync) Assert.Equal("900", server.playData["100000"]["PlayerData/gold"]);
 			Assert.Contains("uiTopBorder/textGold: 900", second);
-			Assert.Contains("uiTopBorder/textNaturalRes0: 150", second);
+			Assert.Contains("uiTopBorder/textNaturalRes0: 350", second);
 		}
 		finally
 		{

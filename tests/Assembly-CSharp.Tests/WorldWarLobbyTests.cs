@@ -150,10 +150,10 @@ public class WorldWarLobbyTests
 		Account a = Ann(server, 15);
 		a.personalData = "5:1001:2001:2101:2201:1:1:1:1";
 
-		// The pistols' second row is the Magnum (10 stars); the shotguns' first the Auto Shotgun (20 stars); the items' first 3 Stimpacks (1 star).
+		// The pistols' second row is the Magnum (10 stars), as the shotguns' is the Auto Shotgun (20 stars); the items' first 3 Stimpacks (1 star).
 		string output = Player.Run(login + "wait 4\ntap uiWinnerTeam/buttonClose\ntap buttonShop\ntap items(Clone)\nwait 1\nscreen\n"
-			+ "tap uiItemDetail/buttonBuy\ntap buttonYes\nframes 5\ntap uiStore/buttonTab1\nframes 2\ntap uiItemDetail/buttonBuy\nscreen\n"
-			+ "tap buttonNo\ntap uiStore/buttonTab4\nframes 2\ntap uiItemDetail/buttonBuy\ntap buttonYes\nframes 5\nscreen\n",
+			+ "tap uiItemDetail/buttonBuy\ntap buttonYes\nframes 5\ntap uiStore/buttonTab4\nframes 2\ntap uiItemDetail/buttonBuy\ntap buttonYes\nframes 5\nscreen\n"
+			+ "tap uiStore/buttonTab1\nframes 2\ntap items(Clone)\nwait 1\ntap uiItemDetail/buttonBuy\nscreen\ntap buttonNo\n",
 			"Scene MultiLobby", Seen(), proxy);
 		server.Stop();
 

@@ -1,0 +1,172 @@
+using System;
+using System.IO;
+using Xunit;
+
+// The campaign's shop, inventory, settings, tutorials and pause menu (issue 8), from the lobby's top border.
+public class LobbyShopTests
+{
+	static string Run(string script, string dataDir) { return Player.Run(LobbyTests.ToLobby + script, "Scene Title", dataDir); }
+
+	static string After(string output, string command) { return LobbyTests.After(output, command); }
+
+	[Fact]
+	public void ShopSellsWeaponsArmorItemsForGoldOrCashAndResourcesForCash()
+	{
+		string output = Run("tap buttonShop\nwait 1\ntap uiItemDetail/buttonBuy\nframes 2\ntap buttonYes\nframes 2\nscreen\ntap buttonYes\nframes 2\n"
+			+ "tap buttonTab3\nframes 2\ndrag listBack 0 60\nwait 1\ntap uiItemDetail/buttonBuy\nframes 2\ntap buttonYes\nframes 2\nscreen\ntap buttonNo\nframes 2\n"
+			+ "tap buttonTab4\nframes 2\ntap uiItemDetail/buttonBuy\nframes 2\ntap buttonYes\nframes 2\n"
+			+ "tap buttonBuyRes\nframes 2\ntap uiShopResource/buttonBuy0\nframes 2\ntap buttonYes\nframes 2\nscreen\n",
+			LobbyTests.Saved("PlayerData/level=4", "PlayerData/lastLevelGold=5", "PlayerData/cash=20"));
+
+		Assert.Contains("message box: Pistol+ purchased.\\nEquip it now? [buttonYes, buttonNo]", output);
+		Assert.Contains("uiTopBorder/textGold: 700", output);
+		Assert.Contains("message box: Riot Armor purchased.\\nEquip it now? [buttonYes, buttonNo]", output);
+		string last = After(output, "tap uiShopResource/buttonBuy0");
+		Assert.Contains("uiShop/uiItemDetail/textName: HP Capsule", last);
+		Assert.Contains("uiTopBorder/textGold: 600", last);
+		Assert.Contains("uiTopBorder/textNaturalRes0: 900", last);
+		Assert.Contains("uiTopBorder/textCash: 5", last);
+	}
+
+	[Fact]
+	public void TooLittleCashOffersTheChargeWhoseUnpaidPurchaseAndFreeOfferGrantNothing()
+	{
+		string output = Run("tap buttonShop\nwait 1\ntap buttonBuyRes\nframes 2\ntap uiShopResource/buttonBuy0\nframes 2\nscreen\ntap buttonYes\nframes 2\n"
+			+ "tap uiShopCash/buttonBuy0\nframes 3\ntap uiShopCash/buttonFree\nframes 2\ntap uiShopCash/buttonClose\nframes 2\ntap uiShop/buttonFree\nframes 2\nscreen\n",
+			LobbyTests.Saved("PlayerData/cash=5"));
+
+		Assert.Contains("message box: Not enough cash. Charge cash now? [buttonYes, buttonNo]", output);
+		string charge = After(output, "tap uiShopCash/buttonBuy0");
+		Assert.Contains("[android] purchase store 0 item 01: unpaid", charge);
+		Assert.Contains("log: AlphaAdManager: no ad to show", After(output, "tap uiShopCash/buttonFree"));
+		Assert.Contains("log: AlphaAdManager: no ad to show", After(output, "tap uiShop/buttonFree"));
+		Assert.Contains("uiTopBorder/textCash: 5", After(output, "screen"));
+		Assert.Contains("uiTopBorder/textGold: 1000", After(output, "screen"));
+	}
+
+	[Fact]
+	public void InventoryTabsEquipAWeaponAndArmorAndKeepThemAfterARestart()
+	{
+		string dir = LobbyTests.Saved("PlayerData/level=4", "PlayerData/lastLevelGold=5", "PlayerData/equipmentCount=6", "PlayerData/equipment=2001,2101,2201,1001,2004,1004");
+		string output = Run("tap buttonInventory\nwait 1\nscreen\ndrag listBack 0 40\nwait 1\ntap buttonEquip\nwait 1\nscreen\n"
+			+ "tap buttonTab3\nwait 1\ndrag listBack 0 60\nwait 1\ntap buttonEquip\nwait 1\nscreen\n", dir);
+		string again = Run("tap buttonInventory\nwait 1\nscreen\n", dir);
+
+		Assert.Contains("uiInventory/textAttack: 26", output);
+		Assert.Contains("uiInventory/panelMiscItem0/textMiscQty0: 3", output);
+		Assert.Contains("uiInventory/panelRow0/textValue0: 25", After(output, "drag listBack 0 40"));
+		Assert.Contains("uiInventory/textAttack: 41", again);
+		Assert.Contains("uiInventory/textHp: 410", again);
+		Assert.Contains("uiInventory/textDefense: 20", again);
+	}
+
+	[Fact]
+	public void PauseMenuSettingsChangeLanguageQualityVolumesAimAndResetTheGame()
+	{
+		string dir = LobbyTests.Saved("PlayerData/cash=77");
+		string output = Run("tap buttonConfig\nframes 2\nscreen\ntap buttonResume\nframes 2\nscreen\n"
+			+ "tap buttonConfig\nframes 2\ntap buttonHelp\nframes 2\ntap uiTutorial(Clone)/buttonPage1\nframes 2\ntap uiTutorial(Clone)/buttonClose\nframes 2\n"
+			+ "tap buttonRanking\nframes 2\ntap buttonSettings\nframes 2\ntap buttonLanguage1\nframes 2\nscreen\ntap buttonLanguage0\nframes 2\n"
+			+ "tap buttonLow\nframes 2\ndrag backBgm 50 0\nframes 2\ndrag backFxs -50 0\nframes 2\ndrag backAim 100 0\nframes 2\n"
+			+ "tap buttonReset\nframes 2\nscreen\ntap buttonOk\nframes 2\ntap buttonResetAgree\nframes 2\ntap buttonReset\nframes 2\nscreen\n"
+			+ "tap buttonYes\nframes 2\nscreen\ntap buttonYes\nframes 2\ntap uiSettings(Clone)/buttonClose\nframes 2\n"
+			+ "tap buttonExit\nframes 2\nscreen\ntap buttonYes\nframes 3\n", dir);
+		string prefs = File.ReadAllText(Path.Combine(dir, "playerprefs.txt"));
+		string again = Run("wait 2\nscreen\n", dir);
+
+		Assert.Contains("uiPauseMenu/textResume: Resume", output);
+		string resumed = After(output, "tap buttonResume");
+		Assert.DoesNotContain("uiPauseMenu", resumed.Substring(0, resumed.IndexOf("> tap buttonConfig")));
+		Assert.DoesNotContain("[player] no active object", output);
+		string korean = After(output, "tap buttonLanguage1");
+		Assert.Contains("uiSettings(Clone)/labelConfig: 환경설정", korean);
+		Assert.Contains("uiSettings(Clone)/labelButtonClose: 닫기", korean);
+		Assert.Contains("uiSettings(Clone)/labelConfig: Settings", After(output, "tap buttonReset"));
+		Assert.Contains("message box: Please agree to the game record reset. [buttonOk]", output);
+		Assert.Contains("message box: A reset can never be undone.\\nDo you really want to reset? [buttonYes, buttonNo]", output);
+		Assert.Contains("message box: Exit the game? [buttonYes, buttonNo]", output);
+		Assert.Contains("[scene] loading \"Scene Title\"", After(output, "tap buttonExit"));
+		foreach (string setting in new[] { "language\t0", "quality\t0", "volumeBgm\t75", "volumeEffect\t25", "aimSensitivity\t75" })
+			Assert.Contains("UserSetting." + setting, prefs);
+		Assert.Contains("uiTopBorder/textCash: 50", again);
+		Assert.Contains("uiHelpMessage/textMessage: Master, zombies are approaching", again);
+	}
+
+	[Fact]
+	public void StarsOfAWorldWarAccountAreExchangedForCashThroughItsLogin()
+	{
+		string proxy;
+		GameServer.Server server = Player.StartServer(out proxy);
+		GameServer.Account a = new GameServer.Account { useridx = "900", id = "ann@example.com", password = "pass1", userName = "Annie", countryCode = "kr", team = 1 };
+		a.gameData["star"] = "30";
+		lock (server.sync) server.accounts.Add(a);
+
+		string output = Player.Run(LobbyTests.ToLobby + "tap buttonChargeCash\nframes 2\ntap uiShopCash/buttonBuy2\nwait 2\n"
+			+ "tap uiLogin/textUserID\ntype ann@example.com\ntype pass1\nwait 2\nscreen\ntap buttonYes\nwait 2\ntap uiShopCash/buttonClose\nwait 1\nscreen\n",
+			"Scene Title", LobbyTests.Saved(), proxy);
+		server.Stop();
+
+		Assert.Contains("message box: Annie has 30 stars.\\n\\nExchange 10 stars for 10 cash? [buttonYes, buttonNo]", After(output, "type pass1"));
+		Assert.Contains("uiTopBorder/textCash: 60", After(output, "tap buttonYes"));
+		lock (server.sync) Assert.Equal("20", a.gameData["star"]);
+	}
+
+	[Fact]
+	public void TooFewStarsOfferWorldWarInsteadOfTheExchange()
+	{
+		string proxy;
+		GameServer.Server server = Player.StartServer(out proxy);
+		GameServer.Account a = new GameServer.Account { useridx = "900", id = "ann@example.com", password = "pass1", userName = "Annie", countryCode = "kr", team = 1 };
+		a.gameData["star"] = "5";
+		lock (server.sync) server.accounts.Add(a);
+
+		string output = Player.Run(LobbyTests.ToLobby + "tap buttonChargeGold\nframes 2\ntap uiShopGold/buttonBuy2\nwait 2\n"
+			+ "tap uiLogin/textUserID\ntype ann@example.com\ntype pass1\nwait 2\nscreen\ntap buttonYes\nwait 2\n",
+			"Scene Title", LobbyTests.Saved(), proxy);
+		server.Stop();
+
+		Assert.Contains("message box: Annie has 5 stars.\\n\\n", output);
+		Assert.Contains("[scene] loading \"Scene MultiLobby\"", After(output, "tap buttonYes"));
+		lock (server.sync) Assert.Equal("5", a.gameData["star"]);
+	}
+
+	[Fact]
+	public void TopBordersWorldWarButtonAsksAndOpensWorldWarsLogin()
+	{
+		string proxy;
+		GameServer.Server server = Player.StartServer(out proxy);
+		string output = Player.Run(LobbyTests.ToLobby + "tap buttonWorldWar\nframes 2\nscreen\ntap buttonYes\nwait 3\nscreen\n", "Scene Title", LobbyTests.Saved(), proxy);
+		server.Stop();
+
+		Assert.Contains("message box: Go to World War? [buttonYes, buttonNo]", output);
+		string world = After(output, "tap buttonYes");
+		Assert.Contains("[scene] loading \"Scene MultiLobby\"", world);
+		Assert.Contains("uiLogin/labelLogin: Log In", world);
+	}
+
+	[Fact]
+	public void NewCampaignTutorialShowsEachStepAndTheNextFollowsItsButton()
+	{
+		string output = Run("wait 10\nscreen\ntap uiHelpMessage/buttonClose\nwait 10\nscreen\ntap uiHelpMessage/buttonClose\nwait 1\n", Player.NewDataDir());
+
+		Assert.Contains("uiHelpMessage/textMessage: Master, zombies are approaching \\n to attack the base. \\n\\nIf we lose our last base, there is no hope for mankind.", output);
+		string second = After(output, "wait 10");
+		Assert.Contains("uiHelpMessage/textMessage: Every soldier is ready to risk his life \\n to hold this base. \\n\\n Give the order to deploy!", second);
+		// The third step sends the new campaign to its first defense battle.
+		Assert.Contains("[scene] loading \"Scene Game\"", second);
+	}
+
+	[Fact]
+	public void GameTipsShowTheirPagesOneAButtonAndTheNextTipAfterARestart()
+	{
+		string dir = LobbyTests.Saved("PlayerData/curGameTip=0");
+		string output = Run("wait 10\nscreen\ntap uiHelpMessage/buttonClose\nwait 10\nscreen\ntap uiHelpMessage/buttonClose\nwait 1\nscreen\n", dir);
+		string again = Run("wait 10\nscreen\n", dir);
+
+		Assert.Contains("uiHelpMessage/textMessage: Master, don't forget to reinforce your troops.", output);
+		Assert.Contains("uiHelpMessage/textMessage: Also, to reinforce many troops at once,", After(output, "wait 10"));
+		Assert.DoesNotContain("uiHelpMessage", After(output, "wait 1"));
+		Assert.Contains("uiHelpMessage/textMessage: ", again);
+		Assert.DoesNotContain("don't forget to reinforce", again);
+	}
+}
