@@ -1,5 +1,5 @@
 // The player: Unity's part for the game's scripts. Loads a scene, then reads commands from standard input,
-// one a line (# starts a comment): frames N, wait SECONDS, tap NAME|X Y, drag X1 Y1 X2 Y2, type TEXT,
+// one a line (# starts a comment): frames N, wait SECONDS, tap NAME|X Y, hold SECONDS NAME, drag X1 Y1 X2 Y2, type TEXT,
 // key NAME, screen. It prints Debug.Log lines, scene loads and server calls as they happen.
 using System;
 using System.Globalization;
@@ -54,6 +54,10 @@ static class Program
 					p = View.PointOf(rest);
 				Touch(p, p);
 				break;
+			case "hold":
+				Vector3 q = View.PointOf(line.Substring(line.IndexOf(w[2])).Trim());
+				Touch(q, q, Number(w[1]));
+				break;
 			case "drag": Touch(new Vector3(Number(w[1]), Number(w[2]), 0), new Vector3(Number(w[3]), Number(w[4]), 0)); break;
 			case "type": View.Type(rest); Frames(1); break;
 			case "key": Runtime.Key((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); Frames(1); break;
@@ -62,11 +66,17 @@ static class Program
 		}
 	}
 
-	// The touch goes down at one point on one frame, moves to the other over a few frames, and goes up on the next.
-	static void Touch(Vector3 from, Vector3 to)
+	// The touch goes down at one point on one frame (and stays there for the seconds held), moves to the other
+	// over a few frames, and goes up on the next.
+	static void Touch(Vector3 from, Vector3 to, float seconds = 0)
 	{
 		Runtime.Pointer(from, true);
 		Frames(1);
+		for (int i = 1; i < (int)Math.Ceiling(seconds / Runtime.FrameTime); i++)
+		{
+			Runtime.Pointer(from, true);
+			Frames(1);
+		}
 		if (from != to)
 			for (int i = 1; i <= 5; i++)
 			{

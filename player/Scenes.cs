@@ -15,6 +15,9 @@ static class Scenes
 		{ "Scene Start", () => { Window<ProcStart>("ProcStart"); } },
 		{ "Scene Title", () => { Window<ProcTitle>("ProcTitle"); } },
 		{ "Scene Intro", () => { Under<UIIntro>("UIIntro"); } },
+		{ "Scene Game", Game },
+		{ "Scene EndingGood", () => { Under<UIEndingGood>("UIEndingGood"); } },
+		{ "Scene EndingBad", () => { Under<UIEndingBad>("UIEndingBad"); } },
 	};
 
 	// Prefabs: the components each placeholder carries (the named children the code looks up come from their fields).
@@ -22,6 +25,18 @@ static class Scenes
 	{
 		{ "UI/MessageBox", new[] { typeof(MessageView) } },
 		{ "UI/UILoading", new[] { typeof(UILoading) } },
+		{ "Interface/Prefabs/uiIngameTutorial", new[] { typeof(UIIngameTutorial) } },
+	};
+
+	// Prefabs whose path starts so: what their placeholder carries besides.
+	static readonly Dictionary<string, Action<GameObject>> prefabKinds = new Dictionary<string, Action<GameObject>>
+	{
+		{ "Character/Hero/", go => Unit(go, "_P", "_S", "_R") },
+		{ "Character/", go => Unit(go, "") },
+		{ "Weapon/Prefab/", go => Child(go, "bn_weapon") },
+		{ "Object/Prefab/fab_room", Gate },
+		{ "Object/Prefab/fab_hq00_gate", Gate },
+		{ "Interface/Prefabs/uiIngameTutorial", go => Many(go.GetComponent<UIIngameTutorial>(), "panelStep", 4) },
 	};
 
 	static GameObject uiCamera;
@@ -45,6 +60,8 @@ static class Scenes
 		Type[] types;
 		if (prefabs.TryGetValue(path, out types))
 			foreach (Type t in types) Fill(go.AddComponent(t), 0);
+		foreach (KeyValuePair<string, Action<GameObject>> kind in prefabKinds)
+			if (path.StartsWith(kind.Key)) { kind.Value(go); break; }
 		return go;
 	}
 
@@ -89,6 +106,131 @@ static class Scenes
 		windows[typeof(T)] = c;
 		Fill(c, 0);
 		return c;
+	}
+
+	// ---- the battle ("Scene Game") ----
+
+	static void Game()
+	{
+		UICamera();
+		// The main camera rides behind the hero's shoulder: CameraController (at the hero) / CameraRotate (the aim's pitch).
+		GameObject controller = new GameObject("CameraController");
+		GameObject rotate = Child(controller, "CameraRotate");
+		rotate.transform.localPosition = new Vector3(0, 1.5f, 0);
+		GameObject main = Child(rotate, "Main Camera");
+		main.tag = "MainCamera";
+		main.AddComponent<Camera>();
+		main.transform.localPosition = new Vector3(0, 0, -2f);
+
+		ProcGame game = Root<ProcGame>("ProcGame");
+		// the enemies' health bar: a back with its bar
+		Child(game.uiEnemyDamage.panelDamageOrg, "bar").AddComponent<AuiSprite>();
+		UIGameHud hud = game.uiGameHud;
+		hud.gameObject.name = "uiGameHud";
+		Many(hud, "uiBuyBullet", 2);
+		Many(hud, "iconItem", 4);
+		Many(hud, "buttonDefenseItem", 3);
+		Many(hud, "iconDefenseItem", 3);
+		Many(hud, "textDefenseItemCount", 3);
+		Many(hud, "iconRadarSpot", 10);
+		Many(hud, "labelKeyItem", 3);
+		Many(hud, "labelKeyCharge", 2);
+		// the weapon button's cells: one icon a hand weapon (pistol, shotgun, rifle)
+		hud.buttonWeaponChange.cells = new List<AuiCell>();
+		for (int i = 0; i < 3; i++) hud.buttonWeaponChange.cells.Add(Child(hud.buttonWeaponChange.gameObject, "iconWeapon" + i).AddComponent<AuiCell>());
+		// the dropped item's panel, its icons and texts under the names its copies are searched by
+		UIGamePostEffect post = hud.uiPostEffect;
+		post.iconItemDrop = new GameObject[(int)UIGamePostEffect.ItemDropType.max];
+		for (int i = 0; i < post.iconItemDrop.Length; i++)
+		{
+			post.iconItemDrop[i] = Child(post.panelItemDrop, "Icon " + i);
+			post.iconItemDrop[i].AddComponent<MeshRenderer>();
+		}
+		post.textMoneyInc = Child(post.panelItemDrop, "Text MoneyInc").AddComponent<TextMesh>();
+		post.textMoneyDec = Child(post.panelItemDrop, "Text MoneyDec").AddComponent<TextMesh>();
+		// the mission's and the bomb's texts on their panels, the backs fading with the texts
+		Hang(hud.panelMissionDesc, hud.backMissionDesc, hud.textMissionDesc);
+		Hang(hud.panelBombDesc, hud.backBombDesc, hud.textBombDesc, hud.aniBombDisposal);
+		hud.backMissionDesc.AddComponent<MeshRenderer>();
+		hud.backBombDesc.AddComponent<MeshRenderer>();
+		hud.effectTransPost.AddComponent<MeshRenderer>();
+		// the mission target's panels sit on the HUD, each with its texts
+		UIGameMissionTarget target = hud.uiMissionTarget;
+		Hang(hud.gameObject, target.panelSingle, target.panelBattle, target.panelRescue);
+		Hang(target.panelSingle, target.backSingle, target.textTarget);
+		Hang(target.panelBattle, target.textSoldier, target.textEnemy);
+		Hang(target.panelRescue, target.backRescue, target.labelRescue, target.labelDead, target.textRescue, target.textDead);
+		// the crosshair at the screen's centre, where the shots go
+		hud.iconTarget.transform.position = uiCamera.transform.position;
+		hud.uiAimView.transform.position = uiCamera.transform.position;
+		Many(hud.uiAimView, "sprAimSide", 4);
+
+		Many(game.uiResultSuccess, "panelResultDesc", 5);
+		Many(game.uiResultSuccess, "labelResultDesc", 5);
+		Many(game.uiResultSuccess, "textResultCount", 5);
+		Many(game.uiResultSuccess, "iconGem", PlayerData.maxGemKind);
+		Many(game.uiResultSuccess, "textEarnGemCount", PlayerData.maxGemKind);
+		Many(game.uiResultSuccess, "iconStar", 3);
+		Many(game.uiResultFailed, "textEarnGemCount", PlayerData.maxGemKind);
+	}
+
+	static GameObject Child(GameObject parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		go.transform.localPosition = Vector3.zero;
+		return go;
+	}
+
+	/// <summary>Moves placeholders (objects or components) under another.</summary>
+	static void Hang(GameObject parent, params UnityEngine.Object[] items)
+	{
+		foreach (UnityEngine.Object o in items)
+			(o is GameObject ? ((GameObject)o).transform : ((Component)o).transform).parent = parent.transform;
+	}
+
+	/// <summary>An array field of N placeholders, named field0, field1 ...</summary>
+	static void Many(Component owner, string field, int n)
+	{
+		FieldInfo f = owner.GetType().GetField(field);
+		Type t = f.FieldType.GetElementType();
+		Array items = Array.CreateInstance(t, n);
+		for (int i = 0; i < n; i++) items.SetValue(Placeholder(owner, field + i, t, 1), i);
+		f.SetValue(owner, items);
+	}
+
+	/// <summary>A unit (hero, zombie, civilian, soldier): its animation clips (each kind of UnitAnimator.AnimationType,
+	/// with the hero's weapon suffixes), its body and head colliders, and the bones the code looks up.</summary>
+	static void Unit(GameObject go, params string[] suffixes)
+	{
+		Animation ani = go.AddComponent<Animation>();
+		foreach (string kind in Enum.GetNames(typeof(UnitAnimator.AnimationType)))
+		{
+			bool loop = kind.Contains("idle") || kind.Contains("walk") || kind.Contains("run") || kind == "sit" || kind == "scare";
+			foreach (string suffix in suffixes)
+				ani.AddClip(new AnimationClip { name = kind + suffix, length = 1f, wrapMode = loop ? WrapMode.Loop : WrapMode.Once }, kind + suffix);
+		}
+		BoxCollider body = go.AddComponent<BoxCollider>();
+		body.center = new Vector3(0, 0.9f, 0);
+		body.size = new Vector3(0.8f, 1.8f, 0.8f);
+		GameObject spine = Child(Child(go, "Bip001"), "Bip001 Spine1");
+		spine.transform.localPosition = new Vector3(0, 1.1f, 0);
+		GameObject head = Child(spine, "Bip001 Head");
+		head.transform.localPosition = new Vector3(0, 0.5f, 0);
+		head.AddComponent<SphereCollider>().radius = 0.15f;
+		Child(spine, "Bip001 Prop1");
+		Child(spine, "dummy_weapon");
+		Child(spine, "bn_weapon");
+		Child(spine, "bn_missile");
+	}
+
+	/// <summary>A door or gate: its collider and its open and close clips.</summary>
+	static void Gate(GameObject go)
+	{
+		go.AddComponent<BoxCollider>();
+		Animation ani = go.AddComponent<Animation>();
+		ani.AddClip(new AnimationClip { name = "open", length = 1f }, "open");
+		ani.AddClip(new AnimationClip { name = "close", length = 1f }, "close");
 	}
 
 	// ---- the placeholders ----

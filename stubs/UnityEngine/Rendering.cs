@@ -147,7 +147,8 @@ namespace UnityEngine
 		public bool enabled = true;
 		public bool castShadows, receiveShadows;
 		public int lightmapIndex = -1;
-		Material m_Shared;
+		// A renderer in a scene has its material, as Unity's default one.
+		Material m_Shared = new Material((Shader)null);
 		Material m_Instance;
 
 		public Material sharedMaterial
@@ -267,8 +268,9 @@ namespace UnityEngine
 		public AnimationClip clip;
 		public bool playAutomatically = true;
 		public WrapMode wrapMode;
-		readonly List<AnimationState> states = new List<AnimationState>();
+		List<AnimationState> states = new List<AnimationState>();	// a copy (Instantiate) keeps the clips
 		string playing;
+		float playStart;
 
 		public AnimationState this[string name]
 		{
@@ -292,6 +294,7 @@ namespace UnityEngine
 			AnimationState s = this[name];
 			if (s == null) return false;
 			playing = name;
+			playStart = Time.time;
 			s.time = 0;
 			s.enabled = true;
 			return true;
@@ -306,8 +309,19 @@ namespace UnityEngine
 		public void Rewind() { foreach (AnimationState s in states) s.time = 0; }
 		public void Rewind(string name) { AnimationState s = this[name]; if (s != null) s.time = 0; }
 		public void Sample() { }
-		public bool isPlaying { get { return playing != null; } }
-		public bool IsPlaying(string name) { return playing == name; }
+		// A clip that does not loop ends after its length of game time.
+		bool Ended
+		{
+			get
+			{
+				AnimationState s = this[playing];
+				WrapMode mode = s != null && s.wrapMode != WrapMode.Default ? s.wrapMode : wrapMode;
+				return s != null && mode != WrapMode.Loop && mode != WrapMode.PingPong && mode != WrapMode.ClampForever
+					&& Time.time - playStart >= s.length / (s.speed > 0 ? s.speed : 1f);
+			}
+		}
+		public bool isPlaying { get { return playing != null && !Ended; } }
+		public bool IsPlaying(string name) { return playing == name && !Ended; }
 		public IEnumerator GetEnumerator() { return states.ToArray().GetEnumerator(); }
 	}
 

@@ -27,6 +27,7 @@ namespace UnityEngine
 			public Stack<IEnumerator> stack = new Stack<IEnumerator>();
 			public object wait;
 			public float until;
+			public int frame;	// the frame of its last step: a routine goes on at the earliest on the next frame
 			public Coroutine handle;
 		}
 		class Invocation { public MonoBehaviour owner; public string method; public float at, repeat; }
@@ -345,7 +346,7 @@ namespace UnityEngine
 			{
 				if (!routines.Contains(r)) continue;
 				if (r.owner.destroyed || !r.owner.gameObject.activeInHierarchy) { Finish(r); continue; }
-				if (Ready(r, endOfFrame)) Advance(r);
+				if ((endOfFrame || r.frame != frameCount) && Ready(r, endOfFrame)) Advance(r);
 			}
 		}
 
@@ -362,6 +363,7 @@ namespace UnityEngine
 				object y = e.Current;
 				if (y is IEnumerator) { r.stack.Push((IEnumerator)y); continue; }
 				r.wait = y;
+				r.frame = frameCount;
 				if (y is WaitForSeconds) r.until = time + ((WaitForSeconds)y).seconds;
 				return;
 			}

@@ -65,8 +65,12 @@ public class ExtSoundManager : MonoBehaviour
 
 	const string soundPath = "Sound";
 
+	// The stage makes its manager with new: its sounds hang under an object of their own.
+	GameObject holder;
+
 	public void Init()
 	{
+		holder = new GameObject("ExtSoundManager");
 	}
 
 	public AudioSource Play(Effect2D effect, Vector3 pos)
@@ -92,7 +96,7 @@ public class ExtSoundManager : MonoBehaviour
 	AudioSource Play(string clipName, Vector3 pos, bool loop)
 	{
 		GameObject obj = new GameObject(clipName);
-		obj.transform.parent = transform;
+		obj.transform.parent = holder.transform;
 		obj.transform.position = pos;
 
 		AudioSource source = obj.AddComponent<AudioSource>();
