@@ -26,6 +26,7 @@ static class Scenes
 		{ "UI/MessageBox", new[] { typeof(MessageView) } },
 		{ "UI/UILoading", new[] { typeof(UILoading) } },
 		{ "Interface/Prefabs/uiIngameTutorial", new[] { typeof(UIIngameTutorial) } },
+		{ "Interface/Prefabs/uiDefenseTutorial", new[] { typeof(UIDefenseTutorial) } },
 	};
 
 	// Prefabs whose path starts so: what their placeholder carries besides.
@@ -36,7 +37,10 @@ static class Scenes
 		{ "Weapon/Prefab/", go => Child(go, "bn_weapon") },
 		{ "Object/Prefab/fab_room", Gate },
 		{ "Object/Prefab/fab_hq00_gate", Gate },
+		{ "Object/Prefab/fab_turret0", Turret },
+		{ "Object/Prefab/fab_humvee", go => { go.AddComponent<Rigidbody>(); go.AddComponent<BoxCollider>(); Child(go, "dummy_weapon"); } },
 		{ "Interface/Prefabs/uiIngameTutorial", go => Many(go.GetComponent<UIIngameTutorial>(), "panelStep", 4) },
+		{ "Interface/Prefabs/uiDefenseTutorial", go => Many(go.GetComponent<UIDefenseTutorial>(), "panelStep", 1) },
 	};
 
 	static GameObject uiCamera;
@@ -148,6 +152,10 @@ static class Scenes
 		}
 		post.textMoneyInc = Child(post.panelItemDrop, "Text MoneyInc").AddComponent<TextMesh>();
 		post.textMoneyDec = Child(post.panelItemDrop, "Text MoneyDec").AddComponent<TextMesh>();
+		// the mark on a turret the hero should shoot: it starts, then idles
+		Animation mark = post.effTargetTurret.AddComponent<Animation>();
+		mark.AddClip(new AnimationClip { name = "targeton_start", length = 0.5f }, "targeton_start");
+		mark.AddClip(new AnimationClip { name = "targeton_idle", length = 1f, wrapMode = WrapMode.Loop }, "targeton_idle");
 		// the mission's and the bomb's texts on their panels, the backs fading with the texts
 		Hang(hud.panelMissionDesc, hud.backMissionDesc, hud.textMissionDesc);
 		Hang(hud.panelBombDesc, hud.backBombDesc, hud.textBombDesc, hud.aniBombDisposal);
@@ -231,6 +239,14 @@ static class Scenes
 		Animation ani = go.AddComponent<Animation>();
 		ani.AddClip(new AnimationClip { name = "open", length = 1f }, "open");
 		ani.AddClip(new AnimationClip { name = "close", length = 1f }, "close");
+	}
+
+	/// <summary>An anti-air turret: its turning middle, its tilting top, its gun and the gun's two muzzles.</summary>
+	static void Turret(GameObject go)
+	{
+		GameObject gun = Child(Child(Child(go, "antiair_middle"), "antiair_top"), "antiair_gun");
+		Child(gun, "bn_weapon");
+		Child(gun, "bn_weapon");
 	}
 
 	// ---- the placeholders ----
