@@ -15,6 +15,13 @@ static class Scenes
 		{ "Scene Start", () => { Window<ProcStart>("ProcStart"); } },
 		{ "Scene Title", () => { Window<ProcTitle>("ProcTitle"); } },
 		{ "Scene Intro", () => { Under<UIIntro>("UIIntro"); } },
+		{ "Scene Lobby", Lobby },
+		{ "Scene Download", () => {
+			ProcGooglePlayDownload w = Window<ProcGooglePlayDownload>("ProcGooglePlayDownload");
+			Label(w.textYes, w.buttonYes);
+			Label(w.textNo, w.buttonNo);
+		} },
+		{ "Scene Web", () => { Under<WebStarter>("WebStarter"); } },
 		{ "Scene Game", Game },
 		{ "Scene EndingGood", () => { Under<UIEndingGood>("UIEndingGood"); } },
 		{ "Scene EndingBad", () => { Under<UIEndingBad>("UIEndingBad"); } },
@@ -39,9 +46,135 @@ static class Scenes
 		{ "Object/Prefab/fab_hq00_gate", Gate },
 		{ "Object/Prefab/fab_turret0", Turret },
 		{ "Object/Prefab/fab_humvee", go => { go.AddComponent<Rigidbody>(); go.AddComponent<BoxCollider>(); Child(go, "dummy_weapon"); } },
-		{ "Interface/Prefabs/uiIngameTutorial", go => Many(go.GetComponent<UIIngameTutorial>(), "panelStep", 4) },
-		{ "Interface/Prefabs/uiDefenseTutorial", go => Many(go.GetComponent<UIDefenseTutorial>(), "panelStep", 1) },
+		{ "Interface/Prefabs/uiIngameTutorial", go => Parts(go.GetComponent<UIIngameTutorial>(), "panelStep", 4) },
+		{ "Interface/Prefabs/uiDefenseTutorial", go => Parts(go.GetComponent<UIDefenseTutorial>(), "panelStep", 1) },
 	};
+
+	// The campaign's world map: the main camera looking down on the sectors (sector_01.., each a box WorldMapArea
+	// hit-tests), the buildings a selected sector raises (a box each), the sector panels; the UI camera over it.
+	static void Lobby()
+	{
+		UICamera();
+		GameObject main = new GameObject("Main Camera");
+		main.tag = "MainCamera";
+		Camera camera = main.AddComponent<Camera>();
+		camera.orthographic = true;
+		camera.orthographicSize = 25f;
+		main.transform.position = new Vector3(0, 30f, 0);
+		main.transform.rotation = Quaternion.Euler(90f, 180f, 0);
+		new GameObject("CameraController");
+		new GameObject("adManager").AddComponent<AlphaAdManager>();
+
+		ProcLobby lobby = Root<ProcLobby>("ProcLobby");
+		WorldMapArea map = lobby.worldMapArea;
+		// No sector is selected at the start; the cameras are the scene's own.
+		UnityEngine.Object.Destroy(map.selectedSector.gameObject);
+		map.selectedSector = null;
+		UnityEngine.Object.Destroy(map.mainCamera.gameObject);
+		map.mainCamera = null;
+		UnityEngine.Object.Destroy(lobby.mainCamera.gameObject);
+		lobby.mainCamera = null;
+		map.mtrHumanZone = new Material((Shader)null);
+		map.mtrZombieZone = new Material((Shader)null);
+		for (int i = 0; i < sectors; i++)
+		{
+			GameObject sector = new GameObject(string.Format("sector_{0:00}", i + 1));
+			sector.transform.parent = map.transform;
+			sector.transform.position = new Vector3(-20f + 20f * (i % 3), 0, 15f - 20f * (i / 3));
+			sector.transform.rotation = Quaternion.Euler(90f, 0, 0);
+			sector.AddComponent<MeshRenderer>();
+		}
+
+		WorldMapBuilding building = Root<WorldMapBuilding>("WorldMapBuilding");
+		building.uiSectorHud = lobby.uiSectorHud;
+		building.mtrNormal = new Material((Shader)null);
+		building.mtrSelected = new Material((Shader)null);
+		building.transArea = new Transform[SectorInfo.maxConstructionArea];
+		for (int i = 0; i < building.transArea.Length; i++)
+		{
+			building.transArea[i] = new GameObject("area_" + i).transform;
+			building.transArea[i].parent = building.transform;
+			building.transArea[i].localPosition = new Vector3(-6f + 3f * i, 0, i % 2 == 0 ? -1.5f : 1.5f);
+		}
+		// The pool of map objects is a root of its own, away from the map (a selected sector's buildings activate their subtree).
+		UnityEngine.Object.Destroy(building.buildingObjects.gameObject);
+		BuildingObjects objects = building.buildingObjects = Root<BuildingObjects>("BuildingObjects");
+		objects.prefabBuilding = new GameObject[(int)SectorInfo.BuildingType.max];
+		for (int i = 0; i < objects.prefabBuilding.Length; i++) objects.prefabBuilding[i] = MapObject("building_" + (SectorInfo.BuildingType)i);
+		objects.prefabResource = new GameObject[(int)SectorInfo.NaturalResource.max];
+		for (int i = 0; i < objects.prefabResource.Length; i++) objects.prefabResource[i] = MapObject("resource_" + (SectorInfo.NaturalResource)i);
+		objects.prefabUnderConst = MapObject("underconst");
+		objects.prefabEmpty = MapObject("empty");
+		map.worldMapBuildings = new[] { building };
+		map.worldMapZombie = new[] { Root<WorldMapZombie>("WorldMapZombie") };
+
+		// The windows' lists: the resources of the top border, the cost lines, the panels each window copies from its first.
+		Parts(lobby.uiTopBorder, "textNaturalRes", 3);
+		Parts(lobby.uiResourceHud, "panelCost", 4);
+		Parts(lobby.uiBuildingHud, "panelBuilding", 1);
+		Parts(lobby.uiSupplyDepot, "panelSoldier", 1);
+		Parts(lobby.uiBarrack, "panelSoldier", 1);
+		Parts(lobby.uiArmory, "panelSoldier", 1);
+		Parts(lobby.uiScienceLab, "panelWeapon", 1);
+		Parts(lobby.uiEnemySector, "panelSoldier", 1);
+		Parts(lobby.uiChatMsg, "panelLine", 1);
+		Parts(lobby.uiChatMsg, "textMsgColor", (int)UIChatMsg.MessageType.max);
+
+		lobby.uiOperationMsg.backOperMsg.AddComponent<MeshRenderer>();
+
+		UISectorInfo info = lobby.uiSectorInfo;
+		info.mapArea = map;
+		GameObject panel = new GameObject("panelSector");
+		panel.transform.parent = info.transform;
+		new GameObject("Text SectorNumber").AddComponent<TextMesh>().transform.parent = panel.transform;
+		new GameObject("Bar Gauge").AddComponent<MeshFilter>().transform.parent = panel.transform;
+		for (int i = 1; i < SectorInfo.maxConstructionArea; i++)
+		{
+			new GameObject("Icon Building" + i).AddComponent<MeshFilter>().transform.parent = panel.transform;
+			new GameObject("Icon Working" + i).transform.parent = panel.transform;
+		}
+		info.panelSector = new[] { panel };
+		info.meshGauge = new Mesh[11];
+		for (int i = 0; i < info.meshGauge.Length; i++) info.meshGauge[i] = new Mesh();
+		info.meshBuilding = new Mesh[(int)SectorInfo.BuildingType.max];
+		for (int i = 0; i < info.meshBuilding.Length; i++) info.meshBuilding[i] = new Mesh();
+	}
+
+	// The sectors of GameData/sector_list.
+	const int sectors = 6;
+
+	/// <summary>An array field of N placeholders, each a child named after the field (and its index, if more than one);
+	/// a panel that is a window type is a plain part of its owner, not a window of its own.</summary>
+	static void Parts(Component owner, string field, int n)
+	{
+		FieldInfo f = owner.GetType().GetField(field);
+		Type t = f.FieldType.GetElementType();
+		Array list = Array.CreateInstance(t, n);
+		for (int i = 0; i < n; i++)
+		{
+			string name = n > 1 ? field + i : field;
+			if (!IsWindow(t)) { list.SetValue(Placeholder(owner, name, t, 1), i); continue; }
+			GameObject go = new GameObject(name);
+			go.transform.parent = owner.transform;
+			go.transform.localPosition = Vector3.zero;
+			Component c = go.AddComponent(t);
+			Fill(c, 1);
+			list.SetValue(c, i);
+		}
+		f.SetValue(owner, list);
+	}
+
+	/// <summary>A map object's prefab: a box to hit, a mesh to outline, the clips the map plays.</summary>
+	static GameObject MapObject(string name)
+	{
+		GameObject go = Runtime.CreateAsset(name);
+		go.AddComponent<BoxCollider>().size = new Vector3(2.5f, 2.5f, 2.5f);
+		go.AddComponent<MeshRenderer>();
+		Animation animation = go.AddComponent<Animation>();
+		animation.clip = new AnimationClip();
+		foreach (string clip in new[] { "idle", "build", "destroy" }) animation.AddClip(animation.clip, clip);
+		return go;
+	}
 
 	static GameObject uiCamera;
 	static readonly Dictionary<Type, Component> windows = new Dictionary<Type, Component>();
@@ -131,14 +264,14 @@ static class Scenes
 		Child(game.uiEnemyDamage.panelDamageOrg, "bar").AddComponent<AuiSprite>();
 		UIGameHud hud = game.uiGameHud;
 		hud.gameObject.name = "uiGameHud";
-		Many(hud, "uiBuyBullet", 2);
-		Many(hud, "iconItem", 4);
-		Many(hud, "buttonDefenseItem", 3);
-		Many(hud, "iconDefenseItem", 3);
-		Many(hud, "textDefenseItemCount", 3);
-		Many(hud, "iconRadarSpot", 10);
-		Many(hud, "labelKeyItem", 3);
-		Many(hud, "labelKeyCharge", 2);
+		Parts(hud, "uiBuyBullet", 2);
+		Parts(hud, "iconItem", 4);
+		Parts(hud, "buttonDefenseItem", 3);
+		Parts(hud, "iconDefenseItem", 3);
+		Parts(hud, "textDefenseItemCount", 3);
+		Parts(hud, "iconRadarSpot", 10);
+		Parts(hud, "labelKeyItem", 3);
+		Parts(hud, "labelKeyCharge", 2);
 		// the weapon button's cells: one icon a hand weapon (pistol, shotgun, rifle)
 		hud.buttonWeaponChange.cells = new List<AuiCell>();
 		for (int i = 0; i < 3; i++) hud.buttonWeaponChange.cells.Add(Child(hud.buttonWeaponChange.gameObject, "iconWeapon" + i).AddComponent<AuiCell>());
@@ -171,15 +304,15 @@ static class Scenes
 		// the crosshair at the screen's centre, where the shots go
 		hud.iconTarget.transform.position = uiCamera.transform.position;
 		hud.uiAimView.transform.position = uiCamera.transform.position;
-		Many(hud.uiAimView, "sprAimSide", 4);
+		Parts(hud.uiAimView, "sprAimSide", 4);
 
-		Many(game.uiResultSuccess, "panelResultDesc", 5);
-		Many(game.uiResultSuccess, "labelResultDesc", 5);
-		Many(game.uiResultSuccess, "textResultCount", 5);
-		Many(game.uiResultSuccess, "iconGem", PlayerData.maxGemKind);
-		Many(game.uiResultSuccess, "textEarnGemCount", PlayerData.maxGemKind);
-		Many(game.uiResultSuccess, "iconStar", 3);
-		Many(game.uiResultFailed, "textEarnGemCount", PlayerData.maxGemKind);
+		Parts(game.uiResultSuccess, "panelResultDesc", 5);
+		Parts(game.uiResultSuccess, "labelResultDesc", 5);
+		Parts(game.uiResultSuccess, "textResultCount", 5);
+		Parts(game.uiResultSuccess, "iconGem", PlayerData.maxGemKind);
+		Parts(game.uiResultSuccess, "textEarnGemCount", PlayerData.maxGemKind);
+		Parts(game.uiResultSuccess, "iconStar", 3);
+		Parts(game.uiResultFailed, "textEarnGemCount", PlayerData.maxGemKind);
 	}
 
 	static GameObject Child(GameObject parent, string name)
@@ -195,16 +328,6 @@ static class Scenes
 	{
 		foreach (UnityEngine.Object o in items)
 			(o is GameObject ? ((GameObject)o).transform : ((Component)o).transform).parent = parent.transform;
-	}
-
-	/// <summary>An array field of N placeholders, named field0, field1 ...</summary>
-	static void Many(Component owner, string field, int n)
-	{
-		FieldInfo f = owner.GetType().GetField(field);
-		Type t = f.FieldType.GetElementType();
-		Array items = Array.CreateInstance(t, n);
-		for (int i = 0; i < n; i++) items.SetValue(Placeholder(owner, field + i, t, 1), i);
-		f.SetValue(owner, items);
 	}
 
 	/// <summary>A unit (hero, zombie, civilian, soldier): its animation clips (each kind of UnitAnimator.AnimationType,
@@ -247,6 +370,13 @@ static class Scenes
 		GameObject gun = Child(Child(Child(go, "antiair_middle"), "antiair_top"), "antiair_gun");
 		Child(gun, "bn_weapon");
 		Child(gun, "bn_weapon");
+	}
+
+	/// <summary>A button's label: a child at the button's own place.</summary>
+	static void Label(Component text, Component button)
+	{
+		text.transform.parent = button.transform;
+		text.transform.localPosition = Vector3.zero;
 	}
 
 	// ---- the placeholders ----
@@ -306,7 +436,8 @@ static class Scenes
 			windows[t] = c;
 			go.SetActive(false);
 		}
-		if (c is MonoBehaviour) Fill(c, depth);
+		// A window is filled as a root's field is, however deep the field that first names it.
+		if (c is MonoBehaviour) Fill(c, IsWindow(t) ? 1 : depth);
 		return c;
 	}
 }

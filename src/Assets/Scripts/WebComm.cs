@@ -214,6 +214,7 @@ public class WebComm : MonoBehaviour
 	public static void Init()
 	{
 		GameObject content = new GameObject("WebContent");
+		DontDestroyOnLoad(content);
 		webComm = content.AddComponent<WebComm>();
 	}
 	
@@ -260,7 +261,7 @@ public class WebComm : MonoBehaviour
 		iSPaySuccess = result.Equals("Success");
 	}
 	
-	private const string cryptoKey = "YOUR_CRYPTO_KEY";
+	private const string cryptoKey = "YOUR_CRYPTO_KEY_32BYTES_________";
 	public enum GoodsType
 	{
 		gemA,
