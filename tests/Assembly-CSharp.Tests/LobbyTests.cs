@@ -6,11 +6,11 @@ using Xunit;
 public class LobbyTests
 {
 	// From the title through the intro (a touch off the map skips it) into the lobby.
-	const string ToLobby = "frames 3\ntap buttonStandalone\nframes 3\ntap 10 10\nwait 3\n";
-	const string Sector1 = "tap sector_01\nwait 2\n";
+	internal const string ToLobby = "frames 3\ntap buttonStandalone\nframes 3\ntap 10 10\nwait 3\n";
+	internal const string Sector1 = "tap sector_01\nwait 2\n";
 
 	/// <summary>A campaign saved past its tutorial, with the saved values given as DataRegistry path=value.</summary>
-	static string Saved(params string[] entries)
+	internal static string Saved(params string[] entries)
 	{
 		string dir = Player.NewDataDir();
 		string value = "PlayerData\t\nPlayerData/tutorialMode\t0\nSectorData/sector0/side\t0\n";

@@ -1,0 +1,130 @@
+using Xunit;
+
+// The campaign's battles (issue 9): each stage kind started from the lobby as a player starts it, the HUD, the
+// results and the endings. The campaign is one saved past its tutorial (LobbyTests.Saved).
+public class BattleTests
+{
+	static string Run(string script, string dataDir) { return Player.Run(LobbyTests.ToLobby + script, "Scene Title", dataDir); }
+
+	static string After(string output, string command) { return output.Substring(output.LastIndexOf("> " + command)); }
+
+	// Sector 1's command center starts its first mission, 15 zombies to kill in the rooms (mission 2).
+	const string RoomMission = LobbyTests.Sector1 + "tap uiCommandCenter/buttonStart\nwait 5\n";
+
+	[Fact]
+	public void RoomStageHeroShootsUsesAnItemAndTheMedicAndKillsTheZombies()
+	{
+		string output = Run(RoomMission + "screen\nhold 15 iconShoot\nscreen\ntap buttonMedic\nwait 1\ntap buttonItem\nwait 3\n"
+			+ "tap buttonWeaponChange\nwait 2\nscreen\nhold 30 iconShoot\nwait 5\nscreen\n", LobbyTests.Saved());
+
+		string start = After(output, "tap uiCommandCenter/buttonStart");
+		Assert.Contains("[scene] loading \"Scene Game\"", start);
+		Assert.Contains("uiGameHud/textTimeLimitMin: 02", start);
+		Assert.Contains("uiGameHud/panelSingle/textTarget: 0/15", start);
+		Assert.Contains("uiGameHud/textHp: 100", start);
+		Assert.DoesNotContain("uiGameHud/panelSingle/textTarget: 0/15", After(output, "hold 15 iconShoot"));
+		string used = After(output, "tap buttonWeaponChange");
+		Assert.Contains("uiGameHud/textItemQty: 2", used);
+		Assert.Contains("uiGameHud/textMedicQty: 2", used);
+		string won = After(output, "hold 30 iconShoot");
+		Assert.Contains("uiGameHud/panelSingle/textTarget: 15/15", won);
+		Assert.Contains("uiResultSuccess/textResultCount0: 15", won);
+		Assert.DoesNotContain("Exception", output);
+	}
+
+	[Fact]
+	public void WinningShowsTheEarningsSavesThemAndReturnsToTheLobby()
+	{
+		string dir = LobbyTests.Saved();
+		string output = Run(RoomMission + "hold 45 iconShoot\nwait 5\nscreen\ntap buttonClose\nwait 3\nscreen\n", dir);
+		string again = Run("screen\n", dir);
+
+		string result = After(output, "hold 45 iconShoot");
+		Assert.Contains("uiResultSuccess/labelResultDesc0: Zombies Killed", result);
+		Assert.Contains("uiResultSuccess/textEarnXP: 40", result);
+		Assert.Contains("uiResultSuccess/textEarnGold: 17", result);
+		Assert.Contains("uiResultSuccess/textEarnGemCount0: 0", result);
+		string lobby = After(output, "tap buttonClose");
+		Assert.Contains("[scene] loading \"Scene Lobby\"", lobby);
+		Assert.Contains("uiTopBorder/textGold: 1017", lobby);
+		Assert.Contains("uiTopBorder/textGold: 1017", again);
+	}
+
+	[Fact]
+	public void SkyStageHelicopterShotDownFailsAndTheShopButtonLeadsToTheShop()
+	{
+		// Sector 1's next mission flies in by helicopter (mission 3); the turrets bring it down.
+		string output = Run(LobbyTests.Sector1 + "tap uiCommandCenter/buttonNextMission\nframes 2\ntap uiCommandCenter/buttonStart\nwait 10\nscreen\n"
+			+ "hold 10 iconShoot\nwait 40\nscreen\ntap buttonShop\nwait 3\nscreen\n", LobbyTests.Saved());
+
+		Assert.Contains("uiGameHud/textHpTransport: 100", After(output, "wait 10"));
+		string failed = After(output, "hold 10 iconShoot");
+		Assert.Contains("uiGameHud/textHpTransport: 0", failed);
+		Assert.Contains("uiResultFailed/labelLostDesc: You will lose the gems earned in this game.", failed);
+		Assert.Contains("uiResultFailed/labelShop: Shop", failed);
+		string shop = After(output, "tap buttonShop");
+		Assert.Contains("[scene] loading \"Scene Lobby\"", shop);
+		Assert.Contains("uiShop/labelClose: Close", shop);
+	}
+
+	[Fact]
+	public void OccupyStageAttackingAZombieSectorShowsSoldiersAndZombiesToTheResult()
+	{
+		string output = Run("tap sector_02\nwait 2\ntap uiEnemySector/buttonStart\nwait 10\nscreen\nhold 10 iconShoot\nwait 60\nscreen\n", LobbyTests.Saved());
+
+		string start = After(output, "wait 10");
+		Assert.Contains("uiGameHud/panelBattle/textSoldier: 5", start);
+		Assert.Contains("uiGameHud/panelBattle/textEnemy: 32", start);
+		string end = After(output, "hold 10 iconShoot");
+		Assert.DoesNotContain("uiGameHud/panelBattle/textEnemy: 32", end);
+		Assert.Contains("uiResultFailed/labelClose: Map", end);
+	}
+
+	[Fact]
+	public void HumveeStageRunsOutOfTimeToTheResult()
+	{
+		// Sector 3, taken back, drives its first mission in by humvee (mission 4): 25 zombies in 200 seconds.
+		string output = Run("tap sector_03\nwait 2\ntap uiCommandCenter/buttonStart\nwait 30\nscreen\nwait 200\nscreen\n",
+			LobbyTests.Saved("SectorData/sector2/side=0"));
+
+		string street = After(output, "wait 30");
+		Assert.Contains("uiGameHud/panelSingle/textTarget: 0/25", street);
+		Assert.Contains("uiGameHud/textTimeLimitMin: 03", street);
+		string end = After(output, "wait 200");
+		Assert.Contains("uiGameHud/textTimeLimitSec: 00", end);
+		Assert.Contains("uiResultFailed/labelClose: Map", end);
+	}
+
+	[Fact]
+	public void LosingTheLastSectorsDefensePlaysTheBadEndingAndATouchSkipsIt()
+	{
+		// The zombie gauge of the only human sector is nearly full: its defense starts and the hero falls.
+		string output = Run("wait 20\nscreen\nwait 60\nscreen\ntap buttonClose\nwait 8\nscreen\ntap 480 320\nframes 3\n",
+			LobbyTests.Saved("GameTime/playTime=100", "SectorData/sector0/zombieGauge=90"));
+
+		string defense = After(output, "wait 20");
+		Assert.Contains("uiGameHud/panelBattle/textSoldier: 5", defense);
+		Assert.Contains("uiGameHud/textDefenseItemCount1: 3", defense);
+		Assert.Contains("uiResultFailed/labelClose: Map", After(output, "wait 60"));
+		string ending = After(output, "tap buttonClose");
+		Assert.Contains("[scene] loading \"Scene EndingBad\"", ending);
+		Assert.Contains("UIEndingBad/labelSynopsis: The last sector has fallen.", ending);
+		Assert.Contains("UIEndingBad/labelSkip: Touch to skip.", ending);
+		Assert.Contains("[scene] loading \"Scene Title\"", After(output, "tap 480 320"));
+	}
+
+	[Fact]
+	public void GoodEndingShowsItsTextAndATouchSkipsItOnlyOnceItSaysSo()
+	{
+		string output = Player.Run("wait 3\nscreen\ntap 480 320\nframes 3\nwait 5\nscreen\ntap 480 320\nframes 3\n", "Scene EndingGood");
+
+		string early = After(output, "wait 3");
+		Assert.Contains("UIEndingGood/labelSynopsis: The last sector is taken back.", early);
+		Assert.DoesNotContain("labelSkip", early.Substring(0, early.IndexOf("> tap")));
+		Assert.DoesNotContain("[scene] loading", early.Substring(0, early.IndexOf("> wait 5")));
+		string late = After(output, "wait 5");
+		Assert.Contains("UIEndingGood/labelSkip: Touch to skip.", late);
+		Assert.Contains("UIEndingGood/labelSynopsis(Clone): Commander, the world is ours again.", late);
+		Assert.Contains("[scene] loading \"Scene Lobby\"", After(output, "tap 480 320"));
+	}
+}
