@@ -116,6 +116,24 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void NewCampaignsFirstBattleIsTheDefenseTutorialHeldToTheEndOfItsTime()
+	{
+		// The lobby's tutorial sends the hero to defend sector 1; the battle's own tutorial shows the fire button.
+		string output = Run("wait 2\ntap uiHelpMessage/buttonClose\nwait 2\ntap uiHelpMessage/buttonClose\nwait 15\nscreen\n"
+			+ "tap 480 320\nwait 3\nhold 10 iconShoot\nwait 180\nscreen\ntap buttonClose\nwait 3\nscreen\n", Player.NewDataDir());
+
+		string tutorial = After(output, "wait 15");
+		Assert.Contains("[scene] loading \"Scene Game\"", tutorial);
+		Assert.Contains("uiDefenseTutorial(Clone)/panelStep/labelDesc: Press the fire button to shoot.", tutorial);
+		Assert.Contains("uiGameHud/panelBattle/textEnemy: 56", tutorial);
+		string held = After(output, "wait 180");
+		Assert.DoesNotContain("uiDefenseTutorial", held.Substring(0, held.IndexOf("> tap")));
+		Assert.Contains("uiGameHud/textTimeLimitSec: 00", held);
+		Assert.Contains("uiResultSuccess/labelClose: Close", held);
+		Assert.Contains("uiHelpMessage/textMessage: Master, we drove off all the zom", After(output, "tap buttonClose"));
+	}
+
+	[Fact]
 	public void GoodEndingShowsItsTextAndATouchSkipsItOnlyOnceItSaysSo()
 	{
 		string output = Player.Run("wait 3\nscreen\ntap 480 320\nframes 3\nwait 5\nscreen\ntap 480 320\nframes 3\n", "Scene EndingGood");
