@@ -263,8 +263,7 @@ static class Scenes
 		ProcGame game = Root<ProcGame>("ProcGame");
 		// the enemies' health bar: a back with its bar
 		Child(game.uiEnemyDamage.panelDamageOrg, "bar").AddComponent<AuiSprite>();
-		UIGameHud hud = game.uiGameHud;
-		hud.gameObject.name = "uiGameHud";
+		UIGameHud hud = game.uiGameHud;	// found by its name, "uiGameHud", too
 		Parts(hud, "uiBuyBullet", 2);
 		Parts(hud, "iconItem", 4);
 		Parts(hud, "buttonDefenseItem", 3);
@@ -273,7 +272,7 @@ static class Scenes
 		Parts(hud, "iconRadarSpot", 10);
 		Parts(hud, "labelKeyItem", 3);
 		Parts(hud, "labelKeyCharge", 2);
-		// the weapon button's cells: one icon a hand weapon (pistol, shotgun, rifle)
+		// the weapon button's cells: an icon for each hand weapon (pistol, shotgun, rifle)
 		hud.buttonWeaponChange.cells = new List<AuiCell>();
 		for (int i = 0; i < 3; i++) hud.buttonWeaponChange.cells.Add(Child(hud.buttonWeaponChange.gameObject, "iconWeapon" + i).AddComponent<AuiCell>());
 		// the dropped item's panel, its icons and texts under the names its copies are searched by
