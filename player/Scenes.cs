@@ -79,7 +79,6 @@ static class Scenes
 		new GameObject("adManager").AddComponent<AlphaAdManager>();
 
 		ProcLobby lobby = Root<ProcLobby>("ProcLobby");
-		lobby.singleTutorial.procLobby = lobby;
 		WorldMapArea map = lobby.worldMapArea;
 		// No sector is selected at the start; the cameras are the scene's own.
 		UnityEngine.Object.Destroy(map.selectedSector.gameObject);
