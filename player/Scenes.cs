@@ -330,6 +330,8 @@ static class Scenes
 		Parts(game.uiResultSuccess, "textEarnGemCount", PlayerData.maxGemKind);
 		Parts(game.uiResultSuccess, "iconStar", 3);
 		Parts(game.uiResultFailed, "textEarnGemCount", PlayerData.maxGemKind);
+		Label(game.uiResultFailed.labelShop, game.uiResultFailed.buttonShop);
+		Label(game.uiResultFailed.labelClose, game.uiResultFailed.buttonClose);
 	}
 
 	static GameObject Child(GameObject parent, string name)

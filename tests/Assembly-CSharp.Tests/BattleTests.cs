@@ -63,7 +63,7 @@ public class BattleTests
 		string failed = After(output, "hold 10 iconShoot");
 		Assert.Contains("uiGameHud/textHpTransport: 0", failed);
 		Assert.Contains("uiResultFailed/labelLostDesc: You will lose the gems earned in this game.", failed);
-		Assert.Contains("uiResultFailed/labelShop: Shop", failed);
+		Assert.Contains("uiResultFailed/buttonShop/labelShop: Shop", failed);
 		string shop = After(output, "tap buttonShop");
 		Assert.Contains("[scene] loading \"Scene Lobby\"", shop);
 		Assert.Contains("uiShop/labelClose: Close", shop);
@@ -79,7 +79,7 @@ public class BattleTests
 		Assert.Contains("uiGameHud/panelBattle/textEnemy: 32", start);
 		string end = After(output, "hold 10 iconShoot");
 		Assert.DoesNotContain("uiGameHud/panelBattle/textEnemy: 32", end);
-		Assert.Contains("uiResultFailed/labelClose: Map", end);
+		Assert.Contains("uiResultFailed/buttonClose/labelClose: Map", end);
 	}
 
 	[Fact]
@@ -94,7 +94,7 @@ public class BattleTests
 		Assert.Contains("uiGameHud/textTimeLimitMin: 03", street);
 		string end = After(output, "wait 200");
 		Assert.Contains("uiGameHud/textTimeLimitSec: 00", end);
-		Assert.Contains("uiResultFailed/labelClose: Map", end);
+		Assert.Contains("uiResultFailed/buttonClose/labelClose: Map", end);
 	}
 
 	[Fact]
@@ -107,7 +107,10 @@ public class BattleTests
 		string defense = After(output, "wait 20");
 		Assert.Contains("uiGameHud/panelBattle/textSoldier: 5", defense);
 		Assert.Contains("uiGameHud/textDefenseItemCount1: 3", defense);
-		Assert.Contains("uiResultFailed/labelClose: Map", After(output, "wait 60"));
+		// no sector is left to buy for: the failed result offers the map, not the shop
+		string failed = After(output, "wait 60");
+		Assert.Contains("uiResultFailed/buttonClose/labelClose: Map", failed);
+		Assert.DoesNotContain("labelShop", failed.Substring(0, failed.IndexOf("> tap")));
 		string ending = After(output, "tap buttonClose");
 		Assert.Contains("[scene] loading \"Scene EndingBad\"", ending);
 		Assert.Contains("UIEndingBad/labelSynopsis: The last sector has fallen.", ending);
