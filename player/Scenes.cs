@@ -36,6 +36,7 @@ static class Scenes
 		{ "UI/UILoading", new[] { typeof(UILoading) } },
 		{ "Interface/Prefabs/uiIngameTutorial", new[] { typeof(UIIngameTutorial) } },
 		{ "Interface/Prefabs/uiDefenseTutorial", new[] { typeof(UIDefenseTutorial) } },
+		{ "Interface/Prefabs/uiSettings", new[] { typeof(UISettings) } },
 	};
 
 	// Prefabs whose path starts so: what their placeholder carries besides.
@@ -61,6 +62,37 @@ static class Scenes
 		foreach (string field in new[] { "buttonSelect", "labelTeam" }) Parts(lobby.uiSelectTeam, field, 3);
 		foreach (string field in new[] { "transTream", "barWinGauge", "textTeamWin", "buttonTeam", "buttonStart", "labelStart" }) Parts(lobby.uiMap, field, 3);
 		Parts(lobby.uiHeroInfo, "soldiers", 4);
+		// The bag: a tab for each of the 3 weapon kinds and the armor, the first row of the list, the 5 kinds of item, the 5 rows of the detail.
+		foreach (string field in new[] { "buttonTab", "iconList", "iconTabEmpty" }) Parts(lobby.uiInventory, field, 4);
+		Parts(lobby.uiInventory, "items", 1);
+		foreach (string field in new[] { "panelMiscItem", "iconMiscItem", "textMiscQty", "panelRow", "textLabel", "textValue", "textAdjValue" }) Parts(lobby.uiInventory, field, 5);
+		DetailRows(lobby.uiInventory);
+		Label(lobby.uiInventory.labelEquip, lobby.uiInventory.buttonEquip);
+		ScrollList(lobby.uiInventory, lobby.uiInventory.listBack, lobby.uiInventory.listTop, lobby.uiInventory.items[0]);
+		// The store: tabs for the weapon kinds, the armor and the items, each with its sheet of icons; the detail of the chosen row.
+		UIMultiStore store = lobby.uiStore;
+		foreach (string field in new[] { "buttonTab", "iconList", "imageList" }) Parts(store, field, 5);
+		Parts(store, "items", 1);
+		ScrollList(store, store.listBack, store.listTop, store.items[0]);
+		foreach (string field in new[] { "panelRow", "textLabel", "textValue", "textAdjValue", "listWeaponIcon" }) Parts(store.uiItemDetail, field, 5);
+		DetailRows(store.uiItemDetail);
+		foreach (AuiSprite sheet in store.iconList) Icons(sheet);
+		foreach (AuiSprite sheet in store.uiItemDetail.listWeaponIcon) Icons(sheet);
+		Icons(store.uiItemDetail.listArmorIcon);
+		Icons(store.uiItemDetail.listItemIcon);
+		Parts(lobby.uiShopStar, "buttonBuy", 3);
+		// The buddy list: the row it copies for each buddy, in the list's panel; rows are hit where the screen is, so the list stands at its middle.
+		UIMultiBuddyList buddies = lobby.uiBuddyList;
+		Part(buddies, "rowObject", buddies.panelList.transform);
+		buddies.transform.position = Vector3.zero;
+		// The rankings: the row each copies for a line, and the player's own line at the bottom.
+		Part(lobby.uiRanking, "rowObject", lobby.uiRanking.panelList.transform);
+		Part(lobby.uiRanking, "myRank", lobby.uiRanking.panelBottom);
+		Part(lobby.uiRankingWeek, "rowObject", lobby.uiRankingWeek.panelList.transform);
+		// A battle's revenge button carries its label.
+		Label(lobby.uiBattleList.rowObject.labelRevenge, lobby.uiBattleList.rowObject.buttonRevenge);
+		// The tutorial's small message points at the map's 3 start buttons.
+		Parts(lobby.multiTutorial.uiHelpMessageSmall, "transPointer", 3);
 	}
 
 	// The campaign's world map: the main camera looking down on the sectors (sector_01.., each a box WorldMapArea
@@ -166,15 +198,54 @@ static class Scenes
 		for (int i = 0; i < n; i++)
 		{
 			string name = n > 1 ? field + i : field;
-			if (!IsWindow(t)) { list.SetValue(Placeholder(owner, name, t, 1), i); continue; }
-			GameObject go = new GameObject(name);
-			go.transform.parent = owner.transform;
-			go.transform.localPosition = Vector3.zero;
-			Component c = go.AddComponent(t);
-			Fill(c, 1);
-			list.SetValue(c, i);
+			list.SetValue(IsWindow(t) ? WindowPart(owner.transform, name, t) : Placeholder(owner, name, t, 1), i);
 		}
 		f.SetValue(owner, list);
+	}
+
+	/// <summary>A field whose type is a window type (a row the window copies) as a plain part under PARENT.</summary>
+	static void Part(Component owner, string field, Transform parent)
+	{
+		FieldInfo f = owner.GetType().GetField(field);
+		f.SetValue(owner, WindowPart(parent, field, f.FieldType));
+	}
+
+	static Component WindowPart(Transform parent, string name, Type t)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent;
+		go.transform.localPosition = Vector3.zero;
+		Component c = go.AddComponent(t);
+		Fill(c, 1);
+		return c;
+	}
+
+	/// <summary>A list that scrolls over its back (the area that takes the drags) and picks the row that stops at the top:
+	/// the back and the top at the window's place, the first row at the top.</summary>
+	static void ScrollList(Component window, GameObject back, Transform top, Component firstRow)
+	{
+		back.AddComponent<MeshRenderer>();
+		back.transform.position = top.position = window.transform.position;
+		back.transform.localScale = new Vector3(200f, 600f, 1f);
+		firstRow.transform.parent = top;
+		firstRow.transform.localPosition = Vector3.zero;
+	}
+
+	/// <summary>The rows of an item's detail: each row's label, value and change inside its panel, which shows or hides them.</summary>
+	static void DetailRows(Component owner)
+	{
+		GameObject[] rows = (GameObject[])owner.GetType().GetField("panelRow").GetValue(owner);
+		foreach (string field in new[] { "textLabel", "textValue", "textAdjValue" })
+		{
+			TextMesh[] texts = (TextMesh[])owner.GetType().GetField(field).GetValue(owner);
+			for (int i = 0; i < rows.Length; i++) texts[i].transform.parent = rows[i].transform;
+		}
+	}
+
+	/// <summary>A sheet of icons: a cell for each of the 5 items of a kind.</summary>
+	static void Icons(AuiSprite sheet)
+	{
+		sheet.cells = new List<AuiCell>(new AuiCell[5]);
 	}
 
 	/// <summary>A map object's prefab: a box to hit, a mesh to outline, the clips the map plays.</summary>
@@ -212,9 +283,37 @@ static class Scenes
 		Type[] types;
 		if (prefabs.TryGetValue(path, out types))
 			foreach (Type t in types) Fill(go.AddComponent(t), 0);
+		Action<GameObject> parts;
+		if (prefabParts.TryGetValue(path, out parts)) parts(go);
 		foreach (KeyValuePair<string, Action<GameObject>> kind in prefabKinds)
 			if (path.StartsWith(kind.Key)) { kind.Value(go); break; }
 		return go;
+	}
+
+	// Prefabs with more parts than their fields: lists, frames, the clips and bones the code plays and looks up.
+	static readonly Dictionary<string, Action<GameObject>> prefabParts = new Dictionary<string, Action<GameObject>>
+	{
+		{ "Character/Hero/Prefab/fab_hero1001", HeroPreview },
+		{ "Interface/Prefabs/uiSettings", Settings },
+	};
+
+	/// <summary>The settings: the music and sound volume knobs, a button for each language, two frames (off, on) for the check buttons.</summary>
+	static void Settings(GameObject go)
+	{
+		UISettings settings = go.GetComponent<UISettings>();
+		Parts(settings, "buttonVolume", 2);
+		Parts(settings, "buttonLanguage", (int)Language.max);
+		settings.buttonLow.cells = new List<AuiCell>(new AuiCell[2]);
+		settings.buttonResetAgree.cells = new List<AuiCell>(new AuiCell[2]);
+	}
+
+	/// <summary>The hero that World War's bag shows: the shop clips it plays and the bone its weapon hangs on.</summary>
+	static void HeroPreview(GameObject go)
+	{
+		Animation animation = go.AddComponent<Animation>();
+		foreach (string clip in new[] { "shop_idle", "shop_event01", "shop_event02" })
+			foreach (string weapon in new[] { "_P", "_S", "_R" }) animation.AddClip(new AnimationClip(), clip + weapon);
+		new GameObject("dummy_weapon").transform.parent = go.transform;
 	}
 
 	// ---- building blocks of the table ----
@@ -353,7 +452,7 @@ static class Scenes
 	/// with the hero's weapon suffixes), its body and head colliders, and the bones the code looks up.</summary>
 	static void Unit(GameObject go, params string[] suffixes)
 	{
-		Animation ani = go.AddComponent<Animation>();
+		Animation ani = go.GetComponent<Animation>() ?? go.AddComponent<Animation>();	// the hero's may have its shop clips already
 		foreach (string kind in Enum.GetNames(typeof(UnitAnimator.AnimationType)))
 		{
 			bool loop = kind.Contains("idle") || kind.Contains("walk") || kind.Contains("run") || kind == "sit" || kind == "scare";
