@@ -24,6 +24,9 @@ static class Scenes
 			Label(w.textNo, w.buttonNo);
 		} },
 		{ "Scene Web", () => { Under<WebStarter>("WebStarter"); } },
+		{ "Scene Game", Game },
+		{ "Scene EndingGood", () => { Under<UIEndingGood>("UIEndingGood"); } },
+		{ "Scene EndingBad", () => { Under<UIEndingBad>("UIEndingBad"); } },
 	};
 
 	// Prefabs: the components each placeholder carries (the named children the code looks up come from their fields).
@@ -31,6 +34,8 @@ static class Scenes
 	{
 		{ "UI/MessageBox", new[] { typeof(MessageView) } },
 		{ "UI/UILoading", new[] { typeof(UILoading) } },
+		{ "Interface/Prefabs/uiIngameTutorial", new[] { typeof(UIIngameTutorial) } },
+		{ "Interface/Prefabs/uiDefenseTutorial", new[] { typeof(UIDefenseTutorial) } },
 		{ "Interface/Prefabs/uiSettings", new[] { typeof(UISettings) } },
 		{ "Interface/Prefabs/uiTutorial", new[] { typeof(UITutorial) } },
 		{ "Interface/Prefabs/uiTutorialSector1", new[] { typeof(UITutorialSector1) } },
@@ -42,12 +47,25 @@ static class Scenes
 		{ "Interface/Prefabs/uiTutorialStore", new[] { typeof(UITutorialStore) } },
 	};
 
-	// Prefabs whose path starts so: what their placeholder carries besides.
-	static readonly Dictionary<string, Action<GameObject>> prefabKinds = new Dictionary<string, Action<GameObject>>
+	// Prefabs whose path starts so: the parts they carry besides (every such entry applies).
+	static readonly Dictionary<string, Action<GameObject>> prefabParts = new Dictionary<string, Action<GameObject>>
 	{
 		{ "Character/Hero/Prefab/fab_hero", HeroPreview },
-		{ "Weapon/Prefab/", go => Child(go, "bn_weapon") },
 		{ "Interface/Prefabs/uiSettings", Settings },
+	};
+
+	// Prefabs whose path starts so: what their placeholder carries besides (the first such entry applies).
+	static readonly Dictionary<string, Action<GameObject>> prefabKinds = new Dictionary<string, Action<GameObject>>
+	{
+		{ "Character/Hero/", go => Unit(go, "_P", "_S", "_R") },
+		{ "Character/", go => Unit(go, "") },
+		{ "Weapon/Prefab/", go => Child(go, "bn_weapon") },
+		{ "Object/Prefab/fab_room", Gate },
+		{ "Object/Prefab/fab_hq00_gate", Gate },
+		{ "Object/Prefab/fab_turret0", Turret },
+		{ "Object/Prefab/fab_humvee", go => { go.AddComponent<Rigidbody>(); go.AddComponent<BoxCollider>(); Child(go, "dummy_weapon"); } },
+		{ "Interface/Prefabs/uiIngameTutorial", go => Parts(go.GetComponent<UIIngameTutorial>(), "panelStep", 4) },
+		{ "Interface/Prefabs/uiDefenseTutorial", go => Parts(go.GetComponent<UIDefenseTutorial>(), "panelStep", 1) },
 		{ "Interface/Prefabs/uiTutorialSector1_Mission", go => Steps(go, 2) },
 		{ "Interface/Prefabs/uiTutorialSector1_Recruit", go => Steps(go, 7) },
 		{ "Interface/Prefabs/uiTutorialSector1", go => Steps(go, 19) },
@@ -327,14 +345,6 @@ static class Scenes
 			Fill(Child(go, "Step " + i).AddComponent<UIBasicTutorialStep>(), 1);
 	}
 
-	static GameObject Child(GameObject parent, string name)
-	{
-		GameObject go = new GameObject(name);
-		go.transform.parent = parent.transform;
-		go.transform.localPosition = Vector3.zero;
-		return go;
-	}
-
 	/// <summary>A sheet of icons: a cell for each of the 5 items of a kind.</summary>
 	static void Icons(AuiSprite sheet)
 	{
@@ -376,6 +386,8 @@ static class Scenes
 		Type[] types;
 		if (prefabs.TryGetValue(path, out types))
 			foreach (Type t in types) Fill(go.AddComponent(t), 0);
+		foreach (KeyValuePair<string, Action<GameObject>> parts in prefabParts)
+			if (path.StartsWith(parts.Key)) parts.Value(go);
 		foreach (KeyValuePair<string, Action<GameObject>> kind in prefabKinds)
 			if (path.StartsWith(kind.Key)) { kind.Value(go); break; }
 		return go;
@@ -444,6 +456,134 @@ static class Scenes
 		windows[typeof(T)] = c;
 		Fill(c, 0);
 		return c;
+	}
+
+	// ---- the battle ("Scene Game") ----
+
+	static void Game()
+	{
+		UICamera();
+		// The main camera rides behind the hero's shoulder: CameraController (at the hero) / CameraRotate (the aim's pitch).
+		GameObject controller = new GameObject("CameraController");
+		GameObject rotate = Child(controller, "CameraRotate");
+		rotate.transform.localPosition = new Vector3(0, 1.5f, 0);
+		GameObject main = Child(rotate, "Main Camera");
+		main.tag = "MainCamera";
+		main.AddComponent<Camera>();
+		main.transform.localPosition = new Vector3(0, 0, -2f);
+
+		ProcGame game = Root<ProcGame>("ProcGame");
+		// the enemies' health bar: a back with its bar
+		Child(game.uiEnemyDamage.panelDamageOrg, "bar").AddComponent<AuiSprite>();
+		UIGameHud hud = game.uiGameHud;	// found by its name, "uiGameHud", too
+		Parts(hud, "uiBuyBullet", 2);
+		Parts(hud, "iconItem", 4);
+		Parts(hud, "buttonDefenseItem", 3);
+		Parts(hud, "iconDefenseItem", 3);
+		Parts(hud, "textDefenseItemCount", 3);
+		Parts(hud, "iconRadarSpot", 10);
+		Parts(hud, "labelKeyItem", 3);
+		Parts(hud, "labelKeyCharge", 2);
+		// the weapon button's cells: an icon for each hand weapon (pistol, shotgun, rifle)
+		hud.buttonWeaponChange.cells = new List<AuiCell>();
+		for (int i = 0; i < 3; i++) hud.buttonWeaponChange.cells.Add(Child(hud.buttonWeaponChange.gameObject, "iconWeapon" + i).AddComponent<AuiCell>());
+		// the dropped item's panel, its icons and texts under the names its copies are searched by
+		UIGamePostEffect post = hud.uiPostEffect;
+		post.iconItemDrop = new GameObject[(int)UIGamePostEffect.ItemDropType.max];
+		for (int i = 0; i < post.iconItemDrop.Length; i++)
+		{
+			post.iconItemDrop[i] = Child(post.panelItemDrop, "Icon " + i);
+			post.iconItemDrop[i].AddComponent<MeshRenderer>();
+		}
+		post.textMoneyInc = Child(post.panelItemDrop, "Text MoneyInc").AddComponent<TextMesh>();
+		post.textMoneyDec = Child(post.panelItemDrop, "Text MoneyDec").AddComponent<TextMesh>();
+		// the mark on a turret the hero should shoot: it starts, then idles
+		Animation mark = post.effTargetTurret.AddComponent<Animation>();
+		mark.AddClip(new AnimationClip { name = "targeton_start", length = 0.5f }, "targeton_start");
+		mark.AddClip(new AnimationClip { name = "targeton_idle", length = 1f, wrapMode = WrapMode.Loop }, "targeton_idle");
+		// the mission's and the bomb's texts on their panels, the backs fading with the texts
+		Hang(hud.panelMissionDesc, hud.backMissionDesc, hud.textMissionDesc);
+		Hang(hud.panelBombDesc, hud.backBombDesc, hud.textBombDesc, hud.aniBombDisposal);
+		hud.backMissionDesc.AddComponent<MeshRenderer>();
+		hud.backBombDesc.AddComponent<MeshRenderer>();
+		hud.effectTransPost.AddComponent<MeshRenderer>();
+		// the mission target's panels sit on the HUD, each with its texts
+		UIGameMissionTarget target = hud.uiMissionTarget;
+		Hang(hud.gameObject, target.panelSingle, target.panelBattle, target.panelRescue);
+		Hang(target.panelSingle, target.backSingle, target.textTarget);
+		Hang(target.panelBattle, target.textSoldier, target.textEnemy);
+		Hang(target.panelRescue, target.backRescue, target.labelRescue, target.labelDead, target.textRescue, target.textDead);
+		// the crosshair at the screen's centre, where the shots go
+		hud.iconTarget.transform.position = uiCamera.transform.position;
+		hud.uiAimView.transform.position = uiCamera.transform.position;
+		Parts(hud.uiAimView, "sprAimSide", 4);
+
+		Parts(game.uiResultSuccess, "panelResultDesc", 5);
+		Parts(game.uiResultSuccess, "labelResultDesc", 5);
+		Parts(game.uiResultSuccess, "textResultCount", 5);
+		Parts(game.uiResultSuccess, "iconGem", PlayerData.maxGemKind);
+		Parts(game.uiResultSuccess, "textEarnGemCount", PlayerData.maxGemKind);
+		Parts(game.uiResultSuccess, "iconStar", 3);
+		Parts(game.uiResultFailed, "textEarnGemCount", PlayerData.maxGemKind);
+		Label(game.uiResultFailed.labelShop, game.uiResultFailed.buttonShop);
+		Label(game.uiResultFailed.labelClose, game.uiResultFailed.buttonClose);
+	}
+
+	static GameObject Child(GameObject parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		go.transform.localPosition = Vector3.zero;
+		return go;
+	}
+
+	/// <summary>Moves placeholders (objects or components) under another.</summary>
+	static void Hang(GameObject parent, params UnityEngine.Object[] items)
+	{
+		foreach (UnityEngine.Object o in items)
+			(o is GameObject ? ((GameObject)o).transform : ((Component)o).transform).parent = parent.transform;
+	}
+
+	/// <summary>A unit (hero, zombie, civilian, soldier): its animation clips (each kind of UnitAnimator.AnimationType,
+	/// with the hero's weapon suffixes), its body and head colliders, and the bones the code looks up.</summary>
+	static void Unit(GameObject go, params string[] suffixes)
+	{
+		Animation ani = go.GetComponent<Animation>() ?? go.AddComponent<Animation>();	// the hero's may have its shop clips already
+		foreach (string kind in Enum.GetNames(typeof(UnitAnimator.AnimationType)))
+		{
+			bool loop = kind.Contains("idle") || kind.Contains("walk") || kind.Contains("run") || kind == "sit" || kind == "scare";
+			foreach (string suffix in suffixes)
+				ani.AddClip(new AnimationClip { name = kind + suffix, length = 1f, wrapMode = loop ? WrapMode.Loop : WrapMode.Once }, kind + suffix);
+		}
+		BoxCollider body = go.AddComponent<BoxCollider>();
+		body.center = new Vector3(0, 0.9f, 0);
+		body.size = new Vector3(0.8f, 1.8f, 0.8f);
+		GameObject spine = Child(Child(go, "Bip001"), "Bip001 Spine1");
+		spine.transform.localPosition = new Vector3(0, 1.1f, 0);
+		GameObject head = Child(spine, "Bip001 Head");
+		head.transform.localPosition = new Vector3(0, 0.5f, 0);
+		head.AddComponent<SphereCollider>().radius = 0.15f;
+		Child(spine, "Bip001 Prop1");
+		Child(spine, "dummy_weapon");
+		Child(spine, "bn_weapon");
+		Child(spine, "bn_missile");
+	}
+
+	/// <summary>A door or gate: its collider and its open and close clips.</summary>
+	static void Gate(GameObject go)
+	{
+		go.AddComponent<BoxCollider>();
+		Animation ani = go.AddComponent<Animation>();
+		ani.AddClip(new AnimationClip { name = "open", length = 1f }, "open");
+		ani.AddClip(new AnimationClip { name = "close", length = 1f }, "close");
+	}
+
+	/// <summary>An anti-air turret: its turning middle, its tilting top, its gun and the gun's two muzzles.</summary>
+	static void Turret(GameObject go)
+	{
+		GameObject gun = Child(Child(Child(go, "antiair_middle"), "antiair_top"), "antiair_gun");
+		Child(gun, "bn_weapon");
+		Child(gun, "bn_weapon");
 	}
 
 	/// <summary>A button's label: a child at the button's own place.</summary>

@@ -7,7 +7,7 @@ public class LobbyTests
 {
 	// From the title through the intro (a touch off the map skips it) into the lobby.
 	internal const string ToLobby = "frames 3\ntap buttonStandalone\nframes 3\ntap 10 10\nwait 3\n";
-	const string Sector1 = "tap sector_01\nwait 2\n";
+	internal const string Sector1 = "tap sector_01\nwait 2\n";
 
 	/// <summary>A campaign saved past its tutorial, with the saved values given as DataRegistry path=value.</summary>
 	internal static string Saved(params string[] entries)
