@@ -24,6 +24,9 @@ static class Scenes
 			Label(w.textNo, w.buttonNo);
 		} },
 		{ "Scene Web", () => { Under<WebStarter>("WebStarter"); } },
+		{ "Scene Game", Game },
+		{ "Scene EndingGood", () => { Under<UIEndingGood>("UIEndingGood"); } },
+		{ "Scene EndingBad", () => { Under<UIEndingBad>("UIEndingBad"); } },
 	};
 
 	// Prefabs: the components each placeholder carries (the named children the code looks up come from their fields).
@@ -31,6 +34,22 @@ static class Scenes
 	{
 		{ "UI/MessageBox", new[] { typeof(MessageView) } },
 		{ "UI/UILoading", new[] { typeof(UILoading) } },
+		{ "Interface/Prefabs/uiIngameTutorial", new[] { typeof(UIIngameTutorial) } },
+		{ "Interface/Prefabs/uiDefenseTutorial", new[] { typeof(UIDefenseTutorial) } },
+	};
+
+	// Prefabs whose path starts so: what their placeholder carries besides.
+	static readonly Dictionary<string, Action<GameObject>> prefabKinds = new Dictionary<string, Action<GameObject>>
+	{
+		{ "Character/Hero/", go => Unit(go, "_P", "_S", "_R") },
+		{ "Character/", go => Unit(go, "") },
+		{ "Weapon/Prefab/", go => Child(go, "bn_weapon") },
+		{ "Object/Prefab/fab_room", Gate },
+		{ "Object/Prefab/fab_hq00_gate", Gate },
+		{ "Object/Prefab/fab_turret0", Turret },
+		{ "Object/Prefab/fab_humvee", go => { go.AddComponent<Rigidbody>(); go.AddComponent<BoxCollider>(); Child(go, "dummy_weapon"); } },
+		{ "Interface/Prefabs/uiIngameTutorial", go => Parts(go.GetComponent<UIIngameTutorial>(), "panelStep", 4) },
+		{ "Interface/Prefabs/uiDefenseTutorial", go => Parts(go.GetComponent<UIDefenseTutorial>(), "panelStep", 1) },
 	};
 
 	// World War's lobby: its windows hang under the UI camera; team selection and the map have a part for each of the 3 teams,
@@ -193,6 +212,8 @@ static class Scenes
 		Type[] types;
 		if (prefabs.TryGetValue(path, out types))
 			foreach (Type t in types) Fill(go.AddComponent(t), 0);
+		foreach (KeyValuePair<string, Action<GameObject>> kind in prefabKinds)
+			if (path.StartsWith(kind.Key)) { kind.Value(go); break; }
 		return go;
 	}
 
@@ -240,6 +261,133 @@ static class Scenes
 		windows[typeof(T)] = c;
 		Fill(c, 0);
 		return c;
+	}
+
+	// ---- the battle ("Scene Game") ----
+
+	static void Game()
+	{
+		UICamera();
+		// The main camera rides behind the hero's shoulder: CameraController (at the hero) / CameraRotate (the aim's pitch).
+		GameObject controller = new GameObject("CameraController");
+		GameObject rotate = Child(controller, "CameraRotate");
+		rotate.transform.localPosition = new Vector3(0, 1.5f, 0);
+		GameObject main = Child(rotate, "Main Camera");
+		main.tag = "MainCamera";
+		main.AddComponent<Camera>();
+		main.transform.localPosition = new Vector3(0, 0, -2f);
+
+		ProcGame game = Root<ProcGame>("ProcGame");
+		// the enemies' health bar: a back with its bar
+		Child(game.uiEnemyDamage.panelDamageOrg, "bar").AddComponent<AuiSprite>();
+		UIGameHud hud = game.uiGameHud;
+		hud.gameObject.name = "uiGameHud";
+		Parts(hud, "uiBuyBullet", 2);
+		Parts(hud, "iconItem", 4);
+		Parts(hud, "buttonDefenseItem", 3);
+		Parts(hud, "iconDefenseItem", 3);
+		Parts(hud, "textDefenseItemCount", 3);
+		Parts(hud, "iconRadarSpot", 10);
+		Parts(hud, "labelKeyItem", 3);
+		Parts(hud, "labelKeyCharge", 2);
+		// the weapon button's cells: one icon a hand weapon (pistol, shotgun, rifle)
+		hud.buttonWeaponChange.cells = new List<AuiCell>();
+		for (int i = 0; i < 3; i++) hud.buttonWeaponChange.cells.Add(Child(hud.buttonWeaponChange.gameObject, "iconWeapon" + i).AddComponent<AuiCell>());
+		// the dropped item's panel, its icons and texts under the names its copies are searched by
+		UIGamePostEffect post = hud.uiPostEffect;
+		post.iconItemDrop = new GameObject[(int)UIGamePostEffect.ItemDropType.max];
+		for (int i = 0; i < post.iconItemDrop.Length; i++)
+		{
+			post.iconItemDrop[i] = Child(post.panelItemDrop, "Icon " + i);
+			post.iconItemDrop[i].AddComponent<MeshRenderer>();
+		}
+		post.textMoneyInc = Child(post.panelItemDrop, "Text MoneyInc").AddComponent<TextMesh>();
+		post.textMoneyDec = Child(post.panelItemDrop, "Text MoneyDec").AddComponent<TextMesh>();
+		// the mark on a turret the hero should shoot: it starts, then idles
+		Animation mark = post.effTargetTurret.AddComponent<Animation>();
+		mark.AddClip(new AnimationClip { name = "targeton_start", length = 0.5f }, "targeton_start");
+		mark.AddClip(new AnimationClip { name = "targeton_idle", length = 1f, wrapMode = WrapMode.Loop }, "targeton_idle");
+		// the mission's and the bomb's texts on their panels, the backs fading with the texts
+		Hang(hud.panelMissionDesc, hud.backMissionDesc, hud.textMissionDesc);
+		Hang(hud.panelBombDesc, hud.backBombDesc, hud.textBombDesc, hud.aniBombDisposal);
+		hud.backMissionDesc.AddComponent<MeshRenderer>();
+		hud.backBombDesc.AddComponent<MeshRenderer>();
+		hud.effectTransPost.AddComponent<MeshRenderer>();
+		// the mission target's panels sit on the HUD, each with its texts
+		UIGameMissionTarget target = hud.uiMissionTarget;
+		Hang(hud.gameObject, target.panelSingle, target.panelBattle, target.panelRescue);
+		Hang(target.panelSingle, target.backSingle, target.textTarget);
+		Hang(target.panelBattle, target.textSoldier, target.textEnemy);
+		Hang(target.panelRescue, target.backRescue, target.labelRescue, target.labelDead, target.textRescue, target.textDead);
+		// the crosshair at the screen's centre, where the shots go
+		hud.iconTarget.transform.position = uiCamera.transform.position;
+		hud.uiAimView.transform.position = uiCamera.transform.position;
+		Parts(hud.uiAimView, "sprAimSide", 4);
+
+		Parts(game.uiResultSuccess, "panelResultDesc", 5);
+		Parts(game.uiResultSuccess, "labelResultDesc", 5);
+		Parts(game.uiResultSuccess, "textResultCount", 5);
+		Parts(game.uiResultSuccess, "iconGem", PlayerData.maxGemKind);
+		Parts(game.uiResultSuccess, "textEarnGemCount", PlayerData.maxGemKind);
+		Parts(game.uiResultSuccess, "iconStar", 3);
+		Parts(game.uiResultFailed, "textEarnGemCount", PlayerData.maxGemKind);
+	}
+
+	static GameObject Child(GameObject parent, string name)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.parent = parent.transform;
+		go.transform.localPosition = Vector3.zero;
+		return go;
+	}
+
+	/// <summary>Moves placeholders (objects or components) under another.</summary>
+	static void Hang(GameObject parent, params UnityEngine.Object[] items)
+	{
+		foreach (UnityEngine.Object o in items)
+			(o is GameObject ? ((GameObject)o).transform : ((Component)o).transform).parent = parent.transform;
+	}
+
+	/// <summary>A unit (hero, zombie, civilian, soldier): its animation clips (each kind of UnitAnimator.AnimationType,
+	/// with the hero's weapon suffixes), its body and head colliders, and the bones the code looks up.</summary>
+	static void Unit(GameObject go, params string[] suffixes)
+	{
+		Animation ani = go.AddComponent<Animation>();
+		foreach (string kind in Enum.GetNames(typeof(UnitAnimator.AnimationType)))
+		{
+			bool loop = kind.Contains("idle") || kind.Contains("walk") || kind.Contains("run") || kind == "sit" || kind == "scare";
+			foreach (string suffix in suffixes)
+				ani.AddClip(new AnimationClip { name = kind + suffix, length = 1f, wrapMode = loop ? WrapMode.Loop : WrapMode.Once }, kind + suffix);
+		}
+		BoxCollider body = go.AddComponent<BoxCollider>();
+		body.center = new Vector3(0, 0.9f, 0);
+		body.size = new Vector3(0.8f, 1.8f, 0.8f);
+		GameObject spine = Child(Child(go, "Bip001"), "Bip001 Spine1");
+		spine.transform.localPosition = new Vector3(0, 1.1f, 0);
+		GameObject head = Child(spine, "Bip001 Head");
+		head.transform.localPosition = new Vector3(0, 0.5f, 0);
+		head.AddComponent<SphereCollider>().radius = 0.15f;
+		Child(spine, "Bip001 Prop1");
+		Child(spine, "dummy_weapon");
+		Child(spine, "bn_weapon");
+		Child(spine, "bn_missile");
+	}
+
+	/// <summary>A door or gate: its collider and its open and close clips.</summary>
+	static void Gate(GameObject go)
+	{
+		go.AddComponent<BoxCollider>();
+		Animation ani = go.AddComponent<Animation>();
+		ani.AddClip(new AnimationClip { name = "open", length = 1f }, "open");
+		ani.AddClip(new AnimationClip { name = "close", length = 1f }, "close");
+	}
+
+	/// <summary>An anti-air turret: its turning middle, its tilting top, its gun and the gun's two muzzles.</summary>
+	static void Turret(GameObject go)
+	{
+		GameObject gun = Child(Child(Child(go, "antiair_middle"), "antiair_top"), "antiair_gun");
+		Child(gun, "bn_weapon");
+		Child(gun, "bn_weapon");
 	}
 
 	/// <summary>A button's label: a child at the button's own place.</summary>
