@@ -1,5 +1,5 @@
 // The player: Unity's part for the game's scripts. Loads a scene, then reads commands from standard input,
-// one a line (# starts a comment): frames N, wait SECONDS, tap NAME|X Y, hold SECONDS NAME, drag X1 Y1 X2 Y2, type TEXT,
+// one a line (# starts a comment): frames N, wait SECONDS, tap NAME|X Y, hold SECONDS NAME [DX DY], drag X1 Y1 X2 Y2, type TEXT,
 // key NAME, screen. It prints Debug.Log lines, scene loads and server calls as they happen.
 using System;
 using System.Globalization;
@@ -55,7 +55,11 @@ static class Program
 				Touch(p, p);
 				break;
 			case "hold":
-				Vector3 q = View.PointOf(line.Substring(line.IndexOf(w[2])).Trim());
+				// hold SECONDS NAME [DX DY]: at the object's point, or that many pixels off it (a stick pushed one way)
+				float dx;
+				Vector3 q = w.Length == 5 && float.TryParse(w[3], NumberStyles.Float, CultureInfo.InvariantCulture, out dx)
+					? View.PointOf(w[2]) + new Vector3(dx, Number(w[4]), 0)
+					: View.PointOf(line.Substring(line.IndexOf(w[2])).Trim());
 				Touch(q, q, Number(w[1]));
 				break;
 			case "drag": Touch(new Vector3(Number(w[1]), Number(w[2]), 0), new Vector3(Number(w[3]), Number(w[4]), 0)); break;

@@ -25,6 +25,11 @@ static class Scenes
 		} },
 		{ "Scene Web", () => { Under<WebStarter>("WebStarter"); } },
 		{ "Scene Game", Game },
+		{ "World Multi00", () => { WorldMulti(0); } },
+		{ "World Multi01", () => { WorldMulti(1); } },
+		{ "World Multi02", () => { WorldMulti(2); } },
+		{ "World MultiDefense00", () => { WorldMulti(-1); } },
+		{ "Scene MultiGame", MultiGame },
 		{ "Scene EndingGood", () => { Under<UIEndingGood>("UIEndingGood"); } },
 		{ "Scene EndingBad", () => { Under<UIEndingBad>("UIEndingBad"); } },
 	};
@@ -61,6 +66,9 @@ static class Scenes
 		foreach (string field in new[] { "buttonSelect", "labelTeam" }) Parts(lobby.uiSelectTeam, field, 3);
 		foreach (string field in new[] { "transTream", "barWinGauge", "textTeamWin", "buttonTeam", "buttonStart", "labelStart" }) Parts(lobby.uiMap, field, 3);
 		Parts(lobby.uiHeroInfo, "soldiers", 4);
+		// a game's window: the two teams, the first row of each side (the window copies it for the others)
+		foreach (string field in new[] { "iconTeam", "textTeamName" }) Parts(lobby.uiCreateGame, field, 2);
+		foreach (string field in new[] { "uiPlayerAlly", "uiPlayerEnemy" }) Parts(lobby.uiCreateGame, field, 1);
 	}
 
 	// The campaign's world map: the main camera looking down on the sectors (sector_01.., each a box WorldMapArea
@@ -263,6 +271,89 @@ static class Scenes
 		return c;
 	}
 
+	// ---- World War's battle ("World Multi0<n>" / "World MultiDefense00", then "Scene MultiGame" added to it) ----
+
+	/// <summary>A World War map: the camera the loading screen hangs under until "Scene MultiGame" is in, the main camera's rig,
+	/// an attack map's ground and its dummies (the two start points, two turrets a team, the monsters' and boss's places).</summary>
+	static void WorldMulti(int map)
+	{
+		UICamera("UICameraTemp");
+		GameObject controller = new GameObject("CameraController");
+		GameObject rotate = Child(controller, "CameraRotate");
+		rotate.transform.localPosition = new Vector3(0, 1.5f, 0);
+		GameObject main = Child(rotate, "Main Camera");
+		main.tag = "MainCamera";
+		main.AddComponent<Camera>();
+		main.transform.localPosition = new Vector3(0, 0, -2f);
+		new GameObject("MultiGameLoader").AddComponent<MultiGameLoader>();
+		if (map < 0) return;
+
+		new GameObject("map_multi0" + map);
+		GameObject dummy = new GameObject("map_dummy");
+		Child(dummy, "dummy_startpos0").transform.position = new Vector3(0, 0, -20f);
+		Child(dummy, "dummy_startpos1").transform.position = new Vector3(0, 0, 20f);
+		// each team's two turrets behind its start, one behind the other
+		for (int i = 0; i < 2; i++)
+		{
+			Child(dummy, "dummy_turret0").transform.position = new Vector3(-1f + 2f * i, 0, -24f - 3f * i);
+			Child(dummy, "dummy_turret1").transform.position = new Vector3(-1f + 2f * i, 0, 24f + 3f * i);
+		}
+		for (int i = 0; i < 6; i++) Child(dummy, "dummy_monster").transform.position = new Vector3(-25f + 10f * i, 0, 0);
+		Child(dummy, "dummy_boss").transform.position = new Vector3(30f, 0, 0);
+		Child(dummy, "dummy_boss_dest").transform.position = Vector3.zero;
+	}
+
+	/// <summary>The battle's UI, added to the map: its own UI camera and ProcMultiGame with its windows.</summary>
+	static void MultiGame()
+	{
+		UICamera();
+		ProcMultiGame game = Root<ProcMultiGame>("ProcMultiGame");
+		// the grenades and dynamite the heroes throw
+		game.gameObject.AddComponent<MultiItemThrow>();
+		// shown from the start: the kills and XP over the aim, the names over the heroes (nothing else shows them)
+		game.uiMultiShootHud.gameObject.SetActive(true);
+		game.uiMultiGameTag.gameObject.SetActive(true);
+		// the enemies' health bar: a back with its bar
+		Child(game.uiEnemyDamage.panelDamageOrg, "bar").AddComponent<AuiSprite>();
+		UIMultiGameHud hud = game.uiMultiGameHud;
+		Parts(hud, "uiBuyBullet", 2);
+		Parts(hud, "iconItem", 4);
+		Parts(hud, "iconRadarSpot", 10);
+		Parts(hud, "labelKeyCharge", 2);
+		Parts(hud, "textUnits", 2);
+		// a row for each hero in the battle (3 a side); a bar, its back and a destroyed mark for each turret (2 a side)
+		Parts(hud, "uiPlayer", 6);
+		foreach (string field in new[] { "backTurret", "barTurret", "iconDesTurret" }) Parts(hud, field, 4);
+		// the weapon button's cells: one icon a hand weapon (pistol, shotgun, rifle)
+		hud.buttonWeaponChange.cells = new List<AuiCell>();
+		for (int i = 0; i < 3; i++) hud.buttonWeaponChange.cells.Add(Child(hud.buttonWeaponChange.gameObject, "iconWeapon" + i).AddComponent<AuiCell>());
+		// the dropped item's panel, its icons and texts under the names its copies are searched by
+		UIGamePostEffect post = hud.uiPostEffect;
+		post.iconItemDrop = new GameObject[(int)UIGamePostEffect.ItemDropType.max];
+		for (int i = 0; i < post.iconItemDrop.Length; i++)
+		{
+			post.iconItemDrop[i] = Child(post.panelItemDrop, "Icon " + i);
+			post.iconItemDrop[i].AddComponent<MeshRenderer>();
+		}
+		post.textMoneyInc = Child(post.panelItemDrop, "Text MoneyInc").AddComponent<TextMesh>();
+		post.textMoneyDec = Child(post.panelItemDrop, "Text MoneyDec").AddComponent<TextMesh>();
+		Hang(hud.panelMissionDesc, hud.backMissionDesc, hud.textMissionDesc);
+		hud.backMissionDesc.AddComponent<MeshRenderer>();
+		// the crosshair at the screen's centre, where the shots go
+		hud.iconTarget.transform.position = uiCamera.transform.position;
+		hud.uiAimView.transform.position = uiCamera.transform.position;
+		Parts(hud.uiAimView, "sprAimSide", 4);
+
+		// the shop's three items (first aid, grenades, dynamite), each with its buy button, cost and bundle
+		foreach (string field in new[] { "panelItem", "buttonBuy", "textItemCost", "textItemBundle" }) Parts(game.uiMultiShop, field, 3);
+
+		Parts(game.uiMultiGameResult, "iconTeam", 2);
+		Parts(game.uiMultiGameResult, "iconCrown", 3);
+		// the trophies' text takes the stars' colour or the red label's
+		foreach (Component c in new Component[] { game.uiMultiGameResult.textStar, game.uiMultiGameResult.textTrophy, game.uiMultiGameResult.labelColorRed.transform })
+			c.gameObject.AddComponent<MeshRenderer>();
+	}
+
 	// ---- the battle ("Scene Game") ----
 
 	static void Game()
@@ -382,9 +473,12 @@ static class Scenes
 		ani.AddClip(new AnimationClip { name = "close", length = 1f }, "close");
 	}
 
-	/// <summary>An anti-air turret: its turning middle, its tilting top, its gun and the gun's two muzzles.</summary>
+	/// <summary>An anti-air turret: its body to hit, its turning middle, its tilting top, its gun and the gun's two muzzles.</summary>
 	static void Turret(GameObject go)
 	{
+		BoxCollider body = go.AddComponent<BoxCollider>();
+		body.center = new Vector3(0, 1.5f, 0);
+		body.size = new Vector3(3f, 3f, 3f);
 		GameObject gun = Child(Child(Child(go, "antiair_middle"), "antiair_top"), "antiair_gun");
 		Child(gun, "bn_weapon");
 		Child(gun, "bn_weapon");

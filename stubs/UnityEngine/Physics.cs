@@ -1,5 +1,6 @@
 // Stand-in for Unity's physics: colliders are boxes or spheres for hit tests (Raycast, RaycastAll, Linecast,
-// OverlapSphere); Rigidbody and NavMeshAgent keep their state and move nothing by themselves.
+// OverlapSphere); Rigidbody keeps its state and moves nothing by itself; a NavMeshAgent walks straight to its
+// destination at its speed each frame (no mesh: every point is reachable), turning to face where it goes.
 using System;
 using System.Collections.Generic;
 
@@ -196,16 +197,33 @@ namespace UnityEngine
 	{
 		public float speed = 3.5f, angularSpeed = 120f, acceleration = 8f, stoppingDistance, radius = 0.5f;
 		public bool updateRotation = true, updatePosition = true, isStopped;
-		public Vector3 destination;
+		Vector3 m_Destination;
 		public Vector3 velocity;
 		public bool hasPath;
 
-		public bool SetDestination(Vector3 target) { destination = target; hasPath = true; isStopped = false; return true; }
+		public Vector3 destination { get { return m_Destination; } set { m_Destination = value; hasPath = true; } }
+		public bool SetDestination(Vector3 target) { destination = target; isStopped = false; return true; }
 		public void Stop() { isStopped = true; }
 		public void Stop(bool stopUpdates) { isStopped = true; }
 		public void Resume() { isStopped = false; }
 		public void ResetPath() { hasPath = false; }
 		public float remainingDistance { get { return hasPath ? Vector3.Distance(transform.position, destination) : 0f; } }
 		public void Warp(Vector3 position) { transform.position = position; }
+
+		/// <summary>One frame's walk: straight on to the destination, stopping at the stopping distance.</summary>
+		internal void Step(float dt)
+		{
+			velocity = Vector3.zero;
+			if (!hasPath || isStopped || !updatePosition) return;
+			Vector3 to = m_Destination - transform.position;
+			float left = to.magnitude - stoppingDistance;
+			if (left <= 0 || speed <= 0) return;
+			Vector3 dir = to.normalized;
+			float step = Math.Min(speed * dt, left);
+			transform.position += dir * step;
+			velocity = dir * speed;
+			Vector3 flat = new Vector3(dir.x, 0, dir.z);
+			if (updateRotation && flat.sqrMagnitude > 1e-6f) transform.rotation = Quaternion.LookRotation(flat);
+		}
 	}
 }

@@ -149,6 +149,11 @@ namespace UnityEngine
 			foreach (Component c in Behaviours())
 				if (Runs(c) && LifeOf(c).started) Call(c, "Update", null);
 
+			foreach (GameObject go in AllObjects())
+				if (go.activeInHierarchy)
+					foreach (Component c in go.components.ToArray())
+						if (c is NavMeshAgent && !c.destroyed && ((Behaviour)c).enabled) ((NavMeshAgent)c).Step(FrameTime * Time.timeScale);
+
 			StepRoutines(false);
 			StepInvokes();
 

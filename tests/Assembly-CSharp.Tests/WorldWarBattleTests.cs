@@ -1,0 +1,66 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using GameServer;
+using Xunit;
+
+// World War's battles, from "Scene MultiLobby" with the server stand-in up: an attack game against searched players
+// (the AI plays them), fought to its end, the result saved on the server.
+public class WorldWarBattleTests
+{
+	// A member of team 0 past the tutorial and this week's notices, with stars and 3 grenades; three of team 1 to find.
+	static string Seed(Server server)
+	{
+		Account a = new Account { useridx = "900", id = "ann@example.com", password = "pass1", buddyCode = "ann1", userName = "Annie", countryCode = "kr", team = 0 };
+		a.gameData["star"] = "20";
+		a.gameData["item"] = "0:0:0:3:0";
+		lock (server.sync)
+		{
+			server.accounts.Add(a);
+			for (int i = 1; i <= 3; i++)
+				server.accounts.Add(new Account { useridx = "90" + i, id = "e" + i + "@example.com", password = "pass1", userName = "Enemy" + i, countryCode = "us", team = 1 });
+		}
+		string dir = Player.NewDataDir();
+		string today = DateTime.Now.ToString("yyyyMMdd");
+		File.WriteAllText(Path.Combine(dir, "playerprefs.txt"), "MultiTutorialStep\t9\nMultiStartWeek\t" + today + "\nMultiFinishWeek\t" + today + "\n");
+		return dir;
+	}
+
+	const string ToMap = "frames 20\ntap uiLogin/textUserID\ntype ann@example.com\ntype pass1\nframes 5\nwait 5\ntap uiWinnerTeam/buttonClose\n";
+
+	static string After(string output, string command) { return output.Substring(output.LastIndexOf("> " + command)); }
+
+	[Fact]
+	public void AttackGameIsFoughtToItsEndAndTheBattleIsSaved()
+	{
+		string proxy;
+		Server server = Player.StartServer(out proxy);
+		string dir = Seed(server);
+
+		string output = Player.Run(ToMap + "tap buttonStart1\nwait 2\nscreen\ntap uiCreateGame/buttonStart\nwait 5\nscreen\n"
+			+ "tap buttonWeaponChange\nhold 2 iconMoveBack 0 60\ntap buttonItem\nwait 2\nhold 10 iconShoot\nscreen\nwait 50\nscreen\n"
+			+ "tap uiMultiGameResult/buttonClose\nwait 3\nscreen\n", "Scene MultiLobby", dir, proxy);
+		server.Stop();
+
+		string room = After(output, "tap buttonStart1");
+		Assert.Contains("uiPlayerAlly/textName: Annie", room);
+		Assert.Contains("uiPlayerAlly(Clone)/labelSelect: CPU", room);
+		Assert.Contains("uiPlayerEnemy/textName: Enemy1", room);
+		string game = After(output, "tap uiCreateGame/buttonStart");
+		Assert.Contains("[scene] loading \"World Multi0", game);
+		Assert.Contains("[scene] loading \"Scene MultiGame\" (additive)", game);
+		Assert.Contains("uiMultiGameHud/uiPlayer0/textName: Annie", game);
+		Assert.Contains("uiMultiGameHud/textItemQty: 3", game);
+		Assert.Contains("uiMultiGameHud/textItemQty: 2", After(output, "hold 10 iconShoot"));
+		string result = After(output, "wait 50");
+		Assert.Contains("uiMultiGameResult/labelTotalKills: Total Kills", result);
+		Assert.Matches("uiMultiGameResult/textXP: (0|\\+\\d+)", result);
+		int kills = int.Parse(Regex.Match(result, "uiMultiGameResult/textTotalKills: (\\d+)").Groups[1].Value);
+		Battle battle = Assert.Single(server.battles);
+		Assert.Equal("900", battle.attacker);
+		Assert.Equal("901", battle.defender);
+		Assert.Equal(kills, battle.killCount);
+		Assert.Contains("[scene] loading \"Scene MultiLobby\"", After(output, "tap uiMultiGameResult/buttonClose"));
+		Assert.DoesNotContain("Exception", output);
+	}
+}
