@@ -98,9 +98,11 @@ static class Scenes
 		Label(lobby.uiBattleList.rowObject.labelRevenge, lobby.uiBattleList.rowObject.buttonRevenge);
 		// The tutorial's small message points at the map's 3 start buttons.
 		Parts(lobby.multiTutorial.uiHelpMessageSmall, "transPointer", 3);
-		// a game's window: the two teams, the first row of each side (the window copies it for the others)
+		// a game's window (attack, defense): the two sides, the first row of each side (the window copies it for the others)
 		foreach (string field in new[] { "iconTeam", "textTeamName" }) Parts(lobby.uiCreateGame, field, 2);
 		foreach (string field in new[] { "uiPlayerAlly", "uiPlayerEnemy" }) Parts(lobby.uiCreateGame, field, 1);
+		foreach (string field in new[] { "iconTeam", "textTeamName" }) Parts(lobby.uiMultiDefense, field, 2);
+		foreach (string field in new[] { "uiPlayerAlly", "uiPlayerEnemy" }) Parts(lobby.uiMultiDefense, field, 1);
 	}
 
 	// The campaign's world map: the main camera looking down on the sectors (sector_01.., each a box WorldMapArea

@@ -5,7 +5,7 @@ using GameServer;
 using Xunit;
 
 // World War's battles, from "Scene MultiLobby" with the server stand-in up: an attack game against searched players
-// (the AI plays them), fought to its end, the result saved on the server.
+// (the AI plays them) and a defense game against the zombies, each fought to its end, the result saved on the server.
 public class WorldWarBattleTests
 {
 	// A member of team 0 past the tutorial and this week's notices, with stars and 3 grenades; three of team 1 to find.
@@ -59,6 +59,35 @@ public class WorldWarBattleTests
 		Battle battle = Assert.Single(server.battles);
 		Assert.Equal("900", battle.attacker);
 		Assert.Equal("901", battle.defender);
+		Assert.Equal(kills, battle.killCount);
+		Assert.Contains("[scene] loading \"Scene MultiLobby\"", After(output, "tap uiMultiGameResult/buttonClose"));
+		Assert.DoesNotContain("Exception", output);
+	}
+
+	[Fact]
+	public void DefenseGameIsFoughtToItsEndAndTheBattleIsSaved()
+	{
+		string proxy;
+		Server server = Player.StartServer(out proxy);
+		string dir = Seed(server);
+
+		string output = Player.Run(ToMap + "tap buttonStart0\nwait 2\nscreen\ntap uiDefenseGame/buttonStart\nwait 5\nscreen\n"
+			+ "tap buttonItem\nhold 10 iconShoot\nscreen\nwait 310\nscreen\ntap uiMultiGameResult/buttonClose\nwait 3\nscreen\n", "Scene MultiLobby", dir, proxy);
+		server.Stop();
+
+		string room = After(output, "tap buttonStart0");
+		Assert.Contains("uiDefenseGame/textTeamName1: Zombie", room);
+		Assert.Contains("uiPlayerAlly/textName: Annie", room);
+		string game = After(output, "tap uiDefenseGame/buttonStart");
+		Assert.Contains("[scene] loading \"World MultiDefense00\"", game);
+		Assert.Contains("[scene] loading \"Scene MultiGame\" (additive)", game);
+		Assert.Contains("uiMultiGameHud/textTimeLimitMin: 04", game);
+		Assert.Contains("uiMultiGameHud/textItemQty: 2", After(output, "hold 10 iconShoot"));
+		string result = After(output, "wait 310");
+		Assert.Contains("uiMultiGameResult/labelTotalKills: Total Kills", result);
+		int kills = int.Parse(Regex.Match(result, "uiMultiGameResult/textTotalKills: (\\d+)").Groups[1].Value);
+		Battle battle = Assert.Single(server.battles);
+		Assert.Equal("900", battle.attacker);
 		Assert.Equal(kills, battle.killCount);
 		Assert.Contains("[scene] loading \"Scene MultiLobby\"", After(output, "tap uiMultiGameResult/buttonClose"));
 		Assert.DoesNotContain("Exception", output);
