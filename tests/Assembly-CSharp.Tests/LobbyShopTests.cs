@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Text.RegularExpressions;
 using Xunit;
 
 // The campaign's shop, inventory, settings, tutorials and pause menu (issue 8), from the lobby's top border.
@@ -168,5 +169,39 @@ public class LobbyShopTests
 		Assert.DoesNotContain("uiHelpMessage", After(output, "wait 1"));
 		Assert.Contains("uiHelpMessage/textMessage: ", again);
 		Assert.DoesNotContain("don't forget to reinforce", again);
+	}
+
+	[Fact]
+	public void TutorialsBattlesPauseMenuResumesAndItsExitLeadsBackToTheLobbysNextTutorial()
+	{
+		// The new campaign's defense battle: Escape pauses it, resume, then exit through the title back to the lobby.
+		string script = "wait 2\ntap uiHelpMessage/buttonClose\nwait 2\ntap uiHelpMessage/buttonClose\nwait 15\ntap 480 320\nwait 1\n"
+			+ "key Escape\nframes 2\nscreen\nwait 2\nscreen\ntap buttonResume\nwait 2\nscreen\n"
+			+ "key Escape\nframes 2\ntap buttonExit\nframes 2\nscreen\ntap buttonYes\nframes 3\n" + LobbyTests.ToLobby
+			+ "screen\ntap uiHelpMessage/buttonClose\nwait 1\ntap uiHelpMessage/buttonClose\nwait 2\n";
+		// The sector 1 tutorial, one step a touch, ends in the attack on sector 2; left the same way, the lobby goes on at the sector 2 tutorial.
+		for (int i = 1; i <= 19; i++)
+			script += "screen\ntap uiTutorialSector1(Clone)/Step " + i + "/buttonStep\nwait 2\n";
+		script += "wait 8\ntap 480 320\nwait 1\nkey Escape\nframes 2\ntap buttonExit\nframes 2\ntap buttonYes\nframes 3\n" + LobbyTests.ToLobby
+			+ "tap uiHelpMessage/buttonClose\nwait 1\ntap uiHelpMessage/buttonClose\nwait 1\ntap uiHelpMessage/buttonClose\nwait 2\nscreen\n";
+		string output = Run(script, Player.NewDataDir());
+		string[] screens = output.Split("> screen");
+
+		Assert.Contains("uiPauseMenu/textResume: Resume", screens[1]);
+		string timer = Regex.Match(screens[1], "textTimeLimitSec: \\d+").Value;
+		Assert.Contains(timer, screens[2]);
+		Assert.DoesNotContain("uiPauseMenu", screens[3]);
+		Assert.DoesNotContain(timer, screens[3]);
+		Assert.Contains("message box: Exit the game? [buttonYes, buttonNo]", screens[4]);
+		Assert.Contains("[scene] loading \"Scene Title\"", screens[4]);
+		Assert.Contains("uiHelpMessage/textMessage: Master, we drove off", screens[5]);
+		for (int i = 1; i <= 19; i++)
+			Assert.Contains("uiTutorialSector1(Clone)/Step " + i + "/labelDesc: ", screens[5 + i]);
+		Assert.Contains("uiTutorialSector1(Clone)/Step 1/labelDesc: Touch Sector 1.", screens[6]);
+		Assert.Contains("uiSectorHud/labelBuildingName: Mineral Mine - Produces mineral.", screens[10]);
+		Assert.Contains("uiTutorialSector1(Clone)/Step 19/labelDesc: Press the Attack button to attack the zombie area.", screens[24]);
+		Assert.Contains("[scene] loading \"Scene Game\"", screens[24]);
+		Assert.Contains("uiTutorialSector2(Clone)/Step 1/labelDesc: Select the newly captured Sector 2.", screens[25]);
+		Assert.DoesNotContain("Exception", output);
 	}
 }
