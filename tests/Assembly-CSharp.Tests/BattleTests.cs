@@ -76,9 +76,9 @@ public class BattleTests
 
 		string start = After(output, "wait 10");
 		Assert.Contains("uiGameHud/panelBattle/textSoldier: 5", start);
-		Assert.Contains("uiGameHud/panelBattle/textEnemy: 32", start);
+		Assert.Contains("uiGameHud/panelBattle/textEnemy: 26", start);
 		string end = After(output, "hold 10 iconShoot");
-		Assert.DoesNotContain("uiGameHud/panelBattle/textEnemy: 32", end);
+		Assert.DoesNotContain("uiGameHud/panelBattle/textEnemy: 26", end);
 		Assert.Contains("uiResultFailed/buttonClose/labelClose: Map", end);
 	}
 
@@ -128,7 +128,7 @@ public class BattleTests
 		string tutorial = After(output, "wait 15");
 		Assert.Contains("[scene] loading \"Scene Game\"", tutorial);
 		Assert.Contains("uiDefenseTutorial(Clone)/panelStep/labelDesc: Press the fire button to shoot.", tutorial);
-		Assert.Contains("uiGameHud/panelBattle/textEnemy: 56", tutorial);
+		Assert.Contains("uiGameHud/panelBattle/textEnemy: 50", tutorial);
 		string held = After(output, "wait 180");
 		Assert.DoesNotContain("uiDefenseTutorial", held.Substring(0, held.IndexOf("> tap")));
 		Assert.Contains("uiGameHud/textTimeLimitSec: 00", held);

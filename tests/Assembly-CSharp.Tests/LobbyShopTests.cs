@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
@@ -172,19 +173,46 @@ public class LobbyShopTests
 	}
 
 	[Fact]
-	public void TutorialsBattlesPauseMenuResumesAndItsExitLeadsBackToTheLobbysNextTutorial()
+	public void TutorialsWalkEachStepByItsButtonThroughTheirBattlesToTheEndAndThePauseMenuResumesAndExits()
 	{
+		// A new campaign in its tutorial, with the gold, cash, resources and level that the tutorials' buildings and upgrades cost.
+		string dir = Player.NewDataDir();
+		File.WriteAllText(Path.Combine(dir, "playerprefs.txt"), "DataRegistry\tPlayerData\\t\\nPlayerData/tutorialMode\\t1\\nPlayerData/level\\t4\\n"
+			+ "PlayerData/gold\\t5000\\nPlayerData/cash\\t500\\nPlayerData/naturalRes\\t3000,3000,3000\\n\n");
+		const string exit = "key Escape\nframes 2\ntap buttonExit\nframes 2\ntap buttonYes\nframes 3\n" + LobbyTests.ToLobby;
 		// The new campaign's defense battle: Escape pauses it, resume, then exit through the title back to the lobby.
 		string script = "wait 2\ntap uiHelpMessage/buttonClose\nwait 2\ntap uiHelpMessage/buttonClose\nwait 15\ntap 480 320\nwait 1\n"
 			+ "key Escape\nframes 2\nscreen\nwait 2\nscreen\ntap buttonResume\nwait 2\nscreen\n"
 			+ "key Escape\nframes 2\ntap buttonExit\nframes 2\nscreen\ntap buttonYes\nframes 3\n" + LobbyTests.ToLobby
 			+ "screen\ntap uiHelpMessage/buttonClose\nwait 1\ntap uiHelpMessage/buttonClose\nwait 2\n";
-		// The sector 1 tutorial, one step a touch, ends in the attack on sector 2; left the same way, the lobby goes on at the sector 2 tutorial.
-		for (int i = 1; i <= 19; i++)
-			script += "screen\ntap uiTutorialSector1(Clone)/Step " + i + "/buttonStep\nwait 2\n";
-		script += "wait 8\ntap 480 320\nwait 1\nkey Escape\nframes 2\ntap buttonExit\nframes 2\ntap buttonYes\nframes 3\n" + LobbyTests.ToLobby
-			+ "tap uiHelpMessage/buttonClose\nwait 1\ntap uiHelpMessage/buttonClose\nwait 1\ntap uiHelpMessage/buttonClose\nwait 2\nscreen\n";
-		string output = Run(script, Player.NewDataDir());
+		// Each lobby tutorial one step a touch; between them the lobby's messages, and the battles their last steps start.
+		string[] tutorials = { "Sector1", "Sector2", "Sector1_Mission", "Store", "Sector2_Mission", "Sector1_Recruit", "Sector3" };
+		int[] steps = { 19, 16, 2, 9, 2, 7, 2 };
+		string[] between = {
+			// sector 2's attack, won by the soldiers once the in-battle tutorial's five panels are touched away
+			"wait 8\n" + string.Concat(Enumerable.Repeat("tap 480 320\nwait 5\n", 5)) + "wait 75\nscreen\ntap buttonClose\nwait 3\n"
+				+ "screen\ntap uiHelpMessage/buttonClose\nwait 1\ntap uiHelpMessage/buttonClose\nwait 1\ntap uiHelpMessage/buttonClose\nwait 2\n",
+			string.Concat(Enumerable.Repeat("tap uiHelpMessage/buttonClose\nwait 1\n", 5)) + "wait 1\n",
+			// sector 1's room mission, won
+			"wait 5\nhold 45 iconShoot\nwait 5\nscreen\ntap buttonClose\nwait 3\n" + string.Concat(Enumerable.Repeat("tap uiHelpMessage/buttonClose\nwait 1\n", 3)) + "wait 1\n",
+			"tap uiHelpMessage/buttonClose\nwait 1\n",
+			// sector 2's helicopter mission, left by the pause menu
+			"wait 10\n" + exit + "screen\ntap uiHelpMessage/buttonClose\nwait 1\ntap uiHelpMessage/buttonClose\nwait 2\n",
+			"tap uiHelpMessage/buttonClose\nwait 2\n",
+			// the attack on sector 3, left by the pause menu
+			"wait 10\n" + exit + string.Concat(Enumerable.Repeat("screen\ntap uiHelpMessage/buttonClose\nwait 1\n", 4)) + "screen\n" };
+		for (int t = 0; t < tutorials.Length; t++)
+		{
+			for (int i = 1; i <= steps[t]; i++)
+			{
+				script += "screen\ntap uiTutorial" + tutorials[t] + "(Clone)/Step " + i + "/buttonStep\nwait 2\n";
+				// the store's purchases ask first, then offer to equip
+				if (tutorials[t] == "Store" && i % 2 == 0 && i < 9)
+					script += "tap buttonYes\nframes 2\ntap buttonNo\nframes 2\n";
+			}
+			script += between[t];
+		}
+		string output = Run(script, dir);
 		string[] screens = output.Split("> screen");
 
 		Assert.Contains("uiPauseMenu/textResume: Resume", screens[1]);
@@ -195,13 +223,28 @@ public class LobbyShopTests
 		Assert.Contains("message box: Exit the game? [buttonYes, buttonNo]", screens[4]);
 		Assert.Contains("[scene] loading \"Scene Title\"", screens[4]);
 		Assert.Contains("uiHelpMessage/textMessage: Master, we drove off", screens[5]);
-		for (int i = 1; i <= 19; i++)
-			Assert.Contains("uiTutorialSector1(Clone)/Step " + i + "/labelDesc: ", screens[5 + i]);
+		// every step of every tutorial shows its text, the one after it follows its button
+		int n = 6;
+		for (int t = 0; t < tutorials.Length; t++)
+		{
+			for (int i = 1; i <= steps[t]; i++)
+				Assert.Contains("uiTutorial" + tutorials[t] + "(Clone)/Step " + i + "/labelDesc: ", screens[n++]);
+			n += Regex.Matches(between[t], "screen").Count;
+		}
+		Assert.Equal(screens.Length, n);
 		Assert.Contains("uiTutorialSector1(Clone)/Step 1/labelDesc: Touch Sector 1.", screens[6]);
 		Assert.Contains("uiSectorHud/labelBuildingName: Mineral Mine - Produces mineral.", screens[10]);
 		Assert.Contains("uiTutorialSector1(Clone)/Step 19/labelDesc: Press the Attack button to attack the zombie area.", screens[24]);
-		Assert.Contains("[scene] loading \"Scene Game\"", screens[24]);
-		Assert.Contains("uiTutorialSector2(Clone)/Step 1/labelDesc: Select the newly captured Sector 2.", screens[25]);
+		Assert.Contains("uiResultSuccess/labelResultDesc0: Zombies Killed", screens[25]);
+		Assert.Contains("uiHelpMessage/textMessage: Ma", screens[26]);
+		Assert.Contains("uiTutorialSector2(Clone)/Step 1/labelDesc: Select the newly captured Sector 2.", screens[27]);
+		Assert.Contains("uiTutorialSector2(Clone)/Step 16/labelDesc: Press the Sector 2 button to view the whole map.", screens[42]);
+		Assert.Contains("uiTutorialStore(Clone)/Step 9/labelDesc: Upgrade complete!", output);
+		Assert.Contains("uiTutorialSector3(Clone)/Step 2/labelDesc: Press the ATTACK button to attack the zombie area.", output);
+		Assert.Contains("uiHelpMessage/textMessage: Sector 3 captured!", screens[n - 5]);
+		// the last message ends the tutorial, and the campaign is saved from then on
+		Assert.DoesNotContain("uiHelpMessage", screens[n - 1]);
+		Assert.Contains("PlayerData/tutorialMode\\t0", File.ReadAllText(Path.Combine(dir, "playerprefs.txt")));
 		Assert.DoesNotContain("Exception", output);
 	}
 }
