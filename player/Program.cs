@@ -1,6 +1,6 @@
 // The player: Unity's part for the game's scripts. Loads a scene, then reads commands from standard input,
 // one a line (# starts a comment): frames N, wait SECONDS, tap NAME|X Y, hold SECONDS NAME [DX DY], drag X1 Y1 X2 Y2|NAME DX DY,
-// type TEXT, key NAME, screen. It prints Debug.Log lines, scene loads and server calls as they happen.
+// type TEXT, key NAME, screen, seed N. It prints Debug.Log lines, scene loads and server calls as they happen.
 using System;
 using System.Globalization;
 using UnityEngine;
@@ -75,6 +75,7 @@ static class Program
 			case "type": View.Type(rest); Frames(1); break;
 			case "key": Runtime.Key((KeyCode)Enum.Parse(typeof(KeyCode), w[1], true)); Frames(1); break;
 			case "screen": View.Print(); break;
+			case "seed": UnityEngine.Random.seed = int.Parse(w[1]); break;
 			default: Console.WriteLine("[player] unknown command: " + w[0]); break;
 		}
 	}
