@@ -137,15 +137,27 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void GoodEndingShowsItsTextAndATouchSkipsItOnlyOnceItSaysSo()
+	public void TakingTheLastSectorPlaysTheGoodEndingAndATouchSkipsItOnlyOnceItSaysSo()
 	{
-		string output = Player.Run("wait 3\nscreen\ntap 480 320\nframes 3\nwait 5\nscreen\ntap 480 320\nframes 3\n", "Scene EndingGood");
+		// Every sector but the sixth is ours; a full army attacks it, the hero walks up behind the soldiers and throws
+		// dynamite among the zombies, with a med kit before each throw and between, until the sector is taken. The seed
+		// makes the fight play the same way each run.
+		string fight = "";
+		for (int i = 0; i < 40; i++) fight += "tap buttonMedic\ntap buttonItem\nhold 1.5 iconShoot\ntap buttonMedic\nhold 1.5 iconShoot\n";
+		string output = Run("seed 1\ntap sector_06\nwait 2\ntap uiEnemySector/buttonStart\nwait 10\nhold 11 iconMoveBack 0 60\n" + fight
+			+ "wait 4\nscreen\ntap buttonClose\nwait 5\nscreen\ntap 480 320\nframes 3\nwait 6\nscreen\ntap 480 320\nframes 3\n",
+			LobbyTests.Saved("SectorData/sector1/side=0", "SectorData/sector2/side=0", "SectorData/sector3/side=0", "SectorData/sector4/side=0",
+				"PlayerData/soldierCount=30,30,30,10", "PlayerData/soldierLevel=5,5,5,5", "PlayerData/itemCount=60,0,0,0,20"));
 
-		string early = After(output, "wait 3");
+		string won = After(output, "wait 4");
+		Assert.Contains("uiGameHud/panelBattle/textEnemy: 0", won);
+		Assert.Contains("uiResultSuccess/labelClose: Close", won);
+		string early = After(output, "tap buttonClose");
+		Assert.Contains("[scene] loading \"Scene EndingGood\"", early);
 		Assert.Contains("UIEndingGood/labelSynopsis: The last sector is taken back.", early);
 		Assert.DoesNotContain("labelSkip", early.Substring(0, early.IndexOf("> tap")));
-		Assert.DoesNotContain("[scene] loading", early.Substring(0, early.IndexOf("> wait 5")));
-		string late = After(output, "wait 5");
+		Assert.DoesNotContain("[scene] loading \"Scene Lobby\"", early.Substring(0, early.IndexOf("> wait 6")));
+		string late = After(output, "wait 6");
 		Assert.Contains("UIEndingGood/labelSkip: Touch to skip.", late);
 		Assert.Contains("UIEndingGood/labelSynopsis(Clone): Commander, the world is ours again.", late);
 		Assert.Contains("[scene] loading \"Scene Lobby\"", After(output, "tap 480 320"));
