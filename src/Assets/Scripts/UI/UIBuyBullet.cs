@@ -4,7 +4,6 @@ using UnityEngine;
 public class UIBuyBullet : MonoBehaviour
 {
 	public AuiButton buttonBuy;
-	public TextMesh textPrice;
 
 	[HideInInspector]
 	public WeaponList.WeaponType weaponType;
@@ -23,10 +22,6 @@ public class UIBuyBullet : MonoBehaviour
 			buttonBuy.onButtonClick = OnBuyMultiClick;
 		else
 			buttonBuy.onButtonClick = OnBuyClick;
-
-		WeaponInfo info = WeaponList.GetInfoFromCode(GetWeaponCode());
-		if (textPrice != null && info != null)
-			textPrice.text = info.bulletCash.ToString();
 	}
 
 	public void Hide()
