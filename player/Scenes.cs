@@ -521,19 +521,7 @@ static class Scenes
 		// a row for each hero in the battle (3 a side); a bar, its back and a destroyed mark for each turret (2 a side)
 		Parts(hud, "uiPlayer", 6);
 		foreach (string field in new[] { "backTurret", "barTurret", "iconDesTurret" }) Parts(hud, field, 4);
-		// the weapon button's cells: one icon a hand weapon (pistol, shotgun, rifle)
-		hud.buttonWeaponChange.cells = new List<AuiCell>();
-		for (int i = 0; i < 3; i++) hud.buttonWeaponChange.cells.Add(Child(hud.buttonWeaponChange.gameObject, "iconWeapon" + i).AddComponent<AuiCell>());
-		// the dropped item's panel, its icons and texts under the names its copies are searched by
-		UIGamePostEffect post = hud.uiPostEffect;
-		post.iconItemDrop = new GameObject[(int)UIGamePostEffect.ItemDropType.max];
-		for (int i = 0; i < post.iconItemDrop.Length; i++)
-		{
-			post.iconItemDrop[i] = Child(post.panelItemDrop, "Icon " + i);
-			post.iconItemDrop[i].AddComponent<MeshRenderer>();
-		}
-		post.textMoneyInc = Child(post.panelItemDrop, "Text MoneyInc").AddComponent<TextMesh>();
-		post.textMoneyDec = Child(post.panelItemDrop, "Text MoneyDec").AddComponent<TextMesh>();
+		WeaponCellsAndDrops(hud.buttonWeaponChange, hud.uiPostEffect);
 		Hang(hud.panelMissionDesc, hud.backMissionDesc, hud.textMissionDesc);
 		hud.backMissionDesc.AddComponent<MeshRenderer>();
 		// the crosshair at the screen's centre, where the shots go
@@ -549,6 +537,22 @@ static class Scenes
 		// the trophies' text takes the stars' colour or the red label's
 		foreach (Component c in new Component[] { game.uiMultiGameResult.textStar, game.uiMultiGameResult.textTrophy, game.uiMultiGameResult.labelColorRed.transform })
 			c.gameObject.AddComponent<MeshRenderer>();
+	}
+
+	/// <summary>Both battle HUDs: the weapon button's cells (an icon for each hand weapon: pistol, shotgun, rifle), and
+	/// the dropped item's panel with its icons and texts under the names its copies are searched by.</summary>
+	static void WeaponCellsAndDrops(AuiButton weaponChange, UIGamePostEffect post)
+	{
+		weaponChange.cells = new List<AuiCell>();
+		for (int i = 0; i < 3; i++) weaponChange.cells.Add(Child(weaponChange.gameObject, "iconWeapon" + i).AddComponent<AuiCell>());
+		post.iconItemDrop = new GameObject[(int)UIGamePostEffect.ItemDropType.max];
+		for (int i = 0; i < post.iconItemDrop.Length; i++)
+		{
+			post.iconItemDrop[i] = Child(post.panelItemDrop, "Icon " + i);
+			post.iconItemDrop[i].AddComponent<MeshRenderer>();
+		}
+		post.textMoneyInc = Child(post.panelItemDrop, "Text MoneyInc").AddComponent<TextMesh>();
+		post.textMoneyDec = Child(post.panelItemDrop, "Text MoneyDec").AddComponent<TextMesh>();
 	}
 
 	// ---- the battle ("Scene Game") ----
@@ -577,19 +581,8 @@ static class Scenes
 		Parts(hud, "iconRadarSpot", 10);
 		Parts(hud, "labelKeyItem", 3);
 		Parts(hud, "labelKeyCharge", 2);
-		// the weapon button's cells: an icon for each hand weapon (pistol, shotgun, rifle)
-		hud.buttonWeaponChange.cells = new List<AuiCell>();
-		for (int i = 0; i < 3; i++) hud.buttonWeaponChange.cells.Add(Child(hud.buttonWeaponChange.gameObject, "iconWeapon" + i).AddComponent<AuiCell>());
-		// the dropped item's panel, its icons and texts under the names its copies are searched by
 		UIGamePostEffect post = hud.uiPostEffect;
-		post.iconItemDrop = new GameObject[(int)UIGamePostEffect.ItemDropType.max];
-		for (int i = 0; i < post.iconItemDrop.Length; i++)
-		{
-			post.iconItemDrop[i] = Child(post.panelItemDrop, "Icon " + i);
-			post.iconItemDrop[i].AddComponent<MeshRenderer>();
-		}
-		post.textMoneyInc = Child(post.panelItemDrop, "Text MoneyInc").AddComponent<TextMesh>();
-		post.textMoneyDec = Child(post.panelItemDrop, "Text MoneyDec").AddComponent<TextMesh>();
+		WeaponCellsAndDrops(hud.buttonWeaponChange, post);
 		// the mark on a turret the hero should shoot: it starts, then idles
 		Animation mark = post.effTargetTurret.AddComponent<Animation>();
 		mark.AddClip(new AnimationClip { name = "targeton_start", length = 0.5f }, "targeton_start");
