@@ -83,6 +83,8 @@ namespace GameServer
 		/* geTSetTING */
 		public int maxBuddy = 30;
 		public int[] teamWin = new int[3];           // wins of each team in the running week
+		public int weekSeconds = 0;                  // the week's length (start option); 0 = the calendar's, to Monday 00:00
+		public DateTime weekEnd;                     // when the running week closes: set by Start, then by each close
 		public int winnerTeam = 0;                   // last week's winning team
 		public RankRow lastWeekWinner = null;        // last week's first in the personal ranking (null: none yet)
 		public List<RankRow[]> weeks = new List<RankRow[]>();   // closed weeks' rankings, [0] = last week
@@ -110,6 +112,7 @@ namespace GameServer
 
 		string Handle( string[] cols )
 		{
+			if( weekEnd <= DateTime.Now ) CloseWeek();
 			switch( cols[0] )
 			{
 			case mtypeCheckSignupStep1 : return CheckSignupStep1( cols );
@@ -247,13 +250,20 @@ namespace GameServer
 			return n < 0 ? ranked.Count + 1 : n + 1;
 		}
 
-		/* seconds until the running week ends, Monday 00:00 */
-		static int RestWar()
+		/* seconds until the running week ends: the game counts "War Ends" down from them */
+		int RestWar()
+		{
+			return (int)(weekEnd - DateTime.Now).TotalSeconds;
+		}
+
+		/* the end of a week that starts now: weekSeconds on, or the next Monday 00:00 */
+		DateTime WeekEnd()
 		{
 			DateTime now = DateTime.Now;
+			if( 0 < weekSeconds ) return now.AddSeconds( weekSeconds );
 			int days = ((int)DayOfWeek.Monday - (int)now.DayOfWeek + 7) % 7;
 			if( days == 0 ) days = 7;
-			return (int)(now.Date.AddDays( days ) - now).TotalSeconds;
+			return now.Date.AddDays( days );
 		}
 
 		/* a member's row as the buddy lists read it: useridx name phone country install team score win lose deviceType pushCode gameData */
@@ -761,9 +771,9 @@ namespace GameServer
 			return strSuccess;
 		}
 
-		/* 주간 마감: closes the running week, as the real servers did on their schedule (nothing calls it by itself):
-		   the personal ranking is kept as last week's, the team with most wins becomes the winner team, its members get a
-		   prize code, and the team wins start again from zero. */
+		/* 주간 마감: closes the running week, as the real servers did on their schedule (the first message after its end):
+		   the personal ranking is kept as last week's, its first (the champion) gets a prize code, the team with most wins
+		   becomes the winner team, the team wins start again from zero and the next week runs. */
 		public void CloseWeek()
 		{
 			lock( sync )
@@ -792,9 +802,10 @@ namespace GameServer
 				string code = "WEEK" + weeks.Count;
 				foreach( Account a in accounts )
 				{
-					if( a.team == winnerTeam && !a.isOut ) a.rewardCodes.Add( code );
+					if( lastWeekWinner != null && a.useridx == lastWeekWinner.useridx ) a.rewardCodes.Add( code );
 				}
 				teamWin = new int[3];
+				weekEnd = WeekEnd();
 			}
 		}
 		#endregion

@@ -1,6 +1,7 @@
 // Stand-in for the game's servers (version, data server, command.aspx): the program that runs them.
-// `dotnet run --project stubs/GameServer -- 8090` listens on 127.0.0.1:8090 (0 = a free port, printed) and prints
-// one line per request handled; point the game at it with http_proxy=http://127.0.0.1:8090.
+// `dotnet run --project stubs/GameServer -- 8090 [weekSeconds]` listens on 127.0.0.1:8090 (0 = a free port, printed) and prints
+// one line per request handled; point the game at it with http_proxy=http://127.0.0.1:8090. World War's week lasts
+// weekSeconds (default: to Monday 00:00), then closes.
 using System;
 using System.Threading;
 
@@ -11,13 +12,13 @@ namespace GameServer
 		public static int Main( string[] args )
 		{
 			int port = 8090;
-			if( 0 < args.Length && !int.TryParse( args[0], out port ) )
+			Server server = new Server();
+			if( (0 < args.Length && !int.TryParse( args[0], out port )) || (1 < args.Length && !int.TryParse( args[1], out server.weekSeconds )) )
 			{
-				Console.Error.WriteLine( "usage: GameServer [port]   (0 = pick a free port)" );
+				Console.Error.WriteLine( "usage: GameServer [port] [weekSeconds]   (0 = pick a free port; the week's length, default to Monday 00:00)" );
 				return 2;
 			}
 
-			Server server = new Server();
 			server.log = delegate( string line ) { Console.WriteLine( line ); };
 			int bound = server.Start( port );
 			Console.WriteLine( "GameServer listening on 127.0.0.1:" + bound );

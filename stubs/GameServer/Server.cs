@@ -53,6 +53,7 @@ namespace GameServer
 		{
 			listener = new TcpListener( IPAddress.Loopback, port );
 			listener.Start();
+			weekEnd = WeekEnd();
 			TcpListener l = listener;
 			Thread thread = new Thread( delegate() { AcceptLoop( l ); } );
 			thread.IsBackground = true;

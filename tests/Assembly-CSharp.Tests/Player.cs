@@ -34,10 +34,11 @@ static class Player
 		}
 	}
 
-	/// <summary>The game's server stand-in, in this process on a free port; the player reaches it as its http_proxy.</summary>
-	public static GameServer.Server StartServer(out string proxy)
+	/// <summary>The game's server stand-in, in this process on a free port; the player reaches it as its http_proxy.
+	/// weekSeconds: World War's week length (0: to Monday 00:00).</summary>
+	public static GameServer.Server StartServer(out string proxy, int weekSeconds = 0)
 	{
-		GameServer.Server server = new GameServer.Server();
+		GameServer.Server server = new GameServer.Server { weekSeconds = weekSeconds };
 		proxy = "http://127.0.0.1:" + server.Start(0);
 		return server;
 	}

@@ -1,11 +1,12 @@
 using System;
 using System.IO;
+using System.Threading;
 using GameServer;
 using Xunit;
 
 // World War's lobby, from "Scene MultiLobby" with the server stand-in up and a member logged in: the main menu and the
-// map, the hero's soldiers, the bag, the store, the star shop, the buddies, the rankings, the battle list, the
-// tutorial and the pause menu.
+// map, the hero's soldiers, the bag, the store, the star shop, the buddies, the rankings, the week's close, the battle
+// list, the tutorial and the pause menu.
 public class WorldWarLobbyTests
 {
 	static Account Member(Server server, string useridx, string id, string name, string buddyCode, int team, int star)
@@ -255,7 +256,7 @@ public class WorldWarLobbyTests
 		}
 		server.CloseWeek();
 
-		string output = Player.Run(login + "wait 4\ntap uiMultiWinnerReward/buttonReward\nframes 5\ntap buttonOk\nwait 4\ntap uiWinnerTeam/buttonClose\n"
+		string output = Player.Run(login + "wait 4\ntap uiWinnerTeam/buttonClose\n"
 			+ "tap buttonRanking\nframes 5\nscreen\ntap uiRanking/buttonNext\nframes 5\nscreen\ntap uiRanking/buttonNational\nframes 5\nscreen\n"
 			+ "tap uiRanking/buttonLastWeek\nframes 5\nscreen\n",
 			"Scene MultiLobby", Seen(), proxy);
@@ -281,7 +282,7 @@ public class WorldWarLobbyTests
 		string proxy;
 		Server server = Player.StartServer(out proxy);
 		Account a = Ann(server);
-		server.CloseWeek();     // team 0 wins the week with no battles: its members get the prize
+		server.CloseWeek();     // Annie, first in the week's ranking, gets the prize
 
 		// Collected, then logged out and in again.
 		string output = Player.Run(login + "screen\ntap uiMultiWinnerReward/buttonReward\nframes 5\nscreen\ntap buttonOk\nwait 4\ntap uiWinnerTeam/buttonClose\n"
@@ -296,6 +297,38 @@ public class WorldWarLobbyTests
 		Assert.Contains("uiMultiMainMenu/textStar: 16500", again);
 		Assert.Equal("16500", a.gameData["star"]);
 		Assert.Empty(a.rewardCodes);
+	}
+
+	[Fact]
+	public void WeekClosesAtItsEndWithLastWeeksRankingRewardAndWinner()
+	{
+		string proxy;
+		Server server = Player.StartServer(out proxy, 20);
+		Account a = Ann(server);
+		Member(server, "901", "bob@example.com", "Bobby", "bob1", 1, 0);
+
+		// Annie attacks Bobby this week (the AI plays him and wins); she logs in again once the week has ended.
+		Player.Run("seed 1\n" + login + "wait 4\ntap uiWinnerTeam/buttonClose\ntap uiMap/buttonStart1\nwait 2\ntap uiCreateGame/buttonStart\nwait 30\n"
+			+ "tap uiMultiGameResult/buttonClose\nwait 3\n", "Scene MultiLobby", Seen(), proxy);
+		Assert.Single(server.battles);
+		int star = int.Parse(a.gameData["star"]);
+		while (DateTime.Now < server.weekEnd) Thread.Sleep(100);
+		string output = Player.Run(login + "screen\ntap uiMultiWinnerReward/buttonReward\nframes 5\nscreen\ntap buttonOk\nwait 1\ntap uiHelpMessage/buttonClose\nwait 6\n"
+			+ "tap uiMap/buttonLastWeekWinner\nscreen\ntap uiWinnerTeam/buttonClose\ntap buttonRanking\nframes 5\ntap uiRanking/buttonLastWeek\nframes 5\nscreen\n"
+			+ "tap uiRankingWeek/buttonClose\ntap buttonConfig\ntap uiPauseMenu/buttonLogout\ntap buttonYes\nwait 1\ntap buttonMultiplay\n" + login + "wait 1\nscreen\n",
+			"Scene MultiLobby", Seen(), proxy);
+		server.Stop();
+
+		Assert.Contains("uiMultiWinnerReward/textName: Annie", Between(output, "screen", "tap uiMultiWinnerReward/buttonReward"));
+		Assert.Contains("message box: 15000 stars have been given. [buttonOk]", After(output, "tap uiMultiWinnerReward/buttonReward"));
+		string winner = Between(output, "tap uiMap/buttonLastWeekWinner", "tap uiWinnerTeam/buttonClose");
+		Assert.Contains("uiWinnerTeam/textTeamName: Team Scorpion", winner);
+		Assert.Contains("uiWinnerTeam/textUserName: Annie", winner);
+		string week = Between(output, "tap uiRanking/buttonLastWeek", "tap uiRankingWeek/buttonClose");
+		Assert.Contains("rowObject/textRank: 1\n  rowObject/textUserName: Annie", week);
+		Assert.Contains("rowObject(Clone)/textRank: 2\n  rowObject(Clone)/textUserName: Bobby", week);
+		Assert.DoesNotContain("uiMultiWinnerReward", After(output, "tap buttonMultiplay"));
+		Assert.Equal((star + 15000).ToString(), a.gameData["star"]);
 	}
 
 	[Fact]
