@@ -773,7 +773,7 @@ namespace GameServer
 
 		/* 주간 마감: closes the running week, as the real servers did on their schedule (the first message after its end):
 		   the personal ranking is kept as last week's, its first (the champion) gets a prize code, the team with most wins
-		   becomes the winner team, the team wins start again from zero and the next week runs. */
+		   becomes the winner team, the scores and team wins start again from zero (the ranking's "Reset") and the next week runs. */
 		public void CloseWeek()
 		{
 			lock( sync )
@@ -803,6 +803,7 @@ namespace GameServer
 				foreach( Account a in accounts )
 				{
 					if( lastWeekWinner != null && a.useridx == lastWeekWinner.useridx ) a.rewardCodes.Add( code );
+					a.score = 0;
 				}
 				teamWin = new int[3];
 				weekEnd = WeekEnd();

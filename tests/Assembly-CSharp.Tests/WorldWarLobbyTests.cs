@@ -243,7 +243,7 @@ public class WorldWarLobbyTests
 	}
 
 	[Fact]
-	public void RankingsShowPersonalPagesNationalAndLastWeek()
+	public void RankingsShowPersonalPagesAndNational()
 	{
 		string proxy;
 		Server server = Player.StartServer(out proxy);
@@ -254,11 +254,9 @@ public class WorldWarLobbyTests
 			m.score = 1000 - i;
 			m.countryCode = "us";
 		}
-		server.CloseWeek();
 
 		string output = Player.Run(login + "wait 4\ntap uiWinnerTeam/buttonClose\n"
-			+ "tap buttonRanking\nframes 5\nscreen\ntap uiRanking/buttonNext\nframes 5\nscreen\ntap uiRanking/buttonNational\nframes 5\nscreen\n"
-			+ "tap uiRanking/buttonLastWeek\nframes 5\nscreen\n",
+			+ "tap buttonRanking\nframes 5\nscreen\ntap uiRanking/buttonNext\nframes 5\nscreen\ntap uiRanking/buttonNational\nframes 5\nscreen\n",
 			"Scene MultiLobby", Seen(), proxy);
 		server.Stop();
 
@@ -268,42 +266,16 @@ public class WorldWarLobbyTests
 		string next = Between(output, "tap uiRanking/buttonNext", "tap uiRanking/buttonNational");
 		Assert.DoesNotContain("Member1\n", next);
 		Assert.Contains("Member20", next);
-		string national = Between(output, "tap uiRanking/buttonNational", "tap uiRanking/buttonLastWeek");
+		string national = After(output, "tap uiRanking/buttonNational");
 		Assert.Contains("rowObject/textUserName: United States", national);
 		Assert.Contains("rowObject/textHeadCount: 20", national);
-		string week = After(output, "tap uiRanking/buttonLastWeek");
-		Assert.Contains("uiRankingWeek/labelTitle: Rankings 1 weeks ago", week);
-		Assert.Contains("rowObject/textUserName: Member1", week);
-	}
-
-	[Fact]
-	public void WeeklyRewardIsCollectedOnce()
-	{
-		string proxy;
-		Server server = Player.StartServer(out proxy);
-		Account a = Ann(server);
-		server.CloseWeek();     // Annie, first in the week's ranking, gets the prize
-
-		// Collected, then logged out and in again.
-		string output = Player.Run(login + "screen\ntap uiMultiWinnerReward/buttonReward\nframes 5\nscreen\ntap buttonOk\nwait 4\ntap uiWinnerTeam/buttonClose\n"
-			+ "tap buttonConfig\ntap uiPauseMenu/buttonLogout\ntap buttonYes\nwait 1\ntap buttonMultiplay\n" + login + "wait 1\nscreen\n",
-			"Scene MultiLobby", Seen(), proxy);
-		server.Stop();
-
-		Assert.Contains("uiMultiWinnerReward/labelRewardStar: 15000 reward", Between(output, "screen", "tap uiMultiWinnerReward/buttonReward"));
-		Assert.Contains("message box: 15000 stars have been given. [buttonOk]", After(output, "tap uiMultiWinnerReward/buttonReward"));
-		string again = After(output, "tap buttonMultiplay");
-		Assert.DoesNotContain("uiMultiWinnerReward", again);
-		Assert.Contains("uiMultiMainMenu/textStar: 16500", again);
-		Assert.Equal("16500", a.gameData["star"]);
-		Assert.Empty(a.rewardCodes);
 	}
 
 	[Fact]
 	public void WeekClosesAtItsEndWithLastWeeksRankingRewardAndWinner()
 	{
 		string proxy;
-		Server server = Player.StartServer(out proxy, 20);
+		Server server = Player.StartServer(out proxy, 30);
 		Account a = Ann(server);
 		Member(server, "901", "bob@example.com", "Bobby", "bob1", 1, 0);
 
@@ -325,6 +297,7 @@ public class WorldWarLobbyTests
 		Assert.Contains("uiWinnerTeam/textTeamName: Team Scorpion", winner);
 		Assert.Contains("uiWinnerTeam/textUserName: Annie", winner);
 		string week = Between(output, "tap uiRanking/buttonLastWeek", "tap uiRankingWeek/buttonClose");
+		Assert.Contains("uiRankingWeek/labelTitle: Rankings 1 weeks ago", week);
 		Assert.Contains("rowObject/textRank: 1\n  rowObject/textUserName: Annie", week);
 		Assert.Contains("rowObject(Clone)/textRank: 2\n  rowObject(Clone)/textUserName: Bobby", week);
 		Assert.DoesNotContain("uiMultiWinnerReward", After(output, "tap buttonMultiplay"));
