@@ -117,19 +117,21 @@ public class LobbyTests
 	[Fact]
 	public void ArmoryAndScienceLabUpgradeInstantly()
 	{
+		// A private and the humvee at level 10 go on to 11 (the tables hold every level up to the code's caps).
 		string output = Run(Sector1 + "tap building_armory(Clone)\nwait 1\ntap uiArmory/panelSoldier/buttonAction\nwait 1\ntap uiArmory/buttonSubmit\nwait 1\n"
 			+ "tap uiArmoryWorking/buttonInstant\nwait 1\nscreen\ntap sector_02\nwait 2\ntap building_sciencelab(Clone)\nwait 1\n"
 			+ "tap uiScienceLab/panelWeapon/buttonAction\nwait 1\ntap uiScienceLab/buttonSubmit\nwait 1\ntap uiScienceLabWorking/buttonInstant\nwait 1\nscreen\n",
-			Saved("PlayerData/cash=100", "PlayerData/gold=5000", "PlayerData/naturalRes=1000,1000,1000",
+			Saved("PlayerData/cash=200", "PlayerData/gold=20000", "PlayerData/naturalRes=5000,5000,1000",
+				"PlayerData/soldierLevel=10,1,1,1", "PlayerData/specialWeaponLevel=10,1,1",
 				"SectorData/sector0/construction4/status=2", "SectorData/sector0/construction4/building=6",
 				"SectorData/sector1/side=0", "SectorData/sector1/construction3/status=2", "SectorData/sector1/construction3/building=7"));
 
 		string armory = After(output, "tap uiArmoryWorking/buttonInstant");
-		Assert.Contains("uiArmory/panelSoldier/textLevel: 2", armory);
-		Assert.Contains("uiTopBorder/textCash: 90", armory);
+		Assert.Contains("uiArmory/panelSoldier/textLevel: 11", armory);
+		Assert.Contains("uiTopBorder/textCash: 145", armory);
 		string lab = After(output, "tap uiScienceLabWorking/buttonInstant");
-		Assert.Contains("uiScienceLab/panelWeapon/textLevel: 2", lab);
-		Assert.Contains("uiTopBorder/textCash: 70", lab);
+		Assert.Contains("uiScienceLab/panelWeapon/textLevel: 11", lab);
+		Assert.Contains("uiTopBorder/textCash: 35", lab);
 	}
 
 	[Fact]
