@@ -43,6 +43,8 @@ public class BattleTests
 		Assert.Contains("uiResultSuccess/labelResultDesc0: Zombies Killed", result);
 		Assert.Matches("uiResultSuccess/textEarnXP: [1-9]", result);
 		Assert.Matches("uiResultSuccess/textEarnGemCount0: \\d", result);
+		// won in under half its time limit: the fastest row of the battle points, the only one that pays cash
+		Assert.Contains("uiResultSuccess/textEarnCash: 1", result);
 		// the campaign's 1000 gold and what the mission earned, in the lobby and after a restart
 		int gold = 1000 + int.Parse(Regex.Match(result, "uiResultSuccess/textEarnGold: (\\d+)").Groups[1].Value);
 		Assert.True(gold > 1000);
@@ -67,6 +69,26 @@ public class BattleTests
 		string shop = After(output, "tap buttonShop");
 		Assert.Contains("[scene] loading \"Scene Lobby\"", shop);
 		Assert.Contains("uiShop/labelClose: Close", shop);
+	}
+
+	[Fact]
+	public void BossAndRescueMissionsSetOffForTheirOperationAreas()
+	{
+		// Sector 4's first mission flies to the street by helicopter to kill the boss there (mission 5), until the turrets bring it
+		// down; sector 5's drives there by humvee to rescue 3 survivors (mission 6).
+		string boss = Run("tap sector_04\nwait 2\ntap uiCommandCenter/buttonStart\nwait 5\nscreen\nwait 25\nscreen\n", LobbyTests.Saved("SectorData/sector3/side=0"));
+		string rescue = Run("tap sector_05\nwait 2\ntap uiCommandCenter/buttonStart\nwait 5\nscreen\nwait 30\nscreen\n", LobbyTests.Saved("SectorData/sector4/side=0"));
+
+		foreach (string output in new[] { boss, rescue })
+		{
+			string game = After(output, "tap uiCommandCenter/buttonStart");
+			Assert.Contains("[scene] loading \"Scene Game\"", game);
+			Assert.Contains("uiGameHud/panelMissionDesc/textMissionDesc: Moving to the operation area.", game);
+			Assert.DoesNotContain("Exception", game);
+		}
+		Assert.Contains("uiGameHud/panelSingle/textTarget: 0/1", boss);
+		Assert.Contains("uiResultFailed/buttonClose/labelClose: Map", After(boss, "wait 25"));
+		Assert.Contains("uiGameHud/panelRescue/textRescue: 0/3", After(rescue, "wait 30"));
 	}
 
 	[Fact]
