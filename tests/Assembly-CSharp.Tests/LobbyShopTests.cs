@@ -16,18 +16,33 @@ public class LobbyShopTests
 	{
 		string output = Run("tap buttonShop\nwait 1\ntap uiItemDetail/buttonBuy\nframes 2\ntap buttonYes\nframes 2\nscreen\ntap buttonYes\nframes 2\n"
 			+ "tap buttonTab3\nframes 2\ndrag listBack 0 60\nwait 1\ntap uiItemDetail/buttonBuy\nframes 2\ntap buttonYes\nframes 2\nscreen\ntap buttonNo\nframes 2\n"
-			+ "tap buttonTab4\nframes 2\ntap uiItemDetail/buttonBuy\nframes 2\ntap buttonYes\nframes 2\n"
-			+ "tap buttonBuyRes\nframes 2\ntap uiShopResource/buttonBuy0\nframes 2\ntap buttonYes\nframes 2\nscreen\n",
+			+ "tap buttonTab4\nframes 2\ndrag listBack 0 160\nwait 1\ntap uiItemDetail/buttonBuy\nframes 2\ntap buttonYes\nframes 2\n"
+			+ "tap buttonBuyRes\nframes 2\ntap uiShopResource/buttonBuy0\nframes 2\ntap buttonYes\nwait 1\nscreen\n",
 			LobbyTests.Saved("PlayerData/level=4", "PlayerData/lastLevelGold=5", "PlayerData/cash=20"));
 
 		Assert.Contains("message box: Pistol+ purchased.\\nEquip it now? [buttonYes, buttonNo]", output);
 		Assert.Contains("uiTopBorder/textGold: 700", output);
 		Assert.Contains("message box: Riot Armor purchased.\\nEquip it now? [buttonYes, buttonNo]", output);
 		string last = After(output, "tap uiShopResource/buttonBuy0");
-		Assert.Contains("uiShop/uiItemDetail/textName: HP Capsule", last);
-		Assert.Contains("uiTopBorder/textGold: 600", last);
+		// the dynamite costs its 2 cash and no gold
+		Assert.Contains("uiShop/uiItemDetail/textName: Dynamite", last);
+		Assert.Contains("uiTopBorder/textGold: 700", last);
 		Assert.Contains("uiTopBorder/textNaturalRes0: 900", last);
-		Assert.Contains("uiTopBorder/textCash: 5", last);
+		Assert.Contains("uiTopBorder/textCash: 3", last);
+	}
+
+	[Fact]
+	public void BoughtMagnumStaysInItsTabAsItsUpgradeAfterARestart()
+	{
+		string dir = LobbyTests.Saved("PlayerData/level=4", "PlayerData/lastLevelGold=5");
+		string output = Run("tap buttonShop\nwait 1\ndrag listBack 0 40\nwait 1\ntap uiItemDetail/buttonBuy\nframes 2\ntap buttonYes\nframes 2\n"
+			+ "tap buttonYes\nframes 2\nscreen\n", dir);
+		string again = Run("tap buttonShop\nwait 1\nscreen\n", dir);
+
+		Assert.Contains("uiTopBorder/textCash: 45", output);
+		Assert.Contains("uiShop/uiItemDetail/textName: Magnum+", output);
+		Assert.Contains("uiShop/uiItemDetail/textName: Magnum+", again);
+		Assert.Contains("uiShop/uiItemDetail/textCost: 8", again);
 	}
 
 	[Fact]
@@ -240,6 +255,9 @@ public class LobbyShopTests
 		Assert.Contains("uiTutorialSector2(Clone)/Step 1/labelDesc: Select the newly captured Sector 2.", screens[27]);
 		Assert.Contains("uiTutorialSector2(Clone)/Step 16/labelDesc: Press the Sector 2 button to view the whole map.", screens[42]);
 		Assert.Contains("uiTutorialStore(Clone)/Step 9/labelDesc: Upgrade complete!", output);
+		// the store's four upgrades are bought at the level a new player has there, and each tab then offers the next one
+		foreach (string next in new[] { "Pistol++", "Shotgun++", "Assault Rifle++", "Vest++" })
+			Assert.Contains("uiShop/uiItemDetail/textName: " + next, output);
 		Assert.Contains("uiTutorialSector3(Clone)/Step 2/labelDesc: Press the ATTACK button to attack the zombie area.", output);
 		Assert.Contains("uiHelpMessage/textMessage: Sector 3 captured!", screens[n - 5]);
 		// the last message ends the tutorial, and the campaign is saved from then on

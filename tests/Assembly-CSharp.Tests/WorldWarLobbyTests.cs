@@ -150,21 +150,26 @@ public class WorldWarLobbyTests
 		Account a = Ann(server, 15);
 		a.personalData = "5:1001:2001:2101:2201:1:1:1:1";
 
-		// The pistols' second row is the Magnum (10 stars), as the shotguns' is the Auto Shotgun (20 stars); the items' first 3 Stimpacks (1 star).
-		string output = Player.Run(login + "wait 4\ntap uiWinnerTeam/buttonClose\ntap buttonShop\ntap items(Clone)\nwait 1\nscreen\n"
+		// The pistols' first row is the owned Pistol's upgrade (3 stars), the second the Magnum (10 stars), as the shotguns' is the Auto
+		// Shotgun (20 stars); the Magnum bought stays in its row (its own upgrade), so the items open on theirs too: 3 Grenades (1 star).
+		string output = Player.Run(login + "wait 4\ntap uiWinnerTeam/buttonClose\ntap buttonShop\nscreen\ntap uiItemDetail/buttonBuy\ntap buttonYes\nframes 5\n"
+			+ "tap items(Clone)\nwait 1\nscreen\n"
 			+ "tap uiItemDetail/buttonBuy\ntap buttonYes\nframes 5\ntap uiStore/buttonTab4\nframes 2\ntap uiItemDetail/buttonBuy\ntap buttonYes\nframes 5\nscreen\n"
 			+ "tap uiStore/buttonTab1\nframes 2\ntap items(Clone)\nwait 1\ntap uiItemDetail/buttonBuy\nscreen\ntap buttonNo\n",
 			"Scene MultiLobby", Seen(), proxy);
 		server.Stop();
 
+		string upgrade = Between(output, "tap buttonShop", "tap uiItemDetail/buttonBuy");
+		Assert.Contains("uiStore/uiItemDetail/textName: Pistol+", upgrade);
+		Assert.Contains("uiStore/uiItemDetail/textCost: 3", upgrade);
 		Assert.Contains("uiStore/uiItemDetail/textName: Magnum", output);
 		Assert.Contains("uiStore/uiItemDetail/textCost: 10", output);
 		Assert.Contains("uiStore/uiItemDetail/textName: Auto Shotgun", After(output, "tap uiStore/buttonTab1"));
 		Assert.Contains("message box: Not enough stars. Charge stars now? [buttonYes, buttonNo]", After(output, "tap uiStore/buttonTab1"));
 		Assert.Contains("uiStore/uiItemDetail/textOwned: 3", After(output, "tap uiStore/buttonTab4"));
-		Assert.Equal("4", a.gameData["star"]);
-		Assert.Equal("2001:2101:2201:2004", a.gameData["weapon"]);
-		Assert.Equal("0:3:0:0:0", a.gameData["item"]);
+		Assert.Equal("1", a.gameData["star"]);
+		Assert.Equal("2001:2101:2201:2002:2004", a.gameData["weapon"]);
+		Assert.Equal("0:0:0:3:0", a.gameData["item"]);
 		Assert.Equal("5:1001:2004:2101:2201:1:1:1:1", a.personalData);
 	}
 
