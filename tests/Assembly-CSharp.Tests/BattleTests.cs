@@ -45,9 +45,9 @@ public class BattleTests
 		Assert.Matches("uiResultSuccess/textEarnGemCount0: \\d", result);
 		// won in under half its time limit: the fastest row of the battle points, the only one that pays cash
 		Assert.Contains("uiResultSuccess/textEarnCash: 1", result);
-		// the campaign's 1000 gold and what the mission earned, in the lobby and after a restart
-		int gold = 1000 + int.Parse(Regex.Match(result, "uiResultSuccess/textEarnGold: (\\d+)").Groups[1].Value);
-		Assert.True(gold > 1000);
+		// the campaign's 4000 gold and what the mission earned, in the lobby and after a restart
+		int gold = 4000 + int.Parse(Regex.Match(result, "uiResultSuccess/textEarnGold: (\\d+)").Groups[1].Value);
+		Assert.True(gold > 4000);
 		string lobby = After(output, "tap buttonClose");
 		Assert.Contains("[scene] loading \"Scene Lobby\"", lobby);
 		Assert.Contains("uiTopBorder/textGold: " + gold, lobby);

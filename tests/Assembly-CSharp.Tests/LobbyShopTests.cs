@@ -21,13 +21,13 @@ public class LobbyShopTests
 			LobbyTests.Saved("PlayerData/level=4", "PlayerData/lastLevelGold=5", "PlayerData/cash=20"));
 
 		Assert.Contains("message box: Pistol+ purchased.\\nEquip it now? [buttonYes, buttonNo]", output);
-		Assert.Contains("uiTopBorder/textGold: 700", output);
+		Assert.Contains("uiTopBorder/textGold: 3700", output);
 		Assert.Contains("message box: Riot Armor purchased.\\nEquip it now? [buttonYes, buttonNo]", output);
 		string last = After(output, "tap uiShopResource/buttonBuy0");
 		// the dynamite costs its 2 cash and no gold
 		Assert.Contains("uiShop/uiItemDetail/textName: Dynamite", last);
-		Assert.Contains("uiTopBorder/textGold: 700", last);
-		Assert.Contains("uiTopBorder/textNaturalRes0: 900", last);
+		Assert.Contains("uiTopBorder/textGold: 3700", last);
+		Assert.Contains("uiTopBorder/textNaturalRes0: 1600", last);
 		Assert.Contains("uiTopBorder/textCash: 3", last);
 	}
 
@@ -39,7 +39,7 @@ public class LobbyShopTests
 			+ "tap buttonYes\nframes 2\nscreen\n", dir);
 		string again = Run("tap buttonShop\nwait 1\nscreen\n", dir);
 
-		Assert.Contains("uiTopBorder/textCash: 45", output);
+		Assert.Contains("uiTopBorder/textCash: 115", output);
 		Assert.Contains("uiShop/uiItemDetail/textName: Magnum+", output);
 		Assert.Contains("uiShop/uiItemDetail/textName: Magnum+", again);
 		Assert.Contains("uiShop/uiItemDetail/textCost: 8", again);
@@ -58,7 +58,7 @@ public class LobbyShopTests
 		Assert.Contains("log: AlphaAdManager: no ad to show", After(output, "tap uiShopCash/buttonFree"));
 		Assert.Contains("log: AlphaAdManager: no ad to show", After(output, "tap uiShop/buttonFree"));
 		Assert.Contains("uiTopBorder/textCash: 5", After(output, "screen"));
-		Assert.Contains("uiTopBorder/textGold: 1000", After(output, "screen"));
+		Assert.Contains("uiTopBorder/textGold: 4000", After(output, "screen"));
 	}
 
 	[Fact]
@@ -105,7 +105,7 @@ public class LobbyShopTests
 		Assert.Contains("[scene] loading \"Scene Title\"", After(output, "tap buttonExit"));
 		foreach (string setting in new[] { "language\t0", "quality\t0", "volumeBgm\t75", "volumeEffect\t25", "aimSensitivity\t75" })
 			Assert.Contains("UserSetting." + setting, prefs);
-		Assert.Contains("uiTopBorder/textCash: 50", again);
+		Assert.Contains("uiTopBorder/textCash: 120", again);
 		Assert.Contains("uiHelpMessage/textMessage: Master, zombies are approaching", again);
 	}
 
@@ -124,7 +124,7 @@ public class LobbyShopTests
 		server.Stop();
 
 		Assert.Contains("message box: Annie has 30 stars.\\n\\nExchange 10 stars for 10 cash? [buttonYes, buttonNo]", After(output, "type pass1"));
-		Assert.Contains("uiTopBorder/textCash: 60", After(output, "tap buttonYes"));
+		Assert.Contains("uiTopBorder/textCash: 130", After(output, "tap buttonYes"));
 		lock (server.sync) Assert.Equal("20", a.gameData["star"]);
 	}
 
@@ -190,10 +190,8 @@ public class LobbyShopTests
 	[Fact]
 	public void TutorialsWalkEachStepByItsButtonThroughTheirBattlesToTheEndAndThePauseMenuResumesAndExits()
 	{
-		// A new campaign in its tutorial, with the gold, cash, resources and level that the tutorials' buildings and upgrades cost.
+		// A brand-new campaign: its starting gold, cash and resources pay for every building and upgrade the tutorials make.
 		string dir = Player.NewDataDir();
-		File.WriteAllText(Path.Combine(dir, "playerprefs.txt"), "DataRegistry\tPlayerData\\t\\nPlayerData/tutorialMode\\t1\\nPlayerData/level\\t4\\n"
-			+ "PlayerData/gold\\t5000\\nPlayerData/cash\\t500\\nPlayerData/naturalRes\\t3000,3000,3000\\n\n");
 		const string exit = "key Escape\nframes 2\ntap buttonExit\nframes 2\ntap buttonYes\nframes 3\n" + LobbyTests.ToLobby;
 		// The new campaign's defense battle: Escape pauses it, resume, then exit through the title back to the lobby.
 		string script = "wait 2\ntap uiHelpMessage/buttonClose\nwait 2\ntap uiHelpMessage/buttonClose\nwait 15\ntap 480 320\nwait 1\n"

@@ -60,10 +60,10 @@ public class LobbyTests
 		Assert.Contains("panelBuilding/labelBuildingName: Supply Depot", output);
 		string building = After(output, "tap uiBuildingHud/panelBuilding/buttonBuild");
 		Assert.Contains("uiUnderConstHud/textPeriod: 2m", building);
-		Assert.Contains("uiTopBorder/textGold: 800", building);
-		Assert.Contains("uiTopBorder/textNaturalRes0: 300", building);
+		Assert.Contains("uiTopBorder/textGold: 3800", building);
+		Assert.Contains("uiTopBorder/textNaturalRes0: 1000", building);
 		string built = After(output, "tap uiUnderConstHud/buttonInstant");
-		Assert.Contains("uiTopBorder/textCash: 40", built);
+		Assert.Contains("uiTopBorder/textCash: 110", built);
 		Assert.Contains("uiSectorHud/labelBuildingName: Supply Depot", built);
 		Assert.Contains("message box: Demolish Supply Depot? [buttonYes, buttonNo]", After(output, "tap uiSupplyDepot/buttonDestroy"));
 		string destroyed = After(output, "tap buttonYes");
@@ -94,7 +94,7 @@ public class LobbyTests
 		Assert.Contains("uiTopBorder/textSoldiers: 5/10", output);
 		string later = After(output, "wait 6");
 		Assert.Contains("ProcLobby/uiChatMsg/panelLine/textChatMsg: Mineral 19 produced (Sector 1)", later);
-		Assert.Contains("uiTopBorder/textNaturalRes0: 419", later);
+		Assert.Contains("uiTopBorder/textNaturalRes0: 1119", later);
 	}
 
 	[Fact]
@@ -102,16 +102,16 @@ public class LobbyTests
 	{
 		string output = Run(Sector1 + "tap building_barrack(Clone)\nwait 1\ntap uiBarrack/panelSoldier(Clone)/buttonUnlock\nwait 1\n"
 			+ "tap uiBarrack/panelSoldier/buttonAction\nwait 1\ntap uiBarrack/buttonSubmit\nwait 1\nscreen\ntap uiBarrackWorking/buttonInstant\nwait 1\nscreen\n",
-			Saved("PlayerData/cash=100", "SectorData/sector0/construction4/status=2", "SectorData/sector0/construction4/building=5",
+			Saved("SectorData/sector0/construction4/status=2", "SectorData/sector0/construction4/building=5",
 				"SectorData/sector1/side=0", "SectorData/sector1/construction3/status=2", "SectorData/sector1/construction3/building=4"));
 
 		string working = After(output, "tap uiBarrack/buttonSubmit");
 		Assert.Contains("uiBarrackWorking/labelRecruitDesc: Recruiting Private..", working);
-		Assert.Contains("uiTopBorder/textCash: 90", working);
-		Assert.Contains("uiTopBorder/textGold: 900", working);
+		Assert.Contains("uiTopBorder/textCash: 110", working);
+		Assert.Contains("uiTopBorder/textGold: 3900", working);
 		string done = After(output, "tap uiBarrackWorking/buttonInstant");
 		Assert.Contains("uiTopBorder/textSoldiers: 6/10", done);
-		Assert.Contains("uiTopBorder/textCash: 88", done);
+		Assert.Contains("uiTopBorder/textCash: 108", done);
 	}
 
 	[Fact]
@@ -172,7 +172,7 @@ public class LobbyTests
 		Run(Sector1 + "tap resource_mineral(Clone)\nwait 1\ntap uiResourceHud/buttonBuild\nwait 31\n", dir);
 		string output = Run("screen\n", dir);
 
-		Assert.Contains("uiTopBorder/textGold: 900", output);
-		Assert.Contains("uiTopBorder/textNaturalRes0: 350", output);
+		Assert.Contains("uiTopBorder/textGold: 3900", output);
+		Assert.Contains("uiTopBorder/textNaturalRes0: 1050", output);
 	}
 }

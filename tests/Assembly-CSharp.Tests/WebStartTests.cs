@@ -23,9 +23,9 @@ public class WebStartTests
 			Assert.Contains("[app] ExternalCall SetAccount", first);
 			Assert.Contains("[www] POST http://web.gameservice.example/command.aspx", first);
 			lock (log) Assert.Equal(new[] { "command.aspx 201 0", "command.aspx 200 0", "command.aspx 201 0" }, log);
-			lock (server.sync) Assert.Equal("900", server.playData["100000"]["PlayerData/gold"]);
-			Assert.Contains("uiTopBorder/textGold: 900", second);
-			Assert.Contains("uiTopBorder/textNaturalRes0: 350", second);
+			lock (server.sync) Assert.Equal("3900", server.playData["100000"]["PlayerData/gold"]);
+			Assert.Contains("uiTopBorder/textGold: 3900", second);
+			Assert.Contains("uiTopBorder/textNaturalRes0: 1050", second);
 		}
 		finally
 		{
