@@ -60,10 +60,10 @@ public class LobbyTests
 		Assert.Contains("panelBuilding/labelBuildingName: Supply Depot", output);
 		string building = After(output, "tap uiBuildingHud/panelBuilding/buttonBuild");
 		Assert.Contains("uiUnderConstHud/textPeriod: 2m", building);
-		Assert.Contains("uiTopBorder/textGold: 800", building);
-		Assert.Contains("uiTopBorder/textNaturalRes0: 300", building);
+		Assert.Contains("uiTopBorder/textGold: 3800", building);
+		Assert.Contains("uiTopBorder/textNaturalRes0: 1000", building);
 		string built = After(output, "tap uiUnderConstHud/buttonInstant");
-		Assert.Contains("uiTopBorder/textCash: 40", built);
+		Assert.Contains("uiTopBorder/textCash: 110", built);
 		Assert.Contains("uiSectorHud/labelBuildingName: Supply Depot", built);
 		Assert.Contains("message box: Demolish Supply Depot? [buttonYes, buttonNo]", After(output, "tap uiSupplyDepot/buttonDestroy"));
 		string destroyed = After(output, "tap buttonYes");
@@ -94,7 +94,7 @@ public class LobbyTests
 		Assert.Contains("uiTopBorder/textSoldiers: 5/10", output);
 		string later = After(output, "wait 6");
 		Assert.Contains("ProcLobby/uiChatMsg/panelLine/textChatMsg: Mineral 19 produced (Sector 1)", later);
-		Assert.Contains("uiTopBorder/textNaturalRes0: 419", later);
+		Assert.Contains("uiTopBorder/textNaturalRes0: 1119", later);
 	}
 
 	[Fact]
@@ -102,34 +102,36 @@ public class LobbyTests
 	{
 		string output = Run(Sector1 + "tap building_barrack(Clone)\nwait 1\ntap uiBarrack/panelSoldier(Clone)/buttonUnlock\nwait 1\n"
 			+ "tap uiBarrack/panelSoldier/buttonAction\nwait 1\ntap uiBarrack/buttonSubmit\nwait 1\nscreen\ntap uiBarrackWorking/buttonInstant\nwait 1\nscreen\n",
-			Saved("PlayerData/cash=100", "SectorData/sector0/construction4/status=2", "SectorData/sector0/construction4/building=5",
+			Saved("SectorData/sector0/construction4/status=2", "SectorData/sector0/construction4/building=5",
 				"SectorData/sector1/side=0", "SectorData/sector1/construction3/status=2", "SectorData/sector1/construction3/building=4"));
 
 		string working = After(output, "tap uiBarrack/buttonSubmit");
 		Assert.Contains("uiBarrackWorking/labelRecruitDesc: Recruiting Private..", working);
-		Assert.Contains("uiTopBorder/textCash: 90", working);
-		Assert.Contains("uiTopBorder/textGold: 900", working);
+		Assert.Contains("uiTopBorder/textCash: 110", working);
+		Assert.Contains("uiTopBorder/textGold: 3900", working);
 		string done = After(output, "tap uiBarrackWorking/buttonInstant");
 		Assert.Contains("uiTopBorder/textSoldiers: 6/10", done);
-		Assert.Contains("uiTopBorder/textCash: 88", done);
+		Assert.Contains("uiTopBorder/textCash: 108", done);
 	}
 
 	[Fact]
 	public void ArmoryAndScienceLabUpgradeInstantly()
 	{
+		// A private and the humvee at level 10 go on to 11 (the tables hold every level up to the code's caps).
 		string output = Run(Sector1 + "tap building_armory(Clone)\nwait 1\ntap uiArmory/panelSoldier/buttonAction\nwait 1\ntap uiArmory/buttonSubmit\nwait 1\n"
 			+ "tap uiArmoryWorking/buttonInstant\nwait 1\nscreen\ntap sector_02\nwait 2\ntap building_sciencelab(Clone)\nwait 1\n"
 			+ "tap uiScienceLab/panelWeapon/buttonAction\nwait 1\ntap uiScienceLab/buttonSubmit\nwait 1\ntap uiScienceLabWorking/buttonInstant\nwait 1\nscreen\n",
-			Saved("PlayerData/cash=100", "PlayerData/gold=5000", "PlayerData/naturalRes=1000,1000,1000",
+			Saved("PlayerData/cash=200", "PlayerData/gold=20000", "PlayerData/naturalRes=5000,5000,1000",
+				"PlayerData/soldierLevel=10,1,1,1", "PlayerData/specialWeaponLevel=10,1,1",
 				"SectorData/sector0/construction4/status=2", "SectorData/sector0/construction4/building=6",
 				"SectorData/sector1/side=0", "SectorData/sector1/construction3/status=2", "SectorData/sector1/construction3/building=7"));
 
 		string armory = After(output, "tap uiArmoryWorking/buttonInstant");
-		Assert.Contains("uiArmory/panelSoldier/textLevel: 2", armory);
-		Assert.Contains("uiTopBorder/textCash: 90", armory);
+		Assert.Contains("uiArmory/panelSoldier/textLevel: 11", armory);
+		Assert.Contains("uiTopBorder/textCash: 145", armory);
 		string lab = After(output, "tap uiScienceLabWorking/buttonInstant");
-		Assert.Contains("uiScienceLab/panelWeapon/textLevel: 2", lab);
-		Assert.Contains("uiTopBorder/textCash: 70", lab);
+		Assert.Contains("uiScienceLab/panelWeapon/textLevel: 11", lab);
+		Assert.Contains("uiTopBorder/textCash: 35", lab);
 	}
 
 	[Fact]
@@ -170,7 +172,7 @@ public class LobbyTests
 		Run(Sector1 + "tap resource_mineral(Clone)\nwait 1\ntap uiResourceHud/buttonBuild\nwait 31\n", dir);
 		string output = Run("screen\n", dir);
 
-		Assert.Contains("uiTopBorder/textGold: 900", output);
-		Assert.Contains("uiTopBorder/textNaturalRes0: 350", output);
+		Assert.Contains("uiTopBorder/textGold: 3900", output);
+		Assert.Contains("uiTopBorder/textNaturalRes0: 1050", output);
 	}
 }
