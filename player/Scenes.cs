@@ -68,7 +68,7 @@ static class Scenes
 		{ "Object/Prefab/fab_room", Gate },
 		{ "Object/Prefab/fab_hq00_gate", Gate },
 		{ "Object/Prefab/fab_turret0", Turret },
-		{ "Object/Prefab/fab_humvee", go => { go.AddComponent<Rigidbody>(); go.AddComponent<BoxCollider>(); Child(go, "dummy_weapon"); } },
+		{ "Object/Prefab/fab_humvee", Humvee },
 		{ "Interface/Prefabs/uiIngameTutorial", go => Parts(go.GetComponent<UIIngameTutorial>(), "panelStep", 4) },
 		{ "Interface/Prefabs/uiDefenseTutorial", go => Parts(go.GetComponent<UIDefenseTutorial>(), "panelStep", 1) },
 		{ "Interface/Prefabs/uiTutorialSector1_Mission", go => Steps(go, 2) },
@@ -673,6 +673,16 @@ static class Scenes
 		GameObject gun = Child(Child(Child(go, "antiair_middle"), "antiair_top"), "antiair_gun");
 		Child(gun, "bn_weapon");
 		Child(gun, "bn_weapon");
+	}
+
+	/// <summary>The humvee: its body, a box the size of a humvee (2.2 m wide, 1.8 m high, 4.6 m long) that zombies run into, and its gun's mount.</summary>
+	static void Humvee(GameObject go)
+	{
+		go.AddComponent<Rigidbody>();
+		BoxCollider body = go.AddComponent<BoxCollider>();
+		body.center = new Vector3(0, 0.9f, 0);
+		body.size = new Vector3(2.2f, 1.8f, 4.6f);
+		Child(go, "dummy_weapon");
 	}
 
 	/// <summary>A button's label: a child at the button's own place.</summary>

@@ -1,5 +1,6 @@
 // Stand-in for Unity's physics: colliders are boxes or spheres for hit tests (Raycast, RaycastAll, Linecast,
-// OverlapSphere); Rigidbody keeps its state and moves nothing by itself; a NavMeshAgent walks straight to its
+// OverlapSphere) and for a plain contact pass each frame (OnCollisionEnter, OnTriggerEnter when bounds begin to
+// overlap); Rigidbody keeps its state and moves nothing by itself; a NavMeshAgent walks straight to its
 // destination at its speed each frame (no mesh: every point is reachable), turning to face where it goes.
 using System;
 using System.Collections.Generic;
@@ -187,6 +188,79 @@ namespace UnityEngine
 				if ((q - position).sqrMagnitude <= radius * radius) list.Add(c);
 			}
 			return list.ToArray();
+		}
+
+		// the pairs of colliders (both ways round) whose bounds overlapped at the last contact pass
+		static HashSet<KeyValuePair<Collider, Collider>> touching = new HashSet<KeyValuePair<Collider, Collider>>();
+
+		/// <summary>The frame's contact pass: where a collider on an object with a Rigidbody begins to overlap another
+		/// object's collider, both objects get OnTriggerEnter(the other collider) if either is a trigger, else
+		/// OnCollisionEnter(a Collision with the other collider).</summary>
+		internal static void Contacts()
+		{
+			List<Collider> all = new List<Collider>();
+			// the enabled colliders of the active objects, from the roots down, an inactive object's subtree left out
+			Stack<Transform> walk = new Stack<Transform>();
+			foreach (GameObject r in Runtime.roots) walk.Push(r.transform);
+			while (walk.Count > 0)
+			{
+				Transform t = walk.Pop();
+				if (!t.gameObject.activeSelfFlag) continue;
+				foreach (Component c in t.gameObject.components)
+					if (c is Collider && ((Collider)c).enabled) all.Add((Collider)c);
+				foreach (Transform child in t.children) walk.Push(child);
+			}
+			// only contacts that a script of either object takes are followed
+			List<bool> heard = all.ConvertAll(c => Hears(c.gameObject));
+			Bounds?[] bounds = new Bounds?[all.Count];
+			HashSet<KeyValuePair<Collider, Collider>> now = new HashSet<KeyValuePair<Collider, Collider>>();
+			List<KeyValuePair<Collider, Collider>> begun = new List<KeyValuePair<Collider, Collider>>();
+			for (int i = 0; i < all.Count; i++)
+			{
+				if (all[i].GetComponent<Rigidbody>() == null) continue;
+				for (int j = 0; j < all.Count; j++)
+				{
+					if (i == j || !heard[i] && !heard[j]) continue;
+					if (bounds[i] == null) bounds[i] = all[i].bounds;
+					if (bounds[j] == null) bounds[j] = all[j].bounds;
+					if (!Overlap(bounds[i].Value, bounds[j].Value) || all[i].transform.root == all[j].transform.root) continue;
+					KeyValuePair<Collider, Collider> pair = new KeyValuePair<Collider, Collider>(all[i], all[j]);
+					if (!now.Add(pair)) continue;	// met already the other way round
+					now.Add(new KeyValuePair<Collider, Collider>(all[j], all[i]));
+					if (!touching.Contains(pair)) begun.Add(pair);
+				}
+			}
+			touching = now;
+			foreach (KeyValuePair<Collider, Collider> pair in begun)
+			{
+				Collider a = pair.Key, b = pair.Value;
+				// an earlier contact of this frame may have put one of them out
+				if (a.destroyed || b.destroyed || !a.enabled || !b.enabled || !a.gameObject.activeInHierarchy || !b.gameObject.activeInHierarchy) continue;
+				if (a.isTrigger || b.isTrigger)
+				{
+					a.gameObject.SendMessage("OnTriggerEnter", b, SendMessageOptions.DontRequireReceiver);
+					b.gameObject.SendMessage("OnTriggerEnter", a, SendMessageOptions.DontRequireReceiver);
+				}
+				else
+				{
+					a.gameObject.SendMessage("OnCollisionEnter", new Collision { collider = b }, SendMessageOptions.DontRequireReceiver);
+					b.gameObject.SendMessage("OnCollisionEnter", new Collision { collider = a }, SendMessageOptions.DontRequireReceiver);
+				}
+			}
+		}
+
+		static bool Hears(GameObject go)
+		{
+			foreach (Component c in go.components)
+				if (c is MonoBehaviour && (Runtime.FindMethod(c.GetType(), "OnCollisionEnter") != null || Runtime.FindMethod(c.GetType(), "OnTriggerEnter") != null))
+					return true;
+			return false;
+		}
+
+		static bool Overlap(Bounds a, Bounds b)
+		{
+			Vector3 amin = a.min, amax = a.max, bmin = b.min, bmax = b.max;
+			return amin.x <= bmax.x && bmin.x <= amax.x && amin.y <= bmax.y && bmin.y <= amax.y && amin.z <= bmax.z && bmin.z <= amax.z;
 		}
 
 		public static void IgnoreCollision(Collider a, Collider b) { }

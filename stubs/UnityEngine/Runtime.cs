@@ -1,6 +1,6 @@
 // Stand-in for Unity's player loop: the host side that the real engine keeps native.
 // The player program (player/) drives it: Frame() runs one frame (scene loads, Awake/Start/Update/LateUpdate,
-// coroutines, Invoke, Destroy at the end of the frame, a fixed time step); SceneLoader builds a scene's roots.
+// the contact pass, coroutines, Invoke, Destroy at the end of the frame, a fixed time step); SceneLoader builds a scene's roots.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -153,6 +153,7 @@ namespace UnityEngine
 				if (go.activeInHierarchy)
 					foreach (Component c in go.components.ToArray())
 						if (c is NavMeshAgent && !c.destroyed && ((Behaviour)c).enabled) ((NavMeshAgent)c).Step(FrameTime * Time.timeScale);
+			Physics.Contacts();
 
 			StepRoutines(false);
 			StepInvokes();

@@ -97,6 +97,29 @@ public class BattleTests
 		Assert.Contains("uiResultFailed/buttonClose/labelClose: Map", end);
 	}
 
+	[Fact(Skip = "row 4 of mission_list (mission 4) ships with no sky ground, so the humvee stops short of the zombies: issue 13 gives it its sky grounds")]
+	public void HumveeStageZombiesThatRunIntoTheHumveeWearItDown()
+	{
+		// Sector 3's humvee mission (mission 4): the zombies that reach the driving humvee die under it and take its health, down to none.
+		string output = Run("tap sector_03\nwait 2\ntap uiCommandCenter/buttonStart\nwait 20\nscreen\nwait 40\nscreen\n",
+			LobbyTests.Saved("SectorData/sector2/side=0"));
+
+		Assert.Matches("uiGameHud/textHpTransport: [1-9][0-9]?\\n", After(output, "wait 20"));
+		string end = After(output, "wait 40");
+		Assert.Contains("uiGameHud/textHpTransport: 0", end);
+		Assert.Contains("uiResultFailed/buttonClose/labelClose: Map", end);
+	}
+
+	[Fact(Skip = "the occupy stage's ground (MapDummy/map_sky*_areabound) has no bonus_item area and the bonus boxes (fab_obj3312-3315) no collider: issue 14's placeholders, "
+		+ "this script with a bonus_item 10 m ahead of the hero's start")]
+	public void OccupyStageHeroShootsABonusBoxAndPicksUpWhatItDrops()
+	{
+		string output = Run("seed 1\ntap sector_02\nwait 2\ntap uiEnemySector/buttonStart\nwait 10\nhold 3 iconShoot\nhold 4 iconMoveBack 0 60\nframes 3\nscreen\n", LobbyTests.Saved());
+
+		// gold (100 to 300) or a med kit
+		Assert.Matches("panelItemDrop\\(Clone\\)/Text MoneyInc: \\+[1-3]00|textMedicQty: 4", After(output, "hold 4 iconMoveBack"));
+	}
+
 	[Fact]
 	public void LosingTheLastSectorsDefensePlaysTheBadEndingAndATouchSkipsIt()
 	{
