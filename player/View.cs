@@ -1,6 +1,7 @@
 // What the player shows and where it touches: the screen print (the scene, each active window's texts,
-// the open message box) and the screen point of a named object.
+// the looping sounds, the open message box) and the screen point of a named object.
 using System;
+using System.Globalization;
 using System.Linq;
 using UnityEngine;
 
@@ -76,6 +77,9 @@ static class View
 			if (owner == null || owner.GetComponent<MessageView>() != null) continue;
 			Console.WriteLine("  " + owner.gameObject.name + "/" + PathUnder(tm.transform, owner) + ": " + tm.text.Replace("\n", "\\n"));
 		}
+		// The sounds that loop (the music, an engine), each with the volume it plays at.
+		foreach (AudioSource a in Runtime.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<AudioSource>()))
+			if (a.loop && a.isPlaying) Console.WriteLine("  sound: " + a.clip.name + ", volume " + a.volume.ToString(CultureInfo.InvariantCulture));
 		foreach (MessageView m in Runtime.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<MessageView>()))
 		{
 			string buttons = string.Join(", ", new[] { m.buttonOk, m.buttonYes, m.buttonNo, m.buttonClose }

@@ -95,6 +95,18 @@ public class LobbyShopTests
 	}
 
 	[Fact]
+	public void TheLobbysMusicPlaysAtTheMusicVolumeSavedInTheSettings()
+	{
+		// The music turned down to a quarter in the settings, the effects left full; the lobby's music after a restart.
+		string dir = LobbyTests.Saved();
+		string output = Run("screen\ntap buttonConfig\nframes 2\ntap buttonSettings\nframes 2\ndrag backBgm -50 0\nframes 2\ntap uiSettings(Clone)/buttonClose\nframes 2\n", dir);
+		string again = Run("screen\n", dir);
+
+		Assert.Contains("sound: bgm_map, volume 1", output);
+		Assert.Contains("sound: bgm_map, volume 0.25", again);
+	}
+
+	[Fact]
 	public void StarsOfAWorldWarAccountAreExchangedForCashThroughItsLogin()
 	{
 		string proxy;

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 // Plays the game's sound effects: 2D ones for the UI and alerts, 3D ones at a point of the stage. The clips
-// are loaded by name (the enum value's name) from Sound/; the volume follows UserSetting.volumeEffect.
+// are loaded by name (the enum value's name) from Sound/; the volume follows UserSetting.volumeEffect (the music's volumeBgm).
 public class ExtSoundManager : MonoBehaviour
 {
 	public enum Effect2D
@@ -121,16 +121,18 @@ public class ExtSoundManager : MonoBehaviour
 		return PlayDirectUI(clipName, delay, false);
 	}
 
-	// A UI sound that no stage owns: it plays on an object of its own, which goes when the clip ends.
+	// A UI sound that no stage owns: it plays on an object of its own, which goes when the clip ends. The music
+	// (the "bgm" clips, as the settings tell them apart) plays at the music volume, the rest at the effects volume.
 	public static AudioSource PlayDirectUI(string clipName, float delay, bool loop)
 	{
-		if (UserSetting.volumeEffect <= 0)
+		bool music = clipName.StartsWith("bgm") || clipName.StartsWith("efs_bgm");
+		if (!music && UserSetting.volumeEffect <= 0)
 			return null;
 
 		GameObject obj = new GameObject(clipName);
 		AudioSource source = obj.AddComponent<AudioSource>();
 		source.clip = ResourceManager.Load(soundPath, clipName, typeof(AudioClip)) as AudioClip;
-		source.volume = UserSetting.volumeEffect / 100f;
+		source.volume = (music ? UserSetting.volumeBgm : UserSetting.volumeEffect) / 100f;
 		source.loop = loop;
 		source.Play();
 
