@@ -92,6 +92,7 @@ static class Scenes
 		Parts(lobby.uiHeroInfo, "soldiers", 4);
 		// The bag: a tab for each of the 3 weapon kinds and the armor, the first row of the list, the 5 kinds of item, the 5 rows of the detail.
 		foreach (string field in new[] { "buttonTab", "iconList", "iconTabEmpty" }) Parts(lobby.uiInventory, field, 4);
+		foreach (AuiSprite sheet in lobby.uiInventory.iconList) Icons(sheet);
 		Parts(lobby.uiInventory, "items", 1);
 		foreach (string field in new[] { "panelMiscItem", "iconMiscItem", "textMiscQty", "panelRow", "textLabel", "textValue", "textAdjValue" }) Parts(lobby.uiInventory, field, 5);
 		DetailRows(lobby.uiInventory);
@@ -201,6 +202,9 @@ static class Scenes
 		Parts(lobby.uiChatMsg, "textMsgColor", (int)UIChatMsg.MessageType.max);
 
 		lobby.uiOperationMsg.backOperMsg.AddComponent<MeshRenderer>();
+		// The command center's mission icons: a zombie for each zombie up to the last boss; kill, rescue survivors, rescue soldiers, bomb.
+		lobby.uiCommandCenter.iconZombie.cells = new List<AuiCell>(new AuiCell[UnitManager.finalBoss - UnitManager.enemyBase[0] + 1]);
+		lobby.uiCommandCenter.iconMiscMission.cells = new List<AuiCell>(new AuiCell[4]);
 
 		// The shop: its tabs (weapon kinds, armor, items), the list it copies from its first line, the icons of each tab.
 		UIShop shop = lobby.uiShop;

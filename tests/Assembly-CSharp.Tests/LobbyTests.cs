@@ -155,6 +155,20 @@ public class LobbyTests
 	}
 
 	[Fact]
+	public void CommandCenterShowsRescueAndBossMissions()
+	{
+		// Sector 2's second mission rescues survivors; sector 4's first kills the boss.
+		string output = Run("tap sector_02\nwait 2\ntap uiCommandCenter/buttonNextMission\nframes 2\nscreen\ntap sector_04\nwait 2\nscreen\n",
+			Saved("SectorData/sector1/side=0", "SectorData/sector3/side=0"));
+
+		Assert.Contains("uiCommandCenter/textTarget: Rescue Survivors", After(output, "tap uiCommandCenter/buttonNextMission"));
+		string boss = After(output, "tap sector_04");
+		Assert.Contains("uiSectorHud/textSector: Sector 4", boss);
+		Assert.Contains("uiCommandCenter/textTarget: Kill the Boss", boss);
+		Assert.DoesNotContain("Exception", output);
+	}
+
+	[Fact]
 	public void EnemySectorAlertCountsDownAndStartsADefense()
 	{
 		string output = Run("screen\nwait 12\n", Saved("GameTime/playTime=100", "SectorData/sector0/zombieGauge=90"));

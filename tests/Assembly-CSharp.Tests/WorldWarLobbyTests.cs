@@ -169,6 +169,29 @@ public class WorldWarLobbyTests
 	}
 
 	[Fact]
+	public void MagnumBoughtInTheStoreShowsInTheBag()
+	{
+		string proxy;
+		Server server = Player.StartServer(out proxy);
+		Account a = Ann(server, 15);
+		a.personalData = "5:1001:2001:2101:2201:1:1:1:1";
+
+		// The pistols' second row is the Magnum, in the store and, once bought, in the bag.
+		string output = Player.Run(login + "wait 4\ntap uiWinnerTeam/buttonClose\ntap buttonShop\ntap items(Clone)\nwait 1\ntap uiItemDetail/buttonBuy\ntap buttonYes\nframes 5\n"
+			+ "tap uiStore/buttonClose\ntap buttonBag\nwait 1\nscreen\ntap items(Clone)\nwait 1\nscreen\n",
+			"Scene MultiLobby", Seen(), proxy);
+		server.Stop();
+
+		Assert.Equal("2001:2101:2201:2004", a.gameData["weapon"]);
+		// the pistol, to compare with the Magnum that the purchase equipped
+		Assert.Contains("uiInventory/panelRow0/textAdjValue0: -15", Between(output, "tap buttonBag", "tap items(Clone)"));
+		string magnum = After(After(output, "tap buttonBag"), "tap items(Clone)");
+		Assert.Contains("uiInventory/panelRow0/textValue0: 25", magnum);
+		Assert.Contains("uiInventory/textEquipped: Equipped", magnum);
+		Assert.DoesNotContain("Exception", output);
+	}
+
+	[Fact]
 	public void StarShopPurchaseIsUnpaidAndGrantsNoStars()
 	{
 		string proxy;
