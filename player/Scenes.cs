@@ -62,7 +62,7 @@ static class Scenes
 	// Prefabs whose path starts so: what their placeholder carries besides (the first such entry applies).
 	static readonly Dictionary<string, Action<GameObject>> prefabKinds = new Dictionary<string, Action<GameObject>>
 	{
-		{ "Character/Hero/", go => Unit(go, "_P", "_S", "_R") },
+		{ "Character/Hero/", go => { Unit(go, "_P", "_S", "_R"); Body(go); } },
 		{ "Character/", go => Unit(go, "") },
 		{ "Weapon/Prefab/", go => Child(go, "bn_weapon") },
 		{ "Object/Prefab/fab_room", Gate },
@@ -527,6 +527,9 @@ static class Scenes
 		foreach (string field in new[] { "backTurret", "barTurret", "iconDesTurret" }) Parts(hud, field, 4);
 		WeaponCellsAndDrops(hud.buttonWeaponChange, hud.uiPostEffect);
 		Hang(hud.panelMissionDesc, hud.backMissionDesc, hud.textMissionDesc);
+		// the counts on the item and medic buttons, hidden with them once the last is used
+		Label(hud.textItemQty, hud.buttonItem);
+		Label(hud.textMedicQty, hud.buttonMedic);
 		hud.backMissionDesc.AddComponent<MeshRenderer>();
 		// the crosshair at the screen's centre, where the shots go
 		hud.iconTarget.transform.position = uiCamera.transform.position;
@@ -593,6 +596,9 @@ static class Scenes
 		mark.AddClip(new AnimationClip { name = "targeton_idle", length = 1f, wrapMode = WrapMode.Loop }, "targeton_idle");
 		// the mission's and the bomb's texts on their panels, the backs fading with the texts
 		Hang(hud.panelMissionDesc, hud.backMissionDesc, hud.textMissionDesc);
+		// the counts on the item and medic buttons, hidden with them once the last is used
+		Label(hud.textItemQty, hud.buttonItem);
+		Label(hud.textMedicQty, hud.buttonMedic);
 		Hang(hud.panelBombDesc, hud.backBombDesc, hud.textBombDesc, hud.aniBombDisposal);
 		hud.backMissionDesc.AddComponent<MeshRenderer>();
 		hud.backBombDesc.AddComponent<MeshRenderer>();
@@ -657,6 +663,14 @@ static class Scenes
 		Child(spine, "dummy_weapon");
 		Child(spine, "bn_weapon");
 		Child(spine, "bn_missile");
+	}
+
+	/// <summary>The hero's skinned body, whose material the stimpack lights and the low quality setting swaps to a plain shader.</summary>
+	static void Body(GameObject go)
+	{
+		Material material = new Material(Shader.Find("Diffuse"));
+		material.name = "hero";
+		Child(go, "body").AddComponent<SkinnedMeshRenderer>().sharedMaterial = material;
 	}
 
 	/// <summary>A door or gate: its collider and its open and close clips.</summary>

@@ -25,8 +25,8 @@ public class BattleTests
 		Assert.Contains("uiGameHud/textHp: 100", start);
 		Assert.DoesNotContain("uiGameHud/panelSingle/textTarget: 0/15", After(output, "hold 15 iconShoot"));
 		string used = After(output, "tap buttonWeaponChange");
-		Assert.Contains("uiGameHud/textItemQty: 2", used);
-		Assert.Contains("uiGameHud/textMedicQty: 2", used);
+		Assert.Contains("uiGameHud/buttonItem/textItemQty: 2", used);
+		Assert.Contains("uiGameHud/buttonMedic/textMedicQty: 2", used);
 		// 15 zombies the mission asks for, or one more that the thrown grenade takes with it
 		Assert.Matches("uiResultSuccess/textResultCount0: 1[56]", After(output, "hold 30 iconShoot"));
 		Assert.DoesNotContain("Exception", output);

@@ -9,11 +9,11 @@ using Xunit;
 public class WorldWarBattleTests
 {
 	// A member of team 0 past the tutorial and this week's notices, with stars and 3 grenades; three of team 1 to find.
-	static string Seed(Server server)
+	static string Seed(Server server, string items = "0:0:0:3:0")
 	{
 		Account a = new Account { useridx = "900", id = "ann@example.com", password = "pass1", buddyCode = "ann1", userName = "Annie", countryCode = "kr", team = 0 };
 		a.gameData["star"] = "20";
-		a.gameData["item"] = "0:0:0:3:0";
+		a.gameData["item"] = items;
 		lock (server.sync)
 		{
 			server.accounts.Add(a);
@@ -50,8 +50,8 @@ public class WorldWarBattleTests
 		Assert.Contains("[scene] loading \"World Multi0", game);
 		Assert.Contains("[scene] loading \"Scene MultiGame\" (additive)", game);
 		Assert.Contains("uiMultiGameHud/uiPlayer0/textName: Annie", game);
-		Assert.Contains("uiMultiGameHud/textItemQty: 3", game);
-		Assert.Contains("uiMultiGameHud/textItemQty: 2", After(output, "hold 10 iconShoot"));
+		Assert.Contains("uiMultiGameHud/buttonItem/textItemQty: 3", game);
+		Assert.Contains("uiMultiGameHud/buttonItem/textItemQty: 2", After(output, "hold 10 iconShoot"));
 		string result = After(output, "wait 50");
 		Assert.Contains("uiMultiGameResult/labelTotalKills: Total Kills", result);
 		Assert.Matches("uiMultiGameResult/textXP: (0|\\+\\d+)", result);
@@ -82,7 +82,7 @@ public class WorldWarBattleTests
 		Assert.Contains("[scene] loading \"World MultiDefense00\"", game);
 		Assert.Contains("[scene] loading \"Scene MultiGame\" (additive)", game);
 		Assert.Contains("uiMultiGameHud/textTimeLimitMin: 04", game);
-		Assert.Contains("uiMultiGameHud/textItemQty: 2", After(output, "hold 10 iconShoot"));
+		Assert.Contains("uiMultiGameHud/buttonItem/textItemQty: 2", After(output, "hold 10 iconShoot"));
 		string result = After(output, "wait 310");
 		Assert.Contains("uiMultiGameResult/labelTotalKills: Total Kills", result);
 		int kills = int.Parse(Regex.Match(result, "uiMultiGameResult/textTotalKills: (\\d+)").Groups[1].Value);
@@ -90,6 +90,26 @@ public class WorldWarBattleTests
 		Assert.Equal("900", battle.attacker);
 		Assert.Equal(kills, battle.killCount);
 		Assert.Contains("[scene] loading \"Scene MultiLobby\"", After(output, "tap uiMultiGameResult/buttonClose"));
+		Assert.DoesNotContain("Exception", output);
+	}
+
+	[Fact]
+	public void StimpacksAreUsedOneAfterTheOther()
+	{
+		string proxy;
+		Server server = Player.StartServer(out proxy);
+		string dir = Seed(server, "0:2:0:0:0");
+
+		// The first stimpack's 10 seconds run out before the second is used; with none left the item slot hides.
+		string output = Player.Run(ToMap + "tap buttonStart0\nwait 2\ntap uiDefenseGame/buttonStart\nwait 5\nscreen\ntap buttonItem\nwait 1\nscreen\n"
+			+ "wait 10\ntap buttonItem\nwait 1\nscreen\n", "Scene MultiLobby", dir, proxy);
+		server.Stop();
+
+		string[] screens = output.Split("> screen");
+		Assert.Contains("uiMultiGameHud/buttonItem/textItemQty: 2", screens[1]);
+		Assert.Contains("uiMultiGameHud/buttonItem/textItemQty: 1", screens[2]);
+		Assert.Contains("uiMultiGameHud/textTimeLimitMin", screens[3]);
+		Assert.DoesNotContain("textItemQty", screens[3]);
 		Assert.DoesNotContain("Exception", output);
 	}
 }
