@@ -79,6 +79,7 @@ static class Scenes
 		{ "Interface/Prefabs/uiTutorialSector3", go => Steps(go, 2) },
 		{ "Interface/Prefabs/uiTutorialStore", go => Steps(go, 9) },
 		{ "Interface/Prefabs/uiTutorial", go => Parts(go.GetComponent<UITutorial>(), "buttonPage", 4) },
+		{ "MapDummy/map_street", StreetAreas },
 	};
 
 	// World War's lobby: its windows hang under the UI camera; team selection and the map have a part for each of the 3 teams,
@@ -671,6 +672,26 @@ static class Scenes
 		Material material = new Material(Shader.Find("Diffuse"));
 		material.name = "hero";
 		Child(go, "body").AddComponent<SkinnedMeshRenderer>().sharedMaterial = material;
+	}
+
+	/// <summary>A street's areas (its ground runs 100 m along z): where zombies come out on either side, every 10 m, and jump
+	/// down from the roofs, every 20 m; the doors behind which survivors, a boss or a bomb wait; the bonus items.</summary>
+	static void StreetAreas(GameObject go)
+	{
+		foreach (int side in new[] { -1, 1 })
+		{
+			for (int z = -45; z <= 45; z += 10) Area(go, GroundManager.GroundAreaType.enemypos_street, new Vector3(6f * side, 0, z));
+			for (int z = -40; z <= 40; z += 20) Area(go, GroundManager.GroundAreaType.enemypos_roof, new Vector3(10f * side, 8f, z));
+			for (int z = -30; z <= 30; z += 30) Area(go, GroundManager.GroundAreaType.eventpos, new Vector3(12f * side, 0, z + 5f * side));
+			for (int z = -20; z <= 20; z += 40) Area(go, GroundManager.GroundAreaType.bonus_item, new Vector3(5f * side, 0, z));
+		}
+	}
+
+	static void Area(GameObject go, GroundManager.GroundAreaType type, Vector3 position)
+	{
+		Transform area = Child(go, type.ToString()).transform;
+		area.localPosition = position;
+		area.localScale = new Vector3(2f, 2f, 2f);
 	}
 
 	/// <summary>A door or gate: its collider and its open and close clips.</summary>

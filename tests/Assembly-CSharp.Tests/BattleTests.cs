@@ -98,6 +98,21 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void StreetPartSendsZombiesAtTheHeroWhoTurnsAndShootsThem()
+	{
+		// Sector 3's humvee mission: off the humvee the hero walks up the street, where zombies come out at him; he turns
+		// round and round as he fires.
+		string turns = string.Concat(System.Linq.Enumerable.Repeat("drag iconShoot 40 0\n", 60));
+		string output = Run("seed 1\ntap sector_03\nwait 2\ntap uiCommandCenter/buttonStart\nwait 40\nhold 25 iconMoveBack 0 60\n" + turns + "screen\n",
+			LobbyTests.Saved("SectorData/sector2/side=0"));
+
+		string street = After(output, "hold 25 iconMoveBack");
+		Assert.Matches("uiGameHud/panelSingle/textTarget: [1-9]\\d*/", street);
+		Assert.DoesNotContain("uiGameHud/textHp: 100", street);
+		Assert.DoesNotContain("Exception", output);
+	}
+
+	[Fact]
 	public void LosingTheLastSectorsDefensePlaysTheBadEndingAndATouchSkipsIt()
 	{
 		// The zombie gauge of the only human sector is nearly full: its defense starts and the hero falls.
