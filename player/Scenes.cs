@@ -652,13 +652,14 @@ static class Scenes
 			foreach (string suffix in suffixes)
 				ani.AddClip(new AnimationClip { name = kind + suffix, length = 1f, wrapMode = loop ? WrapMode.Loop : WrapMode.Once }, kind + suffix);
 		}
+		// the body up to the shoulders (a shot at 1.5 m hits it), the head above, where a shot meets it before the body
 		BoxCollider body = go.AddComponent<BoxCollider>();
-		body.center = new Vector3(0, 0.9f, 0);
-		body.size = new Vector3(0.8f, 1.8f, 0.8f);
+		body.center = new Vector3(0, 0.775f, 0);
+		body.size = new Vector3(0.8f, 1.55f, 0.8f);
 		GameObject spine = Child(Child(go, "Bip001"), "Bip001 Spine1");
 		spine.transform.localPosition = new Vector3(0, 1.1f, 0);
 		GameObject head = Child(spine, "Bip001 Head");
-		head.transform.localPosition = new Vector3(0, 0.5f, 0);
+		head.transform.localPosition = new Vector3(0, 0.6f, 0);
 		head.AddComponent<SphereCollider>().radius = 0.15f;
 		Child(spine, "Bip001 Prop1");
 		Child(spine, "dummy_weapon");

@@ -33,6 +33,17 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void HeroTurningAsHeFiresScoresHeadshots()
+	{
+		// The room mission won with the hero turning round and round as he fires at the zombies about him.
+		string turns = string.Concat(System.Linq.Enumerable.Repeat("drag iconShoot 40 0\n", 150));
+		string output = Run("seed 1\n" + RoomMission + turns + "wait 5\nscreen\n", LobbyTests.Saved());
+
+		Assert.Contains("uiResultSuccess/labelResultDesc2: Headshots", output);
+		Assert.Matches("uiResultSuccess/textResultCount2: [1-9]", output);
+	}
+
+	[Fact]
 	public void WinningShowsTheEarningsSavesThemAndReturnsToTheLobby()
 	{
 		string dir = LobbyTests.Saved();
