@@ -615,6 +615,12 @@ static class Scenes
 		hud.uiAimView.transform.position = uiCamera.transform.position;
 		Parts(hud.uiAimView, "sprAimSide", 4);
 
+		// The battle's pause menu has no log out either (World War's), as the lobby's.
+		UnityEngine.Object.Destroy(hud.uiPauseMenu.buttonLogout.gameObject);
+		UnityEngine.Object.Destroy(hud.uiPauseMenu.textLogout.gameObject);
+		hud.uiPauseMenu.buttonLogout = null;
+		hud.uiPauseMenu.textLogout = null;
+
 		Parts(game.uiResultSuccess, "panelResultDesc", 5);
 		Parts(game.uiResultSuccess, "labelResultDesc", 5);
 		Parts(game.uiResultSuccess, "textResultCount", 5);

@@ -44,6 +44,18 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void PauseMenuHasNoLogOutAndItsExitLeavesForTheTitle()
+	{
+		string output = Run(RoomMission + "tap buttonConfig\nframes 2\nscreen\ntap buttonExit\nframes 2\ntap buttonYes\nframes 3\n", LobbyTests.Saved());
+
+		string menu = After(output, "tap buttonConfig");
+		Assert.Contains("uiPauseMenu/textResume: Resume", menu);
+		Assert.Contains("uiPauseMenu/textExit: Exit", menu);
+		Assert.DoesNotContain("uiPauseMenu/textLogout", menu);
+		Assert.Contains("[scene] loading \"Scene Title\"", After(output, "tap buttonYes"));
+	}
+
+	[Fact]
 	public void WinningShowsTheEarningsSavesThemAndReturnsToTheLobby()
 	{
 		string dir = LobbyTests.Saved();
