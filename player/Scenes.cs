@@ -408,12 +408,15 @@ static class Scenes
 		return go;
 	}
 
-	/// <summary>The settings: the music and sound volume knobs, a button for each language, two frames (off, on) for the check buttons.</summary>
+	/// <summary>The settings: the music and sound volume knobs, a button for each language whose tables ship (the buttons are
+	/// the languages in order), two frames (off, on) for the check buttons.</summary>
 	static void Settings(GameObject go)
 	{
 		UISettings settings = go.GetComponent<UISettings>();
 		Parts(settings, "buttonVolume", 2);
-		Parts(settings, "buttonLanguage", (int)Language.max);
+		int languages = 0;
+		while (languages < (int)Language.max && Resources.Load<TextAsset>("GameData/string_" + (Language)languages) != null) languages++;
+		Parts(settings, "buttonLanguage", languages);
 		settings.buttonLow.cells = new List<AuiCell>(new AuiCell[2]);
 		settings.buttonResetAgree.cells = new List<AuiCell>(new AuiCell[2]);
 	}

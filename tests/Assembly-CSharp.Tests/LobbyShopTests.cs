@@ -95,6 +95,20 @@ public class LobbyShopTests
 	}
 
 	[Fact]
+	public void SettingsOfferOnlyTheLanguagesWhoseTablesShip()
+	{
+		// English and Korean ship: there is no third button, and the next start still shows the title.
+		string dir = LobbyTests.Saved();
+		string output = Run("tap buttonConfig\nframes 2\ntap buttonSettings\nframes 2\ntap buttonLanguage1\nframes 2\ntap buttonLanguage2\nframes 2\n", dir);
+		string again = Player.Run("frames 10\nscreen\n", "Scene Title", dir);
+
+		Assert.DoesNotContain("[player] no active object \"buttonLanguage1\"", output);
+		Assert.Contains("[player] no active object \"buttonLanguage2\"", output);
+		Assert.Contains("ProcTitle/textStandalone: ", again);
+		Assert.DoesNotContain("Exception", output + again);
+	}
+
+	[Fact]
 	public void StarsOfAWorldWarAccountAreExchangedForCashThroughItsLogin()
 	{
 		string proxy;
