@@ -106,6 +106,10 @@ static class Scenes
 		ScrollList(store, store.listBack, store.listTop, store.items[0]);
 		foreach (string field in new[] { "panelRow", "textLabel", "textValue", "textAdjValue", "listWeaponIcon" }) Parts(store.uiItemDetail, field, 5);
 		DetailRows(store.uiItemDetail);
+		// The detail's required level, equipped and owned texts sit in the panels it shows and hides.
+		Hang(store.uiItemDetail.panelRequired, store.uiItemDetail.textRequired, store.uiItemDetail.textLevel);
+		Hang(store.uiItemDetail.panelEquipped, store.uiItemDetail.textEquipOwned);
+		Hang(store.uiItemDetail.panelOwned, store.uiItemDetail.labelOwned, store.uiItemDetail.textOwned);
 		foreach (AuiSprite sheet in store.iconList) Icons(sheet);
 		foreach (AuiSprite sheet in store.uiItemDetail.listWeaponIcon) Icons(sheet);
 		Icons(store.uiItemDetail.listArmorIcon);
@@ -201,6 +205,22 @@ static class Scenes
 		Parts(lobby.uiEnemySector, "panelSoldier", 1);
 		Parts(lobby.uiChatMsg, "panelLine", 1);
 		Parts(lobby.uiChatMsg, "textMsgColor", (int)UIChatMsg.MessageType.max);
+		// The recruit and upgrade panels, shown in place of the lists, hold the unit, its costs and the submit and cancel buttons with their labels.
+		UIBarrack barrack = lobby.uiBarrack;
+		Hang(barrack.panelRecruit, barrack.panelRecruitUnit, barrack.labelRecruitDesc, barrack.iconRes, barrack.textFood, barrack.textGold, barrack.textRes,
+			barrack.textPeriod, barrack.buttonSubmit, barrack.buttonCancel);
+		Label(barrack.labelRecruit, barrack.buttonSubmit);
+		Label(barrack.labelCancel, barrack.buttonCancel);
+		UIArmory armory = lobby.uiArmory;
+		Hang(armory.panelUpgrade, armory.panelUpgradeUnit, armory.labelUpgradeDesc, armory.textMineral, armory.textGas, armory.textGold, armory.textPeriod,
+			armory.textLevelFrom, armory.textLevelTo, armory.buttonSubmit, armory.buttonCancel);
+		Label(armory.labelUpgrade, armory.buttonSubmit);
+		Label(armory.labelCancel, armory.buttonCancel);
+		UIScienceLab lab = lobby.uiScienceLab;
+		Hang(lab.panelUpgrade, lab.panelUpgradeUnit, lab.labelUpgradeDesc, lab.textMineral, lab.textGas, lab.textGold, lab.textPeriod,
+			lab.textLevelFrom, lab.textLevelTo, lab.buttonSubmit, lab.buttonCancel);
+		Label(lab.labelUpgrade, lab.buttonSubmit);
+		Label(lab.labelCancel, lab.buttonCancel);
 
 		lobby.uiOperationMsg.backOperMsg.AddComponent<MeshRenderer>();
 		// The command center's mission icons: a zombie for each zombie up to the last boss; kill, rescue survivors, rescue soldiers, bomb.

@@ -112,6 +112,7 @@ public class LobbyTests
 		string done = After(output, "tap uiBarrackWorking/buttonInstant");
 		Assert.Contains("uiTopBorder/textSoldiers: 6/10", done);
 		Assert.Contains("uiTopBorder/textCash: 88", done);
+		Assert.DoesNotContain("Recruit Private?", done);
 	}
 
 	[Fact]
@@ -127,6 +128,7 @@ public class LobbyTests
 		string armory = After(output, "tap uiArmoryWorking/buttonInstant");
 		Assert.Contains("uiArmory/panelSoldier/textLevel: 2", armory);
 		Assert.Contains("uiTopBorder/textCash: 90", armory);
+		Assert.DoesNotContain("labelUpgradeDesc", armory);
 		string lab = After(output, "tap uiScienceLabWorking/buttonInstant");
 		Assert.Contains("uiScienceLab/panelWeapon/textLevel: 2", lab);
 		Assert.Contains("uiTopBorder/textCash: 70", lab);

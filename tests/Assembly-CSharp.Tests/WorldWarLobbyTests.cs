@@ -160,8 +160,9 @@ public class WorldWarLobbyTests
 		Assert.Contains("uiStore/uiItemDetail/textName: Magnum", output);
 		Assert.Contains("uiStore/uiItemDetail/textCost: 10", output);
 		Assert.Contains("uiStore/uiItemDetail/textName: Auto Shotgun", After(output, "tap uiStore/buttonTab1"));
+		Assert.DoesNotContain("textOwned", After(output, "tap uiStore/buttonTab1"));
 		Assert.Contains("message box: Not enough stars. Charge stars now? [buttonYes, buttonNo]", After(output, "tap uiStore/buttonTab1"));
-		Assert.Contains("uiStore/uiItemDetail/textOwned: 3", After(output, "tap uiStore/buttonTab4"));
+		Assert.Contains("uiStore/uiItemDetail/panelOwned/textOwned: 3", After(output, "tap uiStore/buttonTab4"));
 		Assert.Equal("4", a.gameData["star"]);
 		Assert.Equal("2001:2101:2201:2004", a.gameData["weapon"]);
 		Assert.Equal("0:3:0:0:0", a.gameData["item"]);
