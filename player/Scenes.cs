@@ -80,6 +80,7 @@ static class Scenes
 		{ "Interface/Prefabs/uiTutorialStore", go => Steps(go, 9) },
 		{ "Interface/Prefabs/uiTutorial", go => Parts(go.GetComponent<UITutorial>(), "buttonPage", 4) },
 		{ "MapDummy/map_street", StreetAreas },
+		{ "Object/Prefab/fab_event_door", EventDoor },
 	};
 
 	// World War's lobby: its windows hang under the UI camera; team selection and the map have a part for each of the 3 teams,
@@ -715,6 +716,14 @@ static class Scenes
 			for (int z = -30; z <= 30; z += 30) Area(go, GroundManager.GroundAreaType.eventpos, new Vector3(12f * side, 0, z + 5f * side));
 			for (int z = -20; z <= 20; z += 40) Area(go, GroundManager.GroundAreaType.bonus_item, new Vector3(5f * side, 0, z));
 		}
+	}
+
+	/// <summary>The door of a street's building where survivors or a boss wait: its idle and open clips.</summary>
+	static void EventDoor(GameObject go)
+	{
+		Animation ani = go.AddComponent<Animation>();
+		ani.AddClip(new AnimationClip { name = "idle", length = 1f, wrapMode = WrapMode.Loop }, "idle");
+		ani.AddClip(new AnimationClip { name = "open", length = 1f }, "open");
 	}
 
 	static void Area(GameObject go, GroundManager.GroundAreaType type, Vector3 position)
