@@ -62,7 +62,7 @@ static class Scenes
 	// Prefabs whose path starts so: what their placeholder carries besides (the first such entry applies).
 	static readonly Dictionary<string, Action<GameObject>> prefabKinds = new Dictionary<string, Action<GameObject>>
 	{
-		{ "Character/Hero/", go => Unit(go, "_P", "_S", "_R") },
+		{ "Character/Hero/", go => { Unit(go, "_P", "_S", "_R"); Body(go); } },
 		{ "Character/", go => Unit(go, "") },
 		{ "Weapon/Prefab/", go => Child(go, "bn_weapon") },
 		{ "Object/Prefab/fab_room", Gate },
@@ -79,6 +79,10 @@ static class Scenes
 		{ "Interface/Prefabs/uiTutorialSector3", go => Steps(go, 2) },
 		{ "Interface/Prefabs/uiTutorialStore", go => Steps(go, 9) },
 		{ "Interface/Prefabs/uiTutorial", go => Parts(go.GetComponent<UITutorial>(), "buttonPage", 4) },
+		{ "MapDummy/map_street", StreetAreas },
+		{ "MapDummy/map_sky", SkyAreas },
+		{ "Object/Prefab/fab_obj331", BonusBox },
+		{ "Object/Prefab/fab_event_door", EventDoor },
 	};
 
 	// World War's lobby: its windows hang under the UI camera; team selection and the map have a part for each of the 3 teams,
@@ -92,6 +96,7 @@ static class Scenes
 		Parts(lobby.uiHeroInfo, "soldiers", 4);
 		// The bag: a tab for each of the 3 weapon kinds and the armor, the first row of the list, the 5 kinds of item, the 5 rows of the detail.
 		foreach (string field in new[] { "buttonTab", "iconList", "iconTabEmpty" }) Parts(lobby.uiInventory, field, 4);
+		foreach (AuiSprite sheet in lobby.uiInventory.iconList) Icons(sheet);
 		Parts(lobby.uiInventory, "items", 1);
 		foreach (string field in new[] { "panelMiscItem", "iconMiscItem", "textMiscQty", "panelRow", "textLabel", "textValue", "textAdjValue" }) Parts(lobby.uiInventory, field, 5);
 		DetailRows(lobby.uiInventory);
@@ -104,6 +109,10 @@ static class Scenes
 		ScrollList(store, store.listBack, store.listTop, store.items[0]);
 		foreach (string field in new[] { "panelRow", "textLabel", "textValue", "textAdjValue", "listWeaponIcon" }) Parts(store.uiItemDetail, field, 5);
 		DetailRows(store.uiItemDetail);
+		// The detail's required level, equipped and owned texts sit in the panels it shows and hides.
+		Hang(store.uiItemDetail.panelRequired, store.uiItemDetail.textRequired, store.uiItemDetail.textLevel);
+		Hang(store.uiItemDetail.panelEquipped, store.uiItemDetail.textEquipOwned);
+		Hang(store.uiItemDetail.panelOwned, store.uiItemDetail.labelOwned, store.uiItemDetail.textOwned);
 		foreach (AuiSprite sheet in store.iconList) Icons(sheet);
 		foreach (AuiSprite sheet in store.uiItemDetail.listWeaponIcon) Icons(sheet);
 		Icons(store.uiItemDetail.listArmorIcon);
@@ -199,8 +208,27 @@ static class Scenes
 		Parts(lobby.uiEnemySector, "panelSoldier", 1);
 		Parts(lobby.uiChatMsg, "panelLine", 1);
 		Parts(lobby.uiChatMsg, "textMsgColor", (int)UIChatMsg.MessageType.max);
+		// The recruit and upgrade panels, shown in place of the lists, hold the unit, its costs and the submit and cancel buttons with their labels.
+		UIBarrack barrack = lobby.uiBarrack;
+		Hang(barrack.panelRecruit, barrack.panelRecruitUnit, barrack.labelRecruitDesc, barrack.iconRes, barrack.textFood, barrack.textGold, barrack.textRes,
+			barrack.textPeriod, barrack.buttonSubmit, barrack.buttonCancel);
+		Label(barrack.labelRecruit, barrack.buttonSubmit);
+		Label(barrack.labelCancel, barrack.buttonCancel);
+		UIArmory armory = lobby.uiArmory;
+		Hang(armory.panelUpgrade, armory.panelUpgradeUnit, armory.labelUpgradeDesc, armory.textMineral, armory.textGas, armory.textGold, armory.textPeriod,
+			armory.textLevelFrom, armory.textLevelTo, armory.buttonSubmit, armory.buttonCancel);
+		Label(armory.labelUpgrade, armory.buttonSubmit);
+		Label(armory.labelCancel, armory.buttonCancel);
+		UIScienceLab lab = lobby.uiScienceLab;
+		Hang(lab.panelUpgrade, lab.panelUpgradeUnit, lab.labelUpgradeDesc, lab.textMineral, lab.textGas, lab.textGold, lab.textPeriod,
+			lab.textLevelFrom, lab.textLevelTo, lab.buttonSubmit, lab.buttonCancel);
+		Label(lab.labelUpgrade, lab.buttonSubmit);
+		Label(lab.labelCancel, lab.buttonCancel);
 
 		lobby.uiOperationMsg.backOperMsg.AddComponent<MeshRenderer>();
+		// The command center's mission icons: a zombie for each zombie up to the last boss; kill, rescue survivors, rescue soldiers, bomb.
+		lobby.uiCommandCenter.iconZombie.cells = new List<AuiCell>(new AuiCell[UnitManager.finalBoss - UnitManager.enemyBase[0] + 1]);
+		lobby.uiCommandCenter.iconMiscMission.cells = new List<AuiCell>(new AuiCell[4]);
 
 		// The shop: its tabs (weapon kinds, armor, items), the list it copies from its first line, the icons of each tab.
 		UIShop shop = lobby.uiShop;
@@ -403,12 +431,15 @@ static class Scenes
 		return go;
 	}
 
-	/// <summary>The settings: the music and sound volume knobs, a button for each language, two frames (off, on) for the check buttons.</summary>
+	/// <summary>The settings: the music and sound volume knobs, a button for each language whose tables ship (the buttons are
+	/// the languages in order), two frames (off, on) for the check buttons.</summary>
 	static void Settings(GameObject go)
 	{
 		UISettings settings = go.GetComponent<UISettings>();
 		Parts(settings, "buttonVolume", 2);
-		Parts(settings, "buttonLanguage", (int)Language.max);
+		int languages = 0;
+		while (languages < (int)Language.max && Resources.Load<TextAsset>("GameData/string_" + (Language)languages) != null) languages++;
+		Parts(settings, "buttonLanguage", languages);
 		settings.buttonLow.cells = new List<AuiCell>(new AuiCell[2]);
 		settings.buttonResetAgree.cells = new List<AuiCell>(new AuiCell[2]);
 	}
@@ -523,6 +554,9 @@ static class Scenes
 		foreach (string field in new[] { "backTurret", "barTurret", "iconDesTurret" }) Parts(hud, field, 4);
 		WeaponCellsAndDrops(hud.buttonWeaponChange, hud.uiPostEffect);
 		Hang(hud.panelMissionDesc, hud.backMissionDesc, hud.textMissionDesc);
+		// the counts on the item and medic buttons, hidden with them once the last is used
+		Label(hud.textItemQty, hud.buttonItem);
+		Label(hud.textMedicQty, hud.buttonMedic);
 		hud.backMissionDesc.AddComponent<MeshRenderer>();
 		// the crosshair at the screen's centre, where the shots go
 		hud.iconTarget.transform.position = uiCamera.transform.position;
@@ -589,6 +623,9 @@ static class Scenes
 		mark.AddClip(new AnimationClip { name = "targeton_idle", length = 1f, wrapMode = WrapMode.Loop }, "targeton_idle");
 		// the mission's and the bomb's texts on their panels, the backs fading with the texts
 		Hang(hud.panelMissionDesc, hud.backMissionDesc, hud.textMissionDesc);
+		// the counts on the item and medic buttons, hidden with them once the last is used
+		Label(hud.textItemQty, hud.buttonItem);
+		Label(hud.textMedicQty, hud.buttonMedic);
 		Hang(hud.panelBombDesc, hud.backBombDesc, hud.textBombDesc, hud.aniBombDisposal);
 		hud.backMissionDesc.AddComponent<MeshRenderer>();
 		hud.backBombDesc.AddComponent<MeshRenderer>();
@@ -603,6 +640,12 @@ static class Scenes
 		hud.iconTarget.transform.position = uiCamera.transform.position;
 		hud.uiAimView.transform.position = uiCamera.transform.position;
 		Parts(hud.uiAimView, "sprAimSide", 4);
+
+		// The battle's pause menu has no log out either (World War's), as the lobby's.
+		UnityEngine.Object.Destroy(hud.uiPauseMenu.buttonLogout.gameObject);
+		UnityEngine.Object.Destroy(hud.uiPauseMenu.textLogout.gameObject);
+		hud.uiPauseMenu.buttonLogout = null;
+		hud.uiPauseMenu.textLogout = null;
 
 		Parts(game.uiResultSuccess, "panelResultDesc", 5);
 		Parts(game.uiResultSuccess, "labelResultDesc", 5);
@@ -641,18 +684,69 @@ static class Scenes
 			foreach (string suffix in suffixes)
 				ani.AddClip(new AnimationClip { name = kind + suffix, length = 1f, wrapMode = loop ? WrapMode.Loop : WrapMode.Once }, kind + suffix);
 		}
+		// the body up to the shoulders (a shot at 1.5 m hits it), the head above, where a shot meets it before the body
 		BoxCollider body = go.AddComponent<BoxCollider>();
-		body.center = new Vector3(0, 0.9f, 0);
-		body.size = new Vector3(0.8f, 1.8f, 0.8f);
+		body.center = new Vector3(0, 0.775f, 0);
+		body.size = new Vector3(0.8f, 1.55f, 0.8f);
 		GameObject spine = Child(Child(go, "Bip001"), "Bip001 Spine1");
 		spine.transform.localPosition = new Vector3(0, 1.1f, 0);
 		GameObject head = Child(spine, "Bip001 Head");
-		head.transform.localPosition = new Vector3(0, 0.5f, 0);
+		head.transform.localPosition = new Vector3(0, 0.6f, 0);
 		head.AddComponent<SphereCollider>().radius = 0.15f;
 		Child(spine, "Bip001 Prop1");
 		Child(spine, "dummy_weapon");
 		Child(spine, "bn_weapon");
 		Child(spine, "bn_missile");
+	}
+
+	/// <summary>The hero's skinned body, whose material the stimpack lights and the low quality setting swaps to a plain shader.</summary>
+	static void Body(GameObject go)
+	{
+		Material material = new Material(Shader.Find("Diffuse"));
+		material.name = "hero";
+		Child(go, "body").AddComponent<SkinnedMeshRenderer>().sharedMaterial = material;
+	}
+
+	/// <summary>A street's areas (its ground runs 100 m along z): where zombies come out on either side, every 10 m, and jump
+	/// down from the roofs, every 20 m; the doors behind which survivors, a boss or a bomb wait; the bonus items.</summary>
+	static void StreetAreas(GameObject go)
+	{
+		foreach (int side in new[] { -1, 1 })
+		{
+			for (int z = -45; z <= 45; z += 10) Area(go, GroundManager.GroundAreaType.enemypos_street, new Vector3(6f * side, 0, z));
+			for (int z = -40; z <= 40; z += 20) Area(go, GroundManager.GroundAreaType.enemypos_roof, new Vector3(10f * side, 8f, z));
+			for (int z = -30; z <= 30; z += 30) Area(go, GroundManager.GroundAreaType.eventpos, new Vector3(12f * side, 0, z + 5f * side));
+			for (int z = -20; z <= 20; z += 40) Area(go, GroundManager.GroundAreaType.bonus_item, new Vector3(5f * side, 0, z));
+		}
+	}
+
+	/// <summary>A sky ground's areas: the bonus items along its road, the first 10 m ahead of where the occupy stage's hero starts.</summary>
+	static void SkyAreas(GameObject go)
+	{
+		for (int x = -35; x <= 25; x += 20) Area(go, GroundManager.GroundAreaType.bonus_item, new Vector3(x, 0, 12.5f));
+	}
+
+	/// <summary>A bonus box: a crate's box on the ground, to shoot open.</summary>
+	static void BonusBox(GameObject go)
+	{
+		BoxCollider box = go.AddComponent<BoxCollider>();
+		box.center = new Vector3(0, 0.75f, 0);
+		box.size = new Vector3(1f, 1.5f, 1f);
+	}
+
+	/// <summary>The door of a street's building where survivors or a boss wait: its idle and open clips.</summary>
+	static void EventDoor(GameObject go)
+	{
+		Animation ani = go.AddComponent<Animation>();
+		ani.AddClip(new AnimationClip { name = "idle", length = 1f, wrapMode = WrapMode.Loop }, "idle");
+		ani.AddClip(new AnimationClip { name = "open", length = 1f }, "open");
+	}
+
+	static void Area(GameObject go, GroundManager.GroundAreaType type, Vector3 position)
+	{
+		Transform area = Child(go, type.ToString()).transform;
+		area.localPosition = position;
+		area.localScale = new Vector3(2f, 2f, 2f);
 	}
 
 	/// <summary>A door or gate: its collider and its open and close clips.</summary>

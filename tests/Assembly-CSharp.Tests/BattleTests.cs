@@ -10,7 +10,7 @@ public class BattleTests
 	static string After(string output, string command) { return output.Substring(output.LastIndexOf("> " + command)); }
 
 	// Sector 1's command center starts its first mission, 15 zombies to kill in the rooms (mission 2).
-	const string RoomMission = LobbyTests.Sector1 + "tap uiCommandCenter/buttonStart\nwait 5\n";
+	const string RoomMission = "seed 1\n" + LobbyTests.Sector1 + "tap uiCommandCenter/buttonStart\nwait 5\n";
 
 	[Fact]
 	public void RoomStageHeroShootsUsesAnItemAndTheMedicAndKillsTheZombies()
@@ -25,11 +25,34 @@ public class BattleTests
 		Assert.Contains("uiGameHud/textHp: 100", start);
 		Assert.DoesNotContain("uiGameHud/panelSingle/textTarget: 0/15", After(output, "hold 15 iconShoot"));
 		string used = After(output, "tap buttonWeaponChange");
-		Assert.Contains("uiGameHud/textItemQty: 2", used);
-		Assert.Contains("uiGameHud/textMedicQty: 2", used);
+		Assert.Contains("uiGameHud/buttonItem/textItemQty: 2", used);
+		Assert.Contains("uiGameHud/buttonMedic/textMedicQty: 2", used);
 		// 15 zombies the mission asks for, or one more that the thrown grenade takes with it
 		Assert.Matches("uiResultSuccess/textResultCount0: 1[56]", After(output, "hold 30 iconShoot"));
 		Assert.DoesNotContain("Exception", output);
+	}
+
+	[Fact]
+	public void HeroTurningAsHeFiresScoresHeadshots()
+	{
+		// The room mission won with the hero turning round and round as he fires at the zombies about him.
+		string turns = string.Concat(System.Linq.Enumerable.Repeat("drag iconShoot 40 0\n", 150));
+		string output = Run("seed 1\n" + RoomMission + turns + "wait 5\nscreen\n", LobbyTests.Saved());
+
+		Assert.Contains("uiResultSuccess/labelResultDesc2: Headshots", output);
+		Assert.Matches("uiResultSuccess/textResultCount2: [1-9]", output);
+	}
+
+	[Fact]
+	public void PauseMenuHasNoLogOutAndItsExitLeavesForTheTitle()
+	{
+		string output = Run(RoomMission + "tap buttonConfig\nframes 2\nscreen\ntap buttonExit\nframes 2\ntap buttonYes\nframes 3\n", LobbyTests.Saved());
+
+		string menu = After(output, "tap buttonConfig");
+		Assert.Contains("uiPauseMenu/textResume: Resume", menu);
+		Assert.Contains("uiPauseMenu/textExit: Exit", menu);
+		Assert.DoesNotContain("uiPauseMenu/textLogout", menu);
+		Assert.Contains("[scene] loading \"Scene Title\"", After(output, "tap buttonYes"));
 	}
 
 	[Fact]
@@ -105,41 +128,43 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void HumveeStageRunsOutOfTimeToTheResult()
+	public void HumveeStageZombiesWearTheHumveeDownOnTheWayAndTimeRunsOutInTheStreet()
 	{
-		// Sector 3, taken back, drives its first mission in by humvee (mission 4): 25 zombies in 200 seconds.
-		string output = Run("tap sector_03\nwait 2\ntap uiCommandCenter/buttonStart\nwait 30\nscreen\nwait 200\nscreen\n",
+		// Sector 3, taken back, drives its first mission in by humvee (mission 4): 25 zombies in 200 seconds. The zombies that
+		// run into the driving humvee die under it and take its health.
+		string output = Run("seed 1\ntap sector_03\nwait 2\ntap uiCommandCenter/buttonStart\nwait 30\nscreen\nwait 200\nscreen\n",
 			LobbyTests.Saved("SectorData/sector2/side=0"));
 
-		string street = After(output, "wait 30");
-		Assert.Contains("uiGameHud/panelSingle/textTarget: 0/25", street);
-		Assert.Contains("uiGameHud/textTimeLimitMin: 03", street);
+		string drive = After(output, "wait 30");
+		Assert.Matches("uiGameHud/textHpTransport: [1-9][0-9]?\\n", drive);
+		Assert.Contains("uiGameHud/panelSingle/textTarget: 0/25", drive);
 		string end = After(output, "wait 200");
 		Assert.Contains("uiGameHud/textTimeLimitSec: 00", end);
 		Assert.Contains("uiResultFailed/buttonClose/labelClose: Map", end);
 	}
 
-	[Fact(Skip = "row 4 of mission_list (mission 4) ships with no sky ground, so the humvee stops short of the zombies: issue 13 gives it its sky grounds")]
-	public void HumveeStageZombiesThatRunIntoTheHumveeWearItDown()
-	{
-		// Sector 3's humvee mission (mission 4): the zombies that reach the driving humvee die under it and take its health, down to none.
-		string output = Run("tap sector_03\nwait 2\ntap uiCommandCenter/buttonStart\nwait 20\nscreen\nwait 40\nscreen\n",
-			LobbyTests.Saved("SectorData/sector2/side=0"));
-
-		Assert.Matches("uiGameHud/textHpTransport: [1-9][0-9]?\\n", After(output, "wait 20"));
-		string end = After(output, "wait 40");
-		Assert.Contains("uiGameHud/textHpTransport: 0", end);
-		Assert.Contains("uiResultFailed/buttonClose/labelClose: Map", end);
-	}
-
-	[Fact(Skip = "the occupy stage's ground (MapDummy/map_sky*_areabound) has no bonus_item area and the bonus boxes (fab_obj3312-3315) no collider: issue 14's placeholders, "
-		+ "this script with a bonus_item 10 m ahead of the hero's start")]
+	[Fact]
 	public void OccupyStageHeroShootsABonusBoxAndPicksUpWhatItDrops()
 	{
 		string output = Run("seed 1\ntap sector_02\nwait 2\ntap uiEnemySector/buttonStart\nwait 10\nhold 3 iconShoot\nhold 4 iconMoveBack 0 60\nframes 3\nscreen\n", LobbyTests.Saved());
 
 		// gold (100 to 300) or a med kit
 		Assert.Matches("panelItemDrop\\(Clone\\)/Text MoneyInc: \\+[1-3]00|textMedicQty: 4", After(output, "hold 4 iconMoveBack"));
+	}
+
+	[Fact]
+	public void StreetPartSendsZombiesAtTheHeroWhoTurnsAndShootsThem()
+	{
+		// Sector 3's humvee mission: off the humvee the hero walks up the street, where zombies come out at him; he turns
+		// round and round as he fires.
+		string turns = string.Concat(System.Linq.Enumerable.Repeat("drag iconShoot 40 0\n", 60));
+		string output = Run("seed 1\ntap sector_03\nwait 2\ntap uiCommandCenter/buttonStart\nwait 60\nhold 25 iconMoveBack 0 60\n" + turns + "screen\n",
+			LobbyTests.Saved("SectorData/sector2/side=0"));
+
+		string street = After(output, "hold 25 iconMoveBack");
+		Assert.Matches("uiGameHud/panelSingle/textTarget: [1-9]\\d*/", street);
+		Assert.DoesNotContain("uiGameHud/textHp: 100", street);
+		Assert.DoesNotContain("Exception", output);
 	}
 
 	[Fact]

@@ -112,6 +112,7 @@ public class LobbyTests
 		string done = After(output, "tap uiBarrackWorking/buttonInstant");
 		Assert.Contains("uiTopBorder/textSoldiers: 6/10", done);
 		Assert.Contains("uiTopBorder/textCash: 108", done);
+		Assert.DoesNotContain("Recruit Private?", done);
 	}
 
 	[Fact]
@@ -129,6 +130,7 @@ public class LobbyTests
 		string armory = After(output, "tap uiArmoryWorking/buttonInstant");
 		Assert.Contains("uiArmory/panelSoldier/textLevel: 11", armory);
 		Assert.Contains("uiTopBorder/textCash: 145", armory);
+		Assert.DoesNotContain("labelUpgradeDesc", armory);
 		string lab = After(output, "tap uiScienceLabWorking/buttonInstant");
 		Assert.Contains("uiScienceLab/panelWeapon/textLevel: 11", lab);
 		Assert.Contains("uiTopBorder/textCash: 35", lab);
@@ -154,6 +156,20 @@ public class LobbyTests
 		Assert.Contains("uiCommandCenter/textTargetCount: x 25", next);
 		Assert.Contains("uiCommandCenter/textTimeLimit: 03:20", next);
 		Assert.Contains("[scene] loading \"Scene Game\"", After(output, "tap uiCommandCenter/buttonStart"));
+	}
+
+	[Fact]
+	public void CommandCenterShowsRescueAndBossMissions()
+	{
+		// Sector 2's second mission rescues survivors; sector 4's first kills the boss.
+		string output = Run("tap sector_02\nwait 2\ntap uiCommandCenter/buttonNextMission\nframes 2\nscreen\ntap sector_04\nwait 2\nscreen\n",
+			Saved("SectorData/sector1/side=0", "SectorData/sector3/side=0"));
+
+		Assert.Contains("uiCommandCenter/textTarget: Rescue Survivors", After(output, "tap uiCommandCenter/buttonNextMission"));
+		string boss = After(output, "tap sector_04");
+		Assert.Contains("uiSectorHud/textSector: Sector 4", boss);
+		Assert.Contains("uiCommandCenter/textTarget: Kill the Boss", boss);
+		Assert.DoesNotContain("Exception", output);
 	}
 
 	[Fact]

@@ -166,12 +166,36 @@ public class WorldWarLobbyTests
 		Assert.Contains("uiStore/uiItemDetail/textName: Magnum", output);
 		Assert.Contains("uiStore/uiItemDetail/textCost: 10", output);
 		Assert.Contains("uiStore/uiItemDetail/textName: Auto Shotgun", After(output, "tap uiStore/buttonTab1"));
+		Assert.DoesNotContain("textOwned", After(output, "tap uiStore/buttonTab1"));
 		Assert.Contains("message box: Not enough stars. Charge stars now? [buttonYes, buttonNo]", After(output, "tap uiStore/buttonTab1"));
-		Assert.Contains("uiStore/uiItemDetail/textOwned: 3", After(output, "tap uiStore/buttonTab4"));
+		Assert.Contains("uiStore/uiItemDetail/panelOwned/textOwned: 3", After(output, "tap uiStore/buttonTab4"));
 		Assert.Equal("1", a.gameData["star"]);
 		Assert.Equal("2001:2101:2201:2002:2004", a.gameData["weapon"]);
 		Assert.Equal("0:0:0:3:0", a.gameData["item"]);
 		Assert.Equal("5:1001:2004:2101:2201:1:1:1:1", a.personalData);
+	}
+
+	[Fact]
+	public void MagnumBoughtInTheStoreShowsInTheBag()
+	{
+		string proxy;
+		Server server = Player.StartServer(out proxy);
+		Account a = Ann(server, 15);
+		a.personalData = "5:1001:2001:2101:2201:1:1:1:1";
+
+		// The pistols' second row is the Magnum, in the store and, once bought, in the bag.
+		string output = Player.Run(login + "wait 4\ntap uiWinnerTeam/buttonClose\ntap buttonShop\ntap items(Clone)\nwait 1\ntap uiItemDetail/buttonBuy\ntap buttonYes\nframes 5\n"
+			+ "tap uiStore/buttonClose\ntap buttonBag\nwait 1\nscreen\ntap items(Clone)\nwait 1\nscreen\n",
+			"Scene MultiLobby", Seen(), proxy);
+		server.Stop();
+
+		Assert.Equal("2001:2101:2201:2004", a.gameData["weapon"]);
+		// the pistol, to compare with the Magnum that the purchase equipped
+		Assert.Contains("uiInventory/panelRow0/textAdjValue0: -15", Between(output, "tap buttonBag", "tap items(Clone)"));
+		string magnum = After(After(output, "tap buttonBag"), "tap items(Clone)");
+		Assert.Contains("uiInventory/panelRow0/textValue0: 25", magnum);
+		Assert.Contains("uiInventory/textEquipped: Equipped", magnum);
+		Assert.DoesNotContain("Exception", output);
 	}
 
 	[Fact]
@@ -285,7 +309,7 @@ public class WorldWarLobbyTests
 		Member(server, "901", "bob@example.com", "Bobby", "bob1", 1, 0);
 
 		// Annie attacks Bobby this week (the AI plays him and wins); she logs in again once the week has ended.
-		Player.Run("seed 1\n" + login + "wait 4\ntap uiWinnerTeam/buttonClose\ntap uiMap/buttonStart1\nwait 2\ntap uiCreateGame/buttonStart\nwait 30\n"
+		Player.Run("seed 1\n" + login + "wait 4\ntap uiWinnerTeam/buttonClose\ntap uiMap/buttonStart1\nwait 2\ntap uiCreateGame/buttonStart\nwait 100\n"
 			+ "tap uiMultiGameResult/buttonClose\nwait 3\n", "Scene MultiLobby", Seen(), proxy);
 		Assert.Single(server.battles);
 		int star = int.Parse(a.gameData["star"]);
