@@ -64,17 +64,18 @@ public class LobbyShopTests
 	[Fact]
 	public void InventoryTabsEquipAWeaponAndArmorAndKeepThemAfterARestart()
 	{
-		string dir = LobbyTests.Saved("PlayerData/level=4", "PlayerData/lastLevelGold=5", "PlayerData/equipmentCount=6", "PlayerData/equipment=2001,2101,2201,1001,2004,1004");
+		// a hero past level 20, whose strength the level table still gives
+		string dir = LobbyTests.Saved("PlayerData/level=21", "PlayerData/lastLevelGold=22", "PlayerData/equipmentCount=6", "PlayerData/equipment=2001,2101,2201,1001,2004,1004");
 		string output = Run("tap buttonInventory\nwait 1\nscreen\ndrag listBack 0 40\nwait 1\ntap buttonEquip\nwait 1\nscreen\n"
 			+ "tap buttonTab3\nwait 1\ndrag listBack 0 60\nwait 1\ntap buttonEquip\nwait 1\nscreen\n", dir);
 		string again = Run("tap buttonInventory\nwait 1\nscreen\n", dir);
 
-		Assert.Contains("uiInventory/textAttack: 26", output);
+		Assert.Contains("uiInventory/textAttack: 60", output);
 		Assert.Contains("uiInventory/panelMiscItem0/textMiscQty0: 3", output);
 		Assert.Contains("uiInventory/panelRow0/textValue0: 25", After(output, "drag listBack 0 40"));
-		Assert.Contains("uiInventory/textAttack: 41", again);
-		Assert.Contains("uiInventory/textHp: 410", again);
-		Assert.Contains("uiInventory/textDefense: 20", again);
+		Assert.Contains("uiInventory/textAttack: 75", again);
+		Assert.Contains("uiInventory/textHp: 750", again);
+		Assert.Contains("uiInventory/textDefense: 37", again);
 	}
 
 	[Fact]
