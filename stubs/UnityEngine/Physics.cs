@@ -121,12 +121,22 @@ namespace UnityEngine
 		public const int DefaultRaycastLayers = -5;
 		public static Vector3 gravity = new Vector3(0, -9.81f, 0);
 
-		static IEnumerable<Collider> Colliders(int layerMask)
+		// the enabled colliders of the active objects in the layers asked, from the roots down, an inactive object's subtree left out
+		static List<Collider> Colliders(int layerMask)
 		{
-			foreach (GameObject go in Runtime.AllObjects())
-				if (go.activeInHierarchy && (layerMask & (1 << go.layer)) != 0)
-					foreach (Collider c in go.GetComponents<Collider>())
-						if (c.enabled) yield return c;
+			List<Collider> list = new List<Collider>();
+			foreach (GameObject r in Runtime.Roots) Collect(r.transform, layerMask, list);
+			return list;
+		}
+
+		static void Collect(Transform t, int layerMask, List<Collider> list)
+		{
+			GameObject go = t.gameObject;
+			if (!go.activeSelfFlag || go.asset) return;
+			if (!go.destroyed && (layerMask & (1 << go.layer)) != 0)
+				foreach (Collider c in go.GetComponents<Collider>())
+					if (c.enabled) list.Add(c);
+			foreach (Transform child in t.children) Collect(child, layerMask, list);
 		}
 
 		public static RaycastHit[] RaycastAll(Ray ray) { return RaycastAll(ray, float.PositiveInfinity, DefaultRaycastLayers); }
@@ -198,18 +208,7 @@ namespace UnityEngine
 		/// OnCollisionEnter(a Collision with the other collider).</summary>
 		internal static void Contacts()
 		{
-			List<Collider> all = new List<Collider>();
-			// the enabled colliders of the active objects, from the roots down, an inactive object's subtree left out
-			Stack<Transform> walk = new Stack<Transform>();
-			foreach (GameObject r in Runtime.roots) walk.Push(r.transform);
-			while (walk.Count > 0)
-			{
-				Transform t = walk.Pop();
-				if (!t.gameObject.activeSelfFlag) continue;
-				foreach (Component c in t.gameObject.components)
-					if (c is Collider && ((Collider)c).enabled) all.Add((Collider)c);
-				foreach (Transform child in t.children) walk.Push(child);
-			}
+			List<Collider> all = Colliders(~0);
 			// only contacts that a script of either object takes are followed
 			List<bool> heard = all.ConvertAll(c => Hears(c.gameObject));
 			Bounds?[] bounds = new Bounds?[all.Count];
