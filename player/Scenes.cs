@@ -296,10 +296,7 @@ static class Scenes
 		Parts(shop.uiShopResource, "buttonBuy", 3);
 
 		// The campaign's pause menu has no log out: the campaign has no login (the menu's log out is World War's).
-		UnityEngine.Object.Destroy(lobby.uiPauseMenu.buttonLogout.gameObject);
-		UnityEngine.Object.Destroy(lobby.uiPauseMenu.textLogout.gameObject);
-		lobby.uiPauseMenu.buttonLogout = null;
-		lobby.uiPauseMenu.textLogout = null;
+		NoLogOut(lobby.uiPauseMenu);
 
 		UISectorInfo info = lobby.uiSectorInfo;
 		info.mapArea = map;
@@ -562,6 +559,8 @@ static class Scenes
 		hud.iconTarget.transform.position = uiCamera.transform.position;
 		hud.uiAimView.transform.position = uiCamera.transform.position;
 		Parts(hud.uiAimView, "sprAimSide", 4);
+		// a battle's pause menu has no log out (its Exit leads back to the World War lobby), as the campaign battle's
+		NoLogOut(hud.uiPauseMenu);
 
 		// the shop's three items (first aid, grenades, dynamite), each with its buy button, cost and bundle
 		foreach (string field in new[] { "panelItem", "buttonBuy", "textItemCost", "textItemBundle" }) Parts(game.uiMultiShop, field, 3);
@@ -571,6 +570,15 @@ static class Scenes
 		// the trophies' text takes the stars' colour or the red label's
 		foreach (Component c in new Component[] { game.uiMultiGameResult.textStar, game.uiMultiGameResult.textTrophy, game.uiMultiGameResult.labelColorRed.transform })
 			c.gameObject.AddComponent<MeshRenderer>();
+	}
+
+	/// <summary>A pause menu without its log out button and text (UIPauseMenu leaves out what is null).</summary>
+	static void NoLogOut(UIPauseMenu menu)
+	{
+		UnityEngine.Object.Destroy(menu.buttonLogout.gameObject);
+		UnityEngine.Object.Destroy(menu.textLogout.gameObject);
+		menu.buttonLogout = null;
+		menu.textLogout = null;
 	}
 
 	/// <summary>Both battle HUDs: the weapon button's cells (an icon for each hand weapon: pistol, shotgun, rifle), and
@@ -642,10 +650,7 @@ static class Scenes
 		Parts(hud.uiAimView, "sprAimSide", 4);
 
 		// The battle's pause menu has no log out either (World War's), as the lobby's.
-		UnityEngine.Object.Destroy(hud.uiPauseMenu.buttonLogout.gameObject);
-		UnityEngine.Object.Destroy(hud.uiPauseMenu.textLogout.gameObject);
-		hud.uiPauseMenu.buttonLogout = null;
-		hud.uiPauseMenu.textLogout = null;
+		NoLogOut(hud.uiPauseMenu);
 
 		Parts(game.uiResultSuccess, "panelResultDesc", 5);
 		Parts(game.uiResultSuccess, "labelResultDesc", 5);

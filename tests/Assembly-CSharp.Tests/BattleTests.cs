@@ -78,15 +78,19 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void SkyStageHelicopterShotDownFailsAndTheShopButtonLeadsToTheShop()
+	public void SkyStageHelicopterWornByTheTurretsReachesTheStreetAndTimeRunningOutThereOffersTheShop()
 	{
-		// Sector 1's next mission flies in by helicopter (mission 3); the turrets bring it down.
-		string output = Run(LobbyTests.Sector1 + "tap uiCommandCenter/buttonNextMission\nframes 2\ntap uiCommandCenter/buttonStart\nwait 10\nscreen\n"
-			+ "hold 10 iconShoot\nwait 40\nscreen\ntap buttonShop\nwait 3\nscreen\n", LobbyTests.Saved());
+		// Sector 1's next mission flies in by helicopter (mission 3): the turrets wear it down on the way, and the street's
+		// zombies are left to kill when the time runs out.
+		string wait = string.Concat(System.Linq.Enumerable.Repeat("wait 2\nscreen\n", 4));
+		string output = Run("seed 1\n" + LobbyTests.Sector1 + "tap uiCommandCenter/buttonNextMission\nframes 2\ntap uiCommandCenter/buttonStart\nwait 10\nscreen\n"
+			+ "hold 120 iconShoot\n" + wait + "wait 80\nscreen\ntap buttonShop\nwait 3\nscreen\n", LobbyTests.Saved());
 
 		Assert.Contains("uiGameHud/textHpTransport: 100", After(output, "wait 10"));
-		string failed = After(output, "hold 10 iconShoot");
-		Assert.Contains("uiGameHud/textHpTransport: 0", failed);
+		string street = After(output, "hold 120 iconShoot");
+		Assert.Matches("uiGameHud/textHpTransport: [1-9][0-9]?\\n", street);
+		Assert.Contains("uiGameHud/panelMissionDesc/textMissionDesc: Eliminate all zombies within the time limit.", street);
+		string failed = After(output, "wait 80");
 		Assert.Contains("uiResultFailed/labelLostDesc: You will lose the gems earned in this game.", failed);
 		Assert.Contains("uiResultFailed/buttonShop/labelShop: Shop", failed);
 		string shop = After(output, "tap buttonShop");
@@ -97,9 +101,11 @@ public class BattleTests
 	[Fact]
 	public void BossAndRescueMissionsSetOffForTheirOperationAreas()
 	{
-		// Sector 4's first mission flies to the street by helicopter to kill the boss there (mission 5), until the turrets bring it
-		// down; sector 5's drives there by humvee to rescue 3 survivors (mission 6).
-		string boss = Run("tap sector_04\nwait 2\ntap uiCommandCenter/buttonStart\nwait 5\nscreen\nwait 25\nscreen\n", LobbyTests.Saved("SectorData/sector3/side=0"));
+		// Sector 4's first mission flies to the street by helicopter (mission 5), worn by the turrets on the way, and the
+		// boss is to be found there; sector 5's drives there by humvee to rescue 3 survivors (mission 6).
+		string wait = string.Concat(System.Linq.Enumerable.Repeat("wait 2\nscreen\n", 6));
+		string boss = Run("seed 1\ntap sector_04\nwait 2\ntap uiCommandCenter/buttonStart\nwait 5\nscreen\nwait 5\nhold 88 iconShoot\n" + wait,
+			LobbyTests.Saved("SectorData/sector3/side=0"));
 		string rescue = Run("tap sector_05\nwait 2\ntap uiCommandCenter/buttonStart\nwait 5\nscreen\nwait 30\nscreen\n", LobbyTests.Saved("SectorData/sector4/side=0"));
 
 		foreach (string output in new[] { boss, rescue })
@@ -110,7 +116,9 @@ public class BattleTests
 			Assert.DoesNotContain("Exception", game);
 		}
 		Assert.Contains("uiGameHud/panelSingle/textTarget: 0/1", boss);
-		Assert.Contains("uiResultFailed/buttonClose/labelClose: Map", After(boss, "wait 25"));
+		string street = After(boss, "hold 88 iconShoot");
+		Assert.Matches("uiGameHud/textHpTransport: [1-9][0-9]?\\n", street);
+		Assert.Contains("uiGameHud/panelMissionDesc/textMissionDesc: Find and eliminate the boss.", street);
 		Assert.Contains("uiGameHud/panelRescue/textRescue: 0/3", After(rescue, "wait 30"));
 	}
 

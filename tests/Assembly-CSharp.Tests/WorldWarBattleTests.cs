@@ -94,6 +94,24 @@ public class WorldWarBattleTests
 	}
 
 	[Fact]
+	public void PauseMenuHasNoLogOutAndItsExitLeadsBackToTheWorldWarLobby()
+	{
+		string proxy;
+		Server server = Player.StartServer(out proxy);
+		string dir = Seed(server);
+
+		string output = Player.Run(ToMap + "tap buttonStart0\nwait 2\ntap uiDefenseGame/buttonStart\nwait 5\ntap buttonConfig\nframes 2\nscreen\n"
+			+ "tap buttonExit\nframes 2\ntap buttonYes\nwait 3\n", "Scene MultiLobby", dir, proxy);
+		server.Stop();
+
+		string menu = After(output, "tap buttonConfig");
+		Assert.Contains("uiPauseMenu/textExit: Exit", menu);
+		Assert.DoesNotContain("uiPauseMenu/textLogout", menu);
+		Assert.Contains("[scene] loading \"Scene MultiLobby\"", After(output, "tap buttonYes"));
+		Assert.DoesNotContain("Exception", output);
+	}
+
+	[Fact]
 	public void StimpacksAreUsedOneAfterTheOther()
 	{
 		string proxy;
