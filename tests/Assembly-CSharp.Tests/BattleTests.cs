@@ -80,11 +80,11 @@ public class BattleTests
 	[Fact]
 	public void SkyStageHelicopterWornByTheTurretsReachesTheStreetAndTimeRunningOutThereOffersTheShop()
 	{
-		// Sector 1's next mission flies in by helicopter (mission 3): the turrets wear it down on the way, and the street's
-		// zombies are left to kill when the time runs out.
+		// Sector 2's first mission, as the tutorials leave a new player, flies in by helicopter (mission 3): the turrets wear
+		// it down on the way, and the street's zombies are left to kill when the time runs out.
 		string wait = string.Concat(System.Linq.Enumerable.Repeat("wait 2\nscreen\n", 4));
-		string output = Run("seed 1\n" + LobbyTests.Sector1 + "tap uiCommandCenter/buttonNextMission\nframes 2\ntap uiCommandCenter/buttonStart\nwait 10\nscreen\n"
-			+ "hold 120 iconShoot\n" + wait + "wait 80\nscreen\ntap buttonShop\nwait 3\nscreen\n", LobbyTests.Saved());
+		string output = Run("seed 1\ntap sector_02\nwait 2\ntap uiCommandCenter/buttonStart\nwait 10\nscreen\n"
+			+ "hold 120 iconShoot\n" + wait + "wait 80\nscreen\ntap buttonShop\nwait 3\nscreen\n", LobbyTests.Saved("SectorData/sector1/side=0"));
 
 		Assert.Contains("uiGameHud/textHpTransport: 100", After(output, "wait 10"));
 		string street = After(output, "hold 120 iconShoot");
@@ -105,7 +105,7 @@ public class BattleTests
 		// boss is to be found there; sector 5's drives there by humvee to rescue 3 survivors (mission 6).
 		string wait = string.Concat(System.Linq.Enumerable.Repeat("wait 2\nscreen\n", 6));
 		string boss = Run("seed 1\ntap sector_04\nwait 2\ntap uiCommandCenter/buttonStart\nwait 5\nscreen\nwait 5\nhold 88 iconShoot\n" + wait,
-			LobbyTests.Saved("SectorData/sector3/side=0"));
+			LobbyTests.Saved("SectorData/sector1/side=0", "SectorData/sector2/side=0", "SectorData/sector3/side=0"));
 		string rescue = Run("tap sector_05\nwait 2\ntap uiCommandCenter/buttonStart\nwait 5\nscreen\nwait 30\nscreen\n", LobbyTests.Saved("SectorData/sector4/side=0"));
 
 		foreach (string output in new[] { boss, rescue })
