@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 
@@ -122,22 +123,22 @@ public class EnemyList {
                 enemy.gender = int.Parse(token[index++]);
                 enemy.isHalf = int.Parse(token[index++]) == 1;
                 enemy.isBoss = int.Parse(token[index++]) == 1;
-                enemy.upgradeMinute = float.Parse(token[index++]);
-                enemy.bornMinute = float.Parse(token[index++]);
+                enemy.upgradeMinute = float.Parse(token[index++], CultureInfo.InvariantCulture);
+                enemy.bornMinute = float.Parse(token[index++], CultureInfo.InvariantCulture);
                 enemy.rankHp = int.Parse(token[index++]);
                 enemy.rankAttack = int.Parse(token[index++]);
                 enemy.hp = int.Parse(token[index++]);
                 enemy.attackNear = int.Parse(token[index++]);
-                enemy.attackRangeNear = float.Parse(token[index++]);
-                enemy.splashRangeNear = float.Parse(token[index++]);
-                enemy.coolTimeNear = float.Parse(token[index++]);
+                enemy.attackRangeNear = float.Parse(token[index++], CultureInfo.InvariantCulture);
+                enemy.splashRangeNear = float.Parse(token[index++], CultureInfo.InvariantCulture);
+                enemy.coolTimeNear = float.Parse(token[index++], CultureInfo.InvariantCulture);
                 enemy.attackFar = int.Parse(token[index++]);
-                enemy.attackRangeFar = float.Parse(token[index++]);
-                enemy.splashRangeFar = float.Parse(token[index++]);
-                enemy.coolTimeFar = float.Parse(token[index++]);
+                enemy.attackRangeFar = float.Parse(token[index++], CultureInfo.InvariantCulture);
+                enemy.splashRangeFar = float.Parse(token[index++], CultureInfo.InvariantCulture);
+                enemy.coolTimeFar = float.Parse(token[index++], CultureInfo.InvariantCulture);
                 enemy.defense = int.Parse(token[index++]);
-                enemy.speedWalk = float.Parse(token[index++]);
-                enemy.speedRun = float.Parse(token[index++]);
+                enemy.speedWalk = float.Parse(token[index++], CultureInfo.InvariantCulture);
+                enemy.speedRun = float.Parse(token[index++], CultureInfo.InvariantCulture);
                 for(int i = 0; i < 4; i++) {
                     enemy.dropGem[i] = int.Parse(token[index++]);
                 }
