@@ -41,10 +41,10 @@ public class ItemList {
 				item.name = token[index++];
 				item.heroLevel = int.Parse(token[index++]);
 				item.sector = int.Parse(token[index++]);
-				item.value1 = float.Parse(token[index++]);
-				item.value2 = float.Parse(token[index++]);
-				item.value3 = float.Parse(token[index++]);
-				item.coolTime = float.Parse(token[index++]);
+				item.value1 = float.Parse(token[index++], System.Globalization.CultureInfo.InvariantCulture);
+				item.value2 = float.Parse(token[index++], System.Globalization.CultureInfo.InvariantCulture);
+				item.value3 = float.Parse(token[index++], System.Globalization.CultureInfo.InvariantCulture);
+				item.coolTime = float.Parse(token[index++], System.Globalization.CultureInfo.InvariantCulture);
 				item.buyCash = int.Parse(token[index++]);
 				item.buyGold = int.Parse(token[index++]);
 
