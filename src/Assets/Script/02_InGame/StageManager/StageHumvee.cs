@@ -383,6 +383,27 @@ public class StageHumvee : StageManager
             StageStreetPart stage = gameObject.AddComponent<StageStreetPart>();
             stage.Init(this, null, humveeControl, hqCamera, cameraController);
         }
+        else
+        {
+            while(true)
+            {
+                missionPassTime = Time.timeSinceLevelLoad - missionStartTime;
+                
+                if(missionPassTime >= mission.timeLimit)
+                {
+                    StartCoroutine("MissionSuccess");
+                    yield break;
+                }
+                
+                if(CheckTimeOut())
+                    yield break;
+                
+                if(mission.type == MissionInfo.MissionType.killenemy)
+                    uiGameHud.RefreshMissionTargetCount(((HeroController)heroController).zombiesKilled);
+                
+                yield return new WaitForSeconds(0.1f);
+            }
+        }
 	}	
 
     bool CheckTimeOut()
