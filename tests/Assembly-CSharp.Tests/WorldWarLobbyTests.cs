@@ -348,7 +348,7 @@ public class WorldWarLobbyTests
 		}
 
 		string output = Player.Run(login + "wait 4\nscreen\ntap uiHelpMessage/buttonClose\ntap uiMap/buttonRevenge\nframes 5\nscreen\n"
-			+ "tap uiBattleList/rowObject/buttonRevenge\nframes 5\nscreen\n",
+			+ "tap uiMap/buttonStart1\nwait 1\nscreen\ntap uiBattleList/rowObject/buttonRevenge\nframes 5\nscreen\n",
 			"Scene MultiLobby", Seen(), proxy);
 		server.Stop();
 
@@ -356,12 +356,14 @@ public class WorldWarLobbyTests
 		Assert.Contains("uiMap/textNewBattleCount: 2", map);
 		Assert.Contains("uiHelpMessage/textMessage: Emergency!", map);
 		// Newest first; only the attack on Annie can be revenged.
-		string list = Between(output, "tap uiMap/buttonRevenge", "tap uiBattleList/rowObject/buttonRevenge");
+		string list = Between(output, "tap uiMap/buttonRevenge", "tap uiMap/buttonStart1");
 		Assert.Contains("uiBattleList/rowObject/labelLose: Loss", list);
 		Assert.Contains("uiBattleList/rowObject/textTime: 1h 0m ago", list);
 		Assert.Contains("uiBattleList/rowObject/buttonRevenge/labelRevenge: Revenge", list);
 		Assert.Contains("uiBattleList/rowObject(Clone)/labelWin: Win", list);
 		Assert.DoesNotContain("rowObject(Clone)/buttonRevenge/labelRevenge", list);
+		// the list, refilled, still takes the touches alone: the map's buttons behind it don't answer
+		Assert.DoesNotContain("uiCreateGame", Between(output, "tap uiMap/buttonStart1", "tap uiBattleList/rowObject/buttonRevenge"));
 		string revenge = After(output, "tap uiBattleList/rowObject/buttonRevenge");
 		Assert.Contains("uiCreateGame/labelTitleAttack: Attack", revenge);
 		Assert.DoesNotContain("uiBattleList/labelTitle", revenge);

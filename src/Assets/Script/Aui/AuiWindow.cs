@@ -4,6 +4,8 @@ using UnityEngine;
 // the touches, or as the top window; AuiBase hands the touches to the buttons under it.
 public class AuiWindow : MonoBehaviour
 {
+	private bool shownAsTop;
+
 	public bool isShowModal
 	{
 		get { return AuiBase.auiBase != null && AuiBase.auiBase.focusedModal == this; }
@@ -17,18 +19,21 @@ public class AuiWindow : MonoBehaviour
 	public void ShowWindow()
 	{
 		gameObject.SetActiveRecursively(true);
+		shownAsTop = false;
 		AuiBase.Get().AddWindow(this, false, false);
 	}
 
 	public void ShowModalWindow()
 	{
 		gameObject.SetActiveRecursively(true);
+		shownAsTop = false;
 		AuiBase.Get().AddWindow(this, true, false);
 	}
 
 	public void ShowTopWindow()
 	{
 		gameObject.SetActiveRecursively(true);
+		shownAsTop = true;
 		AuiBase.Get().AddWindow(this, false, true);
 	}
 
@@ -44,6 +49,6 @@ public class AuiWindow : MonoBehaviour
 	public void ResetButtonList()
 	{
 		if (AuiBase.auiBase != null && AuiBase.auiBase.IsShown(this))
-			AuiBase.auiBase.AddWindow(this, isShowModal, false);
+			AuiBase.auiBase.AddWindow(this, isShowModal, shownAsTop && !isShowModal);
 	}
 }
