@@ -90,12 +90,14 @@ public class UIMultiSelectTeam : AuiWindow
 		}
 		else if(result == ResultCode.errorAccess)
 		{
+			procLobby.uiLoading.Hide();
 			ProcBase.ShowMsg(MultiStrContent.msgErrorUnknownPopup);
 			Hide();
 			procLobby.ShowLogin();
 		}
 		else if(result == ResultCode.error)
 		{
+			procLobby.uiLoading.Hide();
 			ProcBase.ShowMsg(MultiStrContent.msgErrorUnknownPopup);
 		}
 
