@@ -2235,6 +2235,7 @@ public class AlphaGame : MonoBehaviour
 					}
 				} // end of foreach( string version in versions )
 				onResult( ResultCode.error );
+				yield break;
 			} finally {
 
 			} // end of try ~ finally
