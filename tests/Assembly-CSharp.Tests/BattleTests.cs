@@ -46,12 +46,18 @@ public class BattleTests
 	[Fact]
 	public void PauseMenuHasNoLogOutAndItsExitLeavesForTheTitle()
 	{
-		string output = Run(RoomMission + "tap buttonConfig\nframes 2\nscreen\ntap buttonExit\nframes 2\ntap buttonYes\nframes 3\n", LobbyTests.Saved());
+		string output = Run(RoomMission + "tap buttonConfig\nframes 2\nscreen\ntap buttonExit\nframes 2\ntap buttonNo\nwait 3\nscreen\n"
+			+ "tap buttonExit\nframes 2\ntap buttonYes\nframes 3\n", LobbyTests.Saved());
 
 		string menu = After(output, "tap buttonConfig");
 		Assert.Contains("uiPauseMenu/textResume: Resume", menu);
 		Assert.Contains("uiPauseMenu/textExit: Exit", menu);
 		Assert.DoesNotContain("uiPauseMenu/textLogout", menu);
+		// answering no leaves the menu open and the battle's clock stopped
+		string paused = After(output, "tap buttonNo");
+		string clock = Regex.Match(menu, "textTimeLimitSec: \\d+").Value;
+		Assert.Contains("uiPauseMenu/textResume: Resume", paused);
+		Assert.Contains(clock, paused.Substring(0, paused.IndexOf("> tap buttonExit")));
 		Assert.Contains("[scene] loading \"Scene Title\"", After(output, "tap buttonYes"));
 	}
 

@@ -159,6 +159,7 @@ public class UIPauseMenu : AuiWindow
 		}
 		
 		// Start TimeScale
-		Time.timeScale = 1;
+		if(button == MessageView.MsgButton.yes)
+			Time.timeScale = 1;
 	}
 }
