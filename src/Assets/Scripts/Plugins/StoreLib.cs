@@ -562,7 +562,7 @@ public class StoreInfo
 				ProductInfo productInfo = new ProductInfo();
 				
 				productInfo.quantity = int.Parse(str[index++]);
-				productInfo.costDollar = float.Parse(str[index++]);
+				productInfo.costDollar = float.Parse(str[index++], System.Globalization.CultureInfo.InvariantCulture);
 				productInfo.costWon = int.Parse(str[index++]);
 				
 				StoreInfo.info[count] = productInfo;
