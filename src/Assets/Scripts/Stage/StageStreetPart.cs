@@ -757,7 +757,7 @@ public class StageStreetPart : MonoBehaviour {
                 cnt = ((HeroController)heroController).zombiesKilled;
                 uiGameHud.RefreshMissionTargetCount(cnt);
                 
-                if (cnt == nextRegen)
+                if (cnt >= nextRegen)
                 {
                     nextRegen += Random.Range(5, 10);
 
