@@ -468,6 +468,19 @@ public class StageSky : StageManager {
             StageStreetPart streetManager = this.gameObject.AddComponent<StageStreetPart>();
             streetManager.Init(this, this.transportControl, null, this.hqCamera[1], this.cameraController);
             yield break;
+        } else {
+            while(true) {
+                if(Time.timeSinceLevelLoad - this.missionStartTime >= this.mission.timeLimit) {
+                    this.StartCoroutine("MissionSuccess");
+                    yield break;
+                }
+                if(this.CheckTimeOut())
+                    yield break;
+                this.transportControl.moveSpeed = this.transportSpeed * (this.isTransportBooster ? 3f : 1f);
+                if(this.mission.type == MissionInfo.MissionType.killenemy)
+                    this.uiGameHud.RefreshMissionTargetCount(((HeroController)this.heroController).zombiesKilled);
+                yield return new WaitForSeconds(0.2f);
+            }
         }
     }
 
