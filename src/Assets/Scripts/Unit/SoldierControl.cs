@@ -156,7 +156,7 @@ public class SoldierController : UnitController
                             }
                             while (!isDie && turret.health > 0f)
                             {
-                                Attack(targetController);
+                                AttackTurret(turret);
                                 yield return new WaitForSeconds(attackCooltime);
                                 if (isDie) yield break;
                             }
@@ -557,11 +557,12 @@ public class SoldierController : UnitController
                             Vector3 vPos = unit.thisTran.position + new Vector3(0f, unit.animator.isHalfBody ? 0.3f : 1.6f, 0f);
                             if (GameData.stageInfo.isMultiplay)
                             {
+                                float unitAttack = realAttack;
                                 if (team == StageMultiGame.attackRateTeam && StageMultiGame.attackRate > 100)
                                 {
-                                    realAttack = realAttack * (StageMultiGame.attackRate/100.0f);
+                                    unitAttack = realAttack * (StageMultiGame.attackRate/100.0f);
                                 }
-                                unit.Damage(this, realAttack, vPos, false);
+                                unit.Damage(this, unitAttack, vPos, false);
                             }
                             else
                             {
