@@ -299,11 +299,15 @@ public class WebComm : MonoBehaviour
     	sendData += "passkey" + splitTab + passkey + splitLine;
 		  
 		int chgCount = 0;
+		List<CommData> sentList = new List<CommData>();
+		List<string> sentValues = new List<string>();
 	    foreach (CommData dt in dataList)
 	    {
 	    	if (dt.changed)
 	      	{
 	        	sendData += dt.strName + splitTab + dt.strValue + splitLine;
+				sentList.Add(dt);
+				sentValues.Add(dt.strValue);
 				chgCount++;
 	      	}
 	    }
@@ -339,11 +343,14 @@ public class WebComm : MonoBehaviour
 				
 				result = int.Parse(fields[1]);
 				
-				foreach (CommData dt in dataList)
+				if (result == resultSuccess)
 				{
-					if (dt.changed)
+					for (int i = 0; i < sentList.Count; i++)
 					{
-						dt.changed = false;
+						if (sentList[i].strValue.Equals(sentValues[i]))
+						{
+							sentList[i].changed = false;
+						}
 					}
 				}
       		}
