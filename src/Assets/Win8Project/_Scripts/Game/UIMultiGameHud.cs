@@ -315,6 +315,7 @@ public class UIMultiGameHud : AuiWindow
 		buttonReload.gameObject.SetActiveRecursively(false);
 		buttonWeaponChange.gameObject.SetActiveRecursively(true);
 		textBullets.gameObject.SetActiveRecursively(true);
+		panelRadar.gameObject.SetActiveRecursively(true);
 		panelDefense.gameObject.SetActiveRecursively(false);
 		VisibleItemSlot(true);
 		VisibleMedicSlot(true);
@@ -421,7 +422,7 @@ public class UIMultiGameHud : AuiWindow
 			}
 		}
 		
-		if(index <= 0)
+		if(index < 0)
 			return;
 			
 		if(index < playerCount - 1)
