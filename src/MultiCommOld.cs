@@ -50,8 +50,9 @@ public partial class MultiCommOld : MonoBehaviour
 	public void RPCRequestNetworkPlayerList(NetworkPlayer requestPlayer)
 	{
 		int count = 3;
-		string[] heroDatas = new string[count];
-		NetworkViewID[] heroViewIDs = new NetworkViewID[count];
+		string[] heroDatas = new string[count + 1];
+		heroDatas[count] = string.Empty;
+		NetworkViewID[] heroViewIDs = new NetworkViewID[count + 1];
 		for(int i=0; i<count; i++)
 		{
 			NetworkPlayerConn nc = netPlayers[i];
@@ -75,8 +76,9 @@ public partial class MultiCommOld : MonoBehaviour
 	public void RPCRequestEnemyPlayerList(NetworkPlayer requestPlayer)
 	{
 		int count = 3;
-		string[] heroDatas = new string[count];
-		NetworkViewID[] heroViewIDs = new NetworkViewID[count];
+		string[] heroDatas = new string[count + 1];
+		heroDatas[count] = string.Empty;
+		NetworkViewID[] heroViewIDs = new NetworkViewID[count + 1];
 		for(int i=0; i<count; i++)
 		{
 			StageInfo.MultiPlayerInfo nc = GameData.stageInfo.enemyPlayer[i];
@@ -115,13 +117,13 @@ public partial class MultiCommOld : MonoBehaviour
 		int team = 0;
 		
 		int count = 3;
-		NetworkViewID[] heroViewIDs = new NetworkViewID[count];
+		NetworkViewID[] heroViewIDs = new NetworkViewID[count + 1];
 		heroViewIDs[0] = viewID0;
 		heroViewIDs[1] = viewID1;
 		heroViewIDs[2] = viewID2;
 		heroViewIDs[3] = viewID3;
 		
-		string[] heroDatas = new string[count];
+		string[] heroDatas = new string[count + 1];
 		heroDatas[0] = heroData0;
 		heroDatas[1] = heroData1;
 		heroDatas[2] = heroData2;
@@ -241,7 +243,7 @@ public partial class MultiCommOld : MonoBehaviour
 		foreach(UnitController unit in stage.soldiers)
 		{
 			networkView.RPC("RPCSetSoldierViewID", requestPlayer, idx++, 
-	         		unit.networkView.viewID, unit.isDie, unit.health, (int)unit.animator.currentAnimationType, unit.animator.currentAnimationIndex, unit.thisTran.position, unit.thisTran.rotation.y);
+	         		unit.networkView.viewID, unit.isDie, unit.health, (int)unit.animator.currentAnimationType, unit.animator.currentAnimationIndex, unit.thisTran.position, unit.thisTran.rotation.eulerAngles.y);
 		}
 	}
 	
@@ -250,7 +252,7 @@ public partial class MultiCommOld : MonoBehaviour
 	{
 		UnitController unit = stage.soldiers[idx];
 		networkView.RPC("RPCSetSoldierViewID", requestPlayer, idx, 
-         		unit.networkView.viewID, unit.isDie, unit.health, (int)unit.animator.currentAnimationType, unit.animator.currentAnimationIndex, unit.thisTran.position, unit.thisTran.rotation.y);
+         		unit.networkView.viewID, unit.isDie, unit.health, (int)unit.animator.currentAnimationType, unit.animator.currentAnimationIndex, unit.thisTran.position, unit.thisTran.rotation.eulerAngles.y);
 	}
 	
 	[RPC]
@@ -301,7 +303,7 @@ public partial class MultiCommOld : MonoBehaviour
 		foreach(UnitController unit in stage.enemies)
 		{
 			networkView.RPC("RPCSetMonsterViewID", requestPlayer, idx++, 
-	         		unit.networkView.viewID, unit.isDie, unit.health, (int)unit.animator.currentAnimationType, unit.animator.currentAnimationIndex, unit.thisTran.position, unit.thisTran.rotation.y);
+	         		unit.networkView.viewID, unit.isDie, unit.health, (int)unit.animator.currentAnimationType, unit.animator.currentAnimationIndex, unit.thisTran.position, unit.thisTran.rotation.eulerAngles.y);
 		}
 	}
 	
@@ -310,7 +312,7 @@ public partial class MultiCommOld : MonoBehaviour
 	{
 		UnitController unit = stage.enemies[idx];
 		networkView.RPC("RPCSetMonsterViewID", requestPlayer, idx, 
-         		unit.networkView.viewID, unit.isDie, unit.health, (int)unit.animator.currentAnimationType, unit.animator.currentAnimationIndex, unit.thisTran.position, unit.thisTran.rotation.y);
+         		unit.networkView.viewID, unit.isDie, unit.health, (int)unit.animator.currentAnimationType, unit.animator.currentAnimationIndex, unit.thisTran.position, unit.thisTran.rotation.eulerAngles.y);
 	}
 	
 	[RPC]
@@ -358,7 +360,7 @@ public partial class MultiCommOld : MonoBehaviour
 		foreach(UnitController unit in stage.bosses)
 		{
 			networkView.RPC("RPCSetBossViewID", requestPlayer, idx++, 
-	         		unit.networkView.viewID, unit.isDie, unit.health, (int)unit.animator.currentAnimationType, unit.animator.currentAnimationIndex, unit.thisTran.position, unit.thisTran.rotation.y);
+	         		unit.networkView.viewID, unit.isDie, unit.health, (int)unit.animator.currentAnimationType, unit.animator.currentAnimationIndex, unit.thisTran.position, unit.thisTran.rotation.eulerAngles.y);
 		}
 	}
 	
@@ -367,7 +369,7 @@ public partial class MultiCommOld : MonoBehaviour
 	{
 		UnitController unit = stage.bosses[idx];
 		networkView.RPC("RPCSetBossViewID", requestPlayer, idx, 
-         		unit.networkView.viewID, unit.isDie, unit.health, (int)unit.animator.currentAnimationType, unit.animator.currentAnimationIndex, unit.thisTran.position, unit.thisTran.rotation.y);
+         		unit.networkView.viewID, unit.isDie, unit.health, (int)unit.animator.currentAnimationType, unit.animator.currentAnimationIndex, unit.thisTran.position, unit.thisTran.rotation.eulerAngles.y);
 	}
 	
 	[RPC]
