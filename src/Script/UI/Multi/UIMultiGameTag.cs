@@ -25,6 +25,7 @@ public class UIMultiGameTag : AuiWindow{
 			return obj.target == target;
 		});
 		if( tagInfo != null ){
+			tagList.Remove( tagInfo );
 			Destroy( tagInfo.gameObject );
 		}
 	}
