@@ -244,7 +244,7 @@ public class EnemyController : UnitController
             thisTran.rotation = Quaternion.LookRotation(dir);
 
             //sprint attack index
-            if (unitCode <= lastNormalEnemyCode)
+            if (unitCode < bossStartCode)
             {
                 if (isRangeUnit)
                     animator.SetAnimationForced(UnitAnimator.AnimationType.attack, 3);  //madtitan
