@@ -224,6 +224,7 @@ public class SectorInfo {
 							info.workStart += GameData.gameTime.realTime - lastRealTime;
 						}
 					}
+					tempWorkStart = info.workStart;
 					
 					switch (info.buildingInfo.type) {
 					case BuildingType.mineral:
