@@ -84,9 +84,11 @@ public class UIMultiMap : AuiWindow {
 		}
 
 		int maxTeam = 3;
-		orgPos = new Vector3[maxTeam];
-		for(int i=0; i<maxTeam; i++) {
-			orgPos[i] = transTream[i].localPosition;
+		if(orgPos == null) {
+			orgPos = new Vector3[maxTeam];
+			for(int i=0; i<maxTeam; i++) {
+				orgPos[i] = transTream[i].localPosition;
+			}
 		}
 		AlphaGame alphaGame = procLobby.alphaGame;
 		int myTeam = alphaGame.myInfo.team;
