@@ -74,9 +74,9 @@ public class SoldierLevel {
 				info.isRange = int.Parse(words[i++]) == 1;
 				info.attackRange = int.Parse(words[i++]);
 				info.attackSplash = int.Parse(words[i++]);
-				info.attackCooltime = float.Parse(words[i++]);
-				info.walkSpeed = float.Parse(words[i++]);
-				info.runSpeed = float.Parse(words[i++]);
+				info.attackCooltime = float.Parse(words[i++], System.Globalization.CultureInfo.InvariantCulture);
+				info.walkSpeed = float.Parse(words[i++], System.Globalization.CultureInfo.InvariantCulture);
+				info.runSpeed = float.Parse(words[i++], System.Globalization.CultureInfo.InvariantCulture);
 				soldierInfo[soldierIndex] = info;
 				soldierIndex++;
 			}
@@ -109,7 +109,7 @@ public class SoldierLevel {
 					
 					SoldierDesc desc = new SoldierDesc();
 					desc.health = int.Parse(words[i++]);
-					desc.attack = (int)(float.Parse(words[i++]));
+					desc.attack = (int)(float.Parse(words[i++], System.Globalization.CultureInfo.InvariantCulture));
 					desc.defense = int.Parse(words[i++]);
 
 					desc.unlockCash = int.Parse(words[i++]);

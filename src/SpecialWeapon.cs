@@ -76,9 +76,9 @@ public class SpecialWeapon {
 					desc.health = int.Parse(words[i++]);
 					desc.attack = int.Parse(words[i++]);
 					desc.defense = int.Parse(words[i++]);
-					desc.reloadDelay = float.Parse(words[i++]);
+					desc.reloadDelay = float.Parse(words[i++], System.Globalization.CultureInfo.InvariantCulture);
 					desc.clip = int.Parse(words[i++]);
-					desc.shotDelay = float.Parse(words[i++]);
+					desc.shotDelay = float.Parse(words[i++], System.Globalization.CultureInfo.InvariantCulture);
 					desc.accuracy = int.Parse(words[i++]);
 					desc.through = int.Parse(words[i++]) == 1;
 					desc.lucky = int.Parse(words[i++]);

@@ -88,14 +88,14 @@ public class WeaponList
 				item.name = words[i++];
 				item.heroLevel = int.Parse(words[i++]);
 				item.sector = int.Parse(words[i++]);
-				item.heroSpeed = float.Parse(words[i++]);
+				item.heroSpeed = float.Parse(words[i++], System.Globalization.CultureInfo.InvariantCulture);
 				item.bullets = int.Parse(words[i++]);
-				item.reloadDelay = float.Parse(words[i++]);
+				item.reloadDelay = float.Parse(words[i++], System.Globalization.CultureInfo.InvariantCulture);
 				item.clip = int.Parse(words[i++]);
 				item.damage = int.Parse(words[i++]);
 				item.range = int.Parse(words[i++]);
-				item.shotDelay = float.Parse(words[i++]);
-				item.targetScale = float.Parse(words[i++]);
+				item.shotDelay = float.Parse(words[i++], System.Globalization.CultureInfo.InvariantCulture);
+				item.targetScale = float.Parse(words[i++], System.Globalization.CultureInfo.InvariantCulture);
 				item.accuracy = int.Parse(words[i++]);
 				item.through = int.Parse(words[i++]) == 1;
 				item.lucky = int.Parse(words[i++]);

@@ -40,7 +40,7 @@ public class GameRule {
 					sectorDefenseWin = int.Parse(token[1]);
 				}
                 else if("ZombieGaugeAdj".ToLower().Equals(lowerName)) {
-                    SectorData.gaugeAdjFromEnemySector = float.Parse(token[1]);
+                    SectorData.gaugeAdjFromEnemySector = float.Parse(token[1], System.Globalization.CultureInfo.InvariantCulture);
                 }
 				else if("GemDropRate".ToLower().Equals(lowerName)) {
 					for(int i = 0; i < 4; i++) {

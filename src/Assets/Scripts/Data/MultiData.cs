@@ -135,50 +135,50 @@ public class MultiBattle {
 					buddyCooltime = int.Parse(array[1]);
 				}
 				else if("AttackWinStar".ToLower().Equals(param)) {
-					attackWinStar = float.Parse(array[1]);
+					attackWinStar = float.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
 				}
 				else if("AttackWinStarMax".ToLower().Equals(param)) {
-					attackWinStarMax = float.Parse(array[1]);
+					attackWinStarMax = float.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
 				}
 				else if("AttackWinTrophy".ToLower().Equals(param)) {
-					attackWinTrophy = float.Parse(array[1]);
+					attackWinTrophy = float.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
 				}
 				else if("AttackWinTrophyMul".ToLower().Equals(param)) {
-					attackWinTrophyMul = float.Parse(array[1]);
+					attackWinTrophyMul = float.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
 				}
 				else if("AttackWinXPMul".ToLower().Equals(param)) {
-					attackWinXpMul = float.Parse(array[1]);
+					attackWinXpMul = float.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
 				}
 				else if("AttackLoseTrophy".ToLower().Equals(param)) {
-					attackLoseTrophy = float.Parse(array[1]);
+					attackLoseTrophy = float.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
 				}
 								
 				else if("DefenseWinStar".ToLower().Equals(param)) {
-					defenseWinStar = float.Parse(array[1]);
+					defenseWinStar = float.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
 				}
 				else if("DefenseWinStarMax".ToLower().Equals(param)) {
-					defenseWinStarMax = float.Parse(array[1]);
+					defenseWinStarMax = float.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
 				}
 				else if("DefenseWinTrophy".ToLower().Equals(param)) {
-					defenseWinTrophy = float.Parse(array[1]);
+					defenseWinTrophy = float.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
 				}
 				else if("DefenseWinTrophyMul".ToLower().Equals(param)) {	
-					defenseWinTrophyMul = float.Parse(array[1]);
+					defenseWinTrophyMul = float.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
 				}
 				else if("DefenseLoseTrophy".ToLower().Equals(param)) {
-					defenseLoseTrophy = float.Parse(array[1]);
+					defenseLoseTrophy = float.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
 				}
 				else if("TurretRateA".ToLower().Equals(param)) {
-					turretRate[0] = float.Parse(array[1]);
+					turretRate[0] = float.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
 				}
 				else if("TurretRateB".ToLower().Equals(param)) {
-					turretRate[1] = float.Parse(array[1]);
+					turretRate[1] = float.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
 				}
 				else if("TurretHealthA".ToLower().Equals(param)) {
-					turretHealth[0] = float.Parse(array[1]);
+					turretHealth[0] = float.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
 				}
 				else if("TurretHealthB".ToLower().Equals(param)) {
-					turretHealth[1] = float.Parse(array[1]);
+					turretHealth[1] = float.Parse(array[1], System.Globalization.CultureInfo.InvariantCulture);
 				}
 				
 				else if("LevelDownStart".ToLower().Equals(param)) {
@@ -269,7 +269,7 @@ public class MultiGameData {
 					WeaponList.weapons[index].buyCash = int.Parse(array[idx++]);
 					WeaponList.weapons[index].bulletCash = int.Parse(array[idx++]);
 					
-					WeaponList.weapons[index].refillHp = float.Parse(array[idx++]);
+					WeaponList.weapons[index].refillHp = float.Parse(array[idx++], System.Globalization.CultureInfo.InvariantCulture);
 					index ++;
 				}
 			}
@@ -303,7 +303,7 @@ public class MultiGameData {
 					ArmorList.armors[index].heroLevel = int.Parse(array[idx++]);
 					ArmorList.armors[index].buyCash = int.Parse(array[idx++]);
 					
-					ArmorList.armors[index].refillHp = float.Parse(array[idx++]);
+					ArmorList.armors[index].refillHp = float.Parse(array[idx++], System.Globalization.CultureInfo.InvariantCulture);
 					index ++;
 				}
 			}
