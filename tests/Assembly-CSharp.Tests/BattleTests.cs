@@ -1,7 +1,7 @@
 using System.Text.RegularExpressions;
 using Xunit;
 
-// The campaign's battles (issue 9): each stage kind started from the lobby as a player starts it, the HUD, the
+// The campaign's battles: each stage kind started from the lobby as a player starts it, the HUD, the
 // results and the endings. The campaign is one saved past its tutorial (LobbyTests.Saved).
 public class BattleTests
 {

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using Xunit;
 
-// The campaign's shop, inventory, settings, tutorials and pause menu (issue 8), from the lobby's top border.
+// The campaign's shop, inventory, settings, tutorials and pause menu, from the lobby's top border.
 public class LobbyShopTests
 {
 	static string Run(string script, string dataDir) { return Player.Run(LobbyTests.ToLobby + script, "Scene Title", dataDir); }

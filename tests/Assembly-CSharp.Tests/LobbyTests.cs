@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using Xunit;
 
-// The campaign lobby (issue 7): the world map, building, resources, recruits and upgrades, missions, saving.
+// The campaign lobby: the world map, building, resources, recruits and upgrades, missions, saving.
 public class LobbyTests
 {
 	// From the title through the intro (a touch off the map skips it) into the lobby.
