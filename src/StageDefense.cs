@@ -92,7 +92,7 @@ public class StageDefense : StageManager
 
         grdManager.GenerateSkyOnly(0, 0, 1, true);
         grdManager.GenerateLightmap();
-        grdManager.GenerateGroundCollier();
+        grdManager.GenerateGroundCollider();
 
         GameObject coll = (GameObject)Instantiate((GameObject)ResourceManager.Load("MapDummy", "map_hq_collider_out", typeof(GameObject)));
         hqDefenseCollider = (GameObject)Instantiate((GameObject)ResourceManager.Load("MapDummy", "map_hq_defense", typeof(GameObject)));

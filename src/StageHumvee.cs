@@ -59,7 +59,7 @@ public class StageHumvee : StageManager
         
 		grdManager.GenerateLightmap();
         
-		grdManager.GenerateGroundCollier();
+		grdManager.GenerateGroundCollider();
 		
 		lengthSkyfield = (int)(100f * countSkyfield);
 		

@@ -90,15 +90,15 @@ public class StageMultiGame : StageManager {
 			LightmapSettings.lightmaps = lightmapData;
 			
 			Bounds groundBounds = new Bounds(new Vector3(0f, -10f, 0f), new Vector3(300f, 20f, 300f));
-			GameObject groundCollierObj = new GameObject("GroundCollier");
-			BoxCollider groundCollier = groundCollierObj.AddComponent<BoxCollider>();
-			groundCollier.center = groundBounds.center;
-			groundCollier.size = groundBounds.size;
+			GameObject groundColliderObj = new GameObject("GroundCollier");
+			BoxCollider groundCollider = groundColliderObj.AddComponent<BoxCollider>();
+			groundCollider.center = groundBounds.center;
+			groundCollider.size = groundBounds.size;
 		} else {
 			int sectorIndex = 0;
 			grdManager.GenerateSkyOnlyFixed(0, sectorIndex, new int[]{0, 0}, true);
 			grdManager.GenerateLightmap();
-			grdManager.GenerateGroundCollier();
+			grdManager.GenerateGroundCollider();
 		}
 		objTerrain.SetActiveRecursively(true);
 

@@ -99,7 +99,7 @@ public class StageMultiGameDefense : StageManager
 		RenderSettings.skybox = ResourceManager.Load("BaseMesh/Materials", "mtr_skybattle_" + (Random.Range(0, 2) == 0 ? "daytime" : "sunset"), typeof(Material)) as Material;
 		grdManager.GenerateSkyOnlyFixed(0, 0, new int[2], true);
 		grdManager.GenerateLightmap();
-		grdManager.GenerateGroundCollier();
+		grdManager.GenerateGroundCollider();
 		
 		GameObject colliderObj = Instantiate(ResourceManager.Load("MapDummy", "map_hq_collider_in", typeof(GameObject)) as GameObject) as GameObject;
 		

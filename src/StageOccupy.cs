@@ -56,7 +56,7 @@ public class StageOccupy : StageManager {
 		UnityEngine.RenderSettings.skybox = ResourceManager.Load("BaseMesh/Materials", "mtr_skybattle_" + ((UnityEngine.Random.Range(0, 2) != 0) ? "sunset" : "daytime"), typeof(UnityEngine.Material)) as UnityEngine.Material;
 		grdManager.GenerateSkyOnly(0, UnityEngine.Random.Range(0, 3), 2, true);
 		grdManager.GenerateLightmap();
-		grdManager.GenerateGroundCollier();
+		grdManager.GenerateGroundCollider();
 		UnityEngine.Object.Instantiate(ResourceManager.Load("MapDummy", "map_hq_collider_in", typeof(UnityEngine.GameObject)) as UnityEngine.GameObject);
 		this.GenerateHero();
 		UnityEngine.Quaternion rotation = UnityEngine.Quaternion.Euler(new UnityEngine.Vector3(0f, 90f, 0f));

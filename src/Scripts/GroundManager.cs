@@ -40,7 +40,7 @@ public class GroundManager : MonoBehaviour {
 	private const string lightmapPath = "Background/Lightmap";
 	private const string groundPath = "Background/Prefab";
 	private const string doorPath = "Object/Prefab";
-	public const string pahtMapdummy = "MapDummy";
+	public const string pathMapDummy = "MapDummy";
 	
 	public const float roomSize = 30.0f;
 	public const float mapSize = 100.0f;
@@ -97,7 +97,7 @@ public class GroundManager : MonoBehaviour {
 			info.areaBounds[t] = new List<Bounds>();
 		}
 		// 그라운드 경계 정보
-		GameObject groundAreaObject = ResourceManager.Load(pahtMapdummy, filename + "_areabound", typeof(GameObject)) as GameObject;
+		GameObject groundAreaObject = ResourceManager.Load(pathMapDummy, filename + "_areabound", typeof(GameObject)) as GameObject;
 
 		// 그라운드 경계 정보가 존재 하는 경우
 		if (groundAreaObject != null) {
@@ -332,9 +332,9 @@ public class GroundManager : MonoBehaviour {
 		}
 	}
 	
-	public void GenerateGroundCollier() {
-		Bounds groundCollierBounds;
-		groundCollierBounds = new Bounds(new Vector3(0, -10, 0), new Vector3(0, 20, 0));
+	public void GenerateGroundCollider() {
+		Bounds groundColliderBounds;
+		groundColliderBounds = new Bounds(new Vector3(0, -10, 0), new Vector3(0, 20, 0));
 		
 		for (int i = 0; i < groundList.Count; ++i) {
 			GameObject currObj = groundList[i].groundObject;
@@ -342,21 +342,21 @@ public class GroundManager : MonoBehaviour {
 			Bounds bounds;
 			bounds = new Bounds(currObj.transform.position, new Vector3(mapSize, 0, mapSize));
 			
-			Vector3 min = groundCollierBounds.min;
+			Vector3 min = groundColliderBounds.min;
 			if (min.x > bounds.min.x) min.x = bounds.min.x;
 			if (min.z > bounds.min.z) min.z = bounds.min.z;
 			
-			Vector3 max = groundCollierBounds.max;
+			Vector3 max = groundColliderBounds.max;
 			if (max.x < bounds.max.x) max.x = bounds.max.x;
 			if (max.z < bounds.max.z) max.z = bounds.max.z;
 			
-			groundCollierBounds.SetMinMax(min, max);
+			groundColliderBounds.SetMinMax(min, max);
 		}
 		
-		GameObject collier = new GameObject("GroundCollier");
-		BoxCollider box = collier.AddComponent<BoxCollider>();
-		box.center = groundCollierBounds.center;
-		box.size = groundCollierBounds.size;
+		GameObject groundColliderObj = new GameObject("GroundCollier");
+		BoxCollider box = groundColliderObj.AddComponent<BoxCollider>();
+		box.center = groundColliderBounds.center;
+		box.size = groundColliderBounds.size;
 	}
 	
 }

@@ -38,7 +38,7 @@ public class StageRoom : StageManager
 		mission = GameData.stageInfo.missionInfo;
 		grdManager.GenerateRoomOnly(Random.Range(0, 4), mission.streetCount);
 		grdManager.GenerateLightmap();
-		grdManager.GenerateGroundCollier();
+		grdManager.GenerateGroundCollider();
 
 		// 히어로 생성
 		GenerateHero();

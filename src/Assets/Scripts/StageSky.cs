@@ -57,7 +57,7 @@ public class StageSky : StageManager {
             this.grdManager.GenerateSkyOnly(0, groundId, this.countSkyfield, false);
         }
         this.grdManager.GenerateLightmap();
-        this.grdManager.GenerateGroundCollier();
+        this.grdManager.GenerateGroundCollider();
 
         this.lengthSkyfield = (int)(100f * this.countSkyfield);
         this.dirField = this.grdManager.groundList[1].groundObject.transform.position.x > 0f ? 1: -1;

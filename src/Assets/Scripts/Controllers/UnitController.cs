@@ -173,7 +173,7 @@ public abstract class UnitController : MonoBehaviour
 
         ReleaseTarget();
 
-        SetCollierActive(true);
+        SetColliderActive(true);
         ForcedIdle();
 
         AddToActivatedUnit();
@@ -498,7 +498,7 @@ public abstract class UnitController : MonoBehaviour
 
         rigidbody.useGravity = false;
 
-        SetCollierActive(false);
+        SetColliderActive(false);
 
         if (unitType == UnitType.hero)
         {
@@ -631,7 +631,7 @@ public abstract class UnitController : MonoBehaviour
 
     public void CreepOut()
     {
-        SetCollierActive(false);
+        SetColliderActive(false);
 
         animator.SetAnimationForced(UnitAnimator.AnimationType.up, -1);
         Idle();
@@ -645,7 +645,7 @@ public abstract class UnitController : MonoBehaviour
     IEnumerator WaitForCreepOut()
     {
         yield return new WaitForSeconds(animator.currentAnimationLength);
-        SetCollierActive(true);
+        SetColliderActive(true);
     }
 
     public void JumpDown(Vector3 pos)
@@ -656,7 +656,7 @@ public abstract class UnitController : MonoBehaviour
         animator.SetAnimationForced(UnitAnimator.AnimationType.jump, -1);
         Idle();
 
-        SetCollierActive(false);
+        SetColliderActive(false);
 
         if (isActive)
             StartCoroutine("WaitForJumpDown", pos);
@@ -688,10 +688,10 @@ public abstract class UnitController : MonoBehaviour
         curPos.y = destPos.y;
         thisTran.position = curPos;
 
-        SetCollierActive(true);
+        SetColliderActive(true);
     }
 
-    public void SetCollierActive(bool act)
+    public void SetColliderActive(bool act)
     {
         if (collider != null)
             collider.enabled = act;
