@@ -192,7 +192,7 @@ public class SectorData {
 		
 		int oldGauge = sector.zombieGauge;
 		if (success) {
-			BattlePoint.GetWinPint(mission.timeLimit - stageInfo.remainedTime, mission.timeLimit, hero.zombiesKilled, hero.totalHeadshots, playerData.level,
+			BattlePoint.GetWinPoint(mission.timeLimit - stageInfo.remainedTime, mission.timeLimit, hero.zombiesKilled, hero.totalHeadshots, playerData.level,
 			                       sector.index, out stageInfo.starCount, out stageInfo.earnXp, out stageInfo.earnGold, out stageInfo.earnCash);
 			stageInfo.headShotBonusGold = 0;
 			stageInfo.headShotBonusCash = 0;

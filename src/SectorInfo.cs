@@ -159,7 +159,7 @@ public class SectorInfo {
 	public bool ProcessGameTime(ProcLobby procLobby) {
 		bool changed = false;
 		if (side == SectorSide.ally) {
-			bool notDontHarvest = false;
+			bool harvestFailed = false;
 			while (zombieGauge < maxZombieGauge) {
 				float sec = GaugeChange.zombieGaugeSeconds[zombieGauge];
 				if (GameData.sectorData.FindNearEnemy(index)) {
@@ -243,7 +243,7 @@ public class SectorInfo {
 									GameData.playerData.mineral += amount;
 									procLobby.uiChatMsg.Show(StringContent.msgChatMsgHarvestMineral.Replace(StringContent.strValue, (index+1).ToString()).Replace(StringContent.strValue2, amount.ToString()), UIChatMsg.MessageType.normal);
 								}else {
-									notDontHarvest = true;
+									harvestFailed = true;
 								}
 							}
 						}
@@ -262,7 +262,7 @@ public class SectorInfo {
 									GameData.playerData.gas += amount;
 									procLobby.uiChatMsg.Show(StringContent.msgChatMsgHarvestGas.Replace(StringContent.strValue, (index+1).ToString()).Replace(StringContent.strValue2, amount.ToString()), UIChatMsg.MessageType.normal);
 								}else {
-									notDontHarvest = true;
+									harvestFailed = true;
 								}
 							}
 						}
@@ -281,7 +281,7 @@ public class SectorInfo {
 									GameData.playerData.food += amount;
 									procLobby.uiChatMsg.Show(StringContent.msgChatMsgHarvestFood.Replace(StringContent.strValue, (index+1).ToString()).Replace(StringContent.strValue2, amount.ToString()), UIChatMsg.MessageType.normal);
 								}else {
-									notDontHarvest = true;
+									harvestFailed = true;
 								}
 							}
 						}
@@ -349,7 +349,7 @@ public class SectorInfo {
 				}
 			}
 
-			if (notDontHarvest) {
+			if (harvestFailed) {
 				procLobby.uiChatMsg.Show(StringContent.msgChatMsgResourceDontHarvest.Replace(StringContent.strValue, (index+1).ToString()), UIChatMsg.MessageType.error);
 			}
 		}else {

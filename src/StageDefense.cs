@@ -31,7 +31,7 @@ public class StageDefense : StageManager
         new Vector3(-18.5f,0,23.0f),
     };
 
-    static Vector3[] solderIntroStartPos = new Vector3[]
+    static Vector3[] soldierIntroStartPos = new Vector3[]
     {
         new Vector3(-10.0f,0,-2f),
         new Vector3(-10.0f,0,1.5f),
@@ -158,29 +158,29 @@ public class StageDefense : StageManager
 
         soldierPos = new Vector3[maxSoldier];
 
-        int[] solderIdxList = new int[] { 5, 4, 3, 2, 1, 0 };
-        int solderIdxList2 = UnityEngine.Random.Range(0, 4);
-        if (solderIdxList2 == 1)
+        int[] soldierIdxList = new int[] { 5, 4, 3, 2, 1, 0 };
+        int orderPattern = UnityEngine.Random.Range(0, 4);
+        if (orderPattern == 1)
         {
-            solderIdxList = new int[] { 0, 1, 2, 3, 4, 5 };
+            soldierIdxList = new int[] { 0, 1, 2, 3, 4, 5 };
         }
-        else if (solderIdxList2 == 2)
+        else if (orderPattern == 2)
         {
-            solderIdxList = new int[] { 5, 2, 3, 4, 1, 0 };
+            soldierIdxList = new int[] { 5, 2, 3, 4, 1, 0 };
         }
-        else if (solderIdxList2 == 3)
+        else if (orderPattern == 3)
         {
-            solderIdxList = new int[] { 0, 3, 2, 1, 4, 5 };
+            soldierIdxList = new int[] { 0, 3, 2, 1, 4, 5 };
         }
 
         for (int i = 0; i < maxSoldier; i++)
         {
             UnitController ctrl = soldiers[i];
-            ctrl.thisTran.position = solderIntroStartPos[solderIdxList[i]]
+            ctrl.thisTran.position = soldierIntroStartPos[soldierIdxList[i]]
                 + new Vector3(UnityEngine.Random.Range(-1.0f, 1.0f), 0, UnityEngine.Random.Range(-0.2f, 0.2f));
             ctrl.thisTran.rotation = mainStartDir;
             ctrl.rigidbody.mass = 200f;
-            ctrl.dummyTag = solderIdxList[i];
+            ctrl.dummyTag = soldierIdxList[i];
             ctrl.isRunMode = true;
         }
 

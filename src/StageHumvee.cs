@@ -90,12 +90,12 @@ public class StageHumvee : StageManager
 		humveeControl.transform.rotation = Quaternion.Euler(new Vector3(0, 270, 0));
         humveeControl.stageHumvee = this;
         
-        Vector3 posSoilderGen = posBaseHeroGate;
+        Vector3 posHero = posBaseHeroGate;
         
-        Quaternion rotSoilderGen = Quaternion.LookRotation(humveeControl.transform.position-posSoilderGen);
+        Quaternion rotHero = Quaternion.LookRotation(humveeControl.transform.position-posHero);
         
-        heroController.thisTran.position = posSoilderGen;
-        heroController.thisTran.rotation = rotSoilderGen;
+        heroController.thisTran.position = posHero;
+        heroController.thisTran.rotation = rotHero;
         
         
         transportWeaponCode = GetHumveeMinigunCode();

@@ -599,18 +599,18 @@ public abstract class StageManager : MonoBehaviour
 
         for (int i = 0; i < count; ++i)
         {
-            UnitController test = unitManager.AddUnit(isSoldier ? 1206 + UnityEngine.Random.Range(0, 4) : 1201 + UnityEngine.Random.Range(0, 5));
-            test.effectManager = effectManager;
-            test.walkSpeed = 4f * 0.5f;
-            test.runSpeed = 4f * 0.8f;
+            UnitController survivor = unitManager.AddUnit(isSoldier ? 1206 + UnityEngine.Random.Range(0, 4) : 1201 + UnityEngine.Random.Range(0, 5));
+            survivor.effectManager = effectManager;
+            survivor.walkSpeed = 4f * 0.5f;
+            survivor.runSpeed = 4f * 0.8f;
 
-            test.maxHealth = health;
-            test.health = health;
+            survivor.maxHealth = health;
+            survivor.health = health;
 
 
-            test.isRunMode = false;
-            test.Hide();
-            survivors[i] = test;
+            survivor.isRunMode = false;
+            survivor.Hide();
+            survivors[i] = survivor;
         }
     }
 

@@ -76,11 +76,11 @@ public class StageOccupy : StageManager {
 			
 			int j;
 			while (this.totalSoldierCount() < SectorInfo.maxAttackSoldier) {
-				int[] array = new int[] { 2, 2, 2, 1 };
+				int[] addPerKind = new int[] { 2, 2, 2, 1 };
 				bool isPlus = false;
 				for (j = 0; j < 4; j++) {
 					if (this.soldierCount[j] < GameData.playerData.soldierCount[j]) {
-						this.soldierCount[j] += array[j];
+						this.soldierCount[j] += addPerKind[j];
 						isPlus = true;
 						if (this.soldierCount[j] > GameData.playerData.soldierCount[j]) {
 							this.soldierCount[j] = GameData.playerData.soldierCount[j];
@@ -108,13 +108,13 @@ public class StageOccupy : StageManager {
 			this.dieSoldier[i] = 0;
 		}
 		SectorInfo sectorInfo = GameData.sectorData.sectors[GameData.stageInfo.sectorIndex];
-		int[] array2 = new int[] { 10, 5, 5 };
+		int[] minEnemyCount = new int[] { 10, 5, 5 };
 		this.enemyCount = new int[SectorInfo.maxEnemyTypePerSector];
-		this.GenerateEnemy(sectorInfo.enemyCode, array2, 1.1f, false, sectorInfo.index);
+		this.GenerateEnemy(sectorInfo.enemyCode, minEnemyCount, 1.1f, false, sectorInfo.index);
 		for (int i = 0; i < sectorInfo.enemyCode.Length; i++) {
 			this.enemyCount[i] = sectorInfo.enemyCount[i];
-			if (this.enemyCount[i] < array2[i]) {
-				this.enemyCount[i] = array2[i];
+			if (this.enemyCount[i] < minEnemyCount[i]) {
+				this.enemyCount[i] = minEnemyCount[i];
 			}
 			this.totalBattleEnemies += this.enemyCount[i];
 		}
@@ -138,12 +138,12 @@ public class StageOccupy : StageManager {
 		this.baseGate.transform.position = StageManager.gatePos;
 		UnityEngine.Vector3 position = StageManager.gatePos;
 		position.x = -StageManager.gatePos.x;
-		UnityEngine.GameObject gameObject = UnityEngine.Object.Instantiate(ResourceManager.Load(StageManager.objectPath, StageManager.gateFile, typeof(UnityEngine.GameObject)) as UnityEngine.GameObject) as UnityEngine.GameObject;
-		gameObject.transform.position = position;
-		UnityEngine.Vector3 eulerAngles = gameObject.transform.rotation.eulerAngles;
+		UnityEngine.GameObject oppositeGate = UnityEngine.Object.Instantiate(ResourceManager.Load(StageManager.objectPath, StageManager.gateFile, typeof(UnityEngine.GameObject)) as UnityEngine.GameObject) as UnityEngine.GameObject;
+		oppositeGate.transform.position = position;
+		UnityEngine.Vector3 eulerAngles = oppositeGate.transform.rotation.eulerAngles;
 		eulerAngles.y = 180f;
-		gameObject.transform.rotation = UnityEngine.Quaternion.Euler(eulerAngles);
-		gameObject.animation.Play("close");
+		oppositeGate.transform.rotation = UnityEngine.Quaternion.Euler(eulerAngles);
+		oppositeGate.animation.Play("close");
 		this.objectManager = base.gameObject.AddComponent<BrokenObjectManager>();
 		this.objectManager.effectManager = this.effectManager;
 		this.objectManager.soundManager = this.soundManager;
@@ -151,19 +151,19 @@ public class StageOccupy : StageManager {
 		brokenObject.transform.rotation = UnityEngine.Quaternion.Euler(new UnityEngine.Vector3(270f, 15f, 0f));
 		BrokenObject brokenObject2 = this.objectManager.Generate(BrokenObjectManager.ObjectType.humvee, new UnityEngine.Vector3(-160f, 0f, StageManager.gatePos.z + 5f), false);
 		brokenObject2.transform.rotation = UnityEngine.Quaternion.Euler(new UnityEngine.Vector3(270f, -15f, 0f));
-		UnityEngine.GameObject gameObject2 = new UnityEngine.GameObject("Street Collider");
-		UnityEngine.BoxCollider boxCollider = gameObject2.AddComponent<UnityEngine.BoxCollider>();
-		gameObject2.transform.position = new UnityEngine.Vector3(-160f, 5f, 0f);
-		gameObject2.transform.localScale = new UnityEngine.Vector3(20f, 10f, 100f);
+		UnityEngine.GameObject streetColliderObj = new UnityEngine.GameObject("Street Collider");
+		UnityEngine.BoxCollider boxCollider = streetColliderObj.AddComponent<UnityEngine.BoxCollider>();
+		streetColliderObj.transform.position = new UnityEngine.Vector3(-160f, 5f, 0f);
+		streetColliderObj.transform.localScale = new UnityEngine.Vector3(20f, 10f, 100f);
 		
-		System.Collections.Generic.List<UnityEngine.Bounds> list = this.grdManager.groundList[1].areaBounds[7];
-		System.Collections.Generic.List<UnityEngine.Bounds> list2 = new System.Collections.Generic.List<UnityEngine.Bounds>();
-		foreach (UnityEngine.Bounds bounds in list) {
-			list2.Insert(UnityEngine.Random.Range(0, list2.Count), bounds);
+		System.Collections.Generic.List<UnityEngine.Bounds> bonusBounds = this.grdManager.groundList[1].areaBounds[7];
+		System.Collections.Generic.List<UnityEngine.Bounds> shuffledBonusBounds = new System.Collections.Generic.List<UnityEngine.Bounds>();
+		foreach (UnityEngine.Bounds bounds in bonusBounds) {
+			shuffledBonusBounds.Insert(UnityEngine.Random.Range(0, shuffledBonusBounds.Count), bounds);
 		}
 		
 		int num = 0;
-		foreach (UnityEngine.Bounds bounds2 in list2) {
+		foreach (UnityEngine.Bounds bounds2 in shuffledBonusBounds) {
 			UnityEngine.Vector3 center = bounds2.center;
 			this.objectManager.Generate(BrokenObjectManager.ObjectType.bonus, center, true);
 			if (++num >= 4) break;
@@ -173,12 +173,12 @@ public class StageOccupy : StageManager {
 		this.activePos = new System.Collections.Generic.List<UnityEngine.Vector3>();
 		this.deactivePos = new System.Collections.Generic.List<UnityEngine.Vector3>();
 		
-		UnityEngine.Bounds[] array3 = this.grdManager.groundList[1].areaBounds[5].ToArray();
-		foreach (UnityEngine.Bounds bounds3 in array3) {
+		UnityEngine.Bounds[] areaBounds = this.grdManager.groundList[1].areaBounds[5].ToArray();
+		foreach (UnityEngine.Bounds bounds3 in areaBounds) {
 			this.enemyPos.Add(bounds3.center);
 		}
-		array3 = this.grdManager.groundList[1].areaBounds[3].ToArray();
-		foreach (UnityEngine.Bounds bounds4 in array3) {
+		areaBounds = this.grdManager.groundList[1].areaBounds[3].ToArray();
+		foreach (UnityEngine.Bounds bounds4 in areaBounds) {
 			this.enemyPos.Add(bounds4.center);
 		}
 		this.enemyPos.AddRange(StageOccupy.gateRegenPos);

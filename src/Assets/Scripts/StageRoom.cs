@@ -163,8 +163,8 @@ public class StageRoom : StageManager
 			roomCollider.SetActiveRecursively(true);
 
 			bool	isBomb = false;
-			bool	isBombDispsal = false;
-			float	timeBombDispsal = 0.0f;
+			bool	isBombDisposal = false;
+			float	timeBombDisposal = 0.0f;
 			Vector3	bombPos = Vector3.zero;
 
 			// 폭탄 생성
@@ -229,22 +229,22 @@ public class StageRoom : StageManager
 
 					// 폭탄 해제
 					case MissionInfo.MissionType.bomb :
-						if(isBomb && !isBombDispsal)
+						if(isBomb && !isBombDisposal)
 						{
 							if(Vector3.Distance(heroController.thisTran.position, bombPos) < 3.0f)
 							{
-								if(timeBombDispsal == 0.0f)
+								if(timeBombDisposal == 0.0f)
 								{
 									soundManager.Play(ExtSoundManager.Effect2D.efs_ingame_diffusion, Vector3.zero);
 								}
 
-								timeBombDispsal += loopTime;
-								int	rate = (int)(timeBombDispsal * 100 / 30);
+								timeBombDisposal += loopTime;
+								int	rate = (int)(timeBombDisposal * 100 / 30);
 								if(rate > 100) rate = 100;
 								uiGameHud.ShowBombDesc(StringContent.msgGMDescTimeVirusBoom.Replace(StringContent.strValue, rate.ToString()));
 								if(rate >= 100)
 								{
-									isBombDispsal = true;
+									isBombDisposal = true;
 									effectManager.Hide(EffectManager.EffectType.targetBomb);
 									effectManager.Hide(EffectManager.EffectType.virusBomb);
 									effectManager.Play(EffectManager.EffectType.virusBomb, bombPos);
@@ -256,7 +256,7 @@ public class StageRoom : StageManager
 							}
 							else
 							{
-								timeBombDispsal = 0.0f;
+								timeBombDisposal = 0.0f;
 							}
 
 							if (successCount >= mission.successCount)
@@ -289,7 +289,7 @@ public class StageRoom : StageManager
 
 				if(mission.type == MissionInfo.MissionType.bomb && isBomb == true)
 				{
-					if(isBombDispsal == true)
+					if(isBombDisposal == true)
 					{
 						StopCoroutine("StartEnemy");
 
@@ -491,7 +491,7 @@ public class StageRoom : StageManager
 	{
 		if (failCount > mission.targetCount - mission.successCount)
 		{
-			SurviorDie();
+			SurvivorDie();
 			return true;
 		}
 
@@ -537,7 +537,7 @@ public class StageRoom : StageManager
 					StartCoroutine("MissionSuccess");
 					break;
 				default :
-					SurviorDie();
+					SurvivorDie();
 					break;
 			}
 
@@ -746,5 +746,5 @@ public class StageRoom : StageManager
 		StartCoroutine("MissionFail");
 	}
 
-	void SurviorDie()	{ StartCoroutine("MissionFail"); }
+	void SurvivorDie()	{ StartCoroutine("MissionFail"); }
 }

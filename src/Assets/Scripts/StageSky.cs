@@ -108,7 +108,7 @@ public class StageSky : StageManager {
         //  object map factor
         float startOffsetX = 70f;
         float endOffsetZ = this.lengthSkyfield + 50f;
-        float gapTurret = EnemyRate.turrentGap[GameData.sectorData.GetHumanSector()];
+        float gapTurret = EnemyRate.turretGap[GameData.sectorData.GetHumanSector()];
         float gapTurretLeft = 0f;
         float posX = startOffsetX;
         int countObject = 0;

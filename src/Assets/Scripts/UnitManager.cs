@@ -7,7 +7,7 @@ public class UnitManager : MonoBehaviour
 	private class LoadedMaterial
 	{
 		public string materialName;
-		public Material materialShard;
+		public Material sharedMaterial;
 	}
 	
 	public static string[] pathUnit =
@@ -208,12 +208,12 @@ public class UnitManager : MonoBehaviour
 		newCtrl.unitCode = unitCode;
 		newCtrl.Init();
 
-		bool isHighQuary = UserSetting.quality == UserSetting.GraphicsQuality.high ? true : false;
+		bool isHighQuality = UserSetting.quality == UserSetting.GraphicsQuality.high ? true : false;
 			
 		SkinnedMeshRenderer[] meshRenderer = newUnit.GetComponentsInChildren<SkinnedMeshRenderer>();
 		foreach (SkinnedMeshRenderer smr in meshRenderer)
 		{
-			if (!isHighQuary)
+			if (!isHighQuality)
 			{
 				if (!smr.material.shader.name.Equals("Mobile/Diffuse"))
 				{
@@ -230,13 +230,13 @@ public class UnitManager : MonoBehaviour
 						material.shader = Shader.Find("Mobile/Diffuse");
 
 						smr.material = material;
-						newMaterial.materialShard = material;
+						newMaterial.sharedMaterial = material;
 	
 						loadedMaterial.Add(newMaterial);
 					}
 					else
 					{
-						smr.sharedMaterial = matched.materialShard;
+						smr.sharedMaterial = matched.sharedMaterial;
 					}
 				}
 			}

@@ -46,7 +46,7 @@ public class BattlePoint {
 		cash = cashList.ToArray();
 	}
 
-	public static void GetWinPint(int passSeconds, int missionSeconds, int enemyKills, int headShots, int heroLevel,
+	public static void GetWinPoint(int passSeconds, int missionSeconds, int enemyKills, int headShots, int heroLevel,
                                   int sectorIndex, out int starCount, out int earnXp, out int earnGold, out int earnCash)
 	{
 		int index = GetResultIndex(passSeconds, missionSeconds);

@@ -7,7 +7,7 @@ public class EnemyRate {
 	public static int[] upgradeRate;
 	public static int[] bornRate;
 	public static int[] maxRate;
-	public static int[] turrentGap;
+	public static int[] turretGap;
 
 	public static void LoadDefault() {
 		TextAsset ta = ResourceManager.Load("GameData", "enemy_rate", typeof(TextAsset)) as TextAsset;
@@ -40,6 +40,6 @@ public class EnemyRate {
 		upgradeRate = upgradeList.ToArray();
 		bornRate = bornList.ToArray();
 		maxRate = maxList.ToArray();
-		turrentGap = gapList.ToArray();
+		turretGap = gapList.ToArray();
 	}
 }

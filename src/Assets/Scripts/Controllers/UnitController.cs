@@ -189,7 +189,7 @@ public abstract class UnitController : MonoBehaviour
         unitManager.ctrlDeactivated[index].Remove(this);
     }
 
-    void RemoveToActivatedUnit()
+    void RemoveFromActivatedUnit()
     {
         int index = (int)unitType;
 
@@ -840,7 +840,7 @@ public abstract class UnitController : MonoBehaviour
         isActive = false;
 
         gameObject.SetActiveRecursively(false);
-        RemoveToActivatedUnit();
+        RemoveFromActivatedUnit();
     }
 
     public void Show()

@@ -690,18 +690,18 @@ public class StageStreetPart : MonoBehaviour {
             
             StartCoroutine("StartEnemy", addedPos.ToArray());
 
-            float timeBombDispsal = 0f;
+            float timeBombDisposal = 0f;
             float loopTime = 0.2f;
             while (true)
             {
                 if (Vector3.Distance(heroController.thisTran.position, bombPos) < 3f)
                 {
-                    if (timeBombDispsal == 0f)
+                    if (timeBombDisposal == 0f)
                         stageManager.soundManager
                             .Play(ExtSoundManager.Effect2D.efs_ingame_diffusion, Vector3.zero);
 
-                    timeBombDispsal += loopTime;
-                    int rate = (int)(timeBombDispsal * 100f / 30f);
+                    timeBombDisposal += loopTime;
+                    int rate = (int)(timeBombDisposal * 100f / 30f);
                     
                     if (rate > 100)
                         rate = 100;
@@ -730,7 +730,7 @@ public class StageStreetPart : MonoBehaviour {
                     }
                 }
                 else
-                    timeBombDispsal = 0f;
+                    timeBombDisposal = 0f;
 
                 yield return new WaitForSeconds(loopTime);
             }

@@ -244,7 +244,7 @@ public class WorldMapArea : MonoBehaviour
 		{
 			if(selectedSector != null && selectedSector.worldMapBuilding != null)
 			{
-				int isConstructArea = 0;
+				int areaIndex = 0;
 				foreach(GameObject buildingObj in selectedSector.worldMapBuilding.objBuilding)
 				{
 					if(buildingObj != null)
@@ -254,11 +254,11 @@ public class WorldMapArea : MonoBehaviour
 						if(hit.transform == buildingTran) 
 						{
 							isBuilding = true;
-							return isConstructArea;
+							return areaIndex;
 						}
 					}
 
-					isConstructArea ++;
+					areaIndex ++;
 				}
 			}
 
@@ -369,7 +369,7 @@ public class WorldMapArea : MonoBehaviour
 		Vector3 dir = targetPos - pos;
 		dir.Normalize();
 		
-		float rotDor = dir.y > 0? 1 : -1;
+		float rotDir = dir.y > 0? 1 : -1;
 		float moveLen = Vector3.Distance(targetPos, pos);
 		
 		Vector3 rot = thisTran.localRotation.eulerAngles;
@@ -385,14 +385,14 @@ public class WorldMapArea : MonoBehaviour
 			pos += move;
 			thisTran.position = pos;
 			
-			rot.x += Time.deltaTime * 200f * rotDor;
+			rot.x += Time.deltaTime * 200f * rotDir;
 			
-			if(rotDor < 0f && rot.x < 45f)
+			if(rotDir < 0f && rot.x < 45f)
 			{
 				rot.x = 45f;
 			}
 			
-			if(rotDor > 0f && rot.x > 90f)
+			if(rotDir > 0f && rot.x > 90f)
 			{
 				rot.x = 90f;
 			}
@@ -400,7 +400,7 @@ public class WorldMapArea : MonoBehaviour
 			thisTran.localRotation = Quaternion.Euler(rot);
 		}
 
-		rot.x = rotDor < 0f? 45 : 90;
+		rot.x = rotDir < 0f? 45 : 90;
 		thisTran.position = targetPos;
 		thisTran.localRotation = Quaternion.Euler(rot);
 

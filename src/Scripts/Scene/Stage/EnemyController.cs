@@ -6,7 +6,7 @@ public class EnemyController : UnitController
     const int bossStartCode = 1109;
     const float lastNormalEnemyCode = 1110f;
 
-    const float halfAttakTime = 0.46f;
+    const float halfAttackTime = 0.46f;
 
     public bool isRangeUnit;
     public bool isAttackHero = true;
@@ -286,7 +286,7 @@ public class EnemyController : UnitController
         float[] attackTime = { 0.5f, };
         if (animator.isHalfBody)
         {
-            attackTime[0] = halfAttakTime;
+            attackTime[0] = halfAttackTime;
         }
         else if (unitCode >= bossStartCode)
         {
