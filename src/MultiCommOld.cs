@@ -994,24 +994,24 @@ public partial class MultiCommOld : MonoBehaviour
 		Vector3 startPos, float rotY)
 	{
 		string s = string.Empty;
-		string delimeter = "\t";
-		s += useridx + delimeter;
-		s += country + delimeter;
-		s += playerName + delimeter;
-		s += level + delimeter;
-		s += armorCode + delimeter;
-		s += weaponCode1 + delimeter;
-		s += weaponCode2 + delimeter;
-		s += weaponCode3 + delimeter;
-		s += health + delimeter;
-		s += maxHealth + delimeter;
-		s += defense + delimeter;
-		s += team + delimeter;
-		s += animationType + delimeter;
-		s += animationIndex + delimeter;
-		s += startPos.x + delimeter;
-		s += startPos.y + delimeter;
-		s += startPos.z + delimeter;
+		string delimiter = "\t";
+		s += useridx + delimiter;
+		s += country + delimiter;
+		s += playerName + delimiter;
+		s += level + delimiter;
+		s += armorCode + delimiter;
+		s += weaponCode1 + delimiter;
+		s += weaponCode2 + delimiter;
+		s += weaponCode3 + delimiter;
+		s += health + delimiter;
+		s += maxHealth + delimiter;
+		s += defense + delimiter;
+		s += team + delimiter;
+		s += animationType + delimiter;
+		s += animationIndex + delimiter;
+		s += startPos.x + delimiter;
+		s += startPos.y + delimiter;
+		s += startPos.z + delimiter;
 		s += rotY;
 		return s;
 	}	

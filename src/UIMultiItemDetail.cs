@@ -459,9 +459,9 @@ public class UIMultiItemDetail : MonoBehaviour
 			// 서버에 새로운 정보로 저장
 			switch (kind)
 			{
-			case 1:	uiShop.procLobby.alphaGame.SaveOwendArmorAndStar(OnResultSaveData);
+			case 1:	uiShop.procLobby.alphaGame.SaveOwnedArmorAndStar(OnResultSaveData);
 				break;
-			case 2:	uiShop.procLobby.alphaGame.SaveOwendWeaponAndStar(OnResultSaveData);
+			case 2:	uiShop.procLobby.alphaGame.SaveOwnedWeaponAndStar(OnResultSaveData);
 				break;
 			case 3: uiShop.procLobby.alphaGame.SaveItemCountAndStar(OnResultSaveData);
 				break;

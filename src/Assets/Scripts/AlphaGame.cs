@@ -703,13 +703,13 @@ public class AlphaGame : MonoBehaviour
         }
 	} // end of IEnumerator ProcBuddyAddNew( )
 
-	public void BuddyInviteAccpet( string buddyUserIdx, OnResultServerMessage onResult )
+	public void BuddyInviteAccept( string buddyUserIdx, OnResultServerMessage onResult )
 	{
-		StartCoroutine( ProcBuddyInviteAccpet( buddyUserIdx, onResult ) );
+		StartCoroutine( ProcBuddyInviteAccept( buddyUserIdx, onResult ) );
 	}
 
 	string mtypeBuddyAccept = "FrDyEs";
-	IEnumerator ProcBuddyInviteAccpet( string buddyUserIdx, OnResultServerMessage onResult )
+	IEnumerator ProcBuddyInviteAccept( string buddyUserIdx, OnResultServerMessage onResult )
 	{
 		string sendmsg = mtypeBuddyAccept + splitField + myInfo.useridx + splitField + buddyUserIdx + splitField + accessKey;
 		sendmsg = Crypto.CryptoRijndaelHex.Encode( cryptoKey, sendmsg );
@@ -748,7 +748,7 @@ public class AlphaGame : MonoBehaviour
             Debug.LogWarning(web.error);
             onResult(ResultCode.disconnection);
         }
-	} // end of IEnumerator ProcBuddyInviteAccpet( )
+	} // end of IEnumerator ProcBuddyInviteAccept( )
 
 	public void BuddyInviteDeny( string buddyUserIdx, OnResultServerMessage onResult )
 	{
@@ -1189,7 +1189,7 @@ public class AlphaGame : MonoBehaviour
 
 	} // end of SaveUserXP( OnResultServerMessage onResult ) 
 
-	public void SaveOwendWeaponAndStar( OnResultServerMessage onResult )
+	public void SaveOwnedWeaponAndStar( OnResultServerMessage onResult )
 	{
 		string owendMsg = string.Empty;
 		for( int i = 0; i < owendWeapon.Count; ++i ) {
@@ -1200,9 +1200,9 @@ public class AlphaGame : MonoBehaviour
 		} // end of for i
 		StartCoroutine( ProcSaveDataRegistry( new string[] { knameStar, knameWeapon },
 											 new string[] { starMoney.ToString(), owendMsg }, onResult ) );
-	} // end of SaveOwendWeaponAndStar( OnResultServerMessage onResult ) 
+	} // end of SaveOwnedWeaponAndStar( OnResultServerMessage onResult ) 
 
-	public void SaveOwendArmorAndStar( OnResultServerMessage onResult )
+	public void SaveOwnedArmorAndStar( OnResultServerMessage onResult )
 	{
 		string owendMsg = string.Empty;
 		for( int i = 0; i < owendArmor.Count; ++i ) {
@@ -1213,7 +1213,7 @@ public class AlphaGame : MonoBehaviour
 		} // end of for i
 		StartCoroutine( ProcSaveDataRegistry( new string[] { knameStar, knameArmor },
 											 new string[] { starMoney.ToString(), owendMsg }, onResult ) );
-	} // end of SaveOwendArmorAndStar( OnResultServerMessage onResult )
+	} // end of SaveOwnedArmorAndStar( OnResultServerMessage onResult )
 
 	public void SaveItemCountAndStar( OnResultServerMessage onResult )
 	{

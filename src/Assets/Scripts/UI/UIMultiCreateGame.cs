@@ -158,10 +158,10 @@ public class UIMultiCreateGame : AuiWindow {
 		// 쿨타임 조건을 만족하는 멤버 인원을 체크 한다.
 		foreach(AlphaGame.Member m in procLobby.alphaGame.buddies)
 		{
-			int isCooltime = MultiBattle.buddyCooltime - m.cooltime;
-			if(m.cooltime <= 0) isCooltime = 0; // 쿨타임 설정 버그.
-			if(isCooltime < 0) isCooltime = 0;
-			if(isCooltime == 0 && m.isInstall && !m.isRequest && m.team == procLobby.alphaGame.myInfo.team)
+			int restCooltime = MultiBattle.buddyCooltime - m.cooltime;
+			if(m.cooltime <= 0) restCooltime = 0; // 쿨타임 설정 버그.
+			if(restCooltime < 0) restCooltime = 0;
+			if(restCooltime == 0 && m.isInstall && !m.isRequest && m.team == procLobby.alphaGame.myInfo.team)
 			{
 				playerAlly.Insert(UnityEngine.Random.Range(0, playerAlly.Count), m);
 			}

@@ -201,7 +201,7 @@ public class UIMultiBuddyList : AuiWindow
 	{
 		if (button == MessageView.MsgButton.yes) {
 			procLobby.uiLoading.Show();
-			procLobby.alphaGame.BuddyInviteAccpet(workBuddy.useridx, OnResultBuddyInviteMessage);
+			procLobby.alphaGame.BuddyInviteAccept(workBuddy.useridx, OnResultBuddyInviteMessage);
 		}
 		else {
 			ProcBase.ShowMsg(MultiStrContent.qstBuddyDeny.Replace(StringContent.strValue, workBuddy.userName), false,
