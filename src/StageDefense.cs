@@ -306,7 +306,7 @@ public class StageDefense : StageManager
 
         uiGameHud.SetIntroMode();
         uiGameHud.SetShowTimeout(false);
-        uiGameHud.SetShowHelth(false);
+        uiGameHud.SetShowHealth(false);
         uiGameHud.uiPostEffect.ShowMissionStart();
 
         for (int i = 0; i < maxSoldier; i++)
@@ -409,7 +409,7 @@ public class StageDefense : StageManager
                 uiGameHud.SetCameraTransform(cameraController.transform);
 
                 uiGameHud.SetFieldMode();
-                uiGameHud.SetShowHelth(true);
+                uiGameHud.SetShowHealth(true);
 
                 cameraController.transform.position = ((Component)heroController).transform.position;
                 cameraController.transform.rotation = ((Component)heroController).transform.rotation;

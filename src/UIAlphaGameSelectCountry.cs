@@ -151,9 +151,9 @@ public class UIAlphaGameSelectCountry : AuiWindow
                 isDragItem = false;
                 Vector3 screenPos = Input.mousePosition;
                 Vector2 worldPos = uiCamera.ScreenToWorldPoint(screenPos);
-                Vector3 dragDelsa = worldPos - befWorldPos;
+                Vector3 dragDelta = worldPos - befWorldPos;
 
-                if (Mathf.Abs(dragDelsa.y) > 10)
+                if (Mathf.Abs(dragDelta.y) > 10)
                 {
                     isScroll = true;
                     scrollSpeed = (worldPos.y - befWorldPos.y) / dragTime;
@@ -164,17 +164,17 @@ public class UIAlphaGameSelectCountry : AuiWindow
                     listTop.localPosition = befTopPos;
 
                     Vector3 newTopPos = listTop.localToWorldMatrix * Vector3.zero;
-                    dragDelsa.y = newTopPos.y - worldPos.y;
+                    dragDelta.y = newTopPos.y - worldPos.y;
 
                     float moveY = 0;
 
-                    if (dragDelsa.y > 0)
+                    if (dragDelta.y > 0)
                     {
-                        moveY = Mathf.Round(dragDelsa.y / itemHeight) * itemHeight;
+                        moveY = Mathf.Round(dragDelta.y / itemHeight) * itemHeight;
                     }
                     else
                     {
-                        moveY = Mathf.Round(dragDelsa.y / itemHeight) * itemHeight;
+                        moveY = Mathf.Round(dragDelta.y / itemHeight) * itemHeight;
                     }
 
                     StartCoroutine("MoveToScroll", moveY + befTopPos.y);

@@ -62,9 +62,9 @@ public class UITutorialSector2_Mission : AuiWindow
     private void SetTouchArea3D(Transform dest, Transform src)
     {
         Vector3 screenPos = Camera.mainCamera.WorldToScreenPoint(src.position);
-        Vector3 wordPos = AuiBase.uiCamera.ScreenToWorldPoint(screenPos);
+        Vector3 worldPos = AuiBase.uiCamera.ScreenToWorldPoint(screenPos);
 
-        Vector3 temp = wordPos;
+        Vector3 temp = worldPos;
         temp.z = dest.position.z;
         dest.position = temp;
     }

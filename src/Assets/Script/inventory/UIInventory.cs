@@ -191,27 +191,27 @@ public class UIInventory : AuiWindow
         if(Input.GetMouseButtonDown(0))
 		{
 			Vector3 mouse = Input.mousePosition;
-			Vector2 workPos = uiCamera.ScreenToWorldPoint(mouse);
+			Vector2 worldPos = uiCamera.ScreenToWorldPoint(mouse);
 			
 			// list item area
-			if(	workPos.x >= scrollArea.xMin && workPos.x <= scrollArea.xMax &&
-				workPos.y >= scrollArea.yMin && workPos.y <= scrollArea.yMax)
+			if(	worldPos.x >= scrollArea.xMin && worldPos.x <= scrollArea.xMax &&
+				worldPos.y >= scrollArea.yMin && worldPos.y <= scrollArea.yMax)
 			{
 				isDragItem = true;
 				
-				befWorldPos = workPos;
+				befWorldPos = worldPos;
 				befTopPos = listTop.localPosition;
 				dragTime = 0;
 				StopAutoScroll();
 			}
 			
 			// unit area
-			if(	workPos.x >= unitScrollArea.xMin && workPos.x <= unitScrollArea.xMax &&
-				workPos.y >= unitScrollArea.yMin && workPos.y <= unitScrollArea.yMax)
+			if(	worldPos.x >= unitScrollArea.xMin && worldPos.x <= unitScrollArea.xMax &&
+				worldPos.y >= unitScrollArea.yMin && worldPos.y <= unitScrollArea.yMax)
 			{
 				isDragUnit = true;
 				
-				befWorldPos = workPos;
+				befWorldPos = worldPos;
 				befTopPos = listTop.localPosition;
 				dragTime = 0;
 				StopAutoScroll();
@@ -223,8 +223,8 @@ public class UIInventory : AuiWindow
 			if(Input.GetMouseButton(0))
 			{
 				Vector3 mouse = Input.mousePosition;
-				Vector2  workPos = uiCamera.ScreenToWorldPoint(mouse);
-				Vector3 dlt = workPos - befWorldPos;
+				Vector2  worldPos = uiCamera.ScreenToWorldPoint(mouse);
+				Vector3 dlt = worldPos - befWorldPos;
 				dlt.x = 0;
 				dlt.z = 0;
 				
@@ -249,28 +249,28 @@ public class UIInventory : AuiWindow
 				isDragItem = false;
 				
 				Vector3 mouse = Input.mousePosition;
-				Vector2  workPos = uiCamera.ScreenToWorldPoint(mouse);
-				Vector3 dlt = workPos - befWorldPos;
+				Vector2  worldPos = uiCamera.ScreenToWorldPoint(mouse);
+				Vector3 dlt = worldPos - befWorldPos;
 				
 				if(Mathf.Abs(dlt.y) > 10)
 				{
 					isScroll = true;
-					scrollSpeed = (workPos.y - befWorldPos.y) / dragTime;
+					scrollSpeed = (worldPos.y - befWorldPos.y) / dragTime;
 					StartCoroutine("AutoScroll");
 				}
 				else
 				{
 					listTop.localPosition = befTopPos;
 				
-					Vector3 mylocal = listTop.localToWorldMatrix * Vector3.zero;
-					dlt.y = mylocal.y - workPos.y;
+					Vector3 contentPos = listTop.localToWorldMatrix * Vector3.zero;
+					dlt.y = contentPos.y - worldPos.y;
 					
-					float abs = 0;
+					float targetY = 0;
 					if(dlt.y > 0)
-						abs = Mathf.Round(dlt.y / itemHeight) * itemHeight;
+						targetY = Mathf.Round(dlt.y / itemHeight) * itemHeight;
 					else
-						abs = Mathf.Round(dlt.y / itemHeight) * itemHeight;
-					StartCoroutine("MoveToScroll", abs + befTopPos.y);
+						targetY = Mathf.Round(dlt.y / itemHeight) * itemHeight;
+					StartCoroutine("MoveToScroll", targetY + befTopPos.y);
 				}
 			}
 		
@@ -284,11 +284,11 @@ public class UIInventory : AuiWindow
 			
 				// rotate 
 				Vector3 mouse = Input.mousePosition;
-				Vector2 workPos = uiCamera.ScreenToWorldPoint(mouse);
+				Vector2 worldPos = uiCamera.ScreenToWorldPoint(mouse);
 				
-			 	Vector3 dlt 				= (workPos - befWorldPos);   
+			 	Vector3 dlt 				= (worldPos - befWorldPos);   
 				
-				befWorldPos = workPos;
+				befWorldPos = worldPos;
 				
 				hero.objectHero.transform.localRotation = Quaternion.Euler(new Vector3(0, -dlt.x, 0)) * hero.objectHero.transform.localRotation;
 			}
@@ -704,7 +704,7 @@ public class UIInventory : AuiWindow
 		}
 		
 		ArmorInfo armorInfo 	= ArmorList.GetInfoFromCode(armorCode); 
-		WeaponInfo weponInfo 	= WeaponList.GetInfoFromCode(weaponCode); 
+		WeaponInfo weaponInfo 	= WeaponList.GetInfoFromCode(weaponCode); 
 		
 		// status
 		{ 
@@ -713,10 +713,10 @@ public class UIInventory : AuiWindow
 			int heroDefense = HeroLevel.GetDefense(heroLevel) + armorInfo.defense;
 			int heroLucky = armorInfo.lucky;
 			
-			if(weponInfo != null)
+			if(weaponInfo != null)
 			{
-				heroAttack += weponInfo.damage;
-				heroLucky += weponInfo.lucky;
+				heroAttack += weaponInfo.damage;
+				heroLucky += weaponInfo.lucky;
 			}
 			
 			textHp.text 	= heroHp.ToString();
@@ -786,20 +786,20 @@ public class UIInventory : AuiWindow
 	
 	public void SetInfo()
 	{
-		int tag = 0;
+		int itemCode = 0;
 		if(currentTab == TabType.cloth)
 		{
-			tag = lastArmorCode;
+			itemCode = lastArmorCode;
 		}
 		else
 		{
-			tag = lastWeaponCode;
+			itemCode = lastWeaponCode;
 		}
 
 		fontInc.gameObject.active = false;
 		fontDec.gameObject.active = false;
 		
-		int type = tag / 1000;
+		int type = itemCode / 1000;
 		
 		for(int i = 0 ; i < panelRow.Length; i++)
 			panelRow[i].SetActiveRecursively(false);
@@ -807,7 +807,7 @@ public class UIInventory : AuiWindow
 		switch(type)
 		{
 			case 1:
-				ArmorInfo code = ArmorList.GetInfoFromCode(tag);
+				ArmorInfo armorInfo = ArmorList.GetInfoFromCode(itemCode);
 				int idx = 0;
 				
 				ArmorInfo equipped = ArmorList.GetInfoFromCode(GameData.playerData.armorCode);
@@ -815,9 +815,9 @@ public class UIInventory : AuiWindow
 				
 				panelRow[idx].SetActiveRecursively(true);
 				textLabel[idx].text = StringContent.wordDefense;
-				textValue[idx].text = code.defense.ToString();
+				textValue[idx].text = armorInfo.defense.ToString();
 				
-				int adj = code.defense - equipped.defense;
+				int adj = armorInfo.defense - equipped.defense;
 				if(adj == 0)
 				{
 					textAdjValue[idx].text = string.Empty;
@@ -831,8 +831,8 @@ public class UIInventory : AuiWindow
 				
 				panelRow[idx].SetActiveRecursively(true);
 				textLabel[idx].text = StringContent.wordHPMax;
-				textValue[idx].text = code.hp.ToString();
-				adj = code.hp - equipped.hp;
+				textValue[idx].text = armorInfo.hp.ToString();
+				adj = armorInfo.hp - equipped.hp;
 				if(adj == 0)
 				{
 					textAdjValue[idx].text = string.Empty;
@@ -846,8 +846,8 @@ public class UIInventory : AuiWindow
 				
 				panelRow[idx].SetActiveRecursively(true);
 				textLabel[idx].text = StringContent.wordLuck;
-				textValue[idx].text = code.lucky.ToString();
-				adj = code.lucky - equipped.lucky;
+				textValue[idx].text = armorInfo.lucky.ToString();
+				adj = armorInfo.lucky - equipped.lucky;
 				if(adj == 0)
 				{
 					textAdjValue[idx].text = string.Empty;
@@ -862,8 +862,8 @@ public class UIInventory : AuiWindow
 			
 			case 2:
 				  
-				WeaponInfo weaponCode = WeaponList.GetInfoFromCode(tag);
-				int weaponType = (tag - 2000)/ 100;
+				WeaponInfo weaponInfo = WeaponList.GetInfoFromCode(itemCode);
+				int weaponType = (itemCode - 2000)/ 100;
 				int weaponIdx = 0;
 				
 				WeaponInfo weaponEquipped = GameData.playerData.EquippedWeapon(weaponType);
@@ -871,9 +871,9 @@ public class UIInventory : AuiWindow
 				
 				panelRow[weaponIdx].SetActiveRecursively(true);
 				textLabel[weaponIdx].text = StringContent.wordDamage;
-				textValue[weaponIdx].text = weaponCode.damage.ToString();
+				textValue[weaponIdx].text = weaponInfo.damage.ToString();
 				
-				adj = weaponCode.damage - weaponEquipped.damage;
+				adj = weaponInfo.damage - weaponEquipped.damage;
 				if(adj == 0)
 				{
 					textAdjValue[weaponIdx].text = string.Empty;
@@ -887,8 +887,8 @@ public class UIInventory : AuiWindow
 				
 				panelRow[weaponIdx].SetActiveRecursively(true);
 				textLabel[weaponIdx].text = StringContent.wordAccuracy;
-				textValue[weaponIdx].text = weaponCode.accuracy.ToString();
-				adj = weaponCode.accuracy - weaponEquipped.accuracy;
+				textValue[weaponIdx].text = weaponInfo.accuracy.ToString();
+				adj = weaponInfo.accuracy - weaponEquipped.accuracy;
 				if(adj == 0)
 				{
 					textAdjValue[weaponIdx].text = string.Empty;
@@ -902,8 +902,8 @@ public class UIInventory : AuiWindow
 				
 				panelRow[weaponIdx].SetActiveRecursively(true);
 				textLabel[weaponIdx].text = StringContent.wordRange;
-				textValue[weaponIdx].text = weaponCode.range.ToString();
-				adj = weaponCode.range - weaponEquipped.range;
+				textValue[weaponIdx].text = weaponInfo.range.ToString();
+				adj = weaponInfo.range - weaponEquipped.range;
 				if(adj == 0)
 				{
 					textAdjValue[weaponIdx].text = string.Empty;
@@ -917,8 +917,8 @@ public class UIInventory : AuiWindow
 				
 				panelRow[weaponIdx].SetActiveRecursively(true);
 				textLabel[weaponIdx].text = StringContent.wordLuck;
-				textValue[weaponIdx].text = weaponCode.lucky.ToString();
-				adj = weaponCode.lucky - weaponEquipped.lucky;
+				textValue[weaponIdx].text = weaponInfo.lucky.ToString();
+				adj = weaponInfo.lucky - weaponEquipped.lucky;
 				if(adj == 0)
 				{
 					textAdjValue[weaponIdx].text = string.Empty;

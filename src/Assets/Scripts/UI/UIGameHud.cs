@@ -508,7 +508,7 @@ public class UIGameHud : AuiWindow {
         }
     }
 
-    public void SetShowHelth(bool isShow) {
+    public void SetShowHealth(bool isShow) {
         isShowHealth = isShow;
     }
 
@@ -1139,9 +1139,9 @@ public class UIGameHud : AuiWindow {
 
                 Vector3 sub = pointShot - areaShot.center;
                 sub.z = 0;
-                float angle = Vector3.Distance(sub, Vector3.zero);
-                if (angle > joyRadius) {
-                    angle = joyRadius;
+                float radius = Vector3.Distance(sub, Vector3.zero);
+                if (radius > joyRadius) {
+                    radius = joyRadius;
                 }
             } else {
                 if (isShot) {
@@ -1444,10 +1444,10 @@ public class UIGameHud : AuiWindow {
         float distanceOffset = Vector2.Distance(rayAim.origin, heroTrans.position);
         rayAim.origin += rayAim.direction.normalized * distanceOffset;
 
-        bool isBoss = false;
-        isIntoAim = ((HeroController)heroController).CheckInAim(rayAim.origin, rayAim.direction, out isBoss);
+        bool isHeadShot = false;
+        isIntoAim = ((HeroController)heroController).CheckInAim(rayAim.origin, rayAim.direction, out isHeadShot);
 
-        uiAimView.SetAimState(isIntoAim, isBoss);
+        uiAimView.SetAimState(isIntoAim, isHeadShot);
     }
 
     private void OnConfigClick(AuiButton sender) {
@@ -1637,7 +1637,7 @@ public class UIGameHud : AuiWindow {
             item = 1;
         }
 
-        int runnningChk = item;
+        int startItem = item;
 
         while (GameData.playerData.itemCount[item] <= 0) {
             item += dir;
@@ -1651,7 +1651,7 @@ public class UIGameHud : AuiWindow {
             }
 
             // 한바퀴 돌았는데 없다면.. 표시 할것 없다.
-            if (runnningChk == item) return;
+            if (startItem == item) return;
         }
         buttonItem.buttonTag = item;
 
