@@ -379,14 +379,14 @@ public class StringContent
 		
 		TextAsset txt = ResourceManager.Load ("GameData", "string_" + currentLanguage.ToString(), typeof(TextAsset)) as TextAsset;
 		bool success = false;
-		string decrptyData = DataSecurity.Decrypt (txt.text, "YOUR_AES128_KEY", out success);
+		string decryptedData = DataSecurity.Decrypt (txt.text, "YOUR_AES128_KEY", out success);
 		if( success == false )
 		{
 			Debug.LogError("Decrypt Error!!");
 			return;
 		}
 		
-		StringReader reader = new StringReader(decrptyData);
+		StringReader reader = new StringReader(decryptedData);
 		string line;
 		while ((line = reader.ReadLine()) != null)
 		{

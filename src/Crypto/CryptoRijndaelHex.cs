@@ -60,7 +60,7 @@ namespace Crypto
                             }
                             byArrRet = msEncrypt.ToArray();
 
-                            strRet = HexToString(byArrRet);
+                            strRet = BytesToHex(byArrRet);
                         }
                     }
                 }
@@ -91,7 +91,7 @@ namespace Crypto
             {
                 byte[] IV = new byte[16];
                 byte[] buffer = System.Text.Encoding.UTF8.GetBytes(strKey);
-                byte[] byArrText = StringToHex(strText);
+                byte[] byArrText = HexToBytes(strText);
                 if (byArrText == null || byArrText.Length <= 0)
                 {
                     strRet = string.Empty;
@@ -131,7 +131,7 @@ namespace Crypto
             return strRet;
         }
 
-        private static string HexToString(byte[] byText)
+        private static string BytesToHex(byte[] byText)
         {
             string strRet;
 
@@ -157,7 +157,7 @@ namespace Crypto
             return strRet;
         }
 
-        private static byte[] StringToHex(string strText)
+        private static byte[] HexToBytes(string strText)
         {
             byte[] byRet;
 
