@@ -135,7 +135,7 @@ public class UnitManager : MonoBehaviour
 			newAni = newUnit.AddComponent(typeof(HeroAnimator)) as HeroAnimator;
 			((HeroAnimator)newAni).Init("_R");
 			
-			ExtUtil.SetLayerChildAll(newUnit.transform, 20);
+			ExtUtil.SetLayerChildAll(newUnit.transform, UnitController.layerHero);
 			break;
 		case UnitController.UnitType.enemy:
 			gender = EnemyList.enemies[index].gender;
@@ -169,7 +169,7 @@ public class UnitManager : MonoBehaviour
 				newWeapon.transform.localRotation = Quaternion.identity;		
 			}
 					
-			ExtUtil.SetLayerChildAll(newUnit.transform, 21);
+			ExtUtil.SetLayerChildAll(newUnit.transform, UnitController.layerEnemy);
 			
 			break;
 		case UnitController.UnitType.civilian:
@@ -188,7 +188,7 @@ public class UnitManager : MonoBehaviour
 			newCtrl = newUnit.AddComponent(typeof(CivilianController)) as CivilianController;
 			newAni = newUnit.AddComponent(typeof(CivilianAnimator)) as CivilianAnimator;
 			((CivilianAnimator)newAni).Init();
-			ExtUtil.SetLayerChildAll(newUnit.transform, 23);
+			ExtUtil.SetLayerChildAll(newUnit.transform, UnitController.layerNpc);
 			break;
 		case UnitController.UnitType.soldier:
 			newCtrl = newUnit.AddComponent(typeof(SoldierController)) as SoldierController;
@@ -197,7 +197,7 @@ public class UnitManager : MonoBehaviour
 
 			((SoldierAnimator)newAni).Init();
 			
-			ExtUtil.SetLayerChildAll(newUnit.transform, 22);
+			ExtUtil.SetLayerChildAll(newUnit.transform, UnitController.layerSoldier);
 				
 			if (unitCode == 1304)
 				((SoldierController)newCtrl).isLauncher = true;

@@ -223,7 +223,7 @@ public class TurretControl : MonoBehaviour
 		
 		while(health > 0.0f)
 		{
-			Collider[] colls = Physics.OverlapSphere(center, attLength, (team == (int)CharacterControl.MultiTeam.sasang) ? 18874368 : 7340032);
+			Collider[] colls = Physics.OverlapSphere(center, attLength, (team == (int)CharacterControl.MultiTeam.sasang) ? UnitController.layerMaskMultiAllyTarget : UnitController.layerMaskMultiEnemyTarget);
 			if(colls != null && colls.Length > 0)
 			{
 				UnitController ctrl = null;

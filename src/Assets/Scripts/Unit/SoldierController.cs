@@ -247,7 +247,7 @@ public class SoldierController : UnitController
                         Collider[] nearEnemyColls = new Collider[0];
                         if (GameData.stageInfo.isMultiplay)
                         {
-                            if (gameObject.layer == 24)
+                            if (gameObject.layer == layerMultiEnemy)
                             {
                                 nearEnemyColls = Physics.OverlapSphere(thisTran.position, seekLen,
                                     layerMaskMultiEnemyTarget);
@@ -530,7 +530,7 @@ public class SoldierController : UnitController
                         Collider[] colls;
                         if (GameData.stageInfo.isMultiplay)
                         {
-                            if (gameObject.layer == 24)
+                            if (gameObject.layer == layerMultiEnemy)
                             {
                                 colls = Physics.OverlapSphere(brokenPos, 4f, layerMaskMultiEnemyTarget);
                             }
@@ -729,7 +729,7 @@ public class SoldierController : UnitController
 
                         List<UnitController> splashUnit = new List<UnitController>();
                         Collider[] colls;
-                        if (gameObject.layer == 24)
+                        if (gameObject.layer == layerMultiEnemy)
                         {
                             colls = Physics.OverlapSphere(brokenPos, 4f, layerMaskMultiEnemyTarget);
                         }

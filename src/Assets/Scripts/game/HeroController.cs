@@ -124,7 +124,7 @@ public class HeroController : UnitController
 			if (tran == thisTran)
 				continue;
 			if ((!GameData.stageInfo.isMultiplay || !GameData.stageInfo.multiActive) 
-				&& tran.gameObject.layer == 20)
+				&& tran.gameObject.layer == layerHero)
 				continue;
 			float dis = Vector3.Distance(hit.point, pos);
 			if (dis < disNear) {
@@ -145,9 +145,9 @@ public class HeroController : UnitController
 		if (shootRange <= 0) {
 			rayLen = maxShootRange;
 		}
-		int layerMask = 0x01200000;
+		int layerMask = layerMaskEnemy;
 		if (GameData.stageInfo.isMultiplay) {
-			layerMask = 0x01200000;
+			layerMask = layerMaskEnemy;
 		}
 		
 		RaycastHit[] hits = Physics.RaycastAll(ray, rayLen, layerMask);

@@ -475,7 +475,7 @@ public class UIMultiGameHud : AuiWindow
 			List<Transform> tranAlly = new List<Transform>();
 			List<Transform> tranZombie = new List<Transform>();
 			
-			Collider[] colls = Physics.OverlapSphere(heroPos, 20, 1<<20 | 1<<21 | 1<<22 | 1<<23 | 1<<24);
+			Collider[] colls = Physics.OverlapSphere(heroPos, 20, UnitController.layerMaskAllUnit);
 			foreach (Collider coll in colls)
 			{
 				t = coll.transform.root;
@@ -1498,7 +1498,7 @@ public class UIMultiGameHud : AuiWindow
 		if(StageMultiGame.attackRateTeam == 0 && StageMultiGame.attackRate > 100)
 			attack *= StageMultiGame.attackRate / 100f;
 		
-		Collider[] colls = Physics.OverlapSphere(pos, range, (1<<21) | (1<<24));
+		Collider[] colls = Physics.OverlapSphere(pos, range, UnitController.layerMaskEnemy);
 		foreach (Collider coll in colls)
 		{
 			UnitController ctrl = coll.GetComponent<UnitController>();
@@ -1582,7 +1582,7 @@ public class UIMultiGameHud : AuiWindow
 		if(StageMultiGame.attackRateTeam == 0 && StageMultiGame.attackRate > 100)
 			attack *= StageMultiGame.attackRate / 100f;
 		
-		Collider[] colls = Physics.OverlapSphere(pos, range, (1<<21) | (1<<24));
+		Collider[] colls = Physics.OverlapSphere(pos, range, UnitController.layerMaskEnemy);
 		foreach (Collider coll in colls)
 		{
 			UnitController ctrl = coll.GetComponent<UnitController>();
