@@ -49,7 +49,7 @@ public class MultiplayData {
         PlayerInfo data = new PlayerInfo();
 		// level random +0~19
 		data.level = targetLevel + Random.Range(0, 20);
-		if( data.level > 199 ) data.level = 199;
+		if( data.level > HeroLevel.maxLevel ) data.level = HeroLevel.maxLevel;
 
         foreach (ArmorInfo ai in ArmorList.armors)
         {
@@ -61,7 +61,7 @@ public class MultiplayData {
 			}
 		}
 
-		data.lastSector = 45 * data.level / 199;
+		data.lastSector = 45 * data.level / HeroLevel.maxLevel;
 		if( data.lastSector < 0 ) data.lastSector = 0;
 		if( data.lastSector >= 45 ) data.lastSector = 44;
 		return data;

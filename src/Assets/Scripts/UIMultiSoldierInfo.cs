@@ -23,7 +23,7 @@ public class UIMultiSoldierInfo : AuiWindow
 		
 		buttonUpgrade.onButtonClick = OnUpgradeClick;
 		buttonUpgrade.buttonTag = index;
-		buttonUpgrade.gameObject.SetActiveRecursively(level < 199);
+		buttonUpgrade.gameObject.SetActiveRecursively(level < SoldierLevel.maxLevel);
 		this.cost = cost;
 		soldierIndex = index;
 	}
@@ -32,7 +32,7 @@ public class UIMultiSoldierInfo : AuiWindow
 	{
 		ExtSoundManager.PlayDirectUI("efs_button_click");
 		
-		if( uiHeroInfo.procLobby.alphaGame.myInfo.soldierLevel[soldierIndex] >= 199 )
+		if( uiHeroInfo.procLobby.alphaGame.myInfo.soldierLevel[soldierIndex] >= SoldierLevel.maxLevel )
 		{
 			ProcBase.ShowMsg(StringContent.msgMapAlreadyMaxLevel, true);
 		    return;

@@ -666,7 +666,7 @@ public class UIGameHud : AuiWindow {
             if (curLevel != GameData.playerData.level) {
                 curLevel = GameData.playerData.level;
                 nextXP = HeroLevel.GetNextXP(curLevel);
-                if (curLevel >= 199) {
+                if (curLevel >= HeroLevel.maxLevel) {
                     nextXP = 0;
                 }
             }

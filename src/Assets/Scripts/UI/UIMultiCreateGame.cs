@@ -351,8 +351,8 @@ public class UIMultiCreateGame : AuiWindow {
 		m0.countryCode = countryCodes[UnityEngine.Random.Range(0, countryCodes.Length)];
 		m0.userLevel = UnityEngine.Random.Range(fromLevel, toLevel + 1);
 		
-		if (m0.userLevel > 199) {
-			m0.userLevel = 199;
+		if (m0.userLevel > HeroLevel.maxLevel) {
+			m0.userLevel = HeroLevel.maxLevel;
 		}
 						
 		m0.armorCode = FindHighArmorCode(m0.userLevel);

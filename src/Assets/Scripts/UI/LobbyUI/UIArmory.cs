@@ -129,7 +129,7 @@ public class UIArmory : AuiWindow {
 		int soldierIdx2 = soldierIdx;
 		if(isUpgrading[soldierIdx])											return;
 		
-		if(GameData.playerData.soldierLevel[soldierIdx] >= 199) {
+		if(GameData.playerData.soldierLevel[soldierIdx] >= SoldierLevel.maxLevel) {
 			procLobby.uiOperationMsg.Show(StringContent.msgMapAlreadyMaxLevel);
 			return;
 		}
@@ -200,7 +200,7 @@ public class UIArmory : AuiWindow {
 		int soldierIdx = button.buttonTag;
 		if(isUpgrading[soldierIdx])											return;
 
-		if(GameData.playerData.soldierLevel[soldierIdx] >= 199) {
+		if(GameData.playerData.soldierLevel[soldierIdx] >= SoldierLevel.maxLevel) {
 			procLobby.uiOperationMsg.Show(StringContent.msgMapAlreadyMaxLevel);
 			return;
 		}

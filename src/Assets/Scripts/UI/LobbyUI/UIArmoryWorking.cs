@@ -52,7 +52,7 @@ public class UIArmoryWorking : AuiWindow {
 		curLevel = GameData.playerData.soldierLevel[soldierIdx];
 		upLevel = curLevel + 1;
 		
-		if(curLevel < 199) {
+		if(curLevel < SoldierLevel.maxLevel) {
 			soldierDesc = SoldierLevel.levelData[soldierIdx, upLevel];
 			
 			procLobby.uiSectorHud.labelBuildingName.text = StringContent.GetBuildingName((int)SectorInfo.BuildingType.armory);
@@ -118,7 +118,7 @@ public class UIArmoryWorking : AuiWindow {
 		if(constInfo.buildingInfo.type != SectorInfo.BuildingType.armory)	return;
 		if(constInfo.isWorking == false) 									return;
 		if(constInfo.workType != 1)											return;
-		if(GameData.playerData.soldierLevel[soldierIdx] >= 199) 	return;
+		if(GameData.playerData.soldierLevel[soldierIdx] >= SoldierLevel.maxLevel) 	return;
 		
 		if(soldierDesc.upgradeInstantCash > GameData.playerData.cash) {
 			procLobby.ShowChargeCash();
