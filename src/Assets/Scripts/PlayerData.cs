@@ -44,7 +44,7 @@ public class PlayerData
 
     // This has armor and weapons actually
     public List<int> equipment = new List<int>();
-    public int[] weaponCode = new int[3];
+    public int[] weaponCode = new int[maxWeaponKind];
 
     public int armorCode;
 

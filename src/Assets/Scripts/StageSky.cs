@@ -723,9 +723,9 @@ public class StageSky : StageManager {
         float shotDelay = 0f;
         EnemyInfo enemyInfo;
         if(ctrl.isMissile) {
-            enemyInfo = EnemyList.GetInfoFromCode(1202);
+            enemyInfo = EnemyList.GetInfoFromCode(EnemyList.turretMissile);
         } else {
-            enemyInfo = EnemyList.GetInfoFromCode(1201);
+            enemyInfo = EnemyList.GetInfoFromCode(EnemyList.turretGun);
         }
         ctrl.health = enemyInfo.sumHp(sector.index);
         float attack = enemyInfo.sumAttackFar(sector.index);

@@ -46,7 +46,7 @@ public class EnemyInfo {
 
 	public long levelUpTime;
 
-    public int[] dropGem = new int[4];
+    public int[] dropGem = new int[maxDropGem];
 	public int level = 1;
 
 	public bool isRangeUnit { get { return attackFar > 0; } }
@@ -139,7 +139,7 @@ public class EnemyList {
                 enemy.defense = int.Parse(token[index++]);
                 enemy.speedWalk = float.Parse(token[index++], CultureInfo.InvariantCulture);
                 enemy.speedRun = float.Parse(token[index++], CultureInfo.InvariantCulture);
-                for(int i = 0; i < 4; i++) {
+                for(int i = 0; i < EnemyInfo.maxDropGem; i++) {
                     enemy.dropGem[i] = int.Parse(token[index++]);
                 }
 				enemy.level = 1;

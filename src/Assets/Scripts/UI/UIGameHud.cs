@@ -145,8 +145,8 @@ public class UIGameHud : AuiWindow {
         transportWeaponType = transType;
         transportWeapon = SpecialWeapon.weapons[(int)transportWeaponType].levelData[GameData.playerData.specialWeaponLevel[(int)transportWeaponType]];
 
-        heroWeapon = new WeaponInfo[3];
-        for (int i = 0; i < 3; i++) {
+        heroWeapon = new WeaponInfo[PlayerData.maxWeaponKind];
+        for (int i = 0; i < PlayerData.maxWeaponKind; i++) {
             heroWeapon[i] = GameData.playerData.EquippedWeapon(i);
         }
 
@@ -2080,7 +2080,7 @@ public class UIGameHud : AuiWindow {
             if (!ctrl.gameObject.active) {
                 continue;
             }
-            if (ctrl.unitCode == 1124) {
+            if (ctrl.unitCode == UnitManager.finalBoss) {
                 continue;
             }
             float len = Vector3.Distance(pos, ctrl.thisTran.position);

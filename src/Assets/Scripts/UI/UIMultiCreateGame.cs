@@ -493,7 +493,7 @@ public class UIMultiCreateGame : AuiWindow {
 		GameData.stageInfo.multiMasterHeroLevel = procLobby.alphaGame.myInfo.userLevel;
 		GameData.stageInfo.multiMapIndex = mapIdx;
 		GameData.stageInfo.multiSkyIndex = UnityEngine.Random.Range(0, 2);
-		GameData.stageInfo.multiSector = MultiSector.sectorIndex[procLobby.alphaGame.myInfo.userLevel, UnityEngine.Random.Range(0, 4)];
+		GameData.stageInfo.multiSector = MultiSector.sectorIndex[procLobby.alphaGame.myInfo.userLevel, UnityEngine.Random.Range(0, MultiSector.cntSector)];
 		GameData.stageInfo.multiTargetTeam = this.targetTeam;
 		GameData.stageInfo.isRevenge = this.isRevenge;
 		GameData.stageInfo.revengeGameCode = this.revengeGameCode;

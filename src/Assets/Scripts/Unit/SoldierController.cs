@@ -128,7 +128,7 @@ public class SoldierController : UnitController
 
             if (GameData.stageInfo.isMultiplay)
             {
-                TurretControl turret = FindTurret(attLen + 2.5f);
+                TurretControl turret = FindTurret(attLen + TurretControl.boundRadius);
                 if (turret != null && turret.health > 0f && !isDie)
                 {
                     bool isLook = !CheckShootObstacle(thisTran.position, turret.center);
@@ -715,7 +715,7 @@ public class SoldierController : UnitController
             {
                 Vector3 pos = turret.center;
                 float length = Vector3.Distance(thisTran.position, pos);
-                float attackLen = boundRadius + 2.5f + attackLength;
+                float attackLen = boundRadius + TurretControl.boundRadius + attackLength;
                 if (length <= attackLen)
                 {
                     Vector3 brokenPos = turret.center + new Vector3(0, shootHeightOffset, 0);

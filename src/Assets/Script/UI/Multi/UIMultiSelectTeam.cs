@@ -21,7 +21,7 @@ public class UIMultiSelectTeam : AuiWindow
 	private string userid = string.Empty;
 	private string password = string.Empty;
 
-	private int team = 100;
+	private int team = AlphaGame.emptyTeam;
 
 // Event Handler Methods
 	public void Show()

@@ -217,7 +217,7 @@ public class UISectorHud : AuiWindow
         crPos.z = transCurrentWindow.position.z;
         transCurrentWindow.position = crPos;
       }
-      pos.y += Time.deltaTime * 600.0f;
+      pos.y += Time.deltaTime * ProcLobby.hudAniSpeed;
       yield return 1;
     }
     while ( pos.y < showY );
@@ -236,7 +236,7 @@ public class UISectorHud : AuiWindow
   {
     Transform thisTran = this.transform;
     Vector3 pos = thisTran.position;
-    float hideY = -ScreenAdjust.height * 0.5f - 210.0f;
+    float hideY = -ScreenAdjust.height * 0.5f - ProcLobby.hudHeight;
     do
     {
       thisTran.position = pos;
@@ -246,7 +246,7 @@ public class UISectorHud : AuiWindow
         crPos.z = transCurrentWindow.position.z;
         transCurrentWindow.position = crPos;
       }
-      pos.y -= Time.deltaTime * 600.0f;
+      pos.y -= Time.deltaTime * ProcLobby.hudAniSpeed;
       yield return 1;
     }
     while ( pos.y > hideY );
@@ -265,7 +265,7 @@ public class UISectorHud : AuiWindow
   {
     StopAllCoroutines( );
 
-    float hideY = -ScreenAdjust.height * 0.5f - 210.0f;
+    float hideY = -ScreenAdjust.height * 0.5f - ProcLobby.hudHeight;
     Vector3 pos = this.transform.position;
     pos.y = hideY;
     this.transform.position = pos;
