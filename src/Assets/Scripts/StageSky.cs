@@ -39,7 +39,7 @@ public class StageSky : StageManager {
         this.mission = GameData.stageInfo.missionInfo;
         this.sector = GameData.sectorData.sectors[GameData.stageInfo.sectorIndex];
 
-        int specialIndex = 1;
+        int specialIndex = (int)SpecialWeapon.SpecialWeaponType.helicopter;
         this.transportHealth = SpecialWeapon.weapons[specialIndex].levelData[GameData.playerData.specialWeaponLevel[specialIndex]].health;
         this.transportMaxHealth = this.transportHealth;
 

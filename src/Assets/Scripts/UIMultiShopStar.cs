@@ -29,12 +29,12 @@ public class UIMultiShopStar : AuiWindow
 		}
 		
 		bool forDollar = true;
-		textStar1.text = StoreInfo.info[9].quantity.ToString();
-		textStar2.text = StoreInfo.info[10].quantity.ToString();
-		textStar3.text = StoreInfo.info[11].quantity.ToString();
-		textCost1.text = forDollar ? "$"+StoreInfo.info[9].costDollar : "\\"+StoreInfo.info[9].costWon;
-		textCost2.text = forDollar ? "$"+StoreInfo.info[10].costDollar : "\\"+StoreInfo.info[10].costWon;
-		textCost3.text = forDollar ? "$"+StoreInfo.info[11].costDollar : "\\"+StoreInfo.info[11].costWon;
+		textStar1.text = StoreInfo.info[(int)StoreInfo.ProductType.star_1].quantity.ToString();
+		textStar2.text = StoreInfo.info[(int)StoreInfo.ProductType.star_2].quantity.ToString();
+		textStar3.text = StoreInfo.info[(int)StoreInfo.ProductType.star_3].quantity.ToString();
+		textCost1.text = forDollar ? "$"+StoreInfo.info[(int)StoreInfo.ProductType.star_1].costDollar : "\\"+StoreInfo.info[(int)StoreInfo.ProductType.star_1].costWon;
+		textCost2.text = forDollar ? "$"+StoreInfo.info[(int)StoreInfo.ProductType.star_2].costDollar : "\\"+StoreInfo.info[(int)StoreInfo.ProductType.star_2].costWon;
+		textCost3.text = forDollar ? "$"+StoreInfo.info[(int)StoreInfo.ProductType.star_3].costDollar : "\\"+StoreInfo.info[(int)StoreInfo.ProductType.star_3].costWon;
 		
 		Time.timeScale = 0;
 	}
@@ -66,9 +66,9 @@ public class UIMultiShopStar : AuiWindow
 	void OnBuyResult(bool succeed, int itemIdx)
 	{
 		int[] testBuyCount = {
-			StoreInfo.info[9].quantity,
-			StoreInfo.info[10].quantity,
-			StoreInfo.info[11].quantity
+			StoreInfo.info[(int)StoreInfo.ProductType.star_1].quantity,
+			StoreInfo.info[(int)StoreInfo.ProductType.star_2].quantity,
+			StoreInfo.info[(int)StoreInfo.ProductType.star_3].quantity
 		};
 		
 		string[] productID = {

@@ -477,7 +477,7 @@ public class UIInventory : AuiWindow
 			int code = GameData.playerData.armorCode;
 			ArmorInfo info = ArmorList.GetInfoFromCode(code);
 			
-			int i = 3;
+			int i = (int)TabType.cloth;
 			buttonTab[i].gameObject.SetActiveRecursively(true);
 			iconTabEmpty[i].gameObject.SetActiveRecursively(info == null);
 			iconList[i].gameObject.SetActiveRecursively(info != null);

@@ -152,7 +152,7 @@ public class TurretControl : MonoBehaviour
 					effManager.Play(EffectManager.EffectType.minigunBurst, trans.position);
 				}
 				
-				ExtSoundManager.Effect3D efs = (ExtSoundManager.Effect3D)(28 + UnityEngine.Random.Range(0, 5));
+				ExtSoundManager.Effect3D efs = (ExtSoundManager.Effect3D)((int)ExtSoundManager.Effect3D.efs_turret_shot0 + UnityEngine.Random.Range(0, 5));
 				soundManager.Play(efs, pos);
 			}
 			

@@ -11,9 +11,9 @@ public class SoldierAnimator : UnitAnimator
 	
 	public void ResetAnimation()
 	{
-		animationClips = new List<AnimationClip>[29];
+		animationClips = new List<AnimationClip>[(int)AnimationType.max];
 		
-		for(int i=0; i<29; i++) {
+		for(int i=0; i<(int)AnimationType.max; i++) {
 			animationClips[i] = new List<AnimationClip>();
 			string anType = ((AnimationType)i).ToString();
 			for(int j=0; j<9; j++) {

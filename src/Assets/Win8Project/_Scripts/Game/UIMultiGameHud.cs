@@ -171,7 +171,7 @@ public class UIMultiGameHud : AuiWindow
 		buttonReload.onButtonClick = OnReloadClick;
 		buttonWeaponChange.onButtonClick = OnWeaponChangeClick;
 		
-		buttonItem.buttonTag = 3;
+		buttonItem.buttonTag = (int)PlayerData.BattleItem.grenade;
 		buttonItem.onButtonClick = OnItemClick;
 		buttonItemLeft.buttonTag = -1;
 		buttonItemLeft.onButtonClick = OnItemChangeClick;
@@ -602,22 +602,22 @@ public class UIMultiGameHud : AuiWindow
 		}
 		if(Input.GetKeyDown(KeyCode.X))
 		{
-			buttonItem.buttonTag = 1;
+			buttonItem.buttonTag = (int)PlayerData.BattleItem.stimpack;
 			OnItemClick(buttonItem);
 		}
 		if(Input.GetKeyDown(KeyCode.C))
 		{
-			buttonItem.buttonTag = 2;
+			buttonItem.buttonTag = (int)PlayerData.BattleItem.flare;
 			OnItemClick(buttonItem);
 		}
 		if(Input.GetKeyDown(KeyCode.V))
 		{
-			buttonItem.buttonTag = 3;
+			buttonItem.buttonTag = (int)PlayerData.BattleItem.grenade;
 			OnItemClick(buttonItem);
 		}
 		if(Input.GetKeyDown(KeyCode.B))
 		{
-			buttonItem.buttonTag = 4;
+			buttonItem.buttonTag = (int)PlayerData.BattleItem.dynamite;
 			OnItemClick(buttonItem);
 		}
 		if(Input.GetKeyDown(KeyCode.Tab))
@@ -1217,9 +1217,9 @@ public class UIMultiGameHud : AuiWindow
 			break;
 		case PlayerData.BattleItem.stimpack:
 			((HeroController)heroController).SetStimpack(
-				(ItemList.items[1].value1 / 100f) + 1, 
-				(ItemList.items[1].value1 / 100f) + 1,
-				ItemList.items[1].value2);
+				(ItemList.items[(int)PlayerData.BattleItem.stimpack].value1 / 100f) + 1, 
+				(ItemList.items[(int)PlayerData.BattleItem.stimpack].value1 / 100f) + 1,
+				ItemList.items[(int)PlayerData.BattleItem.stimpack].value2);
 			soundManager.Play(ExtSoundManager.Effect3D.efs_hero_stimpack, heroController.thisTran.position);
 			break;
 		}
@@ -1314,15 +1314,15 @@ public class UIMultiGameHud : AuiWindow
 		
 		if(GameData.stageInfo.isMultiAttack)
 		{
-			if(stageManager.procGame.alphaGame.itemCount[0] <= 0)
+			if(stageManager.procGame.alphaGame.itemCount[(int)PlayerData.BattleItem.hpCapsule] <= 0)
 				return;
-			stageManager.procGame.alphaGame.itemCount[0]-- ;
+			stageManager.procGame.alphaGame.itemCount[(int)PlayerData.BattleItem.hpCapsule]-- ;
 		}
 		else
 		{
-			if(stageManagerDefense.procGame.alphaGame.itemCount[0] <= 0)
+			if(stageManagerDefense.procGame.alphaGame.itemCount[(int)PlayerData.BattleItem.hpCapsule] <= 0)
 				return;
-			stageManagerDefense.procGame.alphaGame.itemCount[0]-- ;
+			stageManagerDefense.procGame.alphaGame.itemCount[(int)PlayerData.BattleItem.hpCapsule]-- ;
 		}
 		
 		RefreshMedicItem();
@@ -1335,12 +1335,12 @@ public class UIMultiGameHud : AuiWindow
 	{
 		int[] itemCount = GameData.stageInfo.isMultiAttack ? stageManager.procGame.alphaGame.itemCount : stageManagerDefense.procGame.alphaGame.itemCount;
 		
-		if(itemCount[0] <= 0)
+		if(itemCount[(int)PlayerData.BattleItem.hpCapsule] <= 0)
 		{
 			buttonMedic.gameObject.SetActiveRecursively(false);
 			return;
 		}
-		textMedicQty.text = itemCount[0].ToString();
+		textMedicQty.text = itemCount[(int)PlayerData.BattleItem.hpCapsule].ToString();
 	}
 	
 	public void VisibleItemSlot(bool visible)
@@ -1492,8 +1492,8 @@ public class UIMultiGameHud : AuiWindow
 		soundManager.Play(ExtSoundManager.Effect3D.efs_hero_grenade, pos);
 		
 		// hit at range
-		float attack = ItemList.items[3].value1;
-		float range = ItemList.items[3].value2;
+		float attack = ItemList.items[(int)PlayerData.BattleItem.grenade].value1;
+		float range = ItemList.items[(int)PlayerData.BattleItem.grenade].value2;
 		
 		if(StageMultiGame.attackRateTeam == 0 && StageMultiGame.attackRate > 100)
 			attack *= StageMultiGame.attackRate / 100f;
@@ -1576,8 +1576,8 @@ public class UIMultiGameHud : AuiWindow
 		soundManager.Play(ExtSoundManager.Effect3D.efs_hero_grenade, pos);
 		
 		// hit at range
-		float attack = ItemList.items[4].value1;
-		float range = ItemList.items[4].value2;
+		float attack = ItemList.items[(int)PlayerData.BattleItem.dynamite].value1;
+		float range = ItemList.items[(int)PlayerData.BattleItem.dynamite].value2;
 		
 		if(StageMultiGame.attackRateTeam == 0 && StageMultiGame.attackRate > 100)
 			attack *= StageMultiGame.attackRate / 100f;
