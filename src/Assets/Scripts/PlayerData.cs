@@ -181,8 +181,7 @@ public class PlayerData
     public WeaponInfo EquippedWeapon(int weaponSlot)
     {
         int code = weaponCode[weaponSlot];
-        WeaponInfo wi = WeaponList.GetInfoFromCode(code);
-        return wi;
+        return WeaponList.GetInfoFromCode(code);
     }
     
     public int health { get { return GetHealth(level, armorCode); } }

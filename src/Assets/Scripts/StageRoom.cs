@@ -408,11 +408,9 @@ public class StageRoom : StageManager
 			// 중심으로부터 멀어질 때까지 대기
 			while (true)
 			{
-				Vector3			center			= roomPos;
-
 				if (CheckTimeOut()) yield break;
 
-				if (Vector3.Distance(heroController.thisTran.position, center) < 13.5f) break;
+				if (Vector3.Distance(heroController.thisTran.position, roomPos) < 13.5f) break;
 
 				yield return new WaitForSeconds(0.1f);
 			}

@@ -67,7 +67,7 @@ public class EnemyInfo {
 
 	 public int sumDefense {
 		get {
-			return (int)defense;
+			return defense;
 		}
 	} 
 	public int incXP {

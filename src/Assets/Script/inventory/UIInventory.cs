@@ -503,7 +503,7 @@ public class UIInventory : AuiWindow
 		
 		float ribbonY = isArmor ? 37 : 18;
 		
-		int heroLevel = (int)GameData.playerData.level; 	 
+		int heroLevel = GameData.playerData.level; 	 
 		
 		int tab = (int)currentTab;
 		GameData.playerData.inventoryTab = tab;
@@ -614,7 +614,7 @@ public class UIInventory : AuiWindow
 			}
 				
 			// inactive unused items
-			for(int i = (int)subItemCount ; i < items.Length; ++i)
+			for(int i = subItemCount ; i < items.Length; ++i)
 			{
 				items[i].gameObject.SetActiveRecursively(false); 
 			}

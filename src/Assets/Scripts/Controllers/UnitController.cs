@@ -126,7 +126,7 @@ public abstract class UnitController : MonoBehaviour
             rigidbody.drag = 10;
         }
 
-        headCollider = gameObject.GetComponentInChildren<SphereCollider>() as Collider;
+        headCollider = gameObject.GetComponentInChildren<SphereCollider>();
 
         float xs = collider.bounds.size.x * 0.5f;
         float zs = collider.bounds.size.z * 0.5f;
@@ -460,7 +460,7 @@ public abstract class UnitController : MonoBehaviour
 
         if(unitType == UnitType.enemy)
         {
-			EnemyController enemyCtrl = (EnemyController)(this as EnemyController);
+			EnemyController enemyCtrl = this as EnemyController;
             enemyCtrl.uiEnemyDamage.ShowEnemyGauge(thisTran, boundheight, health * 100 / maxHealth);
         }
         else if(GameData.stageInfo.isMultiplay && team == 1)
@@ -511,7 +511,7 @@ public abstract class UnitController : MonoBehaviour
 
         if (unitType == UnitType.enemy)
         {
-            EnemyController enemyCtrl = (EnemyController)(this as EnemyController);
+            EnemyController enemyCtrl = this as EnemyController;
             enemyCtrl.uiEnemyDamage.ShowEnemyGauge(thisTran, boundheight, health * 100 / maxHealth);
         }
         else if(GameData.stageInfo.isMultiplay && team == 1)

@@ -94,8 +94,7 @@ public class StageStreetPart : MonoBehaviour {
         for (int i = 0; i != count; ++i)
         {
             eventDoor[i] = (GameObject)GameObject.Instantiate(
-    			(GameObject)ResourceManager.Load(eventDoorPath, eventDoorFile + variety, typeof(GameObject)))
-    			as GameObject;
+    			(GameObject)ResourceManager.Load(eventDoorPath, eventDoorFile + variety, typeof(GameObject)));
 
             Vector3 pos = eventPos[i];
             pos.x += groundCenter.x < pos.x ? -5f : 5f;

@@ -594,7 +594,7 @@ public class UIGameHud : AuiWindow {
                         barHealth.SetFrame(0);
                     }
 
-                    int hp = (int)((float)heroController.health * 100 / heroController.maxHealth);
+                    int hp = (int)(heroController.health * 100 / heroController.maxHealth);
                     textHp.text = hp.ToString();
 
                     // 심장소리 재생

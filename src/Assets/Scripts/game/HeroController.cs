@@ -418,7 +418,7 @@ public class HeroController : UnitController
 		
 		// 최초한번만
 		if (mtrStimpack == null) {
-			SkinnedMeshRenderer body = (SkinnedMeshRenderer)(transform.GetComponentInChildren<SkinnedMeshRenderer>());
+			SkinnedMeshRenderer body = transform.GetComponentInChildren<SkinnedMeshRenderer>();
 			mtrDefault = body.material;
 			skinnedObject = body.gameObject;
 			

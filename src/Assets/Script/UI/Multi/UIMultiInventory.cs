@@ -468,7 +468,7 @@ public class UIMultiInventory :AuiWindow
 		itemHeight = isArmor ? 110 : 64;
 		float checkY = isArmor ? 37 : 18;		
 		
-		int userLevel = (int)myInfo.userLevel;
+		int userLevel = myInfo.userLevel;
 		int tabIdx = (int)currentTab;
 		int setCount = 0;
 		

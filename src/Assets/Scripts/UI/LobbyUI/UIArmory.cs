@@ -126,7 +126,6 @@ public class UIArmory : AuiWindow {
 		if(constInfo.isWorking) 											return;
 	
 		int soldierIdx = button.buttonTag;
-		int soldierIdx2 = soldierIdx;
 		if(isUpgrading[soldierIdx])											return;
 		
 		if(GameData.playerData.soldierLevel[soldierIdx] >= SoldierLevel.maxLevel) {
@@ -143,26 +142,26 @@ public class UIArmory : AuiWindow {
 		
 		ShowListMode(false);
 		
-		labelUpgradeDesc.text = StringContent.msgMapQuestUpgrade.Replace(StringContent.strValue, StringContent.wordSoldierName[soldierIdx2]);
+		labelUpgradeDesc.text = StringContent.msgMapQuestUpgrade.Replace(StringContent.strValue, StringContent.wordSoldierName[soldierIdx]);
 		SoldierLevel.SoldierDesc soldierDesc = SoldierLevel.levelData[soldierIdx, GameData.playerData.soldierLevel[soldierIdx] + 1];
 		
 		// -- unit
 		UIUnitDesc unit = panelUpgradeUnit;
 		
-		unit.textName.text = StringContent.wordSoldierName[soldierIdx2];
-		unit.icon.SetFrame(soldierIdx2);
+		unit.textName.text = StringContent.wordSoldierName[soldierIdx];
+		unit.icon.SetFrame(soldierIdx);
 		
-		int curLevel = GameData.playerData.soldierLevel[soldierIdx2];
+		int curLevel = GameData.playerData.soldierLevel[soldierIdx];
 		int upLevel = curLevel + 1;
 		
-		int attack = SoldierLevel.levelData[soldierIdx2, upLevel].attack;
-		int life = SoldierLevel.levelData[soldierIdx2, upLevel].health;
-		int defense = SoldierLevel.levelData[soldierIdx2, upLevel].defense;
+		int attack = SoldierLevel.levelData[soldierIdx, upLevel].attack;
+		int life = SoldierLevel.levelData[soldierIdx, upLevel].health;
+		int defense = SoldierLevel.levelData[soldierIdx, upLevel].defense;
 		
-		int requiredMineral = SoldierLevel.levelData[soldierIdx2, upLevel].upgradeMineral;
-		int requiredGas = SoldierLevel.levelData[soldierIdx2, upLevel].upgradeGas;
-		int requiredGold = SoldierLevel.levelData[soldierIdx2, upLevel].upgradeGold;
-		int requiredTime = SoldierLevel.levelData[soldierIdx2, upLevel].upgradeHour;
+		int requiredMineral = SoldierLevel.levelData[soldierIdx, upLevel].upgradeMineral;
+		int requiredGas = SoldierLevel.levelData[soldierIdx, upLevel].upgradeGas;
+		int requiredGold = SoldierLevel.levelData[soldierIdx, upLevel].upgradeGold;
+		int requiredTime = SoldierLevel.levelData[soldierIdx, upLevel].upgradeHour;
 		
 		unit.textLevel.text = upLevel.ToString();
 		unit.textLife.text = life.ToString();
@@ -179,7 +178,7 @@ public class UIArmory : AuiWindow {
 		textPeriod.text = StringContent.GetDateString(requiredTime);
 
 		buttonSubmit.onButtonClick = OnSubmitClick;
-		buttonSubmit.buttonTag = soldierIdx2;
+		buttonSubmit.buttonTag = soldierIdx;
 		buttonCancel.onButtonClick = OnCancelClick;
 	}
 	

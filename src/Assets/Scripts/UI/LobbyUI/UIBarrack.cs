@@ -124,7 +124,6 @@ public class UIBarrack : AuiWindow {
 		if(constInfo.isWorking) 											return;
 		
 		int soldierIdx = button.buttonTag;
-		int soldierIdx2 = soldierIdx;
 		if(!isRecruitUnlock(soldierIdx))									return;
 		
 		if(sector.zombieGauge >= SectorInfo.maxZombieGauge) {
@@ -136,27 +135,27 @@ public class UIBarrack : AuiWindow {
 		
 		ShowListMode(false);
 		
-		labelRecruitDesc.text = StringContent.msgMapQuestRecruit.Replace(StringContent.strValue, StringContent.wordSoldierName[soldierIdx2]);
+		labelRecruitDesc.text = StringContent.msgMapQuestRecruit.Replace(StringContent.strValue, StringContent.wordSoldierName[soldierIdx]);
 		
 		SoldierLevel.SoldierDesc soldierDesc = SoldierLevel.levelData[soldierIdx, GameData.playerData.soldierLevel[soldierIdx]];
 		
 		// -- unit
 		UIUnitDesc unit = panelRecruitUnit;
 		
-		unit.textName.text = StringContent.wordSoldierName[soldierIdx2];
-		unit.icon.SetFrame(soldierIdx2);
+		unit.textName.text = StringContent.wordSoldierName[soldierIdx];
+		unit.icon.SetFrame(soldierIdx);
 		
-		int curLevel = GameData.playerData.soldierLevel[soldierIdx2];
+		int curLevel = GameData.playerData.soldierLevel[soldierIdx];
 		
-		int attack = SoldierLevel.levelData[soldierIdx2, curLevel].attack;
-		int life = SoldierLevel.levelData[soldierIdx2, curLevel].health;
-		int defense = SoldierLevel.levelData[soldierIdx2, curLevel].defense;
-		int curCount = GameData.playerData.soldierCount[soldierIdx2];
-		int requiredFood = SoldierLevel.levelData[soldierIdx2, curLevel].recruitFood;
-		int requiredMineral = SoldierLevel.levelData[soldierIdx2, curLevel].recruitMineral;
-		int requiredGas = SoldierLevel.levelData[soldierIdx2, curLevel].recruitGas;
-		int requiredGold = SoldierLevel.levelData[soldierIdx2, curLevel].recruitGold;
-		int requiredTime = SoldierLevel.levelData[soldierIdx2, curLevel].recruitTime;
+		int attack = SoldierLevel.levelData[soldierIdx, curLevel].attack;
+		int life = SoldierLevel.levelData[soldierIdx, curLevel].health;
+		int defense = SoldierLevel.levelData[soldierIdx, curLevel].defense;
+		int curCount = GameData.playerData.soldierCount[soldierIdx];
+		int requiredFood = SoldierLevel.levelData[soldierIdx, curLevel].recruitFood;
+		int requiredMineral = SoldierLevel.levelData[soldierIdx, curLevel].recruitMineral;
+		int requiredGas = SoldierLevel.levelData[soldierIdx, curLevel].recruitGas;
+		int requiredGold = SoldierLevel.levelData[soldierIdx, curLevel].recruitGold;
+		int requiredTime = SoldierLevel.levelData[soldierIdx, curLevel].recruitTime;
 		
 		unit.textLevel.text = curLevel.ToString();
 		unit.textLife.text = life.ToString();
@@ -180,7 +179,7 @@ public class UIBarrack : AuiWindow {
 		textPeriod.text = StringContent.GetDateString(requiredTime);
 
 		buttonSubmit.onButtonClick = OnSubmitClick;
-		buttonSubmit.buttonTag = soldierIdx2;
+		buttonSubmit.buttonTag = soldierIdx;
 		buttonCancel.onButtonClick = OnCancelClick;
 	}
 	

@@ -278,7 +278,7 @@ public class UISettings : AuiWindow
         {
           if ( tr.audio.clip.name.StartsWith( "bgm", System.StringComparison.Ordinal ) || tr.audio.clip.name.StartsWith( "efs_bgm", System.StringComparison.Ordinal ) )
           {
-            tr.audio.volume = (float)( UserSetting.volumeBgm ) / 100.0f;
+            tr.audio.volume = UserSetting.volumeBgm / 100.0f;
           }
         }
       }
@@ -296,7 +296,7 @@ public class UISettings : AuiWindow
         {
           if ( !tr.audio.clip.name.StartsWith( "bgm", System.StringComparison.Ordinal ) && !tr.audio.clip.name.StartsWith( "efs_bgm", System.StringComparison.Ordinal ) )
           {
-            tr.audio.volume = (float)( UserSetting.volumeEffect ) / 100.0f;
+            tr.audio.volume = UserSetting.volumeEffect / 100.0f;
           }
         }
       }
