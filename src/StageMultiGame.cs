@@ -800,7 +800,7 @@ public class StageMultiGame : StageManager {
 		if(curXp > 0) {
 			procGame.uiMultiShootHud.ShowXP(curXp);
 		}
-		if(procGame.alphaGame.myInfo.userLevel < 199) {
+		if(procGame.alphaGame.myInfo.userLevel < HeroLevel.maxLevel) {
 			int nextXP = HeroLevel.GetNextXP(procGame.alphaGame.myInfo.userLevel);
 			if(procGame.alphaGame.userXp >= nextXP) {
 				procGame.alphaGame.userXp -= nextXP;

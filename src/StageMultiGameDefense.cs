@@ -1015,7 +1015,7 @@ public class StageMultiGameDefense : StageManager
 			procGame.uiMultiShootHud.ShowXP(curXp);
 		}
 
-		if (procGame.alphaGame.myInfo.userLevel < 199)
+		if (procGame.alphaGame.myInfo.userLevel < HeroLevel.maxLevel)
 		{
 			int upXp = HeroLevel.GetNextXP(procGame.alphaGame.myInfo.userLevel);
 			if (procGame.alphaGame.userXp >= upXp)

@@ -82,7 +82,7 @@ public class UIMultiRoomList : AuiWindow
 		textLose.text = procLobby.alphaGame.myInfo.loseCount.ToString();
 
 		barXP.isCrop = true;
-		if ( procLobby.alphaGame.myInfo.userLevel >= 199 )
+		if ( procLobby.alphaGame.myInfo.userLevel >= HeroLevel.maxLevel )
 		{
 			barXP.crop.width = 0f;
 		}
@@ -321,8 +321,8 @@ public class UIMultiRoomList : AuiWindow
 		
 		fromLevel = procLobby.alphaGame.myInfo.userLevel;
 		toLevel = procLobby.alphaGame.myInfo.userLevel + 3;
-		if ( toLevel > 199 )
-			toLevel = 199;
+		if ( toLevel > HeroLevel.maxLevel )
+			toLevel = HeroLevel.maxLevel;
 
 		if ( fromLevel < 5 )	// 수병레벨은 5부터인데 현재 데이터가 없다.
 		{
@@ -343,8 +343,8 @@ public class UIMultiRoomList : AuiWindow
 		player.userName = "Computer" + Random.Range(100,999);
 		player.countryCode = countryCodes[Random.Range(0,countryCodes.Length)];
 		player.userLevel = Random.Range(fromLevel,toLevel+1);
-		if ( player.userLevel > 199 )
-			player.userLevel = 199;
+		if ( player.userLevel > HeroLevel.maxLevel )
+			player.userLevel = HeroLevel.maxLevel;
 		player.armorCode = procLobby.alphaGame.myInfo.armorCode + Random.Range(-2,3);
 		if ( player.armorCode < ArmorList.armors[0].code )
 			player.armorCode = ArmorList.armors[0].code;

@@ -114,7 +114,7 @@ public class UIMultiGameResult : AuiWindow{
 					else{
 						procGame.alphaGame.myInfo.loseCount ++;
 					}
-					if( procGame.alphaGame.myInfo.userLevel < 199 ){
+					if( procGame.alphaGame.myInfo.userLevel < HeroLevel.maxLevel ){
 						int nextXP = HeroLevel.GetNextXP( procGame.alphaGame.myInfo.userLevel );
 						if( nextXP <= procGame.alphaGame.userXp ){
 							procGame.alphaGame.myInfo.userLevel ++;
