@@ -154,7 +154,7 @@ public abstract class StageManager : MonoBehaviour
 
     protected void GenerateMultiSoldier(int[] level, int[] count, int team)
     {
-        for (int i = 0; i < 4; ++i)
+        for (int i = 0; i < SoldierLevel.maxKind; ++i)
         {
             SoldierLevel.SoldierDesc soldierDesc = SoldierLevel.levelData[i, level[i]];
 
@@ -188,13 +188,13 @@ public abstract class StageManager : MonoBehaviour
     {
         int totalCount = 0;
 
-        for (int i = 0; i < 4; ++i)
+        for (int i = 0; i < SoldierLevel.maxKind; ++i)
             totalCount += count[i];
 
-        soldiersPerKind = new UnitController[4][];
+        soldiersPerKind = new UnitController[SoldierLevel.maxKind][];
         soldiers = new List<UnitController>();
 
-        for (int i = 0; i < 4; ++i)
+        for (int i = 0; i < SoldierLevel.maxKind; ++i)
         {
             SoldierLevel.SoldierDesc soldierDesc = SoldierLevel.levelData[i, GameData.playerData.soldierLevel[i]];
 
@@ -232,7 +232,7 @@ public abstract class StageManager : MonoBehaviour
 
         int depCount = 0;   // 병사 수 부족분
 
-        for (int i = 0; i < 4; ++i)
+        for (int i = 0; i < SoldierLevel.maxKind; ++i)
         {
             if (count[i] < generatePerKind[i])
             {
@@ -246,7 +246,7 @@ public abstract class StageManager : MonoBehaviour
             while (depCount > 0)
             {
                 bool isAdd = false;
-                for (int i = 0; i < 4; i++)
+                for (int i = 0; i < SoldierLevel.maxKind; i++)
                 {
                     if (count[i] > generatePerKind[i])
                     {

@@ -53,13 +53,13 @@ public class UIMultiHeroInfo : AuiWindow{
 	}
 	
 	public void RefreshSoldier (){
-		for( int i = 0 ; i < 4 ; ++i ){
+		for( int i = 0 ; i < SoldierLevel.maxKind ; ++i ){
 			int soldierLevel = procLobby.alphaGame.myInfo.soldierLevel[i];
 			soldiers[i].SetDetail( i, StringContent.wordSoldierName[i], soldierLevel, 
 				SoldierLevel.levelData[i,soldierLevel].health,
 				SoldierLevel.levelData[i,soldierLevel].attack,
 				SoldierLevel.levelData[i,soldierLevel].defense,
-				soldierLevel < 199 ? MultiSoldierUpgrade.upgradeStar[i,soldierLevel+1] : 0 );
+				soldierLevel < SoldierLevel.maxLevel ? MultiSoldierUpgrade.upgradeStar[i,soldierLevel+1] : 0 );
 		}
 	}
 	
