@@ -510,7 +510,7 @@ public class StageDefense : StageManager
             {
                 if (!activeSoldier[i].isActive && activeSoldier[i].isDie)
                 {
-                    int idx = activeSoldier[i].unitCode - 1301;
+                    int idx = activeSoldier[i].unitCode - UnitManager.soldierBase;
                     dieSoldier[idx]++;
 
                     GameData.stageInfo.dieSoldier[idx] = dieSoldier[idx];
@@ -605,7 +605,7 @@ public class StageDefense : StageManager
                 if (soldiers[i].isActive && !soldiers[i].isDie)
                 {
                     rest++;
-                    int idx = soldiers[i].unitCode - 1301;
+                    int idx = soldiers[i].unitCode - UnitManager.soldierBase;
                     rests[idx]++;
                 }
             }

@@ -158,7 +158,7 @@ public abstract class StageManager : MonoBehaviour
         {
             SoldierLevel.SoldierDesc soldierDesc = SoldierLevel.levelData[i, level[i]];
 
-            int soldierKindCode = 1301 + i;
+            int soldierKindCode = UnitManager.soldierBase + i;
             soldiersPerKind[i] = new UnitController[count[i]];
 
             for (int j = 0; j < count[i]; j++)
@@ -198,7 +198,7 @@ public abstract class StageManager : MonoBehaviour
         {
             SoldierLevel.SoldierDesc soldierDesc = SoldierLevel.levelData[i, GameData.playerData.soldierLevel[i]];
 
-            int soldierKindCode = 1301 + i;
+            int soldierKindCode = UnitManager.soldierBase + i;
             soldiersPerKind[i] = new UnitController[count[i]];
 
             for (int j = 0; j < count[i]; j++)

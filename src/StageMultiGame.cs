@@ -197,7 +197,7 @@ public class StageMultiGame : StageManager {
 			int teamColor = (i==0? procGame.alphaGame.myInfo.team : GameData.stageInfo.multiTargetTeam);
 			mtrSoldiersColor[i] = new Material[4];
 			for(int j=0;j<4;j++) {
-				int soldierCode = 1301 + j;
+				int soldierCode = UnitManager.soldierBase + j;
 
 				mtrSoldiersColor[i][j] = (UserSetting.quality==UserSetting.GraphicsQuality.high?
 					ResourceManager.Load("Character/Npc/Materials",
@@ -226,11 +226,11 @@ public class StageMultiGame : StageManager {
 			((SoldierController)ctrl).regenCount = 0;
 
 			if(ctrl.team==teamAlly) {
-				ReplaceMaterial(ctrl.transform, "mtr_soldier", mtrSoldiersColor[0][ctrl.unitCode-1301]);
+				ReplaceMaterial(ctrl.transform, "mtr_soldier", mtrSoldiersColor[0][ctrl.unitCode-UnitManager.soldierBase]);
 				ReplaceMaterial(ctrl.transform, "mtr_weapon_soldier", mtrWeapons[0]);
 			} else {
 				ExtUtil.SetLayerChildAll(ctrl.transform, 24);
-				ReplaceMaterial(ctrl.transform, "mtr_soldier", mtrSoldiersColor[1][ctrl.unitCode-1301]);
+				ReplaceMaterial(ctrl.transform, "mtr_soldier", mtrSoldiersColor[1][ctrl.unitCode-UnitManager.soldierBase]);
 				ReplaceMaterial(ctrl.transform, "mtr_weapon_soldier", mtrWeapons[1]);
 			}
 			index++;
@@ -461,7 +461,7 @@ public class StageMultiGame : StageManager {
 		if(regenCount > MultiHeroRegen.steps.Count-1) {
 			regenCount = MultiHeroRegen.steps.Count-1;
 		}
-		float delay = MultiHeroRegen.steps[regenCount].soldier[ctrl.unitCode-1301];
+		float delay = MultiHeroRegen.steps[regenCount].soldier[ctrl.unitCode-UnitManager.soldierBase];
 		if(ctrl.team==teamEnemy) {
 			delay *= 0.5f;
 		}
@@ -517,7 +517,7 @@ public class StageMultiGame : StageManager {
 					addXp = 70 + targetCtrl.multiUserLevel / 2;
 					break;
 				case UnitController.UnitType.soldier:
-					int soldierIndex = targetCtrl.unitCode - 1301;
+					int soldierIndex = targetCtrl.unitCode - UnitManager.soldierBase;
 					addXp = 15 + GameData.stageInfo.enemySoldierLevel[soldierIndex] / 5;
 					break;
 				case UnitController.UnitType.enemy:

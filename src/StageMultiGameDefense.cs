@@ -135,7 +135,7 @@ public class StageMultiGameDefense : StageManager
 			soldierMtr[i] = new Material[4];
 			for (int j = 0; j < 4; j++)
 			{
-				int code = 1301 + j;
+				int code = UnitManager.soldierBase + j;
 				if (UserSetting.quality == UserSetting.GraphicsQuality.high)
 				{
 					soldierMtr[i][j] = ResourceManager.Load("Character/Npc/Materials", "mtr_soldier" + code + "_multi" + team, typeof(Material)) as Material;
@@ -192,13 +192,13 @@ public class StageMultiGameDefense : StageManager
 			
 			if (ctrl.team == teamAlly)
 			{
-				ReplaceMaterial(ctrl.transform, "mtr_soldier", soldierMtr[teamAlly][ctrl.unitCode - 1301]);
+				ReplaceMaterial(ctrl.transform, "mtr_soldier", soldierMtr[teamAlly][ctrl.unitCode - UnitManager.soldierBase]);
 				ReplaceMaterial(ctrl.transform, "mtr_weapon_soldier", weaponMtr[teamAlly]);
 			}
 			else
 			{
 				ExtUtil.SetLayerChildAll(ctrl.transform, (int)GameLayer.CrashOnly);
-				ReplaceMaterial(ctrl.transform, "mtr_soldier", soldierMtr[teamEnemy][ctrl.unitCode - 1301]);
+				ReplaceMaterial(ctrl.transform, "mtr_soldier", soldierMtr[teamEnemy][ctrl.unitCode - UnitManager.soldierBase]);
 				ReplaceMaterial(ctrl.transform, "mtr_weapon_soldier", weaponMtr[teamEnemy]);
 			}
 			
@@ -542,7 +542,7 @@ public class StageMultiGameDefense : StageManager
 			{
 				if (!array[i].isActive && array[i].isDie)
 				{
-					int code = array[i].unitCode - 1301;
+					int code = array[i].unitCode - UnitManager.soldierBase;
 					dieSoldier[code]++;
 					GameData.stageInfo.dieSoldier[code] = dieSoldier[code];
 				
@@ -623,7 +623,7 @@ public class StageMultiGameDefense : StageManager
 				if (soldiers[i].isActive && !soldiers[i].isDie)
 				{
 					rest++;
-					int code = soldiers[i].unitCode - 1301;
+					int code = soldiers[i].unitCode - UnitManager.soldierBase;
 					rests[code]++;
 				}
 			}
@@ -964,7 +964,7 @@ public class StageMultiGameDefense : StageManager
 				killXp = 70 + targetCtrl.multiUserLevel / 2; 
 				break;
 			case UnitController.UnitType.soldier:
-				int soldierCode = targetCtrl.unitCode - 1301;
+				int soldierCode = targetCtrl.unitCode - UnitManager.soldierBase;
 				killXp = 15 + GameData.stageInfo.enemySoldierLevel[soldierCode] / 5;
 				break;
 			case UnitController.UnitType.enemy:

@@ -333,7 +333,7 @@ public class StageOccupy : StageManager {
 			UnitController[] array = this.soldiers.ToArray();
 			for (int i = 0; i < array.Length; i++) {
 				if (!array[i].isActive && array[i].isDie) {
-					int kind = array[i].unitCode - 1301;
+					int kind = array[i].unitCode - UnitManager.soldierBase;
 					this.dieSoldier[kind]++;
 					GameData.stageInfo.dieSoldier[kind] = this.dieSoldier[kind];
 					this.uiGameHud.RefreshMissionTargetCount(this.totalSoldierCount() - this.totalDieSoldier(), this.totalBattleEnemies - GameData.stageInfo.deadEnemy);
@@ -396,7 +396,7 @@ public class StageOccupy : StageManager {
 				if (this.soldiers[i].isActive && !this.soldiers[i].isDie)
 				{
 					rest++;
-					int kind = this.soldiers[i].unitCode - 1301;
+					int kind = this.soldiers[i].unitCode - UnitManager.soldierBase;
 					rests[kind]++;
 				}
 			}
