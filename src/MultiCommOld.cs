@@ -217,7 +217,7 @@ public partial class MultiCommOld : MonoBehaviour
 			unit.team = team;
 			if(team == 1)
 			{
-				ExtUtil.SetLayerChildAll(unit.thisTran, 24);
+				ExtUtil.SetLayerChildAll(unit.thisTran, UnitController.layerMultiEnemy);
 			}			
 			if(team == 0)
 			{

@@ -185,7 +185,7 @@ public class StageMultiGame : StageManager {
 			ctrl.isDie = true;
 			ctrl.thisTran.position = new Vector3(400f, 50f, 0f);
 			ctrl.thisTran.rotation = Quaternion.LookRotation(allyStartPos - enemyStartPos);
-			ExtUtil.SetLayerChildAll(ctrl.thisTran, 24);
+			ExtUtil.SetLayerChildAll(ctrl.thisTran, UnitController.layerMultiEnemy);
 			multiPlayerInfo.controller = (HeroController)ctrl;
 			
 			effectManager.Play(EffectManager.EffectType.enemyMark, ctrl.thisTran);
@@ -229,7 +229,7 @@ public class StageMultiGame : StageManager {
 				ReplaceMaterial(ctrl.transform, "mtr_soldier", mtrSoldiersColor[0][ctrl.unitCode-UnitManager.soldierBase]);
 				ReplaceMaterial(ctrl.transform, "mtr_weapon_soldier", mtrWeapons[0]);
 			} else {
-				ExtUtil.SetLayerChildAll(ctrl.transform, 24);
+				ExtUtil.SetLayerChildAll(ctrl.transform, UnitController.layerMultiEnemy);
 				ReplaceMaterial(ctrl.transform, "mtr_soldier", mtrSoldiersColor[1][ctrl.unitCode-UnitManager.soldierBase]);
 				ReplaceMaterial(ctrl.transform, "mtr_weapon_soldier", mtrWeapons[1]);
 			}
@@ -284,7 +284,7 @@ public class StageMultiGame : StageManager {
 				rot.y = 180.0f * i;
 				ctrl.transform.rotation = Quaternion.Euler(rot);
 				ctrl.team = i;
-				ExtUtil.SetLayerChildAll(ctrl.transform, i==teamAlly? 22 : 24);
+				ExtUtil.SetLayerChildAll(ctrl.transform, i==teamAlly? UnitController.layerSoldier : UnitController.layerMultiEnemy);
 				EnemyInfo turretInfo = EnemyList.GetInfoFromCode(i==teamAlly? 1201 : 1202);
 				ctrl.health = turretInfo.sumHpForMulti(userLevel) *
 					(MultiBattle.turretHealth[j] / 100.0f);

@@ -479,7 +479,7 @@ public class StageOccupy : StageManager {
 				}
 				if (this.unitManager.ctrlDeactivated[(int)UnitController.UnitType.enemy].Count > 0) {
 					foreach (UnityEngine.Vector3 pos in this.deactivePos) {
-						int overlapCount = UnityEngine.Physics.OverlapSphere(pos, 25f, 30408704).Length;
+						int overlapCount = UnityEngine.Physics.OverlapSphere(pos, 25f, UnitController.layerMaskAlly).Length;
 						if (overlapCount > 0) regenList.Insert(UnityEngine.Random.Range(0, regenList.Count), pos);
 					}
 					foreach (UnityEngine.Vector3 vector2 in regenList) {

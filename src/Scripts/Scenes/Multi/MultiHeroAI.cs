@@ -140,7 +140,7 @@ public class MultiHeroAI : MonoBehaviour
 						toPos.y = 1.5f;
 						dir = (toPos - fromPos).normalized;
 						
-						if(!Physics.Linecast(fromPos, toPos, 1 << 0))
+						if(!Physics.Linecast(fromPos, toPos, UnitController.layerMaskDefault))
 						{
 							break;
 						}
@@ -232,7 +232,7 @@ public class MultiHeroAI : MonoBehaviour
 						toPos.y = 1.5f;
 						Vector3 dir = (toPos - fromPos).normalized;
 						
-						if(Physics.Linecast(fromPos, toPos, 1 << 0))
+						if(Physics.Linecast(fromPos, toPos, UnitController.layerMaskDefault))
 						{
 							continue;
 						}
@@ -365,11 +365,11 @@ public class MultiHeroAI : MonoBehaviour
 		
 		if(unitCtrl.team == 0)
 		{
-			enemiesInView = Physics.OverlapSphere(unitTrans.position, 20f, 1 << 21 | 1 << 24);
+			enemiesInView = Physics.OverlapSphere(unitTrans.position, 20f, UnitController.layerMaskMultiAllyTarget);
 		}
 		else
 		{
-			enemiesInView = Physics.OverlapSphere(unitTrans.position, 20f, 1 << 20 | 1 << 21 | 1 << 22);
+			enemiesInView = Physics.OverlapSphere(unitTrans.position, 20f, UnitController.layerMaskMultiEnemyTarget);
 		}
 		if(enemiesInView == null)
 		{

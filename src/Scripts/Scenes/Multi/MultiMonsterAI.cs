@@ -167,7 +167,7 @@ public class MultiMonsterAI : MonoBehaviour
 	
 	UnitController FindTargetForMonster(Vector3 pos)
 	{	
-		Collider[] enemiesInView = Physics.OverlapSphere(pos, 30f, 1 << 20 | 1 << 22 | 1 << 23 | 1 << 24);
+		Collider[] enemiesInView = Physics.OverlapSphere(pos, 30f, UnitController.layerMaskAlly);
 		
 		float minRange = float.MaxValue;
 		UnitController targetCtrl = null;
