@@ -67,7 +67,7 @@ public class WeaponList
 		
 		
 		List<WeaponInfo> weaponList = new List<WeaponInfo>();
-		List<WeaponInfo>[] weaponDivList = new List<WeaponInfo>[5];//5 weapone types
+		List<WeaponInfo>[] weaponDivList = new List<WeaponInfo>[(int)WeaponType.max];//5 weapone types
 		List<WeaponInfo> shopList = new List<WeaponInfo>();
 		string t;
 		string[] words;

@@ -334,8 +334,8 @@ public class UIShop : AuiWindow {
 			}
 		}
 		else if ( isWeapon ) {
-			weaponList = new List<WeaponInfo>[5];
-			for ( int j = 0; j < 5; j++ ) {
+			weaponList = new List<WeaponInfo>[(int)WeaponList.WeaponType.max];
+			for ( int j = 0; j < (int)WeaponList.WeaponType.max; j++ ) {
 				weaponList[j] = new List<WeaponInfo>();
 				
 				List<WeaponInfo> upgradedList = new List<WeaponInfo>();

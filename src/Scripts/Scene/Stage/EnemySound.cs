@@ -10,9 +10,9 @@ public class EnemySound {
 
 	public class AudioData {
 		public AudioSource audioSource;
-		public AudioClip[] attack = new AudioClip[4];
+		public AudioClip[] attack = new AudioClip[maxAttackSound];
 		public AudioClip death, damage, move;
-		public AudioClip[] idleEvent = new AudioClip[2];
+		public AudioClip[] idleEvent = new AudioClip[maxIdleEventSound];
 
 		void Play (AudioClip clip, bool loop) {
 			if (UserSetting.volumeEffect <= 0) return;
@@ -28,7 +28,7 @@ public class EnemySound {
 		}
 
 		public void PlayAttack (int index) {
-			if (index < 0 || index >= 4) return;
+			if (index < 0 || index >= maxAttackSound) return;
 			Play(attack[index], false);
 		}
 
@@ -45,14 +45,14 @@ public class EnemySound {
 		}
 
 		public void PlayIdleEvent (int index) {
-			if (index < 0 || index >= 2) return;
+			if (index < 0 || index >= maxIdleEventSound) return;
 			Play (idleEvent[index], false);
 		}
 	}
 
 	class AudioFile {
 		public int unitCode;
-		public string[] filename = new string[9];
+		public string[] filename = new string[maxSound];
 	}
 
 	//list for load

@@ -11,9 +11,9 @@ public class HeroAnimator : UnitAnimator
 
     public void ResetAnimation(string weaponId)
     {
-        animationClips = new List<AnimationClip>[29];
+        animationClips = new List<AnimationClip>[(int)AnimationType.max];
 
-        for (int a=0; a<29; a++)
+        for (int a=0; a<(int)AnimationType.max; a++)
         {
             animationClips[a] = new List<AnimationClip>();
             AnimationType animType = (AnimationType)a;
