@@ -713,7 +713,7 @@ public abstract class StageManager : MonoBehaviour
         if (level == 0)
             level = 1;
 
-        int index = level * 4 / 50;
+        int index = level * 4 / SpecialWeapon.maxLevel;
 
         if (index < 0)
             index = 0;
@@ -728,7 +728,7 @@ public abstract class StageManager : MonoBehaviour
     {
         int level = GameData.playerData.specialWeaponLevel[1] - 1;
 
-        int index = level * 4 / 50;
+        int index = level * 4 / SpecialWeapon.maxLevel;
 
         if (index < 0)
             index = 0;
@@ -746,7 +746,7 @@ public abstract class StageManager : MonoBehaviour
         if (level == 0)
             level = 1;
 
-        int index = level * 4 / 50;
+        int index = level * 4 / SpecialWeapon.maxLevel;
 
         if (index < 0)
             index = 0;

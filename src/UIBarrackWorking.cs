@@ -100,7 +100,7 @@ public class UIBarrackWorking : AuiWindow {
 		if(constInfo.status != SectorInfo.ConstructionStatus.activate) return;
 		if(constInfo.buildingInfo.type != SectorInfo.BuildingType.barrack) return;
 		if(!constInfo.isWorking) return;
-		if(constInfo.workType != 0) return;
+		if(constInfo.workType != SectorInfo.ConstructionInfo.workRecruit) return;
 
 		if(soldierDesc.recruitInstantCash > GameData.playerData.cash){
 			procLobby.ShowChargeCash();

@@ -33,7 +33,7 @@ public class UIDefenseTutorial : AuiWindow {
 		
 		Time.timeScale = 1;
 		
-		if(curStep >= 0){
+		if(curStep >= maxStep){
 			HideWindow();
 			return;
 		}

@@ -85,12 +85,12 @@ public partial class UIMultiDefenseGame : AuiWindow
 		buttonAddBuddy.onButtonClick = OnAddBuddyClick;
 
 		// 아군 셀 보충.
-		if (uiPlayerAlly.Length < 3)
+		if (uiPlayerAlly.Length < maxRow)
 		{
 			UIMultiCreateGamePlayer first = uiPlayerAlly[0];
 			Vector3 pos = first.transform.localPosition;
-			uiPlayerAlly = new UIMultiCreateGamePlayer [ 3 ];
-			for ( int i=0;i<3; i++ )
+			uiPlayerAlly = new UIMultiCreateGamePlayer [ maxRow ];
+			for ( int i=0;i<maxRow; i++ )
 			{
 				uiPlayerAlly [ i ] = (i == 0) ? first : Instantiate ( first ) as UIMultiCreateGamePlayer;
 				if ( i > 0 ) uiPlayerAlly [ i ].transform.parent = first.transform.parent;
@@ -103,8 +103,8 @@ public partial class UIMultiDefenseGame : AuiWindow
 		{
 			UIMultiCreateGamePlayer first = uiPlayerEnemy[0];
 			Vector3 pos = first.transform.localPosition;
-			uiPlayerEnemy = new UIMultiCreateGamePlayer [ 3 ];
-			for ( int i=0; i<3; i++ )
+			uiPlayerEnemy = new UIMultiCreateGamePlayer [ maxRow ];
+			for ( int i=0; i<maxRow; i++ )
 			{
 				uiPlayerEnemy [ i ] = (i == 0) ? first : Instantiate ( first ) as UIMultiCreateGamePlayer;
 				if ( i > 0 ) uiPlayerEnemy [ i ].transform.parent = first.transform.parent;

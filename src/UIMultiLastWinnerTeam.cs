@@ -66,7 +66,7 @@ public class UIMultiLastWinnerTeam : AuiWindow
 		labelChampBenefitXp.text = MultiStrContent.msgChampBenefitXp.Replace(StringContent.strValue, 130.ToString());
 		labelChampWinner.text = MultiStrContent.msgChampWinner;
 		labelChampPersonalRank.text = MultiStrContent.msgChampPersonalRank;
-		labelChampRewardStar.text = MultiStrContent.msgChampRewardStar.Replace(StringContent.strValue, 15000.ToString());
+		labelChampRewardStar.text = MultiStrContent.msgChampRewardStar.Replace(StringContent.strValue, UIMultiWinnerReward.rewardStar.ToString());
 		labelChampHidden.text = MultiStrContent.msgChampHidden;
 
 		iconTeam.SetFrame(procLobby.alphaGame.winnerTeam);

@@ -103,7 +103,7 @@ public class UIMultiMap : AuiWindow {
 		}
 
 		int totalWin = 0;
-		for(int i=0; i<3; i++) {
+		for(int i=0; i<maxTeam; i++) {
 			totalWin += procLobby.alphaGame.teamWin[i];
 		}
 		if(totalWin == 0) {
@@ -112,7 +112,7 @@ public class UIMultiMap : AuiWindow {
 
 		float maxRate = 1;
 		float[] teamRate = new float[maxTeam];
-		for(int i=0; i<3; i++) {
+		for(int i=0; i<maxTeam; i++) {
 			teamRate[i] = (float)procLobby.alphaGame.teamWin[i] / totalWin * 100.0f;
 			if(teamRate[i] > maxRate) {
 				maxRate = teamRate[i];
@@ -173,7 +173,7 @@ public class UIMultiMap : AuiWindow {
 
 		buttonStart[0].buttonTag = myTeam;
 		n = 0;
-		for(int i=0; i<3; i++) {
+		for(int i=0; i<maxTeam; i++) {
 			buttonStart[i].gameObject.SetActiveRecursively(true);
 			buttonTeam[i].enabled = true;
 			if(i == myTeam) {

@@ -174,12 +174,12 @@ public class WorldMapBuilding : MonoBehaviour
 		{
 			frame += Time.deltaTime * 0.2f;
 			
-			if(frame > 0.12f)
+			if(frame > max)
 			{
 				while(true)
 				{
 					frame -= Time.deltaTime * 0.2f;
-					if(frame < 0.05f)
+					if(frame < min)
 					{
 						break;
 					}
