@@ -642,7 +642,7 @@ public partial class MultiCommOld : MonoBehaviour
 			HeroController hc = nv.GetComponent<HeroController>();
 			if(hc != null)
 			{
-				hc.SetStimpack(((float)ItemList.items[1].value1/100f)+1f, ((float)ItemList.items[1].value1/100f)+1f, ItemList.items[1].value2);
+				hc.SetStimpack((ItemList.items[1].value1/100f)+1f, (ItemList.items[1].value1/100f)+1f, ItemList.items[1].value2);
 				stage.soundManager.Play(ExtSoundManager.Effect3D.efs_hero_stimpack, hc.thisTran.position);
 			}
 		}

@@ -341,8 +341,8 @@ public class StageDefense : StageManager
         uiGameHud.ShowMissionTargetCount();
         uiGameHud.RefreshMissionTargetCount(totalSoldierCount(), totalEnemyCount);
 
-        ((Component)introCamera).gameObject.active = false;
-        ((Component)defenseCamera).gameObject.active = true;
+        introCamera.gameObject.active = false;
+        defenseCamera.gameObject.active = true;
 
 
         uiGameHud.SetSkyMode(defenseWeapon, defenseCamera);
@@ -404,15 +404,15 @@ public class StageDefense : StageManager
                 }
                 heroController.thisTran.position = posHeroAttack;
 
-                ((Component)defenseCamera).gameObject.SetActiveRecursively(false);
+                defenseCamera.gameObject.SetActiveRecursively(false);
                 cameraController.SetActiveRecursively(true);
                 uiGameHud.SetCameraTransform(cameraController.transform);
 
                 uiGameHud.SetFieldMode();
                 uiGameHud.SetShowHealth(true);
 
-                cameraController.transform.position = ((Component)heroController).transform.position;
-                cameraController.transform.rotation = ((Component)heroController).transform.rotation;
+                cameraController.transform.position = heroController.transform.position;
+                cameraController.transform.rotation = heroController.transform.rotation;
 
                 hqDefenseCollider.SetActiveRecursively(true);
 

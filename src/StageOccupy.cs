@@ -164,8 +164,7 @@ public class StageOccupy : StageManager {
 		
 		int num = 0;
 		foreach (UnityEngine.Bounds bounds2 in shuffledBonusBounds) {
-			UnityEngine.Vector3 center = bounds2.center;
-			this.objectManager.Generate(BrokenObjectManager.ObjectType.bonus, center, true);
+			this.objectManager.Generate(BrokenObjectManager.ObjectType.bonus, bounds2.center, true);
 			if (++num >= 4) break;
 		}
 		
@@ -596,8 +595,7 @@ public class StageOccupy : StageManager {
 		ctrl.Show();
 		while (!ctrl.isDie) {
 			if (!ctrl.isTarget) {
-				UnityEngine.Vector3 position = ctrl.thisTran.position;
-				UnitController targetCtrl = this.FindNearSoldier(position);
+				UnitController targetCtrl = this.FindNearSoldier(ctrl.thisTran.position);
 				ctrl.SetTarget(targetCtrl);
 			}
 			yield return new UnityEngine.WaitForSeconds(0.2f);

@@ -68,7 +68,7 @@ public class UIMultiMainMenu : AuiWindow
 	{
 		var trans = this.transform;
 		
-		float dh = (float)ScreenAdjust.height * 0.5f;
+		float dh = ScreenAdjust.height * 0.5f;
 		var toPos = new Vector3(0, dh, trans.position.z);
 		var curPos = new Vector3(0, dh + 60.0f, trans.position.z);
 		

@@ -125,9 +125,6 @@ public class UIMultiRankingWeek : AuiWindow
 			tmp[i].textLevel.text = ranker.userLevel.ToString();
 			tmp[i].textScore.text = ranker.score.ToString();
 
-			Vector3 pos = tmp[i].textUserName.transform.localPosition;
-			tmp[i].textUserName.transform.localPosition = pos;
-
 			if ( ranker.rank > 9999999 )
 			{
 				tmp[i].textRank.transform.localScale = Vector3.one * 0.6f;

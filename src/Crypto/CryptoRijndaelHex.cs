@@ -145,8 +145,8 @@ namespace Crypto
                 string m_HexTable = "0123456789ABCDEF";
                 foreach (byte b in byText)
                 {
-                    Buffer.Append(m_HexTable[(int)(b >> 4)]);
-                    Buffer.Append(m_HexTable[(int)(b & 0xf)]);
+                    Buffer.Append(m_HexTable[b >> 4]);
+                    Buffer.Append(m_HexTable[b & 0xf]);
                 }
                 strRet = Buffer.ToString().ToLower();
             }

@@ -238,9 +238,8 @@ public class UIGamePostEffect : MonoBehaviour {
                 Vector3 pos = target.position;
                 Vector3 posScr = camMain.WorldToScreenPoint(pos);
                 Vector3 posUI = AuiBase.uiCamera.ScreenToWorldPoint(posScr);
-                Vector3 newPos = posUI;
-                newPos.z = postPos.z;
-                obj.transform.position = newPos;
+                posUI.z = postPos.z;
+                obj.transform.position = posUI;
                 obj.transform.rotation = postQuat;
                 obj.transform.localScale = postScale * 0.4f;
 

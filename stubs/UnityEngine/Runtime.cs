@@ -463,7 +463,7 @@ namespace UnityEngine
 			if (position.HasValue) copy.transform.position = position.Value;
 			if (rotation.HasValue) copy.transform.rotation = rotation.Value;
 			if (outer) EndBuild();
-			return original is GameObject ? (Object)copy : (Object)map[original];
+			return original is GameObject ? copy : (Object)map[original];
 		}
 
 		static GameObject CopyTree(GameObject src, Transform parent, Dictionary<object, object> map)

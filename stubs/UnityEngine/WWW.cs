@@ -41,7 +41,7 @@ namespace UnityEngine
 
 		public string url { get; private set; }
 
-		public WWW(string url) : this(url, (WWWForm)null) { }
+		public WWW(string url) : this(url, null) { }
 
 		public WWW(string url, WWWForm form)
 		{
