@@ -91,9 +91,9 @@ static class Scenes
 	{
 		UICamera();
 		ProcMultiLobby lobby = Root<ProcMultiLobby>("ProcMultiLobby");
-		foreach (string field in new[] { "buttonSelect", "labelTeam" }) Parts(lobby.uiSelectTeam, field, 3);
-		foreach (string field in new[] { "transTream", "barWinGauge", "textTeamWin", "buttonTeam", "buttonStart", "labelStart" }) Parts(lobby.uiMap, field, 3);
-		Parts(lobby.uiHeroInfo, "soldiers", 4);
+		foreach (string field in new[] { "buttonSelect", "labelTeam" }) Parts(lobby.uiSelectTeam, field, MultiWorldInfo.maxTeam);
+		foreach (string field in new[] { "transTream", "barWinGauge", "textTeamWin", "buttonTeam", "buttonStart", "labelStart" }) Parts(lobby.uiMap, field, MultiWorldInfo.maxTeam);
+		Parts(lobby.uiHeroInfo, "soldiers", SoldierLevel.maxKind);
 		// The bag: a tab for each of the 3 weapon kinds and the armor, the first row of the list, the 5 kinds of item, the 5 rows of the detail.
 		foreach (string field in new[] { "buttonTab", "iconList", "iconTabEmpty" }) Parts(lobby.uiInventory, field, 4);
 		foreach (AuiSprite sheet in lobby.uiInventory.iconList) Icons(sheet);
@@ -232,8 +232,8 @@ static class Scenes
 
 		// The shop: its tabs (weapon kinds, armor, items), the list it copies from its first line, the icons of each tab.
 		UIShop shop = lobby.uiShop;
-		Parts(shop, "buttonTab", 5);
-		Parts(shop, "iconList", 5);
+		Parts(shop, "buttonTab", PlayerData.maxShopTabs);
+		Parts(shop, "iconList", PlayerData.maxShopTabs);
 		Parts(shop, "items", 1);
 		shop.listBack.AddComponent<MeshRenderer>();
 		shop.listBack.transform.localPosition = Vector3.zero;

@@ -330,7 +330,7 @@ public class WorldWarLobbyTests
 		Assert.Contains("rowObject/textRank: 1\n  rowObject/textUserName: Annie", week);
 		Assert.Contains("rowObject(Clone)/textRank: 2\n  rowObject(Clone)/textUserName: Bobby", week);
 		Assert.DoesNotContain("uiMultiWinnerReward", After(output, "tap buttonMultiplay"));
-		Assert.Equal((star + 15000).ToString(), a.gameData["star"]);
+		Assert.Equal((star + Server.weekPrizeStar).ToString(), a.gameData["star"]);
 	}
 
 	[Fact]
