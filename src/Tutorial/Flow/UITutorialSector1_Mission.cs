@@ -63,9 +63,8 @@ public class UITutorialSector1_Mission : AuiWindow
         Vector3 screenPos = Camera.mainCamera.WorldToScreenPoint(src.position);
         Vector3 worldPos = AuiBase.uiCamera.ScreenToWorldPoint(screenPos);
 
-        Vector3 temp = worldPos;
-        temp.z = dest.position.z;
-        dest.position = temp;
+        worldPos.z = dest.position.z;
+        dest.position = worldPos;
     }
 
     private void OnNextStepClick(AuiButton button)
