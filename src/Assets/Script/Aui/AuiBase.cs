@@ -82,6 +82,11 @@ public class AuiBase : MonoBehaviour
 		return shownWindows.Contains(window) || modalWindows.Contains(window) || topWindow == window;
 	}
 
+	public bool IsTop(AuiWindow window)
+	{
+		return topWindow == window;
+	}
+
 	Camera GetCamera()
 	{
 		if (uiCamera == null)

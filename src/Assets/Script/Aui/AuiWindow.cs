@@ -4,8 +4,6 @@ using UnityEngine;
 // the touches, or as the top window; AuiBase hands the touches to the buttons under it.
 public class AuiWindow : MonoBehaviour
 {
-	private bool shownAsTop;
-
 	public bool isShowModal
 	{
 		get { return AuiBase.auiBase != null && AuiBase.auiBase.focusedModal == this; }
@@ -19,21 +17,18 @@ public class AuiWindow : MonoBehaviour
 	public void ShowWindow()
 	{
 		gameObject.SetActiveRecursively(true);
-		shownAsTop = false;
 		AuiBase.Get().AddWindow(this, false, false);
 	}
 
 	public void ShowModalWindow()
 	{
 		gameObject.SetActiveRecursively(true);
-		shownAsTop = false;
 		AuiBase.Get().AddWindow(this, true, false);
 	}
 
 	public void ShowTopWindow()
 	{
 		gameObject.SetActiveRecursively(true);
-		shownAsTop = true;
 		AuiBase.Get().AddWindow(this, false, true);
 	}
 
@@ -49,6 +44,6 @@ public class AuiWindow : MonoBehaviour
 	public void ResetButtonList()
 	{
 		if (AuiBase.auiBase != null && AuiBase.auiBase.IsShown(this))
-			AuiBase.auiBase.AddWindow(this, isShowModal, shownAsTop && !isShowModal);
+			AuiBase.auiBase.AddWindow(this, isShowModal, AuiBase.auiBase.IsTop(this));
 	}
 }
